@@ -1,0 +1,144 @@
+/*
+ * Turns touches into side events: each unpaused frame it follows one finger, accumulates its drag,
+ * and raises OnSwipe once per gesture past a threshold, OnTouch while it rests and OnTouch(0) on
+ * release. Side is -1 left of centre, else 1.
+ */
+using UnityEngine;
+
+// Token: 0x02000574 RID: 1396
+public class InputHelper : MonoBehaviour
+{
+	// Token: 0x060025BF RID: 9663 RVA: 0x000D63F4 File Offset: 0x000D47F4
+    private void Update()
+	{
+		// A zero time scale is treated as paused, so no state updates or events happen then.
+		bool flag = Time.timeScale == 0f;
+		if (flag)
+		{
+			return;
+		}
+		this.SetTouches();
+	}
+
+	// Token: 0x060025C0 RID: 9664 RVA: 0x00076BE0 File Offset: 0x00074FE0
+    private void SetTouches()
+	{
+		bool flag = Input.touchCount > 0;
+		if (flag)
+		{
+			Touch lastTouch = this.LastTouch;
+			this.TouchHandle(lastTouch.phase, lastTouch.deltaPosition, lastTouch.position, lastTouch.fingerId);
+		}
+	}
+
+	// Token: 0x060025C1 RID: 9665 RVA: 0x000D6420 File Offset: 0x000D4820
+    private void TouchHandle(TouchPhase phase, Vector3 deltaP, Vector3 touchPosition, int id)
+	{
+		// When the tracked finger changes, its first delta is dropped so motion is not credited
+		// across fingers.
+		bool flag = this.prevTouch != id;
+		if (flag)
+		{
+			deltaP = Vector3.zero;
+		}
+		switch (phase)
+		{
+		case TouchPhase.Began:
+			this.currentPosition = Vector3.zero;
+			break;
+		case TouchPhase.Moved:
+			this.currentPosition += deltaP;
+			// Example: deltas of (40,0) then (30,0) sum to 70, which is over 62.5, so the second
+			// frame fires a swipe and restarts accumulation.
+			bool flag2 = this.currentPosition.magnitude > 62.5f;
+			if (flag2)
+			{
+				this.currentPosition = Vector3.zero;
+				bool flag3 = this.OnSwipe != null && !this.swipeConfirmed;
+				if (flag3)
+				{
+					// Screen.width / 2 is integer division, so with width 1081 the centre is 540.
+					this.OnSwipe((touchPosition.x < (float)(Screen.width / 2)) ? -1 : 1);
+				}
+				// Set even with no listener, so at most one swipe fires per touch until Ended
+				// clears it.
+				this.swipeConfirmed = true;
+			}
+			break;
+		case TouchPhase.Stationary:
+		{
+			bool flag4 = this.OnTouch != null;
+			if (flag4)
+			{
+				this.OnTouch((touchPosition.x < (float)(Screen.width / 2)) ? -1 : 1);
+			}
+			break;
+		}
+		case TouchPhase.Ended:
+			this.swipeConfirmed = false;
+			this.currentPosition = Vector3.zero;
+			bool flag5 = this.OnTouch != null;
+			if (flag5)
+			{
+				this.OnTouch(0);
+			}
+			break;
+		}
+		this.prevTouch = id;
+	}
+
+	// Token: 0x1700037E RID: 894
+	// (get) Token: 0x060025C2 RID: 9666 RVA: 0x000D6538 File Offset: 0x000D4938
+    private Touch LastTouch
+	{
+		get
+		{
+			// The last finger found in Began phase becomes tracked; if it has lifted, the touch at
+			// index 0 is used instead.
+			Touch result = Input.GetTouch(0);
+			for (int i = 0; i < Input.touchCount; i++)
+			{
+				Touch touch = Input.GetTouch(i);
+				bool flag = touch.phase == TouchPhase.Began;
+				if (flag)
+				{
+					this.lastTouch = touch.fingerId;
+				}
+				bool flag2 = this.lastTouch == touch.fingerId;
+				if (flag2)
+				{
+					result = touch;
+				}
+			}
+			return result;
+		}
+	}
+
+	// Token: 0x02000575 RID: 1397
+	// (Invoke) Token: 0x060025C4 RID: 9668
+    public delegate void TouchEvent(int dir);
+
+	// Token: 0x04001E5D RID: 7773
+	private int prevTouch;
+
+	// Token: 0x04001E5F RID: 7775
+	private bool swipeConfirmed;
+
+	// Token: 0x04001E60 RID: 7776
+	private Vector3 currentPosition;
+
+	// Token: 0x04001E61 RID: 7777
+	public Vector2 swipeDistance = Vector2.zero;
+
+	// Token: 0x04001E62 RID: 7778
+	public int swipeId = -1;
+
+	// Token: 0x04001E63 RID: 7779
+	private int lastTouch;
+
+	// Token: 0x04001E65 RID: 7781
+	public event InputHelper.TouchEvent OnTouch;
+
+	// Token: 0x04001E66 RID: 7782
+	public event InputHelper.TouchEvent OnSwipe;
+}

@@ -1,0 +1,5 @@
+using UnityEngine; 
+
+// Token: 0x02000B90 RID: 2960
+public class JSONLoadObject : MonoBehaviour {
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class RateFeedback : MonoBehaviour {
+	public static void EmailUs(string subject = "FEEDBACK/SUGGESTION", string body="")
+	{
+		string email = "support@feedback.example";
+		subject = MyEscapeURL(subject);
+		body = MyEscapeURL("Please Enter your message here\n\n\n\n________\n\nPlease Do Not Modify This\n\nModel: " + SystemInfo.deviceModel + "\n\nOS: " + SystemInfo.operatingSystem + "\n\n________");
+		Application.OpenURL ("mailto:" + email + "?subject=" + subject + "&body=" + body);
+	}
+
+	private static string MyEscapeURL (string url)
+	{
+		return WWW.EscapeURL(url).Replace("+","%20");
+	}
+}

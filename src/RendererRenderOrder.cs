@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Renderer))]
+public class RendererRenderOrder : MonoBehaviour {
+}

@@ -1,0 +1,605 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Token: 0x02000480 RID: 1152
+public class RewardOnFinish : MonoBehaviour
+{
+	// Token: 0x06002489 RID: 9353 RVA: 0x00066FBB File Offset: 0x000653BB
+	private void OnEnable()
+	{
+		if (this.NewAnimationMix != null)
+		{
+			this.NewAnimationGo = this.NewAnimationMix.gameObject;
+		}
+		if (MANBaseManager.taskId == -1)
+		{
+			MANBaseManager.taskId = 0;
+		}
+		Debug.Log("Man Id = " + MANBaseManager.taskId);
+		ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId);
+		this.save = ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId);
+		this.mission = ConfigLoader.TaskRelations.Task(MANBaseManager.taskId);
+		this.StartImageRewardMix();
+		this.ResultWindow.SetActive(false);
+		this.BackReward.SetActive(true);
+		base.StartCoroutine(this.Spawn());
+	}
+
+	// Token: 0x0600248A RID: 9354 RVA: 0x00067004 File Offset: 0x00065404
+	private void StartImageRewardMix()
+	{
+		for (int i = 0; i < this.ListItemMission.Count; i++)
+		{
+			for (int j = 0; j < this.ListItemMission[i].transform.childCount; j++)
+			{
+				this.ListItemMission[i].transform.GetChild(j).gameObject.SetActive(false);
+			}
+		}
+		for (int k = 0; k < this.mission.rewards.Length; k++)
+		{
+			string text = this.mission.rewards[k].TypeReward;
+			int num = 0;
+			if (k == 0)
+			{
+				text = ((!this.save.BoxBluePrint.BoxOne) ? this.mission.rewards[k].TypeReward : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].TypeReward);
+				num = ((!this.save.BoxBluePrint.BoxOne) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
+			}
+			if (k == 1)
+			{
+				text = ((!this.save.BoxBluePrint.BoxTwo) ? this.mission.rewards[k].TypeReward : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].TypeReward);
+				num = ((!this.save.BoxBluePrint.BoxTwo) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
+			}
+			if (k == 2)
+			{
+				text = ((!this.save.BoxBluePrint.BoxThree) ? this.mission.rewards[k].TypeReward : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].TypeReward);
+				num = ((!this.save.BoxBluePrint.BoxThree) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
+			}
+			if (text != null)
+			{
+				switch (text)
+				{
+				case "Money":
+					this.ListItemMission[k].transform.GetChild(3).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				case "Prem":
+					this.ListItemMission[k].transform.GetChild(4).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				case "Fuel":
+					this.ListItemMission[k].transform.GetChild(5).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				case "BluePrintFuel":
+					this.ListItemMission[k].transform.GetChild(7).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				case "BluePrintEngine":
+					this.ListItemMission[k].transform.GetChild(8).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				case "BluePrintArmor":
+					this.ListItemMission[k].transform.GetChild(9).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				case "BluePrintDamage":
+					this.ListItemMission[k].transform.GetChild(10).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					break;
+				}
+			}
+		}
+	}
+	
+	private int GetIndexBox(int imovirnist)
+	{
+		switch (imovirnist)
+		{
+		case 0:
+			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxOne)
+			{
+				return 2 + Mathf.Clamp(imovirnist, 1, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length);
+			}
+			break;
+		case 1:
+			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxTwo)
+			{
+				return 2 + Mathf.Clamp(imovirnist, 1, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length);
+			}
+			break;
+		case 2:
+			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxThree)
+			{
+				return 2 + Mathf.Clamp(imovirnist, 1, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length);
+			}
+			break;
+		}
+		return imovirnist;
+	}
+
+	// Token: 0x0600248B RID: 9355 RVA: 0x00067628 File Offset: 0x00065A28
+	private IEnumerator Spawn()
+	{
+		this.ClickEnable = false;
+		this.animations.Play("Spawn");
+		AnimatorStateInfo animatorStateInfo = this.animations.GetCurrentAnimatorStateInfo(0);
+		float TimesLoad = (float)animatorStateInfo.length;
+		float currectTime = 0f;
+		while (currectTime < TimesLoad)
+		{
+			currectTime += Time.unscaledDeltaTime;
+			yield return new WaitForEndOfFrame();
+		}
+		if (this.NewAnimationMix != null)
+		{
+			this.NewAnimationMix.gameObject.SetActive(true);
+			this.NewAnimationMix.Play("CardMixAnimation");
+			float time = (ProgressCokies.levels.CountWonLevels != 1 || this.save.rewardBluePrint != 0) ? 1f : this.SpeedFirstWin;
+			this.NewAnimationMix.speed = time;
+			float timePlayAnim = this.NewAnimationMix.GetCurrentAnimatorStateInfo(0).length / time;
+			currectTime = 0f;
+			while (currectTime < timePlayAnim)
+			{
+				currectTime += Time.unscaledDeltaTime;
+				yield return new WaitForEndOfFrame();
+			}
+			this.NewAnimationMix.gameObject.SetActive(false);
+		}
+		this.ClickEnable = true;
+		yield break;
+	}
+
+	// Token: 0x0600248C RID: 9356 RVA: 0x00067644 File Offset: 0x00065A44
+	private void Start()
+	{
+		this.rew = (Resources.Load("CNFRewardType") as DPRewards.RewardType);
+		if (MANBaseManager.taskId == -1)
+		{
+			MANBaseManager.taskId = 0;
+		}
+		if (this.rew == null)
+		{
+			Debug.Log("rew null");
+		}
+		for (int i = 0; i < this.ListButton.Count; i++)
+		{
+			int ind = i;
+			this.ListButton[i].onClick.RemoveAllListeners();
+			this.ListButton[i].onClick.AddListener(delegate()
+			{
+				this.ClickHandlerReward(ind);
+			});
+		}
+	}
+
+	// Token: 0x0600248D RID: 9357 RVA: 0x000676DC File Offset: 0x00065ADC
+	private bool isNull()
+	{
+		int num = 0;
+		for (int i = 0; i < this.mission.rewards.Length; i++)
+		{
+			num += this.mission.rewards[i].StartValues;
+		}
+		return num == 0;
+	}
+
+	// Token: 0x0600248E RID: 9358 RVA: 0x00067720 File Offset: 0x00065B20
+	private int GetRandsWins(int _clickIndex)
+	{
+		int rewardBluePrint = this.save.rewardBluePrint;
+		int num = 0;
+		bool flag = false;
+		if (this.isNull())
+		{
+			int num2 = UnityEngine.Random.Range(0, this.mission.rewards.Length);
+			while (num2 == _clickIndex)
+			{
+				num2 = UnityEngine.Random.Range(0, this.mission.rewards.Length);
+			}
+			return num2;
+		}
+		List<int> list = new List<int>();
+		for (int i = 0; i < this.mission.rewards.Length; i++)
+		{
+			if (this.mission.rewards[i].StartValues - 1 == rewardBluePrint)
+			{
+				num = i;
+				flag = true;
+				return i;
+			}
+			if (this.mission.rewards[i].StartValues < rewardBluePrint)
+			{
+				list.Add(i);
+			}
+		}
+		if (!flag)
+		{
+			num = UnityEngine.Random.Range(0, list.Count);
+			return list[num];
+		}
+		Debug.Log("return 0");
+		return 0;
+	}
+
+	// Token: 0x0600248F RID: 9359 RVA: 0x00067810 File Offset: 0x00065C10
+	private void ClickHandlerReward(int index)
+	{
+		if (RewardOnFinish.IsClick || !this.ClickEnable)
+		{
+			return;
+		}
+		ProgressCokies.Daily.chestsOpened.count++;
+		ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.BoxOpenWood).MyValues++;
+		MusicManager.SetOpenBox();
+		this.OpenBox = index;
+		RewardOnFinish.IsClick = true;
+		int randsWins = this.GetRandsWins(index);
+		this.res = this.GetIndexBox(randsWins);
+		base.StartCoroutine(this.AnimationPlay(this.animations));
+	}
+
+	// Token: 0x06002490 RID: 9360 RVA: 0x00067894 File Offset: 0x00065C94
+	private IEnumerator AnimationPlay(Animator an)
+	{
+		this.takeAward.gameObject.SetActive(false);
+		this.takeAwardTab.gameObject.SetActive(false);
+		for (int i = 0; i < this.Rewards.Length; i++)
+		{
+			this.Rewards[i].SetActive(false);
+		}
+		string Rew;
+		if (this.res < 3)
+		{
+			Rew = this.mission.rewards[this.res].TypeReward;
+		}
+		else
+		{
+			Rew = this.mission.rewardSubstitute[this.res - 3].TypeReward;
+		}
+		if (Rew != null)
+		{
+			switch (Rew)
+			{
+			case "Money":
+				this.Rewards[0].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				break;
+			case "Prem":
+				this.Rewards[1].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				break;
+			case "Fuel":
+				this.Rewards[2].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				break;
+			case "BluePrintFuel":
+				this.Rewards[3].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				if (this.res == 0)
+				{
+					this.save.BoxBluePrint.BoxOne = true;
+				}
+				else if (this.res == 1)
+				{
+					this.save.BoxBluePrint.BoxTwo = true;
+				}
+				else if (this.res == 2)
+				{
+					this.save.BoxBluePrint.BoxThree = true;
+				}
+				break;
+			case "BluePrintEngine":
+				this.Rewards[4].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				if (this.res == 0)
+				{
+					this.save.BoxBluePrint.BoxOne = true;
+				}
+				else if (this.res == 1)
+				{
+					this.save.BoxBluePrint.BoxTwo = true;
+				}
+				else if (this.res == 2)
+				{
+					this.save.BoxBluePrint.BoxThree = true;
+				}
+				break;
+			case "BluePrintArmor":
+				this.Rewards[5].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				if (this.res == 0)
+				{
+					this.save.BoxBluePrint.BoxOne = true;
+				}
+				else if (this.res == 1)
+				{
+					this.save.BoxBluePrint.BoxTwo = true;
+				}
+				else if (this.res == 2)
+				{
+					this.save.BoxBluePrint.BoxThree = true;
+				}
+				break;
+			case "BluePrintDamage":
+				this.Rewards[6].SetActive(true);
+				this.ImageWin.transform.GetChild(2).gameObject.SetActive(true);
+				this.ImageWin.transform.GetChild(2).GetComponent<Text>().text = "+" + ((this.res < 3) ? this.mission.rewards[this.res].Suma.ToString() : this.mission.rewardSubstitute[this.res - 3].Suma.ToString());
+				if (this.res == 0)
+				{
+					this.save.BoxBluePrint.BoxOne = true;
+				}
+				else if (this.res == 1)
+				{
+					this.save.BoxBluePrint.BoxTwo = true;
+				}
+				else if (this.res == 2)
+				{
+					this.save.BoxBluePrint.BoxThree = true;
+				}
+				break;
+			}
+		}
+		switch (this.OpenBox)
+		{
+		case 0:
+			an.Play("ChoseLeft");
+			break;
+		case 1:
+			an.Play("ChoseMiddle");
+			break;
+		case 2:
+			an.Play("ChoseRight");
+			break;
+		}
+
+		TimeSpan timeSpan = DateTime.Now.TimeOfDay;
+
+		AnimatorStateInfo animatorStateInfo = an.GetCurrentAnimatorStateInfo(0);
+		TimeSpan span = timeSpan.Add(new TimeSpan(0, 0, 0, 0, (int)((float)animatorStateInfo.length * 1000f)));
+		while (DateTime.Now.TimeOfDay < span)
+		{
+			yield return new WaitForEndOfFrame();
+		}
+		this.ResultWindow.SetActive(true);
+		this.ImageWin.gameObject.SetActive(true);
+		Animator anim = this.ResultWindow.GetComponent<Animator>();
+
+
+		span = DateTime.Now.TimeOfDay.Add(new TimeSpan(0, 0, 0, 0, (int)((float)anim.GetCurrentAnimatorStateInfo(0).length * 1000f)));
+		MusicManager.SoundRewardInBox();
+		while (DateTime.Now.TimeOfDay < span)
+		{
+			yield return new WaitForEndOfFrame();
+		}
+		this.takeAwardTab.gameObject.SetActive(true);
+		this.takeAward.onClick.RemoveAllListeners();
+		this.takeAwardTab.onClick.RemoveAllListeners();
+		this.takeAward.onClick.AddListener(delegate()
+		{
+			base.StartCoroutine(this.ClickHandlerAward());
+		});
+		this.takeAwardTab.onClick.AddListener(delegate()
+		{
+			base.StartCoroutine(this.ClickHandlerAward());
+		});
+		this.isOneReward = false;
+		yield break;
+	}
+
+	// Token: 0x06002491 RID: 9361 RVA: 0x000678B0 File Offset: 0x00065CB0
+	private IEnumerator ClickHandlerAward()
+	{
+		if (this.isOneReward)
+		{
+			yield break;
+		}
+		this.isOneReward = true;
+		MusicManager.SetButtonMusic();
+		RewardOnFinish.IsClick = false;
+		this.TakeReward.SetTrigger("TakeCard");
+		float currectTime = 0f;
+		float pauseTime = this.TakeReward.GetCurrentAnimatorStateInfo(0).length;
+		while (currectTime < pauseTime)
+		{
+			currectTime += Time.unscaledDeltaTime;
+			yield return new WaitForEndOfFrame();
+		}
+		yield return null;
+		string type = (this.res < 3) ? this.mission.rewards[this.res].TypeReward : this.mission.rewardSubstitute[this.res - 3].TypeReward;
+		int count = 0;
+		if (type != null)
+		{
+			switch (type)
+			{
+			case "Money":
+				ProgressCokies.shop.SetMoney((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma, "Reward on finish", "Finish Window");
+				break;
+			case "BluePrintArmor":
+				count = ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				ProgressCokies.shop.bluePrintArmor += ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				break;
+			case "BluePrintFuel":
+				count = ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				ProgressCokies.shop.bluePrintFuel += ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				break;
+			case "BluePrintEngine":
+				count = ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				ProgressCokies.shop.bluePrintSpeed += ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				break;
+			case "BluePrintDamage":
+				count = ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				ProgressCokies.shop.bluePrintDamage += ((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma);
+				break;
+			case "Fuel":
+				GlobalGame.Instance.SetFuel((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma, "Reward on Finish", "Finish Window");
+				break;
+			case "Prem":
+				ProgressCokies.shop.AddPremMoney((this.res < 3) ? this.mission.rewards[this.res].Suma : this.mission.rewardSubstitute[this.res - 3].Suma, "Reward on Finish", "Finish Window");
+				break;
+			}
+		}
+		this.save.rewardBluePrint++;
+		this.BackReward.SetActive(false);
+		this.isOneReward = false;
+		LogicHUDController.Instance.StartCoroutine(this.Deactivate());
+		base.gameObject.SetActive(false);
+		yield break;
+	}
+
+	private IEnumerator Deactivate()
+	{
+		yield return new WaitForEndOfFrame();
+		AdvertWrapper.instance.RequestInterstitialAd(null, null);
+		if (ProgressCokies.levels.CountWonLevels != 0)
+		{
+			LogicHUDController.Instance.HUD.ResetFinich.gameObject.SetActive(true);
+		}
+		LogicHUDController.Instance.HUD.ExitFinich.gameObject.SetActive(true);
+		LogicHUDController.Instance.HUD.ResetFinich.gameObject.SetActive(false);
+		LogicHUDController.Instance.HUD.ExitFinich.transform.parent.gameObject.SetActive(true);
+		LogicHUDController.Instance.HUD.ResetFinich.onClick.AddListener(delegate()
+		{
+			LogicHUDController.Instance.ClickHandlerReset();
+		});
+		LogicHUDController.Instance.HUD.ExitFinich.onClick.AddListener(delegate()
+		{
+			LogicHUDController.Instance.ClickHandlerExit();
+		});
+		yield break;
+	}
+
+	// Token: 0x04001F9F RID: 8095
+	public Animator animations;
+
+	// Token: 0x04001FA0 RID: 8096
+	private DPRewards.RewardType rew;
+
+	// Token: 0x04001FA1 RID: 8097
+	public GameObject ObjectParent;
+
+	// Token: 0x04001FA3 RID: 8099
+	public List<Button> ListButton = new List<Button>();
+
+	// Token: 0x04001FA4 RID: 8100
+	private bool ClickEnable;
+
+	// Token: 0x04001FA5 RID: 8101
+	private int res;
+
+	// Token: 0x04001FA6 RID: 8102
+	public Button takeAward;
+
+	// Token: 0x04001FA7 RID: 8103
+	public Button takeAwardTab;
+
+	// Token: 0x04001FA8 RID: 8104
+	public GameObject ResultWindow;
+
+	// Token: 0x04001FA9 RID: 8105
+	private int suma;
+
+	// Token: 0x04001FAA RID: 8106
+	private int randomImovirnist;
+
+	// Token: 0x04001FAB RID: 8107
+	public GameObject ImageWin;
+
+	// Token: 0x04001FAC RID: 8108
+	public GameObject BackReward;
+
+	// Token: 0x04001FAD RID: 8109
+	public static RewardOnFinish.LocationAndLevel EnterLocation = new RewardOnFinish.LocationAndLevel();
+
+	// Token: 0x04001FAE RID: 8110
+	public Text CountWins;
+
+	// Token: 0x04001FAF RID: 8111
+	private static bool IsClick = false;
+
+	// Token: 0x04001FB0 RID: 8112
+	public Animator NewAnimationMix;
+
+	// Token: 0x04001FB1 RID: 8113
+	public GameObject[] Rewards;
+
+	// Token: 0x04001FB2 RID: 8114
+	public List<GameObject> ListItemMission;
+
+	// Token: 0x04001FB3 RID: 8115
+	private GameObject NewAnimationGo;
+
+	// Token: 0x04001FB5 RID: 8117
+	public int CountNoOff = 2;
+
+	// Token: 0x04001FB6 RID: 8118
+	private ProgressCokies.Levels.LevelsItem save;
+
+	// Token: 0x04001FB7 RID: 8119
+	private SCRTasksRelations.TaskItem mission;
+
+	// Token: 0x04001FB8 RID: 8120
+	private bool blockRaycast;
+
+	// Token: 0x04001FB9 RID: 8121
+	private Vector3 inputClick;
+
+	// Token: 0x04001FBA RID: 8122
+	private Ray ray;
+
+	// Token: 0x04001FBB RID: 8123
+	private bool sub;
+
+	// Token: 0x04001FBC RID: 8124
+	[SerializeField]
+	private Animator TakeReward;
+
+	// Token: 0x04001FBD RID: 8125
+	private int OpenBox;
+
+	// Token: 0x04001FBE RID: 8126
+	public float SpeedFirstWin = 0.75f;
+
+	// Token: 0x04001FBF RID: 8127
+	private bool isOneReward;
+
+	// Token: 0x02000481 RID: 1153
+	public class LocationAndLevel
+	{
+		// Token: 0x04001FC0 RID: 8128
+		public int Location;
+
+		// Token: 0x04001FC1 RID: 8129
+		public int Level;
+	}
+
+	// Token: 0x02000482 RID: 1154
+	[Serializable]
+	public class OpenBoxBluePrint
+	{
+		// Token: 0x04001FC2 RID: 8130
+		public bool BoxOne;
+
+		// Token: 0x04001FC3 RID: 8131
+		public bool BoxTwo;
+
+		// Token: 0x04001FC4 RID: 8132
+		public bool BoxThree;
+	}
+
+}

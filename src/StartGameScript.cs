@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using UnityEngine.UI;
+
+public class StartGameScript : MonoBehaviour
+{
+	private void Awake ()
+	{
+		GlobalGame.Init ();
+	}
+}
