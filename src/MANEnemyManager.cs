@@ -226,7 +226,7 @@ public class MANEnemyManager : MonoBehaviour {
 			index += rewards [index2].chanceValue;
 		}
 
-		if (rewards [index2].killReward != CONEnemyControllerBase.RewardsType.None) {
+		if (rewards [index2].killReward != Pool.eTypePool.None) {
 			GameObject element = Pool.Element(enemy.transform.position, rewards[index2].killReward);
 			ACTBooster booster = element.GetComponentInChildren<ACTBooster>();
 

@@ -1,0 +1,6 @@
+namespace Lorvizo.Car2D.Modules.Interfaces
+{
+    public interface IEngineModule
+    {
+    }
+}
