@@ -1,0 +1,33 @@
+// Stands in for the Amplitude Unity SDK: each call is recorded in Calls and logged; nothing is sent.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Amplitude
+{
+    public static readonly List<string> Calls = new List<string>();
+
+    private static Amplitude instance;
+
+    public bool logging;
+
+    public static Amplitude Instance
+    {
+        get { return instance ?? (instance = new Amplitude()); }
+    }
+
+    public void init(string apiKey)
+    {
+        Record("init " + apiKey);
+    }
+
+    public void trackSessionEvents(bool enabled)
+    {
+        Record("trackSessionEvents " + enabled);
+    }
+
+    private static void Record(string call)
+    {
+        Calls.Add(call);
+        Debug.Log("Amplitude: " + call);
+    }
+}
