@@ -203,7 +203,7 @@ public abstract class CONDamageActor : CONActor, IDamageItem
     /// Listeners run while the object is still active. Deactivating it then stops its coroutines
     /// before the death generators fire.
     /// </summary>
-    public virtual void Dead(ACTDamageObject.eTypeDamage type = ACTDamageObject.eTypeDamage.None)
+    public virtual void Dead(ACTDamageObject.eTypeDamage type)
     {
         if (onActorDead != null)
         {

@@ -1,11 +1,11 @@
 /*
  * Project namespaces that files import and take nothing from.
  */
-namespace Lorvizo.LogicConstructor { internal class LogicConstructorNamespace { } }
-namespace Stores { internal class StoresNamespace { } }
-namespace Core { internal class CoreNamespace { } }
-namespace Security { internal class SecurityNamespace { } }
-namespace GarageCar { internal class GarageCarNamespace { } }
-namespace AssemblyCSharp { internal class AssemblyCSharpNamespace { } }
-namespace SCR.Debugging { internal class DebuggingNamespace { } }
-namespace ELLETECSoundEngine { internal class ELLETECSoundEngineNamespace { } }
+namespace Lorvizo.LogicConstructor { internal class NamespaceMarker { } }
+namespace Stores { internal class NamespaceMarker { } }
+namespace Core { internal class NamespaceMarker { } }
+namespace Security { internal class NamespaceMarker { } }
+namespace GarageCar { internal class NamespaceMarker { } }
+namespace AssemblyCSharp { internal class NamespaceMarker { } }
+namespace SCR.Debugging { internal class NamespaceMarker { } }
+namespace ELLETECSoundEngine { internal class NamespaceMarker { } }

@@ -63,7 +63,6 @@ namespace Lorvizo.DebugModule
                 if (GUILayout.Button(button.name)) button.Invoke();
             }
             if (GUILayout.Button("Close")) _shown = -1;
-            GUI.DragWindow();
         }
     }
 }
