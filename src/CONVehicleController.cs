@@ -25,7 +25,7 @@ public class CONVehicleController : VehicleSettings
 
     private const float LANE_LOOK = 5f;
     private float _acceleration;
-    private float _nitro;
+    private int _nitro;
     private float _nitroTime;
     private int _groundContacts;
 
