@@ -345,8 +345,8 @@ namespace UnityEngine
         internal static double s_Time, s_Unscaled, s_FixedTime, s_LevelLoad;
         internal static bool s_InFixed;
 
-        public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : Frame * timeScale; } }
         public static float unscaledDeltaTime { get { return Frame; } }

@@ -67,11 +67,9 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Playing; } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
-        public void Play() { Play(true); }
-        public void Play(bool withChildren) { ForEach(withChildren, p => p.m_Playing = true); }
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { ForEach(withChildren, p => p.m_Playing = false); }
-        public void Pause(bool withChildren = true) { ForEach(withChildren, p => p.m_Playing = false); }
+        public void Play(bool withChildren = true) { ForEach(withChildren, p => p.m_Playing = true); }
+        public void Stop(bool withChildren = true) { ForEach(withChildren, p => p.m_Playing = false); }
+        public void Pause(bool withChildren = true) { Stop(withChildren); }
         public void Clear() { }
 
         // Unity advances the particles by t and leaves the system paused; nothing is drawn here.
