@@ -55,6 +55,7 @@ public class ACTBooster : CONActor
 	{
 		Rockets,
 		Health,
-		Benzine
+		Benzine,
+		Rocket = Rockets
 	}
 }

@@ -69,7 +69,8 @@ public class ACTDamageObject : CONActor, IDamageItem
 		Rocket,
 		Explosion,
 		Bullet,
-		Ram
+		Ram,
+		DestroyByHimself
 	}
 	bool _isDead;
 }

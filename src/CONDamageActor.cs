@@ -88,7 +88,7 @@ public abstract class CONDamageActor : CONActor, IDamageItem
     }
 
     #region IDamageable
-    public void SetDamage(float damage, ACTDamageObject.eTypeDamage type)
+    public void SetDamage(float damage, ACTDamageObject.eTypeDamage type = ACTDamageObject.eTypeDamage.None)
     {
         if (!enabled)
         {

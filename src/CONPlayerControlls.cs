@@ -231,7 +231,7 @@ public class CONPlayerControlls : CONDamageActor, IControllsVehicle
         }
     }
 
-    public override void Dead(ACTDamageObject.eTypeDamage type)
+    public override void Dead(ACTDamageObject.eTypeDamage type = ACTDamageObject.eTypeDamage.None)
     {
         base.Dead(type);
         

@@ -5,5 +5,6 @@ public enum ETypeStarEffect
 {
 	Health,
 	Rocket,
-	Nitro	
+	Nitro,
+	Driver
 }

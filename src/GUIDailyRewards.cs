@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using SCRDailyRewardNew;
+using static SCRDailyRewardNew;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,7 +16,7 @@ public class GUIDailyRewards : MonoBehaviour
     private bool clickedChest = false;
     private bool canClick;
     private System.Action onClose;
-    private List<DailyReward> myreward = new List<DailyReward>();
+    private List<SCRDailyRewardNew.DailyReward> myreward = new List<SCRDailyRewardNew.DailyReward>();
     private ListDailyReward rewards;
     private UnityEngine.Material boxMaterial;
     private int reward;
@@ -83,7 +83,7 @@ public class GUIDailyRewards : MonoBehaviour
         }
 
         var compare = new MyCompare();
-        var temp = new List<DailyReward>(myreward);
+        var temp = new List<SCRDailyRewardNew.DailyReward>(myreward);
         temp.Sort(compare);
         myreward = temp;
 
@@ -306,9 +306,9 @@ public class GUIDailyRewards : MonoBehaviour
         GUIUpperPanel.Instance._shopPanelAnimationUpPlay(_upList);
     }
 
-    private class MyCompare : IComparer<DailyReward>
+    private class MyCompare : IComparer<SCRDailyRewardNew.DailyReward>
     {
-        public int Compare(DailyReward x, DailyReward y)
+        public int Compare(SCRDailyRewardNew.DailyReward x, SCRDailyRewardNew.DailyReward y)
         {
             int rnd = Random.Range(-1, 2);
             return (int)Mathf.Sign(rnd);

@@ -16,7 +16,8 @@ public class GUIDataTutorial : MonoBehaviour
         none,
         upgradeCar,
         shop,
-        collectCar
+        collectCar,
+        Nothing = none
     }
 
     public GUIDialogueController dialog;

@@ -1,4 +1,4 @@
-using SCRDailyMission;
+using static SCRDailyMission;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -8,10 +8,10 @@ using UnityEngine;
 using System.Xml.Serialization;
 using Lorvizo.Audio;
 using UnityEngine.SceneManagement;
-using ProgressCokies;
+using static ProgressCokies;
 using Lorvizo.LogicConstructor;
 using Stores;
-using ProgressCokies.Achievements;
+using static ProgressCokies.Achievements;
 
 public class MANAchievementsManager: MonoBehaviour
 {

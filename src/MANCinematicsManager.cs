@@ -8,7 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml.Serialization;
-using ProgressCokies;
+using static ProgressCokies;
 using UnityEngine.SceneManagement;
 using Lorvizo.Audio;
 

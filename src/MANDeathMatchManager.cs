@@ -11,7 +11,7 @@ using UnityEngine;
 using System.Xml.Serialization;
 using Lorvizo.Audio;
 using UnityEngine.SceneManagement;
-using ProgressCokies;
+using static ProgressCokies;
 using Lorvizo.LogicConstructor;
 using Stores;
 

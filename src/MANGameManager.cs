@@ -94,7 +94,7 @@ public class MANGameManager : GameBase
         {
             if (GUIUpperPanel.Instance && LogicHUDController.Instance == null)
             {
-                GUIUpperPanel.Instance.OpenWindowShop(GUIShopPanel.eTypePanel.Fuel,openTabNum: SCRShopMagazine.eTypeShopBuy.Coins);
+                GUIUpperPanel.Instance.OpenWindowShop(GUIShopPanel.eTypePanel.Fuel,typeBuy: SCRShopMagazine.eTypeShopBuy.Coins);
             }
             GlobalGame.Instance.LogEvent("Not_Enough_Fuel");
         }

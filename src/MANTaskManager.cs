@@ -11,10 +11,11 @@ public class MANTaskManager {
         KillEnemies,
         KillEnemiesByTime,
         RescueFriend,
-        TheftAuto
+        TheftAuto,
+        KillTimes
     }
 
-    public enum eTypeOver { ByTime, Support, Dead, Finish, Fuel, CompletedTask}
+    public enum eTypeOver { ByTime, Support, Dead, Finish, Fuel, CompletedTask, InNeedTime}
 
     public delegate void OnEvent(bool completed, eTypeOver type);
     public event OnEvent SetState;

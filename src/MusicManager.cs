@@ -241,7 +241,7 @@ public class MusicManager:MonoBehaviour
         Audio.PlayAction(Audio.Action.OnFinishBluePrint, false);
 
     }
-    public static void PlayAudio(Audio.Action audio, float volumeSound, bool isBack = false)
+    public static void PlayAudio(Audio.Action audio, float volumeSound = 1f, bool isBack = false)
     {
         Audio.PlayAction(audio, false);
     }
@@ -439,7 +439,7 @@ public class MusicManager:MonoBehaviour
         return Audio.PlayAction(type,position,minRadius,maxRadius,false);
     }
 
-    public static void OnBayShop(int value)
+    public static void OnBayShop(int value = 0)
     {
         Audio.PlayAction(Audio.Action.OnBuyShop, false);
     }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SCRTasksRelations;
+using static SCRTasksRelations;
 
 public class ParallaxManager : MonoBehaviour
 {

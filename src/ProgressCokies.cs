@@ -1,7 +1,7 @@
 #pragma warning disable 0219
 using System;
 using System.Collections.Generic;
-using OpenAfterUpdate;
+using static OpenAfterUpdate;
 using Lorvizo.Progress;
 using Lorvizo.Social;
 using UnityEngine;
