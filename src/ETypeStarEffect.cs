@@ -1,5 +1,5 @@
 /// <summary>
-/// Three star effect kinds, Health, Rocket and Nitro, numbered 0 to 2.
+/// Four star effect kinds, Health, Rocket, Nitro and Driver, numbered 0 to 3.
 /// </summary>
 public enum ETypeStarEffect
 {

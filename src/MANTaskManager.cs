@@ -15,7 +15,7 @@ public class MANTaskManager {
         KillTimes
     }
 
-    public enum eTypeOver { ByTime, Support, Dead, Finish, Fuel, CompletedTask, InNeedTime}
+    public enum eTypeOver { ByTime, Support, Dead, Finish, Fuel, CompletedTask, InNeedTime = ByTime}
 
     public delegate void OnEvent(bool completed, eTypeOver type);
     public event OnEvent SetState;

@@ -28,7 +28,7 @@ public class VisibleCrossMenu : MonoBehaviour
     public Button OKExitButton;
     public Button CancelExitButton;
 
-    public void SetBriefing(bool show, int id, System.Action callback = null)
+    public void SetBriefing(bool show, int id = 0, System.Action callback = null)
     {
         briefWindow.IsActive = show;
         briefWindow.onClose = callback;
