@@ -439,7 +439,7 @@ public class MusicManager:MonoBehaviour
         return Audio.PlayAction(type,position,minRadius,maxRadius,false);
     }
 
-    public static void OnBayShop(int value)
+    public static void OnBayShop(int value = 0)
     {
         Audio.PlayAction(Audio.Action.OnBuyShop, false);
     }
