@@ -12,7 +12,7 @@ public class InAppManager
 
 	public void Purchase(InAppSettings.Purchases purchase, Action<string> onPurchased)
 	{
-		Store.Instance.Purchase(ProductId(purchase), (productId, paid) =>
+		Store.Instance.Purchase(purchase.ToString(), (productId, paid) =>
 		{
 			if (paid)
 				onPurchased(productId);
@@ -30,13 +30,8 @@ public class InAppManager
 		});
 	}
 
-	static string ProductId(InAppSettings.Purchases purchase)
-	{
-		return "com.talrinix.game.free.deadparadise.goldpack" + ((int)purchase + 1);
-	}
-
 	public string GetPrice(InAppSettings.Purchases purchase)
 	{
-		return Store.Instance.GetPrice(ProductId(purchase));
+		return Store.Instance.GetPrice(purchase.ToString());
 	}
 }

@@ -19,6 +19,6 @@ public class InAppManagerTests : Scene
             InAppManager.OnPurchaseCancel -= onCancel;
         }
         Assert.False(granted);
-        Assert.Equal("com.talrinix.game.free.deadparadise.goldpack2", cancelled);
+        Assert.Equal("Premium2", cancelled);
     }
 }
