@@ -45,8 +45,23 @@ public class Boot
         return boot;
     }
 
+    // What a user does: OK on the permission panel if it shows, then a tap on the splash; gives the scene that loads.
+    public string TapThrough()
+    {
+        PlayerLoop.RunFrames(1);
+        if (permission.activeInHierarchy)
+        {
+            Debug.Log("Host: the permission panel shows; tapping OK");
+            ok.onClick.Invoke();
+        }
+        PlayerLoop.RunFrames(2);
+        Debug.Log("Host: tapping the splash");
+        tap.onClick.Invoke();
+        return RunUntilLoaded();
+    }
+
     // Runs frames until a scene other than "Empty" has replaced the boot scene; gives its name.
-    public string RunUntilLoaded()
+    string RunUntilLoaded()
     {
         for (int i = 0; i < 600 && (loaded == null || loaded == "Empty"); i++)
             PlayerLoop.RunFrames(1);

@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J1 boot and splash tap, J59 save migration at the start, J60 version label.
+public class BootTests : Scene
+{
+    [Fact]
+    public void NewPlayerIsSentToTheTutorialWithSavedProgress()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        Assert.True(PlayerPrefs.HasKey("ProgressCokies"));
+        Assert.True(ProgressCokies.progressGame.showPoliticks);
+        Assert.True(ProgressCokies.shop.cars[0].bought);
+    }
+
+    [Fact]
+    public void PlayerWhoPassedTheTutorialGoesToCrossMenu()
+    {
+        Boot.Build().TapThrough();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        ProgressCokies.Save();
+        PlayerLoop.Reset();
+
+        Assert.Equal("CrossMenu", Boot.Build().TapThrough());
+        Assert.True(ProgressCokies.progressGame.TutorialPassed);
+    }
+
+    [Fact]
+    public void StartReLinksALevelWhoseOpenerWasWonBeforeTheUpdate()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Levels.LevelsItem opener = ProgressCokies.levels.GetLevelByID(1);
+        opener.isOpen = opener.won = true;
+        Assert.False(ProgressCokies.levels.GetLevelByID(2).activatedLevel);
+        ProgressCokies.Save();
+        PlayerLoop.Reset();
+
+        GlobalGame.Init();
+        Assert.True(ProgressCokies.levels.GetLevelByID(2).activatedLevel);
+    }
+
+    [Fact]
+    public void VersionLabelShowsTheBundleVersion()
+    {
+        GameObject label = new GameObject("Version", typeof(SetBundleVersion));
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("Version 1.0(1.0)", label.GetComponent<Text>().text);
+    }
+}
