@@ -60,11 +60,13 @@ public class Boot
         return RunUntilLoaded();
     }
 
-    // Runs frames until a scene other than "Empty" has replaced the boot scene; gives its name.
+    // Runs frames until a scene other than "Empty" has replaced the boot scene, then a second more so that the
+    // loading transition ends; gives the scene's name.
     string RunUntilLoaded()
     {
         for (int i = 0; i < 600 && (loaded == null || loaded == "Empty"); i++)
             PlayerLoop.RunFrames(1);
+        PlayerLoop.RunFrames(30);
         return loaded;
     }
 

@@ -7,7 +7,8 @@ public static class Program
 {
     public static void Main()
     {
-        Debug.Log("Host: saved data in " + Application.persistentDataPath);
+        Debug.Log("Host: saved data in " + Application.persistentDataPath + (PlayerPrefs.HasKey(nameof(ProgressCokies))
+            ? ": progress found" : ": no progress yet"));
         Boot.Build().TapThrough();
         Debug.Log("Host: scene loaded: " + SceneManager.GetActiveScene().name);
     }
