@@ -40,6 +40,8 @@ namespace UnityEngine
 
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
+        public void WakeUp() { }
 
         Vector3 Change(Vector3 force, ForceMode mode)
         {
