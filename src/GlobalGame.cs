@@ -33,6 +33,7 @@ public class GlobalGame : MonoBehaviour
 		GameWrapper.Init();
 		NotificationWrapper.Init();
 		AppFlyerWrapper.Init();
+		_ = SmartLocalization.MANLocalizationManager.Instance;
 		ProgressCokies.Save();
 		SceneManager.sceneLoaded += (scene, mode) => ProgressCokies.Save();
 	}
