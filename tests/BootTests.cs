@@ -12,6 +12,7 @@ public class BootTests : Scene
         Assert.True(PlayerPrefs.HasKey("ProgressCokies"));
         Assert.True(ProgressCokies.progressGame.showPoliticks);
         Assert.True(ProgressCokies.shop.cars[0].bought);
+        Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
     }
 
     [Fact]
