@@ -7,9 +7,13 @@ public static class Program
 {
     public static void Main()
     {
-        Debug.Log("Host: saved data in " + Application.persistentDataPath + (PlayerPrefs.HasKey(nameof(ProgressCokies))
-            ? ": progress found" : ": no progress yet"));
+        Debug.Log("Host: saved data in " + Application.persistentDataPath + ": " + Saved());
         Boot.Build().TapThrough();
-        Debug.Log("Host: scene loaded: " + SceneManager.GetActiveScene().name);
+        Debug.Log("Host: scene loaded: " + SceneManager.GetActiveScene().name + "; " + Saved());
+    }
+
+    static string Saved()
+    {
+        return PlayerPrefs.HasKey(nameof(ProgressCokies)) ? "progress saved" : "no progress saved";
     }
 }
