@@ -914,7 +914,7 @@ public class MissionLoadMultiTasks : MonoBehaviour
         if (done)
             StartCoroutine(SetToPoint(AvgAnchor));
 
-        LogicCrossMenu.Instance.ViewObjectCrossmenu.SetBriefing(false, 0);
+        LogicCrossMenu.Instance.ViewObjectCrossmenu.SetBriefing(false);
     }
 
     public void InitPrototypeMission(int idMission)
