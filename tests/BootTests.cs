@@ -9,7 +9,7 @@ public class BootTests : Scene
     public void NewPlayerIsSentToTheTutorialWithSavedProgress()
     {
         Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
-        Assert.True(PlayerPrefs.HasKey("ProgressCokies"));
+        Assert.True(PlayerPrefs.HasKey(nameof(ProgressCokies)));
         Assert.True(ProgressCokies.progressGame.showPoliticks);
         Assert.True(ProgressCokies.shop.cars[0].bought);
         Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
