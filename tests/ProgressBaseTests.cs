@@ -1,26 +1,23 @@
 using System;
-using Lorvizo.Progress;
 using UnityEngine;
 using Xunit;
 
 public class ProgressBaseTests : Scene
 {
-    [Serializable]
-    public class SavedGame : ProgressBase<SavedGame>
-    {
-        public int money;
-    }
-
     [Fact]
-    public void SavedProgressIsFoundByTheNextRun()
+    public void SavedProgressIsFoundByTheNextRunWithGoldAndDates()
     {
-        SavedGame.Load();
-        Assert.Equal(0, SavedGame.instance.money);
-        SavedGame.instance.money = 500;
-        SavedGame.Save();
+        GlobalGame.Init();
+        DateTime refill = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        ProgressCokies.shop.SetMoney(500, "test", "test");
+        ProgressCokies.shop.AddPremMoney(7, "test", "test");
+        ProgressCokies.progressGame.prevTimeDecrease = refill;
+        ProgressCokies.Save();
 
         PlayerLoop.Reset();
-        SavedGame.Load();
-        Assert.Equal(500, SavedGame.instance.money);
+        GlobalGame.Init();
+        Assert.Equal(500, ProgressCokies.shop.Money);
+        Assert.Equal(7, ProgressCokies.shop.premMoney);
+        Assert.Equal(refill, ProgressCokies.progressGame.prevTimeDecrease);
     }
 }
