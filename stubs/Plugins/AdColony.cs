@@ -33,9 +33,6 @@ namespace AdColony
         public static Action<InterstitialAd> OnClosed;
         public static Action<string, bool, string, int> OnRewardGranted;
 
-        // Zones set up as rewarded (on the AdColony dashboard, for the real SDK); empty by default.
-        public static readonly HashSet<string> RewardedZones = new HashSet<string>();
-
         private static readonly List<string> zones = new List<string>();
         private static readonly Queue<Action> pending = new Queue<Action>();
         private static Ads dispatcher;
@@ -61,8 +58,6 @@ namespace AdColony
         {
             Post(() =>
             {
-                if (RewardedZones.Contains(ad.ZoneId) && OnRewardGranted != null)
-                    OnRewardGranted(ad.ZoneId, true, string.Empty, 0);
                 if (OnClosed != null)
                     OnClosed(ad);
             });
