@@ -1,0 +1,233 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J5 main menu, J6 top bar, J19 not-enough-currency, J47 sound, J48 language, J49 settings, J50 reset,
+// J51 rate us, J57 audio, J58 back button.
+public class MenuTests : Scene
+{
+    // An inactive object holding T, whose engine-typed fields (objects, texts, buttons ...) get children of their own,
+    // as the scene would hold them; activate it to run Awake/OnEnable.
+    static T Make<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null)
+            go.transform.SetParent(parent);
+        T c = go.AddComponent<T>();
+        Fill(c, go.transform);
+        return c;
+    }
+
+    static void Fill(object o, Transform parent)
+    {
+        for (Type t = o.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                Type ft = f.FieldType;
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+                    continue;
+                object v = f.GetValue(o);
+                if (ft.IsValueType && ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly != typeof(GameObject).Assembly && !ft.IsEnum && !ft.IsPrimitive)
+                {
+                    Fill(v, parent);
+                    f.SetValue(o, v);
+                }
+                else if (v == null && Engine(ft))
+                    f.SetValue(o, Child(ft, f.Name, parent));
+                else if (v == null && ft.IsArray && Engine(ft.GetElementType()))
+                {
+                    Array a = Array.CreateInstance(ft.GetElementType(), 5);
+                    for (int i = 0; i < 5; i++)
+                        a.SetValue(Child(ft.GetElementType(), f.Name + i, parent), i);
+                    f.SetValue(o, a);
+                }
+                else if (v is List<GameObject> && ((List<GameObject>)v).Count == 0)
+                    for (int i = 0; i < 3; i++)
+                        ((List<GameObject>)v).Add((GameObject)Child(typeof(GameObject), f.Name + i, parent));
+            }
+    }
+
+    static bool Engine(Type t)
+    {
+        return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(GameObject).Assembly && !t.IsAbstract;
+    }
+
+    static object Child(Type t, string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        return t == typeof(GameObject) ? (object)go : go.AddComponent(t);
+    }
+
+    static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
+    }
+
+    static T Get<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+    }
+
+    // The CrossMenu scene: the upper panel, the menu's panels and LogicCrossMenu with the 3D objects it is tapped on.
+    static LogicCrossMenu CrossMenu()
+    {
+        LogicCrossMenu.Enters.Clear();
+        GUIUpperPanel bar = Make<GUIUpperPanel>("UpperPanel");
+        bar._newShopPanel = Make<GUIShopMagazine>("Shop", bar.transform);
+        bar.specialOffer = Make<GUISpecialOfferWindow>("SpecialOffer", bar.transform);
+        VisibleCrossMenu view = Make<VisibleCrossMenu>("View");
+        view.briefWindow = Make<GUIBriefingWindow>("Briefing", view.transform);
+        view.cloudSave = Make<GUICloudSave>("CloudSave", view.transform);
+        view.rewardVideo = Make<GUIRewardVideoWindow>("RewardVideo", view.transform);
+        view.weekMission = Make<GUIWeekGameTasks>("WeekTasks", view.transform);
+        view.AreYouSure.SetActive(false);
+        view.SettingPanel.SetActive(false);
+        LogicCrossMenu menu = Make<LogicCrossMenu>("LogicCrossMenu");
+        menu.ViewObjectCrossmenu = view;
+        menu.boxWindow = Make<GUITimerOpenNextBox>("BoxWindow", menu.transform);
+        foreach (GameObject touched in new[] { menu.garageObject, menu.mapObject, menu.saloonObject, menu.settingsObject })
+            touched.AddComponent<ClickObjectCrossmenu>();
+        bar.gameObject.SetActive(true);
+        view.gameObject.SetActive(true);
+        menu.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        return menu;
+    }
+
+    static void Tap(GameObject touched)
+    {
+        touched.GetComponent<ClickObjectCrossmenu>().ClickHandlerTouchObject();
+        PlayerLoop.RunFrames(5);
+    }
+
+    [Fact]
+    public void MainMenuTapsOpenTheMapAndSettingsAndTheBackButtonReturns()
+    {
+        GlobalGame.Init();
+        LogicCrossMenu menu = CrossMenu();
+        GUIUpperPanel bar = GUIUpperPanel.Instance;
+        Assert.Equal(MANGameManager.eStates.CrossMenu, MANGameManager.CurrentState);
+        Assert.True(bar.settingsButton.gameObject.activeSelf);
+        Assert.False(bar.backButton.gameObject.activeSelf);
+
+        Tap(menu.mapObject);
+        Assert.Equal(MANGameManager.eStates.Map, MANGameManager.CurrentState);
+        Assert.True(menu.ViewObjectCrossmenu.RealMap.activeSelf);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Map, bar.typePanel);
+        Assert.True(bar.backButton.gameObject.activeSelf);
+
+        bar.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(MANGameManager.eStates.CrossMenu, MANGameManager.CurrentState);
+        Assert.False(menu.ViewObjectCrossmenu.RealMap.activeSelf);
+
+        Tap(menu.settingsObject);
+        Assert.True(menu.ViewObjectCrossmenu.SettingPanel.activeSelf);
+        Tap(menu.saloonObject);
+        Assert.False(menu.Saloon.activeSelf);
+
+        menu.UnBlock();
+        Tap(menu.saloonObject);
+        Assert.True(menu.Saloon.activeSelf);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Saloon, LogicCrossMenu.Enters.Peek());
+    }
+
+    static AudioSource Source(string clip)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == clip && s.enabled);
+    }
+
+    static void Escape()
+    {
+        Input.SetKey(KeyCode.Escape, true);
+        PlayerLoop.RunFrames(1);
+        Input.ResetInput();
+        PlayerLoop.RunFrames(5);
+    }
+
+    [Fact]
+    public void BackKeyRunsTheLastRegisteredActionUnlessBlocked()
+    {
+        GlobalGame.Init();
+        LogicCrossMenu menu = CrossMenu();
+        Escape();
+        Assert.True(menu.ViewObjectCrossmenu.AreYouSure.activeSelf);
+
+        Tap(menu.mapObject);
+        Escape();
+        Assert.Equal(MANGameManager.eStates.CrossMenu, MANGameManager.CurrentState);
+        Assert.True(menu.ViewObjectCrossmenu.AreYouSure.activeSelf);
+
+        int popped = 0;
+        MANInputBackManager.Instance.RegisterAction(() => popped++);
+        MANInputBackManager.Instance.blockBacks = true;
+        Escape();
+        Assert.Equal(0, popped);
+        MANInputBackManager.Instance.blockBacks = false;
+        Escape();
+        Assert.Equal(1, popped);
+        Assert.True(menu.ViewObjectCrossmenu.AreYouSure.activeSelf);
+    }
+
+    [Fact]
+    public void SoundAndMusicSlidersAndMuteButtonsSetTheVolumes()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.soundVolume = 0.8f;
+        ProgressCokies.progressGame.musicVolume = 0.5f;
+        MusicManager.SetInterfaceMusic();
+        AudioSource music = Source("InterfaceMusic");
+        SoundSetting setting = Make<SoundSetting>("Audio");
+        setting.gameObject.SetActive(true);
+        Assert.Equal(0.5f, setting.musicSlider.value);
+
+        setting.musicSlider.value = 0.25f;
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(0.25f, ProgressCokies.progressGame.musicVolume);
+        Assert.Equal(0.6f * 0.25f, music.volume, 3);
+
+        setting.SoundButton.onClick.Invoke();
+        Assert.Equal(0f, Lorvizo.Audio.AudioManager.instance.soundVolume);
+        Assert.Equal(0.8f, ProgressCokies.progressGame.lastSoundVolume);
+        setting.SoundButton.onClick.Invoke();
+        Assert.Equal(0.8f, Lorvizo.Audio.AudioManager.instance.soundVolume);
+
+        setting.MussicButton.onClick.Invoke();
+        setting.gameObject.SetActive(false);
+        Assert.Equal(0f, ProgressCokies.progressGame.musicVolume);
+        Assert.Equal(0f, music.volume);
+    }
+
+    [Fact]
+    public void ButtonSoundAndSceneSourcesTakeTheClipAndVolume()
+    {
+        GlobalGame.Init();
+        Lorvizo.Audio.AudioManager.instance.soundVolume = 0.5f;
+        ProgressCokies.progressGame.soundVolume = 0.5f;
+        var button = new GameObject("Button", typeof(Button), typeof(SoundButtonComponent));
+        button.GetComponent<Button>().onClick.Invoke();
+        AudioSource click = Source("Click");
+        Assert.Equal(0.5f, click.volume);
+        Assert.False(click.loop);
+
+        var scene = new GameObject("Engine");
+        scene.SetActive(false);
+        AudioSource source = scene.AddComponent<AudioSource>();
+        source.volume = 0.6f;
+        source.Play();
+        scene.AddComponent<AudioSourceManager>();
+        scene.SetActive(true);
+        Assert.Equal(0.3f, source.volume, 3);
+        Assert.False(source.isPlaying);
+
+        Lorvizo.Audio.AudioManager.instance.soundEnabled = false;
+        Assert.Null(Audio.PlayClip(click.clip));
+        Assert.Null(Audio.GetAction("NoSuchSound"));
+    }
+}
