@@ -230,4 +230,129 @@ public class MenuTests : Scene
         Assert.Null(Audio.PlayClip(click.clip));
         Assert.Null(Audio.GetAction("NoSuchSound"));
     }
+
+    [Fact]
+    public void LanguageButtonSavesAndShowsTheChosenLanguage()
+    {
+        PlayerPrefs.SetString("currentlyLanguageCode", "fr-FR");
+        GlobalGame.Init();
+        Assert.Equal("en-US", SmartLocalization.MANLocalizationManager.Instance.currentlyLanguageCode);
+        var label = new GameObject("Label", typeof(Text), typeof(SmartLocalization.Editor.LocalizedText));
+        label.GetComponent<SmartLocalization.Editor.LocalizedText>().localizedKey = "Fuel refilled. Let`s go!";
+        var russian = new GameObject("Russian", typeof(Button), typeof(GUIButtonLanguage));
+        russian.GetComponent<GUIButtonLanguage>().language = "ru-RU";
+        var german = new GameObject("German", typeof(Button), typeof(GUIButtonLanguage));
+        german.GetComponent<GUIButtonLanguage>().language = "de-DE";
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("Fuel refilled. Let`s go!", label.GetComponent<Text>().text);
+
+        german.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("fr-FR", PlayerPrefs.GetString("currentlyLanguageCode"));
+        russian.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("ru-RU", PlayerPrefs.GetString("currentlyLanguageCode"));
+        Assert.Equal("Топливо заправлено. Поехали!", label.GetComponent<Text>().text);
+
+        PlayerLoop.Reset();
+        GlobalGame.Init();
+        Assert.Equal("ru-RU", SmartLocalization.MANLocalizationManager.Instance.currentlyLanguageCode);
+        Assert.Equal("Босс рядом! Пора его добить!", SmartLocalization.MANLocalizationManager.Instance.GetWord("The boss is near! Time to finish him!"));
+        Assert.Equal("", SmartLocalization.MANLocalizationManager.Instance.GetWord("no such key"));
+    }
+
+    static SettingCrossMenu Settings()
+    {
+        SettingCrossMenu settings = Make<SettingCrossMenu>("Settings");
+        foreach (GameObject panel in new[] { settings.LanguagePanel, settings.ControlsPanel, settings.CreditsPanel, settings.AudioPanel, settings.TutorialPanel, settings.ProgressResetPanel })
+            panel.AddComponent<CanvasGroup>();
+        settings.ResetProgress = Make<GUIResetProgress>("Reset", settings.ProgressResetPanel.transform);
+        settings.ResetProgress.gameObject.SetActive(true);
+        settings.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(1);
+        return settings;
+    }
+
+    [Fact]
+    public void SettingsSwitchControlsOpenCreditsAndSaveTheTutorialToggle()
+    {
+        GlobalGame.Init();
+        MANGameManager.StateChange(MANGameManager.eStates.CrossMenu);
+        SettingCrossMenu settings = Settings();
+        Assert.True(settings.ControlsPanel.activeSelf);
+        Assert.True(settings.ResetProgressButton.gameObject.activeSelf);
+
+        ProgressCokies.progressGame.controls = 1;
+        settings.NextControls.onClick.Invoke();
+        Assert.Equal(2, ProgressCokies.progressGame.controls);
+        Assert.True(settings.ListControls[2].activeSelf && !settings.ListControls[1].activeSelf);
+        settings.NextControls.onClick.Invoke();
+        Assert.Equal(0, ProgressCokies.progressGame.controls);
+
+        settings.CreditsButton.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.True(settings.CreditsPanel.activeSelf && !settings.ControlsPanel.activeSelf);
+
+        Get<Toggle>(settings, "tutorialToggle").isOn = !ProgressCokies.progressGame.showTutorial;
+        bool shown = Get<Toggle>(settings, "tutorialToggle").isOn;
+        settings.gameObject.SetActive(false);
+        Assert.Equal(shown, ProgressCokies.progressGame.showTutorial);
+
+        var controls = Make<ContolsCrossMenu>("Controls");
+        Fill(controls, controls.transform);
+        ProgressCokies.progressGame.controls = 1;
+        controls.gameObject.SetActive(true);
+        Assert.True(controls.ListControls[1].activeSelf && !controls.ListControls[0].activeSelf);
+
+        MANGameManager.StateChange(MANGameManager.eStates.Map);
+        settings.gameObject.SetActive(true);
+        Assert.False(settings.ResetProgressButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ResetProgressGivesANewPlayersProgressAndStartsTheTutorial()
+    {
+        GlobalGame.Init();
+        string fresh = JsonUtility.ToJson(ProgressCokies.shop) + JsonUtility.ToJson(ProgressCokies.levels);
+        ProgressCokies.shop.SetMoney(5000, "test", "test");
+        ProgressCokies.shop.cars[1].bought = true;
+        ProgressCokies.levels.GetLevelByID(1).won = true;
+        ProgressCokies.progressGame.rated = true;
+        MANGameManager.StateChange(MANGameManager.eStates.CrossMenu);
+        SettingCrossMenu settings = Settings();
+
+        settings.ResetProgressButton.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.True(settings.ProgressResetPanel.activeSelf);
+        settings.ResetProgress.NoReset.onClick.Invoke();
+        Assert.Equal(5000, ProgressCokies.shop.money);
+
+        settings.ResetProgress.YesReset.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        PlayerLoop.Reset();
+        GlobalGame.Init();
+        Assert.Equal(fresh, JsonUtility.ToJson(ProgressCokies.shop) + JsonUtility.ToJson(ProgressCokies.levels));
+        Assert.True(ProgressCokies.progressGame.rated);
+    }
+
+    [Fact]
+    public void RateUsOpensTheStoreForFourStarsOrMoreElseTheMail()
+    {
+        GlobalGame.Init();
+        GUIRateUs rate = Make<GUIRateUs>("RateUs");
+        rate.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(1);
+        Assert.False(rate.rateBtn.gameObject.activeSelf);
+
+        rate.toggles[3].isOn = true;
+        Assert.True(rate.toggles[0].isOn && !rate.toggles[4].isOn);
+        rate.rateBtn.onClick.Invoke();
+        Assert.True(ProgressCokies.progressGame.rated);
+        Assert.Equal("https://play.google.com/store/apps/details?id=<package_name>", Application.lastOpenedURL);
+        Assert.False(rate.gameObject.activeSelf);
+
+        rate.gameObject.SetActive(true);
+        rate.toggles[2].isOn = true;
+        rate.rateBtn.onClick.Invoke();
+        Assert.StartsWith("mailto:support@feedback.example?subject=FEEDBACK%2fSUGGESTION", Application.lastOpenedURL, StringComparison.OrdinalIgnoreCase);
+    }
 }
