@@ -74,12 +74,29 @@ public class MenuTests : Scene
         return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
     }
 
+    // The shop panel, one tab button per SCRShopMagazine.eTypePurchases.
+    static GUIShopMagazine Shop(Transform parent)
+    {
+        GUIShopMagazine shop = Make<GUIShopMagazine>("Shop", parent);
+        Set(shop, "prototype", Make<GUISlotMagazine>("Slot", shop.transform));
+        shop.BestOfferWindow = Make<GUISlotMagazine>("BestOffer", shop.transform);
+        shop.MegaPack = Make<GUIShopMegapack>("MegaPack", shop.transform);
+        shop.MegaPack.megapacks = new List<GUISlotMegapack>();
+        foreach (SCRShopMagazine.eTypePurchases tab in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
+        {
+            var button = new GUIShopMagazine.ShopTypeButton { typePanel = tab };
+            Fill(button, shop.transform);
+            shop.typeButton.Add(button);
+        }
+        return shop;
+    }
+
     // The CrossMenu scene: the upper panel, the menu's panels and LogicCrossMenu with the 3D objects it is tapped on.
     static LogicCrossMenu CrossMenu()
     {
         LogicCrossMenu.Enters.Clear();
         GUIUpperPanel bar = Make<GUIUpperPanel>("UpperPanel");
-        bar._newShopPanel = Make<GUIShopMagazine>("Shop", bar.transform);
+        bar._newShopPanel = Shop(bar.transform);
         bar.specialOffer = Make<GUISpecialOfferWindow>("SpecialOffer", bar.transform);
         VisibleCrossMenu view = Make<VisibleCrossMenu>("View");
         view.briefWindow = Make<GUIBriefingWindow>("Briefing", view.transform);
@@ -354,5 +371,90 @@ public class MenuTests : Scene
         rate.toggles[2].isOn = true;
         rate.rateBtn.onClick.Invoke();
         Assert.StartsWith("mailto:support@feedback.example?subject=FEEDBACK%2fSUGGESTION", Application.lastOpenedURL, StringComparison.OrdinalIgnoreCase);
+    }
+
+    [Fact]
+    public void TopBarShowsTheBalancesAndOpensTheShopTabsAndTheGarage()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.money = 1234;
+        ProgressCokies.shop.AddPremMoney(56 - ProgressCokies.shop.premMoney, "test");
+        ProgressCokies.shop.bluePrintArmor = 3;
+        CrossMenu();
+        GUIUpperPanel bar = GUIUpperPanel.Instance;
+        GUIUpperPanel.UpperBarTexts texts = Get<GUIUpperPanel.UpperBarTexts>(bar, "_texts");
+        Assert.Equal("1234", texts._moneyTxt.text);
+        Assert.Equal("56", texts._premiumTxt.text);
+        Assert.Equal(ProgressCokies.progressGame.CountFuel.ToString(), texts._fuelTxt.text);
+        Assert.Equal("3", texts._blueArmorTxt.text);
+        ProgressCokies.shop.SetMoney(-234, "test", "test");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("1000", texts._moneyTxt.text);
+
+        Get<Button>(bar, "_coinsButton").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Shop, bar.typePanel);
+        Assert.True(bar._newShopPanel.Active && texts._shopText.gameObject.activeSelf && bar.backShopButton.gameObject.activeSelf);
+        Assert.True(bar._newShopPanel.typeButton[(int)SCRShopMagazine.eTypePurchases.Coins].ArrowClick.activeSelf);
+        Get<Button>(bar, "_fuelButton").onClick.Invoke();
+        Assert.True(bar._newShopPanel.typeButton[(int)SCRShopMagazine.eTypePurchases.Fuel].ArrowClick.activeSelf);
+        Assert.False(bar._newShopPanel.typeButton[(int)SCRShopMagazine.eTypePurchases.Coins].ArrowClick.activeSelf);
+
+        bar.backShopButton.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Crossmenu, bar.typePanel);
+        Assert.False(bar._newShopPanel.Active);
+
+        Get<Button>(bar, "_btnGarage").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Garage, LogicCrossMenu.Enters.Peek());
+    }
+
+    [Fact]
+    public void TopBarIgnoresShopButtonsInTheTapTutorialAndHidesFuelWhenInfinite()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TapTutorial = true;
+        ProgressCokies.progressGame.InfinityFuel = true;
+        CrossMenu();
+        GUIUpperPanel bar = GUIUpperPanel.Instance;
+        Get<Button>(bar, "_premButton").onClick.Invoke();
+        Get<Button>(bar, "_btnGarage").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Crossmenu, bar.typePanel);
+        Assert.Equal(MANGameManager.eStates.CrossMenu, MANGameManager.CurrentState);
+        Assert.False(Get<GUIUpperPanel.UpperBarTexts>(bar, "_texts")._fuelTxt.gameObject.activeSelf);
+        Assert.True(Get<GameObject>(bar, "_fuelInfinity").activeSelf);
+        Assert.False(Get<Button>(bar, "_fuelButton").interactable);
+    }
+
+    [Fact]
+    public void NotEnoughGoldWindowSendsToTheGoldShopOutsideTheBriefing()
+    {
+        GlobalGame.Init();
+        CrossMenu();
+        GUIUpperPanel bar = GUIUpperPanel.Instance;
+        GUINotCoinsWindow window = Make<GUINotCoinsWindow>("NotCoins");
+        window.gameObject.AddComponent<Animator>();
+        bar.CoinsWindow = window;
+        window.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(1);
+
+        Get<Button>(window, "_btnaccept").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Shop, bar.typePanel);
+        Assert.True(bar._newShopPanel.typeButton[(int)SCRShopMagazine.eTypePurchases.Prem].ArrowClick.activeSelf);
+
+        bar.ClickBackShop();
+        PlayerLoop.RunFrames(5);
+        MANGameManager.StateChange(MANGameManager.eStates.BriefGame);
+        window.gameObject.SetActive(true);
+        Get<Button>(window, "_btnaccept").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Crossmenu, bar.typePanel);
+        MANGameManager.StateChange(MANGameManager.eStates.CrossMenu);
     }
 }
