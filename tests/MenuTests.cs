@@ -104,7 +104,7 @@ public class MenuTests : Scene
         view.rewardVideo = Make<GUIRewardVideoWindow>("RewardVideo", view.transform);
         view.weekMission = Make<GUIWeekGameTasks>("WeekTasks", view.transform);
         view.AreYouSure.SetActive(false);
-        view.SettingPanel.SetActive(false);
+        view.SettingPanel = Settings().gameObject;
         LogicCrossMenu menu = Make<LogicCrossMenu>("LogicCrossMenu");
         menu.ViewObjectCrossmenu = view;
         menu.boxWindow = Make<GUITimerOpenNextBox>("BoxWindow", menu.transform);
@@ -149,7 +149,9 @@ public class MenuTests : Scene
         Tap(menu.saloonObject);
         Assert.False(menu.Saloon.activeSelf);
 
-        menu.UnBlock();
+        Escape();
+        Assert.False(menu.ViewObjectCrossmenu.SettingPanel.activeSelf);
+        Assert.False(menu.ViewObjectCrossmenu.AreYouSure.activeSelf);
         Tap(menu.saloonObject);
         Assert.True(menu.Saloon.activeSelf);
         Assert.Equal(GUIUpperPanel.eTypePanel.Saloon, LogicCrossMenu.Enters.Peek());
@@ -283,8 +285,7 @@ public class MenuTests : Scene
             panel.AddComponent<CanvasGroup>();
         settings.ResetProgress = Make<GUIResetProgress>("Reset", settings.ProgressResetPanel.transform);
         settings.ResetProgress.gameObject.SetActive(true);
-        settings.gameObject.SetActive(true);
-        PlayerLoop.RunFrames(1);
+        settings.gameObject.AddComponent<Animator>();
         return settings;
     }
 
@@ -294,6 +295,8 @@ public class MenuTests : Scene
         GlobalGame.Init();
         MANGameManager.StateChange(MANGameManager.eStates.CrossMenu);
         SettingCrossMenu settings = Settings();
+        settings.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(1);
         Assert.True(settings.ControlsPanel.activeSelf);
         Assert.True(settings.ResetProgressButton.gameObject.activeSelf);
 
@@ -335,6 +338,8 @@ public class MenuTests : Scene
         ProgressCokies.progressGame.rated = true;
         MANGameManager.StateChange(MANGameManager.eStates.CrossMenu);
         SettingCrossMenu settings = Settings();
+        settings.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(1);
 
         settings.ResetProgressButton.onClick.Invoke();
         PlayerLoop.RunFrames(1);
