@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -108,7 +107,7 @@ public class MenuTests : Scene
         LogicCrossMenu menu = Make<LogicCrossMenu>("LogicCrossMenu");
         menu.ViewObjectCrossmenu = view;
         menu.boxWindow = Make<GUITimerOpenNextBox>("BoxWindow", menu.transform);
-        foreach (GameObject touched in new[] { menu.garageObject, menu.mapObject, menu.saloonObject, menu.settingsObject })
+        foreach (GameObject touched in new[] { menu.mapObject, menu.saloonObject, menu.settingsObject })
             touched.AddComponent<ClickObjectCrossmenu>();
         bar.gameObject.SetActive(true);
         view.gameObject.SetActive(true);
@@ -317,7 +316,6 @@ public class MenuTests : Scene
         Assert.Equal(shown, ProgressCokies.progressGame.showTutorial);
 
         var controls = Make<ContolsCrossMenu>("Controls");
-        Fill(controls, controls.transform);
         ProgressCokies.progressGame.controls = 1;
         controls.gameObject.SetActive(true);
         Assert.True(controls.ListControls[1].activeSelf && !controls.ListControls[0].activeSelf);
