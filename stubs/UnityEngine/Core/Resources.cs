@@ -111,6 +111,7 @@ namespace UnityEngine
             s_Cache[file] = so;
             try { JsonSerializer.Create(FieldSerializer.Settings).Populate(json.CreateReader(), so); }
             catch (Exception e) { Debug.LogException(e); }
+            FieldSerializer.FillNulls(so, 0);
             ScriptableObject.Awaken(so);
             return so;
         }
@@ -196,6 +197,29 @@ namespace UnityEngine
                     }
             cache[type] = fields;
             return fields;
+        }
+
+        // As Unity's serializer: a serialized string, array, list or [Serializable] class is never left null.
+        internal static void FillNulls(object target, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in Fields(target.GetType(), false))
+            {
+                Type t = f.FieldType;
+                object v = f.GetValue(target);
+                if (v == null && !typeof(Object).IsAssignableFrom(t))
+                    f.SetValue(target, v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t, true));
+                if (!IsPlain(v)) continue;
+                var items = v as IEnumerable;
+                if (items == null) FillNulls(v, depth + 1);
+                else foreach (object item in items) if (IsPlain(item)) FillNulls(item, depth + 1);
+                if (t.IsValueType) f.SetValue(target, v);
+            }
+        }
+
+        static bool IsPlain(object v)
+        {
+            return v != null && !(v is string) && !(v is Object) && !v.GetType().IsPrimitive && !v.GetType().IsEnum && !(v.GetType().IsValueType && IsEngine(v.GetType()));
         }
 
         internal static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth)
