@@ -292,7 +292,7 @@ public class ProgressCokies : ProgressBase<ProgressCokies>
 
         [SerializeField]
         public int money;
-        [SerializeField]
+        [field: SerializeField]
         public int premMoney { get; private set; }
         public void ResetPrem() { premMoney = 0; }
 

@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+// J14 gold for real money, J15 spending gold, J16 best offer, J17 megapacks, J18 fuel.
+public class ShopTests : Scene, IDisposable
+{
+    // A store that pays: only tests put it in Store.Instance.
+    class PaidStore : Store
+    {
+        public string[] restored = new string[0];
+        public List<string> bought = new List<string>();
+        public override void Purchase(string productId, Action<string, bool> onResult) { bought.Add(productId); onResult(productId, true); }
+        public override void Restore(Action<string[]> onRestored) { onRestored(restored); }
+        public override string GetPrice(string productId) { return "0.99"; }
+    }
+
+    GUIUpperPanel upper;
+    GUIShopMagazine shop;
+    List<GUISlotMagazine> slots;
+
+    public ShopTests() { InAppManager.OnRetrieve = null; }
+
+    public new void Dispose()
+    {
+        Store.Instance = new UnpaidStore();
+        base.Dispose();
+    }
+
+    // The menu's top bar and shop, as the CrossMenu scene holds them, opened on the given tab.
+    void OpenShop(SCRShopMagazine.eTypePurchases tab)
+    {
+        if (GlobalGame.Instance == null)
+            GlobalGame.Init();
+        ProgressCokies.progressGame.lastid = 1;
+        GameObject canvas = new GameObject("Canvas");
+        canvas.SetActive(false);
+        upper = canvas.AddComponent<GUIUpperPanel>();
+        Wire(upper, canvas.transform);
+        typeof(GUIUpperPanel).GetField("PlusObjects", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(upper, new[] { Child("Plus", canvas.transform), Child("Plus", canvas.transform), Child("Plus", canvas.transform) });
+        upper.specialOffer = Wired<GUISpecialOfferWindow>("SpecialOffer", canvas.transform);
+
+        shop = upper._newShopPanel = Wired<GUIShopMagazine>("Shop", canvas.transform);
+        shop.gameObject.SetActive(false);
+        foreach (SCRShopMagazine.eTypePurchases type in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
+            if (type != SCRShopMagazine.eTypePurchases.BestOffer)
+            {
+                var button = new GUIShopMagazine.ShopTypeButton { typePanel = type };
+                Wire(button, shop.transform);
+                shop.typeButton.Add(button);
+            }
+        Transform layout = shop.ShopLayout.transform;
+        typeof(GUIShopMagazine).GetField("prototype", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(shop, Wired<GUISlotMagazine>("Card", layout));
+        shop.BestOfferWindow = Wired<GUISlotMagazine>("BestOffer", shop.transform);
+        shop.MegaPack = Wired<GUIShopMegapack>("MegaPacks", shop.transform);
+        shop.MegaPack.megapacks = Enumerable.Range(0, 3).Select(i => Wired<GUISlotMegapack>("MegaPack", shop.MegaPack.transform)).ToList();
+
+        canvas.SetActive(true);
+        shop.gameObject.SetActive(true);
+        shop.typeButton[(int)tab].btnType.onClick.Invoke();
+        slots = layout.GetComponentsInChildren<GUISlotMagazine>(true).Skip(1).ToList();
+    }
+
+    static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static T Wired<T>(string name, Transform parent) where T : Component
+    {
+        T component = Child(name, parent).AddComponent<T>();
+        Wire(component, component.transform);
+        return component;
+    }
+
+    // Unity's loader gives each serialized reference its object; here every engine or plug-in one gets a child.
+    static void Wire(object target, Transform parent)
+    {
+        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            Type t = f.FieldType;
+            if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+                continue;
+            if (t == typeof(GameObject) && f.GetValue(target) == null)
+                f.SetValue(target, Child(f.Name, parent));
+            else if (typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(GUIShopMagazine).Assembly && f.GetValue(target) == null)
+                f.SetValue(target, Child(f.Name, parent).AddComponent(t));
+            else if (t.IsValueType && t.Assembly == typeof(GUIShopMagazine).Assembly && !t.IsEnum)
+            {
+                object value = f.GetValue(target);
+                Wire(value, parent);
+                f.SetValue(target, value);
+            }
+        }
+    }
+
+    void Frames(int n) { PlayerLoop.RunFrames(n); }
+
+    [Fact]
+    public void GoldPackIsGrantedOnlyWhenTheStorePays()
+    {
+        OpenShop(SCRShopMagazine.eTypePurchases.Prem);
+        string cancelled = null;
+        InAppManager.OnPurchaseCancel = (id, reason) => cancelled = id;
+        slots[1].buyProduct.onClick.Invoke();
+        Assert.Equal("Premium2", cancelled);
+        Assert.Equal(0, ProgressCokies.shop.premMoney);
+
+        var store = new PaidStore();
+        Store.Instance = store;
+        slots[1].buyProduct.onClick.Invoke();
+        Assert.Equal(new[] { "Premium2" }, store.bought);
+        Assert.Equal(150, ProgressCokies.shop.premMoney);
+        Assert.True(ProgressCokies.shop.isBuyPrem);
+        InAppManager.OnPurchaseCancel = null;
+
+        ProgressCokies.Save();
+        PlayerLoop.Reset();
+        GlobalGame.Init();
+        Assert.Equal(150, ProgressCokies.shop.premMoney);
+    }
+
+    // Startup's restore switch knows the gold packs by their full store ids: read them from its source.
+    static string[] RestoredGoldPackIds()
+    {
+        string dir = AppDomain.CurrentDomain.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "src", "Startup.cs")))
+            dir = Path.GetDirectoryName(dir);
+        string source = File.ReadAllText(Path.Combine(dir, "src", "Startup.cs"));
+        return Regex.Matches(source, "case \"([^\"]*goldpack[0-9])\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    [Fact]
+    public void FirstRunRestoreGrantsRestoredGoldPacks()
+    {
+        string[] ids = RestoredGoldPackIds();
+        Assert.Equal(4, ids.Length);
+        Store.Instance = new PaidStore { restored = new[] { ids[2], "unknown.product" } };
+        Boot boot = Boot.Build();
+        GameObject restoreButton = new GameObject("Restore", typeof(GUIRestorePurchasesButton));
+        Frames(1);
+        Assert.False(restoreButton.activeSelf);
+        boot.ok.onClick.Invoke();
+        Frames(30);
+        Assert.Equal(0, ProgressCokies.shop.premMoney);
+        Frames(40);
+        Assert.Equal(350, ProgressCokies.shop.premMoney);
+        Assert.Equal(1, ProgressCokies.progressGame.countBuys);
+    }
+
+    bool TabShown(SCRShopMagazine.eTypePurchases tab) { return shop.typeButton[(int)tab].ArrowClick.activeSelf; }
+
+    [Fact]
+    public void GoldBuysCoinsFuelAndBlueprintsOrSendsToTheGoldTab()
+    {
+        OpenShop(SCRShopMagazine.eTypePurchases.Coins);
+        ProgressCokies.shop.AddPremMoney(40, "test");
+        slots[1].buyProduct.onClick.Invoke();
+        Assert.Equal(15, ProgressCokies.shop.premMoney);
+        Assert.Equal(3000, ProgressCokies.shop.money);
+
+        shop.typeButton[(int)SCRShopMagazine.eTypePurchases.Fuel].btnType.onClick.Invoke();
+        slots[1].buyProduct.onClick.Invoke();
+        Assert.Equal(10, ProgressCokies.shop.premMoney);
+        Assert.Equal(30, ProgressCokies.progressGame.CountFuel);
+
+        shop.typeButton[(int)SCRShopMagazine.eTypePurchases.BluePrint].btnType.onClick.Invoke();
+        slots[2].buyProduct.onClick.Invoke();
+        Assert.Equal(0, ProgressCokies.shop.premMoney);
+        Assert.Equal(5, ProgressCokies.shop.bluePrintSpeed);
+
+        shop.typeButton[(int)SCRShopMagazine.eTypePurchases.CarsBluePrints].btnType.onClick.Invoke();
+        slots[0].buyProduct.onClick.Invoke();
+        Assert.True(TabShown(SCRShopMagazine.eTypePurchases.Prem));
+        Assert.Equal(0, ProgressCokies.shop.cars[1].BluePrint);
+
+        ProgressCokies.shop.AddPremMoney(50, "test");
+        shop.typeButton[(int)SCRShopMagazine.eTypePurchases.CarsBluePrints].btnType.onClick.Invoke();
+        slots[2].buyProduct.onClick.Invoke();
+        Assert.Equal(10, ProgressCokies.shop.premMoney);
+        Assert.Equal(5, ProgressCokies.shop.cars[3].BluePrint);
+    }
+
+    [Fact]
+    public void BestOfferOfTheDayIsPaidInGoldOrThroughTheStore()
+    {
+        OpenShop(SCRShopMagazine.eTypePurchases.Fuel);
+        ProgressCokies.shop.AddPremMoney(12, "test");
+        shop.BestOfferWindow.buyProduct.onClick.Invoke();
+        Assert.Equal(8, ProgressCokies.shop.premMoney);
+        Assert.Equal(35, ProgressCokies.progressGame.CountFuel);
+
+        ProgressCokies.gamesMission.gameDays = 1;
+        shop.typeButton[(int)SCRShopMagazine.eTypePurchases.Fuel].btnType.onClick.Invoke();
+        Assert.Equal("9", shop.BestOfferWindow.priceText.text);
+        shop.BestOfferWindow.buyProduct.onClick.Invoke();
+        Assert.True(TabShown(SCRShopMagazine.eTypePurchases.Prem));
+        Assert.Equal(8, ProgressCokies.shop.premMoney);
+
+        shop.BestOfferWindow.buyProduct.onClick.Invoke();
+        Assert.Equal(8, ProgressCokies.shop.premMoney);
+        Store.Instance = new PaidStore();
+        shop.BestOfferWindow.buyProduct.onClick.Invoke();
+        Assert.Equal(1008, ProgressCokies.shop.premMoney);
+    }
+
+    [Fact]
+    public void MegapacksOpenByLevelRunTheirTimersAndSellOnce()
+    {
+        GlobalGame.Init();
+        Assert.Empty(ConfigLoader.ShowMegapacksLevels.GetShowMegapack(0));
+        ProgressCokies.levels.GetLevelByID(1).won = true;
+        OpenShop(SCRShopMagazine.eTypePurchases.Coins);
+        Assert.Equal(new[] { 0, 1 }, ConfigLoader.ShowMegapacksLevels.GetShowMegapack(1));
+        Assert.InRange((ProgressCokies.progressGame.TimeCloseMegaPack[0] - DateTime.UtcNow).TotalHours, 23.9, 24);
+
+        upper.ChangeTypePanel(GUIUpperPanel.eTypePanel.Crossmenu);
+        Assert.True(upper.specialOffer.gameObject.activeSelf);
+        Frames(1);
+        upper.specialOffer.transform.Find("shop").GetComponent<Button>().onClick.Invoke();
+        Frames(60);
+        Assert.True(shop.MegaPack.Active);
+        Assert.True(shop.MegaPack.megapacks[1].SelectedmegaPack.activeSelf);
+        Assert.StartsWith("23:59:", shop.MegaPack.megapacks[0].TimeRemains.text);
+        Assert.False(shop.MegaPack.megapacks[2].gameObject.activeSelf);
+        Assert.InRange(shop.MegaPack.megapacks[1].value, 490, 499);
+
+        shop.MegaPack.megapacks[1].BuyPrem.onClick.Invoke();
+        Assert.False(ProgressCokies.progressGame.InfinityFuel);
+        Store.Instance = new PaidStore();
+        shop.MegaPack.megapacks[1].BuyPrem.onClick.Invoke();
+        Frames(1);
+        Assert.True(ProgressCokies.progressGame.InfinityFuel);
+        Assert.Equal(10, ProgressCokies.shop.cars[4].BluePrint);
+        Assert.Equal(1, ProgressCokies.progressGame.countBuyMegapack);
+        Assert.False(shop.MegaPack.megapacks[1].gameObject.activeSelf);
+
+        ProgressCokies.levels.GetLevelByID(2).won = true;
+        ProgressCokies.progressGame.TimeCloseMegaPack[0] = DateTime.UtcNow.AddSeconds(-1);
+        Assert.Equal(new[] { 1, 2 }, ConfigLoader.ShowMegapacksLevels.GetShowMegapack(2));
+        Assert.True(ProgressCokies.progressGame.TimeCloseMegaPack[2] > DateTime.UtcNow.AddYears(999));
+    }
+
+    [Fact]
+    public void MissionsSpendFuelWhichRefillsOverTime()
+    {
+        OpenShop(SCRShopMagazine.eTypePurchases.Coins);
+        ProgressCokies.progressGame.CountFuel = 3;
+        Assert.False(MANLevelBuilder.LoadLevel(1));
+        Frames(60);
+        Assert.Equal(3, ProgressCokies.progressGame.CountFuel);
+        Assert.True(TabShown(SCRShopMagazine.eTypePurchases.Fuel));
+
+        ProgressCokies.progressGame.CountFuel = 25;
+        Assert.True(MANLevelBuilder.LoadLevel(1));
+        Frames(60);
+        Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.InRange(GlobalGame.Instance.TimeLeft, 299, 300);
+
+        ConfigLoader.TaskRelations.Task(2).task = MANTaskManager.eTypeTask.TheftAuto;
+        Assert.True(MANLevelBuilder.LoadLevel(2));
+        Frames(60);
+        Assert.Equal(10, ProgressCokies.progressGame.CountFuel);
+
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.Support;
+        Assert.True(MANLevelBuilder.Restart(1));
+        Frames(60);
+        Assert.Equal(10, ProgressCokies.progressGame.CountFuel);
+        ProgressCokies.progressGame.InfinityFuel = true;
+        Assert.True(MANLevelBuilder.LoadLevel(2));
+        Frames(60);
+        Assert.Equal(10, ProgressCokies.progressGame.CountFuel);
+
+        ProgressCokies.progressGame.prevTimeDecrease = DateTime.UtcNow.AddSeconds(-2.5 * GlobalGame.Instance.Cooldown);
+        Frames(1);
+        Assert.Equal(12, ProgressCokies.progressGame.CountFuel);
+        ProgressCokies.progressGame.prevTimeDecrease = DateTime.UtcNow.AddDays(-1);
+        Frames(1);
+        Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
+    }
+}
