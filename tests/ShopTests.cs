@@ -37,15 +37,13 @@ public class ShopTests : Scene, IDisposable
     // The menu's top bar and shop, as the CrossMenu scene holds them, opened on the given tab.
     void OpenShop(SCRShopMagazine.eTypePurchases tab)
     {
-        if (GlobalGame.Instance == null)
-            GlobalGame.Init();
+        GlobalGame.Init();
+        // A player who reaches the menu's shop has played the first mission.
         ProgressCokies.progressGame.lastid = 1;
         GameObject canvas = new GameObject("Canvas");
         canvas.SetActive(false);
         upper = canvas.AddComponent<GUIUpperPanel>();
         Wire(upper, canvas.transform);
-        typeof(GUIUpperPanel).GetField("PlusObjects", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(upper, new[] { Child("Plus", canvas.transform), Child("Plus", canvas.transform), Child("Plus", canvas.transform) });
         upper.specialOffer = Wired<GUISpecialOfferWindow>("SpecialOffer", canvas.transform);
 
         shop = upper._newShopPanel = Wired<GUIShopMagazine>("Shop", canvas.transform);
@@ -96,6 +94,16 @@ public class ShopTests : Scene, IDisposable
                 f.SetValue(target, Child(f.Name, parent));
             else if (typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(GUIShopMagazine).Assembly && f.GetValue(target) == null)
                 f.SetValue(target, Child(f.Name, parent).AddComponent(t));
+            else if (t.IsArray && (t.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(t.GetElementType())) && f.GetValue(target) == null)
+            {
+                Array items = Array.CreateInstance(t.GetElementType(), 4);
+                for (int i = 0; i < 4; i++)
+                {
+                    GameObject go = Child(f.Name, parent);
+                    items.SetValue(t.GetElementType() == typeof(GameObject) ? (object)go : go.AddComponent(t.GetElementType()), i);
+                }
+                f.SetValue(target, items);
+            }
             else if (t.IsValueType && t.Assembly == typeof(GUIShopMagazine).Assembly && !t.IsEnum)
             {
                 object value = f.GetValue(target);
@@ -250,6 +258,9 @@ public class ShopTests : Scene, IDisposable
         ProgressCokies.progressGame.TimeCloseMegaPack[0] = DateTime.UtcNow.AddSeconds(-1);
         Assert.Equal(new[] { 1, 2 }, ConfigLoader.ShowMegapacksLevels.GetShowMegapack(2));
         Assert.True(ProgressCokies.progressGame.TimeCloseMegaPack[2] > DateTime.UtcNow.AddYears(999));
+        shop.MegaPack.megapacks[2].BuyPrem.onClick.Invoke();
+        Assert.InRange((ProgressCokies.progressGame.doubleCoins - DateTime.UtcNow).TotalDays, 2.99, 3);
+        Assert.Equal(10, ProgressCokies.shop.bluePrintArmor);
     }
 
     [Fact]
@@ -288,6 +299,50 @@ public class ShopTests : Scene, IDisposable
         Assert.Equal(12, ProgressCokies.progressGame.CountFuel);
         ProgressCokies.progressGame.prevTimeDecrease = DateTime.UtcNow.AddDays(-1);
         Frames(1);
+        Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void LegacyShopPanelSellsGoldPacksAndSpendsGold()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.lastid = 1;
+        GameObject root = new GameObject("ShopPanel");
+        root.SetActive(false);
+        root.AddComponent<Animator>();
+        var panel = root.AddComponent<GUIShopPanel>();
+        Wire(panel, root.transform);
+        panel.decs = Enumerable.Range(0, 4).Select(i => new GUIShopPanel.ButtonsIncDec()).ToArray();
+        foreach (GUIShopPanel.ButtonsIncDec dec in panel.decs)
+            Wire(dec, root.transform);
+        panel.succesfullWindow = Wired<GUIPurchaseSuccesful>("Success", root.transform);
+        panel.cancelWindow = Wired<GUINotificationWindow>("Cancel", root.transform);
+        panel.succesfullWindow.gameObject.SetActive(false);
+        panel.cancelWindow.gameObject.SetActive(false);
+        bool noMoney = false;
+        panel.noMoney = () => noMoney = true;
+        root.SetActive(true);
+        Frames(1);
+
+        panel.prems.buyButton[1].onClick.Invoke();
+        Assert.True(panel.cancelWindow.gameObject.activeSelf);
+        Assert.Equal(0, ProgressCokies.shop.premMoney);
+        Store.Instance = new PaidStore();
+        panel.prems.buyButton[1].onClick.Invoke();
+        Assert.Equal(150, ProgressCokies.shop.premMoney);
+        Assert.True(panel.succesfullWindow.PremiumPack[1].activeSelf);
+        Assert.Equal("+150", panel.succesfullWindow.textIncrease.text);
+
+        panel.decs[2].plus.onClick.Invoke();
+        Assert.Equal("100", panel.blueprints.priceCount[2].text);
+        panel.blueprints.buyButton[2].onClick.Invoke();
+        Assert.Equal(50, ProgressCokies.shop.premMoney);
+        Assert.Equal(2, ProgressCokies.shop.bluePrintSpeed);
+        panel.coins.buyButton[2].onClick.Invoke();
+        Assert.Equal(0, ProgressCokies.shop.premMoney);
+        Assert.Equal(7000, ProgressCokies.shop.money);
+        panel.fuel.buyButton[0].onClick.Invoke();
+        Assert.True(noMoney);
         Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
     }
 }
