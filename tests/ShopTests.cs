@@ -272,6 +272,7 @@ public class ShopTests : Scene, IDisposable
         Frames(60);
         Assert.Equal(3, ProgressCokies.progressGame.CountFuel);
         Assert.True(TabShown(SCRShopMagazine.eTypePurchases.Fuel));
+        Assert.Equal("3/25", slots[0].valueText.text);
 
         ProgressCokies.progressGame.CountFuel = 25;
         Assert.True(MANLevelBuilder.LoadLevel(1));
