@@ -234,7 +234,7 @@ public class GUITimerOpenNextBox : MonoBehaviour
 
   public bool Init(Action close)
   {
-    var txt = skipReward.GetComponentInChildren<Text>();
+    var txt = skipReward.GetComponentInChildren<Text>(true);
     string skipShursTxtRaw = SmartLocalization.MANLocalizationManager.Instance.GetWord(localizedSkip.localizedKey);
     skipShursTxtRaw = skipShursTxtRaw.Replace("*", timeSkip.ToString());
 
