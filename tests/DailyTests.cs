@@ -96,6 +96,12 @@ public class DailyTests : Scene
         return box;
     }
 
+    // A tap as Unity's event system makes it: an exception in a listener is logged, not thrown.
+    static void Tap(Button b)
+    {
+        try { b.onClick.Invoke(); } catch (Exception e) { Debug.LogException(e); }
+    }
+
     static Button Btn(GUITimerOpenNextBox box, string name)
     {
         return (Button)typeof(GUITimerOpenNextBox).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
@@ -159,5 +165,156 @@ public class DailyTests : Scene
         TakeBox(box, "openBox", 0);
         Assert.Equal(3, m.countOpenBox);
         Assert.Equal(9, ProgressCokies.shop.premMoney);
+    }
+
+    static GUIDailyTaskWindow TaskWindow()
+    {
+        GameObject root = Go("DailyTasks");
+        root.SetActive(false);
+        GUIDailyTaskWindow w = root.AddComponent<GUIDailyTaskWindow>();
+        w.closeBtn = Add<Button>("Close");
+        w.closeBtnTab = Add<Button>("CloseTab");
+        w.timeText = Add<Text>("Time");
+        GUIDailyTaskItem p = Add<GUIDailyTaskItem>("Item", Go("List", root.transform).transform);
+        p.Description = Add<Text>("Description", p.transform);
+        p.Claim = Add<Button>("Claim", p.transform);
+        p.ProgressBar = Add<Image>("Bar", Go("BarBack", p.transform).transform);
+        p.ProgressText = Add<Text>("Progress", p.transform);
+        p.RewardText = Add<Text>("Reward", p.transform);
+        p.CompletedText = Go("Completed", p.transform);
+        p.coinIco = Go("Coin", p.transform);
+        p.goldIco = Go("Gold", p.transform);
+        p.fuelIco = Go("Fuel", p.transform);
+        w.prototype = p;
+        root.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        return w;
+    }
+
+    static GUIDailyTaskItem TaskItem(GUIDailyTaskWindow w, ProgressCokies.DailyTasks.DailyTaskItem task)
+    {
+        foreach (GUIDailyTaskItem item in w.GetComponentsInChildren<GUIDailyTaskItem>())
+            if (item.dailyItem == task) return item;
+        return null;
+    }
+
+    [Fact]
+    public void DailyTaskIsClaimedOnceAndAllRefreshOnANewDay()
+    {
+        GlobalGame.Init();
+        ProgressCokies.DailyTasks daily = ProgressCokies.Daily;
+        daily.upgrades.count = 3;
+        daily.missionPassed.count = 1;
+        int money = ProgressCokies.shop.Money;
+        GUIDailyTaskWindow w = TaskWindow();
+
+        GUIDailyTaskItem upgrades = TaskItem(w, daily.upgrades);
+        GUIDailyTaskItem missions = TaskItem(w, daily.missionPassed);
+        Assert.True(daily.HasClaimTask());
+        Assert.True(upgrades.Claim.gameObject.activeSelf);
+        Assert.False(missions.Claim.gameObject.activeSelf);
+        Assert.Equal("1/3", missions.ProgressText.text);
+
+        upgrades.Claim.onClick.Invoke();
+        Assert.Equal(money + 100, ProgressCokies.shop.Money);
+        Assert.True(daily.upgrades.claimed);
+        Assert.Equal(1, daily.dailyTasksAchieved.count);
+        Assert.False(upgrades.Claim.gameObject.activeSelf);
+        Assert.True(upgrades.CompletedText.activeSelf);
+        Assert.False(daily.HasClaimTask());
+
+        // The day changed since the tasks began: all start again.
+        daily.beginDate = DateTime.Today.AddDays(-1);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(DateTime.Today, daily.beginDate);
+        Assert.False(daily.upgrades.claimed);
+        Assert.Equal(0, daily.upgrades.count);
+        Assert.Equal(0, daily.missionPassed.count);
+        Assert.True(upgrades.ProgressText.gameObject.activeSelf);
+        Assert.Equal("0/3", upgrades.ProgressText.text);
+    }
+
+    static GUIWeekGameTasks WeekWindow()
+    {
+        GameObject root = Go("WeekTasks");
+        root.SetActive(false);
+        GUIWeekGameTasks w = root.AddComponent<GUIWeekGameTasks>();
+        w.timeText = Add<Text>("Time");
+        w.containerObject = Add<RectTransform>("List", root.transform);
+        GUIGameMissionItem p = Add<GUIGameMissionItem>("Item", w.containerObject);
+        p.CompletedText = Go("Completed", p.transform);
+        p.Description = Add<Text>("Description", p.transform);
+        p.Claim = Add<Button>("Claim", p.transform);
+        p.ProgressBar = Add<Image>("Bar", Go("BarBack", p.transform).transform);
+        p.ProgressText = Add<Text>("Progress", p.transform);
+        p.RewardText = Add<Text>("Reward", p.transform);
+        p.coinIco = p.goldIco = p.fuelIco = p.bparIco = p.bpdmIco = p.bpenIco = p.bpflIco = p.bpc4Ico = Go("Ico", p.transform);
+        w.prototype = p;
+        w.valueTxt = Add<Text>("Value");
+        w.pbrComplete = Add<Image>("CompleteBar");
+        w.ClaimeBtn = Add<Button>("ClaimAll");
+        w.TextIsComplete = Go("Done");
+        w.pbrParent = Go("BarParent");
+        Set(w, "objGlow", Go("Glow"));
+        w.canvasAlpha = Add<CanvasGroup>("Alpha");
+        w.CarIsComplete = Go("CarDone");
+        w.ParentCar = Go("Car");
+        GUIWeekGameReward reward = Add<GUIWeekGameReward>("Reward");
+        Set(reward, "_animationReward", Add<Animator>("RewardAnim"));
+        Set(reward, "value", Add<Text>("RewardValue"));
+        reward.gameObject.SetActive(false);
+        w.rewardWindows = reward;
+        root.SetActive(true);
+        PlayerLoop.RunFrames(1);
+        return w;
+    }
+
+    static GUIGameMissionItem MissionItem(GUIWeekGameTasks w, SCRDailyMission.eTypeTask type)
+    {
+        foreach (GUIGameMissionItem item in w.GetComponentsInChildren<GUIGameMissionItem>())
+            if (item.missionSave.typeMission == type) return item;
+        return null;
+    }
+
+    [Fact]
+    public void WeekMissionsPayByStageAndTheCompleteAllRewardOnce()
+    {
+        GlobalGame.Init();
+        ProgressCokies.GameMission m = ProgressCokies.gamesMission;
+        m.GetMission(SCRDailyMission.eTypeTask.MissionPassed).MyValues = 3;
+        m.GetMission(SCRDailyMission.eTypeTask.KamikadzeKilled).MyValues = 2;
+        int money = ProgressCokies.shop.Money;
+        GUIWeekGameTasks w = WeekWindow();
+        Assert.True(m.HasCompliteGameMission);
+        Assert.False(w.ClaimeBtn.interactable);
+
+        Tap(MissionItem(w, SCRDailyMission.eTypeTask.MissionPassed).Claim);
+        Assert.Equal(money + 100, ProgressCokies.shop.Money);
+        Assert.True(m.GetMission(SCRDailyMission.eTypeTask.MissionPassed).isComplete);
+        Assert.Equal(1, m.GetMission(SCRDailyMission.eTypeTask.Complete).MyValues);
+        Assert.Equal("1/2", w.valueTxt.text);
+
+        // Two kamikadze kills pay the first stage; the second needs five.
+        GUIGameMissionItem kamikadze = MissionItem(w, SCRDailyMission.eTypeTask.KamikadzeKilled);
+        Tap(kamikadze.Claim);
+        ProgressCokies.GameMission.GameMissionItem k = m.GetMission(SCRDailyMission.eTypeTask.KamikadzeKilled);
+        Assert.Equal(5, ProgressCokies.shop.premMoney);
+        Assert.Equal(1, k.CountComplited);
+        Assert.False(k.isComplete);
+        k.MyValues = 5;
+        Tap(kamikadze.Claim);
+        Assert.Equal(15, ProgressCokies.shop.premMoney);
+        Assert.True(k.isComplete);
+        Tap(kamikadze.Claim);
+        Assert.Equal(15, ProgressCokies.shop.premMoney);
+        Assert.True(w.ClaimeBtn.interactable);
+
+        // All done: blueprints of car 4, shown in the garage.
+        Tap(w.ClaimeBtn);
+        Tap(w.ClaimeBtn);
+        Assert.Equal(10, ProgressCokies.shop.cars[4].BluePrint);
+        Assert.True(m.AllMissionComplite);
+        Assert.Equal(4, GUIGarageModel.LoadToCar);
+        GUIGarageModel.LoadToCar = 0;
     }
 }
