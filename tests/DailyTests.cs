@@ -26,6 +26,11 @@ public class DailyTests : Scene
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+    }
+
     static Button[] Buttons(int n)
     {
         Button[] b = new Button[n];
@@ -102,19 +107,14 @@ public class DailyTests : Scene
         try { b.onClick.Invoke(); } catch (Exception e) { Debug.LogException(e); }
     }
 
-    static Button Btn(GUITimerOpenNextBox box, string name)
-    {
-        return (Button)typeof(GUITimerOpenNextBox).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-    }
-
     // Opens the chest from the menu window and takes the card of the box tapped.
     static void TakeBox(GUITimerOpenNextBox box, string button, int card)
     {
         box.Init(() => { });
         PlayerLoop.RunFrames(2);
-        Btn(box, button).onClick.Invoke();
+        Get<Button>(box, button).onClick.Invoke();
         PlayerLoop.RunFrames(5);
-        GUIDailyRewards rewards = (GUIDailyRewards)typeof(GUITimerOpenNextBox).GetField("rewards", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+        GUIDailyRewards rewards = Get<GUIDailyRewards>(box, "rewards");
         rewards.boxReward[card].onClick.Invoke();
         PlayerLoop.RunFrames(5);
         rewards.takeAward.onClick.Invoke();
@@ -138,7 +138,7 @@ public class DailyTests : Scene
         ProgressCokies.shop.AddPremMoney(20, "test");
         box.Init(() => { });
         PlayerLoop.RunFrames(1);
-        Assert.Equal("16", ((Text)typeof(GUITimerOpenNextBox).GetField("PriceOpenBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box)).text);
+        Assert.Equal("16", Get<Text>(box, "PriceOpenBox").text);
         Assert.StartsWith("01:59:", box.timer.text);
         box.OnClose();
         int fuel = ProgressCokies.progressGame.CountFuel;
@@ -151,7 +151,7 @@ public class DailyTests : Scene
         box.Init(() => { });
         PlayerLoop.RunFrames(1);
         DateTime next = m.openNextBox;
-        Btn(box, "skipReward").onClick.Invoke();
+        Get<Button>(box, "skipReward").onClick.Invoke();
         Assert.Equal(next.AddMinutes(-30), m.openNextBox);
         box.OnClose();
 
@@ -162,9 +162,12 @@ public class DailyTests : Scene
         Assert.Equal(9, ProgressCokies.shop.premMoney);
 
         // The day's three boxes are taken: the chest gives nothing more.
-        TakeBox(box, "openBox", 0);
+        box.Init(() => { });
+        PlayerLoop.RunFrames(1);
+        Get<Button>(box, "openBox").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.False(Get<GUIDailyRewards>(box, "rewards").gameObject.activeSelf);
         Assert.Equal(3, m.countOpenBox);
-        Assert.Equal(9, ProgressCokies.shop.premMoney);
     }
 
     static GUIDailyTaskWindow TaskWindow()
@@ -316,5 +319,114 @@ public class DailyTests : Scene
         Assert.True(m.AllMissionComplite);
         Assert.Equal(4, GUIGarageModel.LoadToCar);
         GUIGarageModel.LoadToCar = 0;
+    }
+
+    [Fact]
+    public void NewDayBringsTheNextDaysMissionsAndFreshChests()
+    {
+        GlobalGame.Init();
+        ProgressCokies.GameMission m = ProgressCokies.gamesMission;
+        m.countOpenBox = 3;
+        m.claimedDayliReward = true;
+        m.GetMission(SCRDailyMission.eTypeTask.MissionPassed).MyValues = 3;
+        GUIWeekGameTasks w = WeekWindow();
+
+        m.beginDate = DateTime.Today.AddDays(-1);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(1, m.dayTask);
+        Assert.Equal(1, m.daydailyreward);
+        Assert.Equal(0, m.countOpenBox);
+        Assert.False(m.claimedDayliReward);
+        Assert.Equal(0, m.GetMission(SCRDailyMission.eTypeTask.MissionPassed).MyValues);
+        // Fifty gold chests cannot be had from the open levels: the day's config swaps in enemy kills.
+        Assert.Equal("Kill 50 enemies", MissionItem(w, SCRDailyMission.eTypeTask.KillEnemis).Description.text);
+        Assert.Null(MissionItem(w, SCRDailyMission.eTypeTask.BoxOpenGold));
+
+        // The week and the chest days start again.
+        m.dayTask = 6;
+        m.daydailyreward = 2;
+        m.beginDate = DateTime.Today.AddDays(-1);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(0, m.dayTask);
+        Assert.Equal(0, m.daydailyreward);
+    }
+
+    // The saloon's Exactor giver with what its accept path reads; the upper bar it hooks on enabling is not in this scene.
+    static SaloonMan Saloon()
+    {
+        GameObject go = Go("Saloon");
+        go.SetActive(false);
+        SaloonMan s = go.AddComponent<SaloonMan>();
+        s.enabled = false;
+        s.accept = Add<Button>("Accept");
+        s.closeBtn = Add<Button>("Close");
+        s.closeBtnTab = Add<Button>("CloseTab");
+        s.skipText = Add<Button>("Skip");
+        s.transformLayout = Add<GUITransformLayout>("Layout");
+        s.transformLayout.enabled = false;
+        s.AcceptTxt = Add<Text>("AcceptTxt");
+        s.ContinueTxt = Add<Text>("ContinueTxt");
+        s.TaskGiver = Go("Exactor");
+        FBSaloonComplete fb = Add<FBSaloonComplete>("Prints");
+        fb.parent = Go("PrintsPanel");
+        fb.need = Add<Text>("Need");
+        Set(s, "fbcomplete", fb);
+        go.SetActive(true);
+        return s;
+    }
+
+    [Fact]
+    public void ExactorCollectsBlueprintsFromWinBoxesThenPays()
+    {
+        GlobalGame.Init();
+        ProgressCokies.GameMission m = ProgressCokies.gamesMission;
+        ProgressCokies.GameMission.GameMissionItem exactor = m.GetMission(SCRDailyMission.eTypeTask.Exactor);
+        m.ExactorisInit = true;
+        SaloonMan saloon = Saloon();
+        saloon.accept.onClick.Invoke();
+        Assert.True(m.isUseExactor);
+        Assert.Equal("0/3", Get<FBSaloonComplete>(saloon, "fbcomplete").need.text);
+
+        // Two armour blueprints a box go to the quest, the one past three to the player.
+        SCRTasksRelations.TaskItem task = ConfigLoader.TaskRelations.Task(1);
+        DPRewards.Reward[] rewards = task.rewards;
+        task.rewards = new[] { new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 }, new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 } };
+        MANBaseManager.taskId = 1;
+        try
+        {
+            GameObject finish = Go("FinishWindow");
+            finish.SetActive(false);
+            RewardWinBox box = finish.AddComponent<RewardWinBox>();
+            box.GetRewardFromBox();
+            Assert.Equal(2, exactor.MyValues);
+            Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
+            box.GetRewardFromBox();
+            Assert.Equal(3, exactor.MyValues);
+            Assert.Equal(1, ProgressCokies.shop.bluePrintArmor);
+        }
+        finally { task.rewards = rewards; MANBaseManager.taskId = -1; }
+
+        int money = ProgressCokies.shop.Money;
+        Tap(saloon.accept);
+        Assert.True(exactor.isComplete);
+        Assert.Equal(1, m.dayMissionExactor);
+        Assert.Equal(money + 500, ProgressCokies.shop.Money);
+        Assert.Equal(10, ProgressCokies.shop.premMoney);
+    }
+
+    [Fact]
+    public void UnfinishedExactorBlueprintsReturnOnTheNextDay()
+    {
+        GlobalGame.Init();
+        ProgressCokies.GameMission m = ProgressCokies.gamesMission;
+        m.ExactorisInit = true;
+        m.indexCoefExactor = 1;
+        Saloon().accept.onClick.Invoke();
+        m.GetMission(SCRDailyMission.eTypeTask.Exactor).MyValues = 1;
+
+        m.Refresh();
+        Assert.Equal(1, ProgressCokies.shop.bluePrintFuel);
+        Assert.False(m.isUseExactor);
+        Assert.Equal(0, m.GetMission(SCRDailyMission.eTypeTask.Exactor).MyValues);
     }
 }
