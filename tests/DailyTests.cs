@@ -208,6 +208,7 @@ public class DailyTests : Scene
         ProgressCokies.DailyTasks daily = ProgressCokies.Daily;
         daily.upgrades.count = 3;
         daily.missionPassed.count = 1;
+        daily.kamikadzeKilled.count = 3;
         int money = ProgressCokies.shop.Money;
         GUIDailyTaskWindow w = TaskWindow();
 
@@ -217,6 +218,8 @@ public class DailyTests : Scene
         Assert.True(upgrades.Claim.gameObject.activeSelf);
         Assert.False(missions.Claim.gameObject.activeSelf);
         Assert.Equal("1/3", missions.ProgressText.text);
+        // Kamikadze kills count only once more than two levels are won.
+        Assert.Null(TaskItem(w, daily.kamikadzeKilled));
 
         upgrades.Claim.onClick.Invoke();
         Assert.Equal(money + 100, ProgressCokies.shop.Money);
@@ -285,7 +288,16 @@ public class DailyTests : Scene
         GlobalGame.Init();
         ProgressCokies.GameMission m = ProgressCokies.gamesMission;
         m.GetMission(SCRDailyMission.eTypeTask.MissionPassed).MyValues = 3;
-        m.GetMission(SCRDailyMission.eTypeTask.KamikadzeKilled).MyValues = 2;
+        // Two kamikadze rammed in a race; one that blows itself up counts nothing.
+        foreach (ACTDamageObject.eTypeDamage death in new[] { ACTDamageObject.eTypeDamage.Ram, ACTDamageObject.eTypeDamage.DestroyByHimself, ACTDamageObject.eTypeDamage.Ram })
+        {
+            GameObject car = Go("Kamikadze");
+            car.SetActive(false);
+            CONEnemyVehicleKamikadze enemy = car.AddComponent<CONEnemyVehicleKamikadze>();
+            enemy.deathGenerators = new GenerationEventInPool[0];
+            enemy.Dead(death);
+        }
+        Assert.Equal(2, ProgressCokies.Daily.kamikadzeKilled.count);
         int money = ProgressCokies.shop.Money;
         GUIWeekGameTasks w = WeekWindow();
         Assert.True(m.HasCompliteGameMission);
