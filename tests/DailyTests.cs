@@ -399,10 +399,11 @@ public class DailyTests : Scene
         Assert.True(m.isUseExactor);
         Assert.Equal("0/3", Get<FBSaloonComplete>(saloon, "fbcomplete").need.text);
 
-        // Two armour blueprints a box go to the quest, the one past three to the player.
+        // Armour blueprints from the level's boxes go to the quest, the one past three to the player; fuel ones to the player.
         SCRTasksRelations.TaskItem task = ConfigLoader.TaskRelations.Task(1);
         DPRewards.Reward[] rewards = task.rewards;
-        task.rewards = new[] { new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 }, new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 } };
+        task.rewards = new[] { new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 }, new DPRewards.Reward { TypeReward = "BluePrintFuel", Suma = 1 },
+            new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 } };
         MANBaseManager.taskId = 1;
         try
         {
@@ -412,6 +413,9 @@ public class DailyTests : Scene
             box.GetRewardFromBox();
             Assert.Equal(2, exactor.MyValues);
             Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
+            box.GetRewardFromBox();
+            Assert.Equal(2, exactor.MyValues);
+            Assert.Equal(1, ProgressCokies.shop.bluePrintFuel);
             box.GetRewardFromBox();
             Assert.Equal(3, exactor.MyValues);
             Assert.Equal(1, ProgressCokies.shop.bluePrintArmor);
