@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// J27 saloon task givers, J28 saloon rewards, J29 world map, J30 briefing and mission start, J31 pre-race boosters.
+public class MissionTests : Scene
+{
+    readonly List<string> loaded = new List<string>();
+
+    public MissionTests()
+    {
+        SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
+        GlobalGame.Init();
+        Activate(Make<GUIUpperPanel>());
+    }
+
+    [Fact]
+    public void BriefingStartSpendsFuelAndLoadsTheMissionThroughEmpty()
+    {
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, 1);
+        Assert.Equal("-5", Get<Text>(menu.briefWindow, "countFuel").text);
+
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal("Empty Lvl_01_01", string.Join(" ", loaded));
+        Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal(1, ProgressCokies.progressGame.IndexAlly);
+        Assert.True(ProgressCokies.progressGame.TutorialMapStart);
+    }
+
+    [Fact]
+    public void SaloonTaskGiverGivesTheMissionAndStartsIt()
+    {
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+
+        Assert.True(saloon.dialogWindow.activeSelf);
+        Assert.Equal("Bandit road", Get<Text>(saloon, "missionName").text);
+        Assert.Equal("-5", saloon.CountFuelTxt.text);
+        saloon.skipText.onClick.Invoke();
+        PlayerLoop.RunFrames(3);
+        Assert.Equal("Drive to the town.<color=#00000000></color>", saloon.dialogPack.GetChild(0).GetComponent<Text>().text);
+
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.True(ProgressCokies.levels.GetLevelByID(1).isOpen);
+        Assert.Equal("Empty Lvl_01_01", string.Join(" ", loaded));
+        Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+    }
+
+    // The CrossMenu scene opened on the saloon: two task givers, each with its marker, reward marker and hand.
+    SaloonMan Saloon()
+    {
+        LogicCrossMenu.StartState = MANGameManager.eStates.Saloon;
+        LogicCrossMenu cross = Make<LogicCrossMenu>();
+        cross.ViewObjectCrossmenu = Menu(cross.gameObject);
+        cross.boxRenderer = cross.gameObject.AddComponent<MeshRenderer>();
+        cross.tutorial = null;
+        SaloonMan saloon = Make<SaloonMan>(cross.gameObject, false);
+        cross.Saloon = saloon.gameObject;
+        Fill(Get<FBSaloonComplete>(saloon, "fbcomplete"), saloon.gameObject, 0);
+        saloon.transformLayout = saloon.parentGO.gameObject.AddComponent<GUITransformLayout>();
+        for (int i = 0; i < 2; i++)
+        {
+            Transform giver = Child(saloon.parentGO, "Giver" + i, typeof(RectTransform), typeof(Button), typeof(Image), typeof(CanvasGroup));
+            for (int j = 0; j < 3; j++)
+                Child(giver, "Mark" + j);
+            Child(saloon.TaskGiver.transform, "Mark" + i);
+            Child(saloon.dialogPack, "Line" + i, typeof(Text));
+            Child(Child(Get<GameObject>(saloon, "PrizeZone").transform, "Prize" + i), "Icon", typeof(RawImage));
+            Child(Get<GameObject>(saloon, "TextReward").transform, "Count" + i, typeof(Text));
+            Get<List<GameObject>>(saloon, "ListDialog").Add(Child(saloon.dialogWindow.transform, "Reward" + i, typeof(Text)).gameObject);
+        }
+        saloon.accept.gameObject.AddComponent<CanvasGroup>();
+        Activate(cross);
+        return saloon;
+    }
+
+    static VisibleCrossMenu Menu(GameObject parent = null)
+    {
+        VisibleCrossMenu menu = Make<VisibleCrossMenu>(parent);
+        menu.briefWindow = Make<GUIBriefingWindow>(menu.gameObject, false);
+        Activate(menu);
+        return menu;
+    }
+
+    static Transform Child(Transform parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent, false);
+        return go.transform;
+    }
+
+    static void Activate(Component c)
+    {
+        c.gameObject.SetActive(true);
+    }
+
+    // A scene object as Unity loads it: created asleep, its serialized references filled with objects of their types
+    // (the project's own components stay on inactive objects, so they do not wake), then activated by the test.
+    static T Make<T>(GameObject parent = null, bool active = true) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+        }
+        T c = go.AddComponent<T>();
+        Fill(c, go, 0);
+        return c;
+    }
+
+    static void Fill(object target, GameObject owner, int depth)
+    {
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                Type ft = f.FieldType;
+                if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || !ft.IsValueType && f.GetValue(target) != null)
+                    continue;
+                bool engine = ft.Assembly == typeof(GameObject).Assembly;
+                if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                {
+                    var child = new GameObject(f.Name);
+                    child.transform.SetParent(owner.transform, false);
+                    child.SetActive(engine || ft == typeof(GameObject));
+                    f.SetValue(target, ft == typeof(GameObject) ? (object)child : child.AddComponent(ft));
+                }
+                else if (ft.IsArray)
+                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (depth < 2 && !engine && ft.Assembly != typeof(object).Assembly && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsEnum)
+                {
+                    object value = f.GetValue(target) ?? Activator.CreateInstance(ft);
+                    Fill(value, owner, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+}
