@@ -55,9 +55,57 @@ public class MissionTests : Scene
         Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
     }
 
+    [Fact]
+    public void SaloonPaysACompletedMissionsReward()
+    {
+        Won(1);
+        int money = ProgressCokies.shop.money, gold = ProgressCokies.shop.premMoney;
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+
+        Assert.True(saloon.dialogWindow.activeSelf);
+        Assert.Equal("+300", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+        Assert.Equal("+5", Get<GameObject>(saloon, "TextReward").transform.GetChild(1).GetComponent<Text>().text);
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+
+        Assert.Equal(money + 300, ProgressCokies.shop.money);
+        Assert.Equal(gold + 5, ProgressCokies.shop.premMoney);
+        Assert.True(ProgressCokies.levels.GetLevelByID(1).tookThePrize);
+    }
+
+    [Theory]
+    [InlineData(0, 3, 0)]
+    [InlineData(20, 0, 500)]
+    public void CarBlueprintRewardIsSubstitutedOnceTheCarIsCompleteAndLeadsToTheGarage(int held, int gained, int coins)
+    {
+        Won(2);
+        ProgressCokies.shop.cars[1].BluePrint = held;
+        int money = ProgressCokies.shop.money, armor = ProgressCokies.shop.bluePrintArmor;
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("+" + (gained + coins), Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(held + gained, ProgressCokies.shop.cars[1].BluePrint);
+        Assert.Equal(money + coins, ProgressCokies.shop.money);
+        Assert.Equal(armor + 2, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
+    }
+
+    static void Won(int id)
+    {
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(id);
+        level.isOpen = level.won = level.winRewardSalon = true;
+        level.countWon = 1;
+    }
+
     // The CrossMenu scene opened on the saloon: two task givers, each with its marker, reward marker and hand.
     SaloonMan Saloon()
     {
+        LogicCrossMenu.Enters.Clear();
         LogicCrossMenu.StartState = MANGameManager.eStates.Saloon;
         LogicCrossMenu cross = Make<LogicCrossMenu>();
         cross.ViewObjectCrossmenu = Menu(cross.gameObject);
