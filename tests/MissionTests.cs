@@ -95,6 +95,51 @@ public class MissionTests : Scene
         Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
     }
 
+    [Fact]
+    public void MapShowsTheMissionsWithTheirStateRewardsAndDifficulty()
+    {
+        Won(1);
+        ProgressCokies.levels.GetLevelByID(1).rewardBluePrint = 1;
+        ProgressCokies.levels.GetLevelByID(2).activatedLevel = true;
+        MissionLoadMultiTasks map = CrossMenu(MANGameManager.eStates.Map).ViewObjectCrossmenu.Map;
+        PlayerLoop.RunFrames(5);
+
+        PrototypeScript card = Assert.Single(map.ListPrototype);
+        Assert.Equal("1. Bandit road", card.NameMission.text);
+        Assert.Equal(new[] { false, true, false }, Array.ConvertAll(card._rewardText, t => t.gameObject.activeSelf));
+        Assert.Equal("+ 2", card._rewardText[1].text);
+        Assert.Equal(new[] { true, false, false }, card.Stars.ConvertAll(star => star.activeSelf));
+        Assert.Equal(new[] { true, false, false }, Get<List<Image>>(card.difficulty, "difficulties").ConvertAll(skull => skull.gameObject.activeSelf));
+        List<SpamPosition> points = map.PointMap.ListNameScene.GetRange(0, 3);
+        Assert.Equal(new[] { "1", "2", "" }, points.ConvertAll(point => point.NamePoint.text));
+        Assert.Equal(new[] { true, true, false }, points.ConvertAll(point => point.NewMission.gameObject.activeSelf));
+        Assert.Equal(new[] { true, true, false }, points.ConvertAll(point => point.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void MapIgnoresAWonMissionBeforeTheBossAndSendsAnUntakenOneToItsTaskGiver()
+    {
+        Won(1);
+        ProgressCokies.levels.GetLevelByID(1).tookThePrize = true;
+        ProgressCokies.levels.GetLevelByID(2).activatedLevel = true;
+        LogicCrossMenu cross = CrossMenu(MANGameManager.eStates.Map);
+        MissionLoadMultiTasks map = cross.ViewObjectCrossmenu.Map;
+        PlayerLoop.RunFrames(5);
+
+        map.ListPrototype[0].ButtonMission.onClick.Invoke();
+        Assert.False(cross.ViewObjectCrossmenu.briefWindow.IsActive);
+
+        map.PointMap.ListNameScene[1].button.onClick.Invoke();
+        PlayerLoop.RunFrames(60);
+        SaloonMan saloon = cross.Saloon.GetComponent<SaloonMan>();
+        Assert.True(saloon.isActiveAndEnabled);
+        Assert.False(map.isActiveAndEnabled);
+        Assert.False(saloon.dialogWindow.activeSelf);
+        saloon.parentGO.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("Gang hunt", Get<Text>(saloon, "missionName").text);
+    }
+
     static void Won(int id)
     {
         ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(id);
@@ -102,11 +147,17 @@ public class MissionTests : Scene
         level.countWon = 1;
     }
 
-    // The CrossMenu scene opened on the saloon: two task givers, each with its marker, reward marker and hand.
     SaloonMan Saloon()
     {
+        return CrossMenu(MANGameManager.eStates.Saloon).Saloon.GetComponent<SaloonMan>();
+    }
+
+    // The CrossMenu scene opened on the saloon or the map. The saloon has two task givers, each with its marker, reward
+    // marker and hand; the map has a point for each mission and a card prototype.
+    static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
+    {
         LogicCrossMenu.Enters.Clear();
-        LogicCrossMenu.StartState = MANGameManager.eStates.Saloon;
+        LogicCrossMenu.StartState = state;
         LogicCrossMenu cross = Make<LogicCrossMenu>();
         cross.ViewObjectCrossmenu = Menu(cross.gameObject);
         cross.boxRenderer = cross.gameObject.AddComponent<MeshRenderer>();
@@ -127,8 +178,39 @@ public class MissionTests : Scene
             Get<List<GameObject>>(saloon, "ListDialog").Add(Child(saloon.dialogWindow.transform, "Reward" + i, typeof(Text)).gameObject);
         }
         saloon.accept.gameObject.AddComponent<CanvasGroup>();
+        saloon.dialogWindow.SetActive(false);
+
+        cross.ViewObjectCrossmenu.RealMap.SetActive(false);
+        MissionLoadMultiTasks map = cross.ViewObjectCrossmenu.Map = Make<MissionLoadMultiTasks>(cross.ViewObjectCrossmenu.RealMap);
+        Set(map, "_saloon", saloon);
+        map.Saloon = saloon.gameObject;
+        var scroll = Child(map.transform, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
+        scroll.transform.SetSiblingIndex(1);
+        scroll.content = Child(scroll.transform, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+        map.PointMap.ListNameScene = new List<SpamPosition>();
+        foreach (SCRTasksRelations.TaskItem task in ConfigLoader.TaskRelations.tasks)
+        {
+            SpamPosition point = Make<SpamPosition>(scroll.content.gameObject);
+            point.gameObject.AddComponent<RectTransform>();
+            point.ListMission.Add(task.name);
+            map.PointMap.ListNameScene.Add(point);
+        }
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        PrototypeScript card = Make<PrototypeScript>(holder);
+        card.AvatarsGanters.AddComponent<RawImage>();
+        card._rewardText = new Text[3];
+        card.chestClose = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            card._rewardText[i] = Child(card.transform, "Count" + i, typeof(Text)).GetComponent<Text>();
+            card.chestClose[i] = Child(card.transform, "Chest" + i).gameObject;
+            card.Stars.Add(Child(card.transform, "Star" + i).gameObject);
+            Get<List<Image>>(card.difficulty, "difficulties").Add(Child(card.difficulty.transform, "Skull" + i, typeof(Image)).GetComponent<Image>());
+        }
+        map.Prototype = card.gameObject;
         Activate(cross);
-        return saloon;
+        return cross;
     }
 
     static VisibleCrossMenu Menu(GameObject parent = null)
@@ -192,6 +274,11 @@ public class MissionTests : Scene
                     f.SetValue(target, value);
                 }
             }
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static T Get<T>(object target, string field)
