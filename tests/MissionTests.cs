@@ -140,6 +140,86 @@ public class MissionTests : Scene
         Assert.Equal("Gang hunt", Get<Text>(saloon, "missionName").text);
     }
 
+    [Fact]
+    public void BoostersBoughtBeforeTheRaceCostMoreEachTimeAndGoToTheCar()
+    {
+        Won(1);
+        Won(2);
+        ProgressCokies.shop.SetMoney(400 - ProgressCokies.shop.money, "test", "test");
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int rockets = car.Rockets;
+
+        brief.listBoosters[1].btn.onClick.Invoke();
+        brief.listBoosters[1].btn.onClick.Invoke();
+        brief.listBoosters[2].btn.onClick.Invoke();
+        Assert.Equal("200", brief.listBoosters[0].price.text);
+
+        Assert.Equal(150, ProgressCokies.shop.money);
+        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(rockets + 2, car.Rockets);
+        Assert.Equal(0f, car.boosterHp);
+    }
+
+    [Fact]
+    public void ABoosterIsFreeForAVideo()
+    {
+        Won(1);
+        Won(2);
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int money = ProgressCokies.shop.money;
+        brief.listBoosters[1].btnWatchVideo.onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(money, ProgressCokies.shop.money);
+    }
+
+    [Fact]
+    public void AllBoostersAreFreeOnceInTheFirstBriefingAfterTheTutorial()
+    {
+        Won(1);
+        int money = ProgressCokies.shop.money;
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int rockets = car.Rockets;
+        Assert.False(ProgressCokies.progressGame.takeTutorialBoosters);
+        Assert.Equal("The first boosters are on the house. Take them all!", Get<Text>(brief.dialogues, "dialogue").text);
+        Assert.False(brief.btnClose.gameObject.activeSelf);
+        foreach (GUIBriefingGame.BriefBoostersItem item in brief.listBoosters)
+            item.btnTakeBooster.onClick.Invoke();
+
+        Assert.True(ProgressCokies.progressGame.takeTutorialBoosters);
+        Assert.True(brief.btnClose.gameObject.activeSelf);
+        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(rockets + 2, car.Rockets);
+        Assert.Equal(money, ProgressCokies.shop.money);
+    }
+
+    // The race's HUD with its pre-race briefing, three booster slots, and the race manager that takes the boosters.
+    static GUIBriefingGame Briefing(out CONPlayerControlls car)
+    {
+        MANBaseManager.taskId = 2;
+        LogicHUDController hud = Make<LogicHUDController>();
+        GUIBriefingGame brief = hud.brifWindows = Make<GUIBriefingGame>(hud.gameObject, false);
+        hud.HUD.gameObject.AddComponent<RectTransform>();
+        Fill(hud.HUD, hud.HUD.gameObject, 0);
+        hud.HUD.Boosters = new[] { new GameObject("Health"), new GameObject("Fuel"), new GameObject("Rocket") };
+        Fill(brief.startBriefing, brief.startBriefing.gameObject, 0);
+        Fill(brief.upperBarGame, brief.upperBarGame.gameObject, 0);
+        Fill(brief.dialogues, brief.dialogues.gameObject, 0);
+        Fill(brief.noVideoAvailable, brief.noVideoAvailable.gameObject, 0);
+        for (int i = 0; i < 3; i++)
+        {
+            var item = new GUIBriefingGame.BriefBoostersItem();
+            Fill(item, brief.gameObject, 1);
+            brief.listBoosters.Add(item);
+        }
+        MANRaceManager race = Make<MANRaceManager>();
+        car = race.playerControlls = Make<CONPlayerControlls>();
+        Activate(hud);
+        brief.Init();
+        brief.BoosterAddValue += race.BuyBustersCar;
+        return brief;
+    }
+
     static void Won(int id)
     {
         ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(id);

@@ -1,5 +1,6 @@
 // Stand-in for the legacy Unity Ads API (UnityEngine.Advertisements): no ads are loaded or shown. Once initialized
-// every placement is ready and a shown ad reports Finished to the caller's resultCallback; before that, Failed.
+// every placement is ready and a shown ad reports Finished to the caller's resultCallback; before that, Failed. As
+// a real ad closes after it is shown, the result comes on the next frame.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -22,8 +23,21 @@ namespace UnityEngine.Advertisements
 
         public static void Show(string placementId = null, ShowOptions showOptions = null)
         {
-            if (showOptions != null && showOptions.resultCallback != null)
-                showOptions.resultCallback(isInitialized ? ShowResult.Finished : ShowResult.Failed);
+            if (showOptions == null || showOptions.resultCallback == null)
+                return;
+            ShowResult result = isInitialized ? ShowResult.Finished : ShowResult.Failed;
+            new GameObject("Advertisement").AddComponent<AdScreen>().closed = () => showOptions.resultCallback(result);
+        }
+    }
+
+    class AdScreen : MonoBehaviour
+    {
+        internal Action closed;
+
+        void Update()
+        {
+            Destroy(gameObject);
+            closed();
         }
     }
 }
