@@ -34,6 +34,23 @@ public class MissionTests : Scene
         Assert.True(ProgressCokies.progressGame.TutorialMapStart);
     }
 
+    [Theory]
+    [InlineData(false, "Empty GarageScene", 0, 25)]
+    [InlineData(true, "Empty Lvl_01_02", 1, 20)]
+    public void AMissionForOneCarStartsOnlyWithThatCarElseTheGarageOpens(bool owned, string scenes, int car, int fuel)
+    {
+        ProgressCokies.shop.cars[1].bought = owned;
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, 2);
+
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(scenes, string.Join(" ", loaded));
+        Assert.Equal(car, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+    }
+
     [Fact]
     public void SaloonTaskGiverGivesTheMissionAndStartsIt()
     {
@@ -43,6 +60,7 @@ public class MissionTests : Scene
         Assert.True(saloon.dialogWindow.activeSelf);
         Assert.Equal("Bandit road", Get<Text>(saloon, "missionName").text);
         Assert.Equal("-5", saloon.CountFuelTxt.text);
+        Assert.Equal("+300", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
         saloon.skipText.onClick.Invoke();
         PlayerLoop.RunFrames(3);
         Assert.Equal("Drive to the town.<color=#00000000></color>", saloon.dialogPack.GetChild(0).GetComponent<Text>().text);
@@ -72,6 +90,23 @@ public class MissionTests : Scene
         Assert.Equal(money + 300, ProgressCokies.shop.money);
         Assert.Equal(gold + 5, ProgressCokies.shop.premMoney);
         Assert.True(ProgressCokies.levels.GetLevelByID(1).tookThePrize);
+    }
+
+    [Fact]
+    public void TwoPendingRewardsWaitForTheirGiversToBeTapped()
+    {
+        Won(1);
+        Won(2);
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+        Assert.False(saloon.dialogWindow.activeSelf);
+        for (int i = 0; i < 2; i++)
+            Assert.True(saloon.parentGO.GetChild(i).GetChild(1).gameObject.activeSelf);
+
+        saloon.parentGO.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("Gang hunt", Get<Text>(saloon, "missionName").text);
+        Assert.Equal("+3", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
     }
 
     [Theory]
