@@ -136,6 +136,7 @@ public class DailyTests : Scene
 
         // The silver box early for gold: 2 h left at 1 gold per 7.5 minutes.
         ProgressCokies.shop.AddPremMoney(20, "test");
+        m.openNextBox = m.openNextBox.AddSeconds(-1);
         box.Init(() => { });
         PlayerLoop.RunFrames(1);
         Assert.Equal("16", Get<Text>(box, "PriceOpenBox").text);
