@@ -40,6 +40,9 @@ public class GUISplashScreenTap : MonoBehaviour
             }
         });
 
+        fbButton.onClick.AddListener(FBLeaderboard.LogIn);
+        FBLeaderboard.OnUserLoggedIn += OnEnableUser;
+
         StartCoroutine(NextFrame());
     }
 
@@ -79,6 +82,7 @@ public class GUISplashScreenTap : MonoBehaviour
 
     private void OnDestroy()
     {
+        FBLeaderboard.OnUserLoggedIn -= OnEnableUser;
     }
 
     void UserConnectError()

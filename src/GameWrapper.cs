@@ -348,6 +348,8 @@ public class GameWrapper : MonoBehaviour {
     {
         
         Debug.Log("$@$$!%!%!%!% GAME DATA LOADED");
+        if (data.Length == 0)
+            return;
         string xml = System.Text.Encoding.UTF8.GetString(data);
         Debug.Log("XML: " + xml);
         loadedCloudProgress = XMLSerialization.Deserialize<CloudProgress>(xml);
@@ -371,6 +373,8 @@ public class GameWrapper : MonoBehaviour {
         if (connected)
         {
             Social.LoadAchievements(achs => GP_ActionAchievementsLoaded(achs));
+            GP_ActionLeaderboardsLoaded(null);
+            LoadSaves();
         }
     }
 
@@ -380,6 +384,10 @@ public class GameWrapper : MonoBehaviour {
             PlayerPrefs.SetInt(GP_CONNENTED, 1);
         else
             PlayerPrefs.SetInt(GP_CONNENTED, 0);
+        if (state)
+            GP_ActionPlayerConnected();
+        else
+            GP_ActionPlayerDisconnected();
     }
 
     static void GP_ActionPlayerConnected()

@@ -1,9 +1,8 @@
 // The game's services hub: Init starts the persistent services and the saved progress once; the fuel economy gives
-// a unit back every Cooldown seconds while the tank is below capacity; analytics events and user properties are logged.
+// a unit back every Cooldown seconds while the tank is below capacity; analytics events and user properties go to Amplitude.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lorvizo.Analytics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -106,14 +105,14 @@ public class GlobalGame : MonoBehaviour
 
 	public void LogEvent(string name, Dictionary<string, object> properties = null)
 	{
-		AnalyticsManager.Log_Event(name, Describe(properties), string.Empty);
+		Amplitude.Instance.logEvent(name, properties);
 	}
 
 	public void SetUserProperties(Dictionary<string, object> properties)
 	{
 		foreach (KeyValuePair<string, object> property in properties)
 			_userProperties[property.Key] = property.Value;
-		Debug.Log("User properties: " + Describe(properties));
+		Amplitude.Instance.setUserProperties(properties);
 	}
 
 	public void UpdateUserProperty(string name, int value, bool setOnce = false)
@@ -128,10 +127,5 @@ public class GlobalGame : MonoBehaviour
 		object old;
 		_userProperties.TryGetValue(name, out old);
 		UpdateUserProperty(name, (old is int ? (int)old : 0) + value);
-	}
-
-	static string Describe(Dictionary<string, object> properties)
-	{
-		return properties == null ? string.Empty : string.Join(", ", properties.Select(p => p.Key + "=" + p.Value).ToArray());
 	}
 }

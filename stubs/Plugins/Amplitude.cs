@@ -1,5 +1,6 @@
 // Stands in for the Amplitude Unity SDK: each call is recorded in Calls and logged; nothing is sent.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class Amplitude
@@ -23,6 +24,21 @@ public class Amplitude
     public void trackSessionEvents(bool enabled)
     {
         Record("trackSessionEvents " + enabled);
+    }
+
+    public void logEvent(string name, IDictionary<string, object> properties)
+    {
+        Record("logEvent " + name + Describe(properties));
+    }
+
+    public void setUserProperties(IDictionary<string, object> properties)
+    {
+        Record("setUserProperties" + Describe(properties));
+    }
+
+    private static string Describe(IDictionary<string, object> properties)
+    {
+        return properties == null ? string.Empty : " " + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value).ToArray());
     }
 
     private static void Record(string call)

@@ -43,6 +43,7 @@ namespace GooglePlayGames
 
         public void SignOut()
         {
+            Social.SignOut();
             Log("signed out");
         }
 

@@ -1,5 +1,4 @@
-// Game-analytics events (category, action, label, value); there is no analytics service here, so each is logged.
-using UnityEngine;
+// Game-analytics events (category, action, label, value), sent to Google Analytics.
 
 namespace Lorvizo.Analytics
 {
@@ -7,7 +6,7 @@ namespace Lorvizo.Analytics
     {
         public static void Log_Event(string category, string action, string label, int value = -1)
         {
-            Debug.Log(string.Format("Analytics: {0} {1} {2} {3}", category, action, label, value));
+            GoogleAnalyticsV4.getInstance().LogEvent(category, action, label, value);
         }
     }
 }

@@ -1,5 +1,5 @@
-// The Facebook friends leaderboard. There is no Facebook session here: log-in reports failure, so no user is logged
-// in and the friends and bot lists stay empty.
+// The Facebook friends leaderboard over SPFacebook: the logged-in player is the current user and the first of the
+// users; no friends' scores come without a network, and nothing in the project fills the bot list.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -34,9 +34,18 @@ namespace Lorvizo.Social
 
 		public static void LogIn()
 		{
-			Debug.Log("FBLeaderboard: no Facebook session, log-in failed");
-			if (OnUserLoggedIn != null)
-				OnUserLoggedIn(false);
+			SPFacebook.Instance.Login(ok =>
+			{
+				IsUserLoggedIn = ok;
+				if (ok)
+				{
+					CurrentUser = new User { username = SPFacebook.Instance.UserName };
+					users.Clear();
+					users.Add(CurrentUser);
+				}
+				if (OnUserLoggedIn != null)
+					OnUserLoggedIn(ok);
+			});
 		}
 
 		public static void LogOut()
@@ -44,13 +53,12 @@ namespace Lorvizo.Social
 			IsUserLoggedIn = false;
 			CurrentUser = null;
 			users.Clear();
-			if (SPFacebook.OnLogOut != null)
-				SPFacebook.OnLogOut();
+			SPFacebook.Instance.Logout();
 		}
 
 		public static void LoadAppScores()
 		{
-			Debug.Log("FBLeaderboard: no Facebook session, " + users.Count + " scores");
+			Debug.Log("FBLeaderboard: no network, " + users.Count + " scores");
 		}
 	}
 }

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.SocialPlatforms;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Plugins")]
+
 namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
@@ -46,7 +48,7 @@ namespace UnityEngine
         {
             public string userName { get { return "Local Player"; } }
             public string id { get { return "0"; } }
-            public bool authenticated { get; private set; }
+            public bool authenticated { get; set; }
 
             public void Authenticate(Action<bool> callback)
             {
@@ -73,6 +75,11 @@ namespace UnityEngine
         static readonly Dictionary<string, long> s_Scores = new Dictionary<string, long>();
 
         public static ILocalUser localUser { get { return s_LocalUser; } }
+
+        internal static void SignOut()
+        {
+            s_LocalUser.authenticated = false;
+        }
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
