@@ -293,7 +293,7 @@ public class ProgressCokies : ProgressBase<ProgressCokies>
         [SerializeField]
         public int money;
         [SerializeField]
-        public int premMoney { get; private set; }
+        public int premMoney { get; set; }
         public void ResetPrem() { premMoney = 0; }
 
         public void AddPremMoney(int value, string reason, string location = "")
@@ -455,7 +455,7 @@ public class ProgressCokies : ProgressBase<ProgressCokies>
             return Array.FindIndex(_levels, w => w.activatedLevel == true);
         }
 
-        [Serializable]
+        [Serializable, System.Xml.Serialization.XmlType("PackLevelsItem")]
         public class LevelsItem
         {
             public bool won;

@@ -197,4 +197,127 @@ public class SocialTests : Scene
         Assert.Equal(1200, Score(GameWrapper.LEADERBOARD_HIGHSCORE));
         Assert.Throws<Exception>(() => new ProgressCokies.Achievements.AchievementItem("Nobody").IncreaseValue(1));
     }
+
+    [Fact]
+    public void CloudSaveWithMoreWonLevelsIsOfferedAndReplacesTheLocalProgress()
+    {
+        GlobalGame.Init();
+        GameWrapper.Connect();
+        ProgressCokies.levels.GetLevelByID(1).won = true;
+        ProgressCokies.progressGame.lastid = 1;
+        ProgressCokies.shop.AddPremMoney(25, "test");
+        GameWrapper.SaveGameSave();
+        string cloud = Path.Combine(saveDir, "SavedGames", "dp");
+        Assert.Contains("<CloudProgress", File.ReadAllText(cloud));
+
+        ProgressCokies.levels.GetLevelByID(1).won = false;
+        ProgressCokies.shop.AddPremMoney(-25, "test");
+        GUICloudSave window = Build<GUICloudSave>();
+        PlayerLoop.RunFrames(1);
+        window.gameObject.SetActive(false);
+        ProgressCokies.OnCloudSaveAvailable += window.Show;
+        try
+        {
+            GameWrapper.Connect();
+            Assert.True(ProgressCokies.HasCloud);
+            Assert.True(window.gameObject.activeSelf && window.window1.activeSelf);
+            Assert.Equal("25", window.coinsNumber.text);
+
+            string offered = File.ReadAllText(cloud);
+            ProgressCokies.levels.GetLevelByID(2).won = true;
+            GameWrapper.SaveGameSave();
+            Assert.Equal(offered, File.ReadAllText(cloud));
+
+            window.btnYes.onClick.Invoke();
+            Assert.True(window.window2.activeSelf);
+            window.btnNo.onClick.Invoke();
+            Assert.True(window.window1.activeSelf);
+            Assert.Equal(0, ProgressCokies.shop.premMoney);
+
+            window.btnYes.onClick.Invoke();
+            window.btnYes.onClick.Invoke();
+            Assert.Equal(25, ProgressCokies.shop.premMoney);
+            Assert.True(ProgressCokies.levels.GetLevelByID(1).won);
+            for (int i = 0; i < 200 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "CrossMenu"; i++)
+                PlayerLoop.RunFrames(1);
+            PlayerLoop.RunFrames(30);
+            Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            ProgressCokies.OnCloudSaveAvailable -= window.Show;
+            ProgressCokies.HasCloud = false;
+        }
+    }
+
+    static double Delay(int id)
+    {
+        return LocalNotification.Scheduled.Single(n => n.id == id).delay.TotalSeconds;
+    }
+
+    [Fact]
+    public void LeavingTheAppSchedulesTheTimersAndComingBackCancelsThem()
+    {
+        GlobalGame.Init();
+        NotificationWrapper notifications = NotificationWrapper.Init();
+        ProgressCokies.progressGame.countFuel = 3;
+        ProgressCokies.progressGame.prevTimeDecrease = DateTime.UtcNow.AddSeconds(-30);
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 7200 });
+        ProgressCokies.gamesMission.countOpenBox = 1;
+        ProgressCokies.gamesMission.openNextBox = DateTime.UtcNow.AddHours(-1);
+
+        notifications.SendMessage("OnApplicationFocus", false);
+        float fuel = GlobalGame.Instance.TimeLeft + (GlobalGame.Instance.maxCapacity - 4) * GlobalGame.Instance.Cooldown;
+        Assert.InRange(Delay(NotificationWrapper.IDFUELTANK), fuel - 2, fuel + 1);
+        Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 7190, 7200);
+        Assert.Equal(600, Delay(NotificationWrapper.IDOPENNEXTCHEST));
+        Assert.InRange(Delay(NotificationWrapper.IDBOSSISNEAR), (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds - 2, (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds);
+        Assert.Equal("Dead Paradise", LocalNotification.Scheduled[0].title);
+
+        notifications.SendMessage("OnApplicationFocus", true);
+        Assert.Empty(LocalNotification.Scheduled);
+    }
+
+    [Fact]
+    public void NotificationsSkipAFullishTankAndFinishedTimers()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.countFuel = 11;
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow.AddHours(-3), totalTime = 3600 });
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 900 });
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 1800 });
+
+        NotificationWrapper.Init().SendMessage("OnApplicationFocus", false);
+        Assert.DoesNotContain(LocalNotification.Scheduled, n => n.id == NotificationWrapper.IDFUELTANK || n.id == NotificationWrapper.IDOPENNEXTCHEST);
+        Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 890, 900);
+        DateTime tenOClock = DateTime.Today.AddDays(DateTime.Now.Hour < 10 ? 0 : 1).AddHours(10);
+        Assert.InRange(Delay(NotificationWrapper.IDOPENFIRSTCHEST), (tenOClock - DateTime.Now).TotalSeconds - 2, (tenOClock - DateTime.Now).TotalSeconds);
+        LocalNotification.CancelAllNotification();
+    }
+
+    [Fact]
+    public void AnalyticsGetTheEventsAndUserPropertiesWithTheirValues()
+    {
+        Amplitude.Calls.Clear();
+        Boot boot = Boot.Build();
+        PlayerLoop.RunFrames(1);
+        boot.ok.onClick.Invoke();
+        Assert.Equal(new[] { "trackSessionEvents True", "init YOUR_AMPLITUDE_API_KEY" }, Amplitude.Calls.Take(2).ToArray());
+        Assert.Contains("setUserProperties cohort_day=" + DateTime.UtcNow.ToString("yyyyMMdd"), Amplitude.Calls);
+
+        int gold = ProgressCokies.shop.premMoney;
+        ProgressCokies.shop.AddPremMoney(-5, "Skip timer");
+        Assert.Equal("logEvent Gold_Spend purchase_type=Skip timer, purchase_value=5", Amplitude.Calls[Amplitude.Calls.Count - 2]);
+        Assert.Equal("setUserProperties gold_balance=" + (gold - 5), Amplitude.Calls.Last());
+
+        ProgressCokies.progressGame.countFuel = 0;
+        Assert.False(MANGameManager.LoadLevelScene("Lvl_01_01"));
+        Assert.Equal("logEvent Not_Enough_Fuel", Amplitude.Calls.Last());
+
+        ProgressCokies.progressGame.startDate = DateTime.UtcNow.AddDays(-1);
+        ProgressCokies.progressGame.CheckInDays();
+        ProgressCokies.progressGame.startDate = DateTime.UtcNow.AddDays(-1);
+        ProgressCokies.progressGame.CheckInDays();
+        Assert.Equal("setUserProperties days_in_game=2", Amplitude.Calls.Last());
+    }
 }
