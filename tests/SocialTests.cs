@@ -203,6 +203,7 @@ public class SocialTests : Scene
     {
         GlobalGame.Init();
         GameWrapper.Connect();
+        Assert.False(ProgressCokies.HasCloud);
         ProgressCokies.levels.GetLevelByID(1).won = true;
         ProgressCokies.progressGame.lastid = 1;
         ProgressCokies.shop.AddPremMoney(25, "test");
