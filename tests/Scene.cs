@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,11 @@ public abstract class Scene : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveDir);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", saveDir);
         PlayerLoop.Reset();
+        // As in a new process, the game's and the plug-ins' static events start with no handler.
+        foreach (Type type in typeof(GlobalGame).Assembly.GetTypes().Concat(typeof(Amplitude).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
+                    field.SetValue(null, null);
     }
 
     public void Dispose()
