@@ -348,8 +348,6 @@ public class GameWrapper : MonoBehaviour {
     {
         
         Debug.Log("$@$$!%!%!%!% GAME DATA LOADED");
-        if (data.Length == 0)
-            return;
         string xml = System.Text.Encoding.UTF8.GetString(data);
         Debug.Log("XML: " + xml);
         loadedCloudProgress = XMLSerialization.Deserialize<CloudProgress>(xml);

@@ -187,7 +187,11 @@ namespace GooglePlayGames.BasicApi.SavedGame
             if (file == null)
                 callback(SavedGameRequestStatus.BadInputError, null);
             else
-                callback(SavedGameRequestStatus.Success, File.Exists(file.path) ? File.ReadAllBytes(file.path) : new byte[0]);
+            {
+                // The answer reaches the game on its own turn of the main thread: what the game's callback throws is logged there.
+                try { callback(SavedGameRequestStatus.Success, File.Exists(file.path) ? File.ReadAllBytes(file.path) : new byte[0]); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         public void CommitUpdate(ISavedGameMetadata game, SavedGameMetadataUpdate update, byte[] data,
