@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// J39 revive, J40 pause/restart/exit, J41 finish and rewards, J42 chest reward, J43 race HUD.
+public class FinishTests : Scene
+{
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    LogicHUDController hud;
+
+    // The HUD scene as Unity's loader would give it: every serialized reference of the HUD scripts set to an object.
+    static void Fill(Component c, int depth)
+    {
+        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(HideInInspector), false)) continue;
+                Type ft = f.FieldType;
+                if (ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+                {
+                    Array a = (Array)f.GetValue(c);
+                    if (a != null && a.Length > 0) continue;
+                    a = Array.CreateInstance(ft.GetElementType(), 4);
+                    for (int i = 0; i < 4; i++) a.SetValue(Make(ft.GetElementType(), f.Name + i, c.transform, depth), i);
+                    f.SetValue(c, a);
+                }
+                else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && f.GetValue(c) as UnityEngine.Object == null)
+                    f.SetValue(c, Make(ft, f.Name, c.transform, depth));
+            }
+    }
+
+    static object Make(Type type, string name, Transform parent, int depth)
+    {
+        if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)) return null;
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent);
+        if (type == typeof(GameObject)) return go;
+        Component c = go.AddComponent(type);
+        if (depth > 0 && c is MonoBehaviour && type.Assembly == typeof(LogicHUDController).Assembly) Fill(c, depth - 1);
+        return c;
+    }
+
+    static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, Fields).SetValue(o, value);
+    }
+
+    LogicHUDController BuildHud()
+    {
+        GameObject root = new GameObject("HUD", typeof(RectTransform));
+        root.SetActive(false);
+        hud = root.AddComponent<LogicHUDController>();
+        VisibleHUDManager v = (VisibleHUDManager)Make(typeof(VisibleHUDManager), "HUD", root.transform, 0);
+        hud.HUD = v;
+        Fill(v, 1);
+        Fill(hud, 2);
+        v.HpEnemyBar = v.SupportHpBar = null;
+        GameObject frame = new GameObject("HpFrame", typeof(RectTransform), typeof(Image));
+        frame.transform.SetParent(root.transform);
+        v.HpBarImage.transform.SetParent(frame.transform);
+        new GameObject("Fill", typeof(RectTransform), typeof(Image)).transform.SetParent(v.HpBarImage.transform);
+        foreach (GameObject tasks in new[] { v.TaskParent, v.TaskParentPause })
+            for (int i = 0; i < 6; i++) new GameObject("Task" + i, typeof(RectTransform), typeof(Text)).transform.SetParent(tasks.transform);
+        v.PauseObject.AddComponent<Animator>();
+        v.AreYouSure.SetActive(false);
+        ReviveHUDWindow revive = (ReviveHUDWindow)typeof(LogicHUDController).GetField("revive", Fields).GetValue(hud);
+        foreach (GUIShopMagazine shop in root.GetComponentsInChildren<GUIShopMagazine>(true)) shop.gameObject.SetActive(false);
+        foreach (GUIShopMegapack pack in root.GetComponentsInChildren<GUIShopMegapack>(true)) pack.gameObject.SetActive(false);
+        revive.gameObject.SetActive(false);
+        root.SetActive(true);
+        return hud;
+    }
+
+    static object Get(object o, string field)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(o);
+        }
+        return null;
+    }
+
+    static void Call(object o, string method, params object[] args)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            MethodInfo m = t.GetMethod(method, Fields | BindingFlags.DeclaredOnly);
+            if (m != null) { m.Invoke(o, args); return; }
+        }
+    }
+
+    // A race as MANBaseManager.Init and SetAllElements leave it, started: the HUD, the camera, the start and finish
+    // markers and the player car that the car prefab would give.
+    MANRaceManager race;
+    CONPlayerControlls car;
+
+    void StartRace(int taskId)
+    {
+        // Not signed in to Play Games: the cloud save (SaveGameSave) cannot serialize the progress yet.
+        PlayerPrefs.SetInt("GP_CONNENTED", 0);
+        Social.localUser.GetType().GetProperty("authenticated").SetValue(Social.localUser, false);
+        GlobalGame.Init();
+        MANBaseManager.taskId = MANLevelBuilder.taskId = taskId;
+        BuildHud();
+        GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
+        box.AddComponent<Canvas>();
+        Fill(box.AddComponent<RewardWinBox>(), 1);
+        GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController));
+        cam.tag = "MainCamera";
+        GameObject start = new GameObject("Start") { tag = "Start" };
+        GameObject finish = new GameObject("Finish") { tag = "Finish" };
+        finish.transform.position = new Vector3(200, 0, 0);
+        GameObject prefab = Resources.Load("Cars/TestCar") as GameObject;
+        CONPlayerControlls pc = prefab.AddComponent<CONPlayerControlls>();
+        prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<Lorvizo.Car2D.Modules.Engine>().MaxSpeed = 10;
+        WheelCollider wheel = new GameObject("Wheel").AddComponent<WheelCollider>();
+        wheel.transform.SetParent(prefab.transform);
+        prefab.GetComponent<CONVehicleController>().wheels = new[] { wheel };
+        prefab.GetComponent<CONVehicleController>().graphWheels = new GameObject[0];
+        Set(pc, "_controlls", prefab.GetComponent<CONVehicleController>());
+        Set(pc, "_launcher", Make(typeof(ACTRocketLauncher), "Rocket", prefab.transform, 0));
+        GameObject turret = new GameObject("Turret");
+        turret.transform.SetParent(prefab.transform);
+        ACTWeapon gun = (ACTWeapon)Make(typeof(ACTWeapon), "Gun", prefab.transform, 0);
+        Set(gun, "_turret", turret.transform);
+        Set(pc, "_weapons", new[] { gun });
+        gun.gameObject.SetActive(false);
+        pc.deathGenerators = new GenerationEventInPool[0];
+        pc.health = 1000;
+        GameObject go = UnityEngine.Object.Instantiate(prefab);
+        car = go.GetComponent<CONPlayerControlls>();
+        race = new GameObject("Race").AddComponent<MANRaceManager>();
+        Set(race, "_player", go);
+        race.playerControlls = car;
+        Set(race, "_startPoint", start.transform);
+        Set(race, "_finishPoint", finish.transform);
+        Set(race, "_cameraControlls", cam.GetComponent<CONCameraController>());
+        // A transition that an earlier test left unfinished when its scene was dropped.
+        typeof(MANGameManager).GetField("transiting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        MANGameManager.StateChange(MANGameManager.eStates.Game, true);
+        Call(race, "SetManagers", false);
+        Call(race, "SetHudElements");
+        Set(race, "_inited", true);
+        Call(race, "OnStart");
+        PlayerLoop.RunFrames(2);
+    }
+
+    ReviveHUDWindow Revive { get { return (ReviveHUDWindow)Get(hud, "revive"); } }
+
+    void Finish()
+    {
+        car.transform.position = new Vector3(210, 0, 0);
+        PlayerLoop.RunFrames(60);
+    }
+
+    [Fact]
+    public void FreeReviveOnceThenForGoldAndNoneWhenGoldIsShort()
+    {
+        StartRace(1);
+        car.SetDamage(2000);
+        PlayerLoop.RunFrames(90);
+        Assert.True(Revive.gameObject.activeSelf);
+        Assert.True(Revive.freeButton.gameObject.activeSelf);
+        Assert.False(Revive.goldButton.gameObject.activeSelf);
+        Revive.freeButton.onClick.Invoke();
+        Assert.Equal(1, ProgressCokies.progressGame.usedRevives);
+        Assert.Equal(1000, car.Health);
+        Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+
+        PlayerLoop.Reset();
+        StartRace(1);
+        ProgressCokies.progressGame.usedRevives = 1;
+        ProgressCokies.shop.AddPremMoney(15 - ProgressCokies.shop.premMoney, "", "");
+        car.SetDamage(2000);
+        PlayerLoop.RunFrames(90);
+        Assert.False(Revive.freeButton.gameObject.activeSelf);
+        Assert.Equal("10", Revive.goldCount.text);
+        Revive.goldButton.onClick.Invoke();
+        Assert.Equal(5, ProgressCokies.shop.premMoney);
+        Assert.Equal(1000, car.Health);
+
+        PlayerLoop.Reset();
+        StartRace(1);
+        ProgressCokies.progressGame.usedRevives = 1;
+        ProgressCokies.shop.AddPremMoney(5 - ProgressCokies.shop.premMoney, "", "");
+        car.SetDamage(2000);
+        PlayerLoop.RunFrames(90);
+        Revive.goldButton.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.Equal(5, ProgressCokies.shop.premMoney);
+        Assert.True(Revive.gameObject.activeSelf);
+        Assert.True(Revive.upperBarGame.shop.gameObject.activeSelf);
+        Revive.btnClose.onClick.Invoke();
+        Assert.False(car.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WinAtTheFinishLineIsRecordedOpensTheNextMissionAndPays()
+    {
+        StartRace(1);
+        int money = ProgressCokies.shop.money;
+        Finish();
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(1);
+        Assert.True(level.won);
+        Assert.Equal(1, level.countWon);
+        Assert.Equal(1, level.rewardBluePrint);
+        Assert.True(ProgressCokies.levels.GetLevelByID(2).activatedLevel);
+        Assert.True(ProgressCokies.progressGame.lastResult);
+        Assert.Equal(1, ProgressCokies.Daily.missionPassed.count);
+        Assert.Equal(MANGameManager.eStates.FinishWin, MANGameManager.CurrentState);
+        Assert.True(hud.HUD.FinishResult.gameObject.activeSelf);
+        Assert.Equal(money + 100 + 25 + 20 + 50, ProgressCokies.shop.money);
+    }
+
+    [Fact]
+    public void PauseThenRestartSpendsFuelAgainAndExitGoesToCrossMenu()
+    {
+        StartRace(1);
+        hud.HUD.Pause.onClick.Invoke();
+        Assert.Equal(MANGameManager.eStates.Pause, MANGameManager.CurrentState);
+        Assert.True(hud.HUD.PauseObject.activeSelf);
+        Assert.Equal("-5", hud.HUD.TextCountFuel.text);
+        hud.HUD.Resume.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+        Assert.False(hud.HUD.PauseObject.activeSelf);
+
+        hud.HUD.Pause.onClick.Invoke();
+        hud.HUD.Reset.onClick.Invoke();
+        Assert.True(hud.HUD.AreYouSure.activeSelf);
+        hud.HUD.ButtonYesRestart.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal("Lvl_01_01", SceneManager.GetActiveScene().name);
+
+        PlayerLoop.Reset();
+        StartRace(1);
+        int fuel = ProgressCokies.progressGame.CountFuel;
+        hud.HUD.Pause.onClick.Invoke();
+        hud.HUD.Exit.onClick.Invoke();
+        hud.AreYouYes.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.Equal("CrossMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void RestartWithTooLittleFuelOpensTheShopInstead()
+    {
+        StartRace(1);
+        ProgressCokies.progressGame.CountFuel = 3;
+        hud.HUD.Pause.onClick.Invoke();
+        Assert.Equal(hud.HUD.ColorNotFuel, hud.HUD.TextCountFuel.color);
+        hud.HUD.Reset.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.False(hud.HUD.AreYouSure.activeSelf);
+        Assert.Equal(3, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal(MANGameManager.eStates.Pause, MANGameManager.CurrentState);
+    }
+
+}
