@@ -153,7 +153,7 @@ public class RewardWinBox : MonoBehaviour
         {
             case "Money":
                 ProgressCokies.shop.SetMoney(
-                    task.rewards[lastOpenBox].Suma * (ProgressCokies.progressGame.doubleCoins >= DateTime.UtcNow ? 2 : 1),
+                    task.rewards[lastOpenBox].Suma * (ProgressCokies.progressGame.doubleCoins >= DateTime.UtcNow ? 2 : 1) * (!_isLastBox ? 1 : _multiLastBox),
                     "Reward on finish", "Finish Window");
                 OnMoneyBox(task.rewards[lastOpenBox].Suma * (!_isLastBox ? 1 : _multiLastBox));
                 break;

@@ -36,8 +36,11 @@ public class FinishTests : Scene
     static object Make(Type type, string name, Transform parent, int depth)
     {
         if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)) return null;
+        // Each in a frame of its own, as the HUD code hides and sizes widgets through transform.parent.
+        GameObject frame = new GameObject(name + "Frame", typeof(RectTransform));
+        frame.transform.SetParent(parent);
         GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent);
+        go.transform.SetParent(frame.transform);
         if (type == typeof(GameObject)) return go;
         Component c = go.AddComponent(type);
         if (depth > 0 && c is MonoBehaviour && type.Assembly == typeof(LogicHUDController).Assembly) Fill(c, depth - 1);
@@ -51,6 +54,12 @@ public class FinishTests : Scene
 
     LogicHUDController BuildHud()
     {
+        GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
+        if (box.GetComponent<RewardWinBox>() == null)
+        {
+            box.AddComponent<Canvas>();
+            Fill(box.AddComponent<RewardWinBox>(), 1);
+        }
         GameObject root = new GameObject("HUD", typeof(RectTransform));
         root.SetActive(false);
         hud = root.AddComponent<LogicHUDController>();
@@ -107,9 +116,6 @@ public class FinishTests : Scene
         GlobalGame.Init();
         MANBaseManager.taskId = MANLevelBuilder.taskId = taskId;
         BuildHud();
-        GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
-        box.AddComponent<Canvas>();
-        Fill(box.AddComponent<RewardWinBox>(), 1);
         GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController));
         cam.tag = "MainCamera";
         GameObject start = new GameObject("Start") { tag = "Start" };
@@ -216,6 +222,71 @@ public class FinishTests : Scene
         Assert.Equal(MANGameManager.eStates.FinishWin, MANGameManager.CurrentState);
         Assert.True(hud.HUD.FinishResult.gameObject.activeSelf);
         Assert.Equal(money + 100 + 25 + 20 + 50, ProgressCokies.shop.money);
+    }
+
+    [Fact]
+    public void LossByEmptyTankPaysKillMoneyOnlyAndOpensNothing()
+    {
+        StartRace(1);
+        ProgressCokies.progressGame.doubleCoins = DateTime.UtcNow.AddHours(1);
+        Set(race, "moneyEarned", 40f);
+        int money = ProgressCokies.shop.money;
+        car.benzineCapacity = 0;
+        PlayerLoop.RunFrames(60);
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(1);
+        Assert.False(level.won);
+        Assert.Equal(1, level.loses);
+        Assert.Equal(0, level.rewardBluePrint);
+        Assert.False(ProgressCokies.levels.GetLevelByID(2).activatedLevel);
+        Assert.False(ProgressCokies.progressGame.lastResult);
+        Assert.Equal(money + 80, ProgressCokies.shop.money);
+        Assert.Equal("0", hud.HUD.FinishResult.RocketsLeft.text);
+    }
+
+    [Fact]
+    public void ChestGivesEachBoxInTurnAndTheLastOneDoubled()
+    {
+        GlobalGame.Init();
+        MANBaseManager.taskId = 2;
+        BuildHud();
+        RewardWinBox box = hud.HUD.FinishResult.finishBoxReward;
+        ProgressCokies.progressGame.doubleCoins = DateTime.UtcNow.AddHours(1);
+        int fuel = ProgressCokies.progressGame.CountFuel, money = ProgressCokies.shop.money, prints = ProgressCokies.shop.bluePrintFuel;
+
+        box.GetRewardFromBox();
+        Assert.Equal(prints + 3, ProgressCokies.shop.bluePrintFuel);
+        box.GetRewardFromBox();
+        Assert.Equal(fuel + 5, ProgressCokies.progressGame.CountFuel);
+        box.GetRewardFromBox();
+        Assert.Equal(money + 300, ProgressCokies.shop.money);
+        box.GetRewardFromBox();
+        Assert.Equal(money + 900, ProgressCokies.shop.money);
+        Assert.Equal(4, ProgressCokies.levels.GetLevelByID(2).rewardBluePrint);
+        box.GetRewardFromBox();
+        Assert.Equal(money + 900, ProgressCokies.shop.money);
+        Assert.Equal(4, ProgressCokies.levels.GetLevelByID(2).rewardBluePrint);
+    }
+
+    [Fact]
+    public void HudFollowsTheRaceEachFrame()
+    {
+        StartRace(1);
+        Assert.True(hud.HUD.TaskParent.transform.GetChild(0).gameObject.activeSelf);
+        car.Rockets = 3;
+        car.SetDamage(500);
+        car.transform.position = new Vector3(50, 0, 0);
+        CONPlayerControlls ally = UnityEngine.Object.Instantiate(Resources.Load("Cars/TestCar") as GameObject).GetComponent<CONPlayerControlls>();
+        hud.RegisterSupport(ally);
+        PlayerLoop.RunFrames(1);
+        ally.SetDamage(250);
+        PlayerLoop.RunFrames(1);
+
+        Assert.Equal("3", hud.HUD.CountRockets.text);
+        Assert.Equal(Mathf.Pow(0.5f, 1.3f), hud.HUD.HpBarImage.fillAmount, 3);
+        Assert.Equal(0.25f, hud.HUD.ProgressBar.fillAmount, 3);
+        Assert.Equal(0.25f, hud.HUD.MyPos.value, 3);
+        Assert.Equal(0.75f, ((Image)hud.HUD.SupportHpBar).fillAmount, 3);
+        Assert.True(hud.HUD.FuelImage.fillAmount > 0.99f);
     }
 
     [Fact]
