@@ -344,10 +344,10 @@ public class AdvertWrapper : MonoBehaviour
         if (CheckRewardVideo(type))
         {
             locationReward = location;
-            _unityAdsWrapper.ShowReward();
             noVideo = videoNotExist;
             this.videoComplete = videoComplete;
             currentType = type;
+            _unityAdsWrapper.ShowReward();
         }
         else
         {

@@ -193,6 +193,17 @@ public class FinishTests : Scene
 
         PlayerLoop.Reset();
         StartRace(1);
+        ProgressCokies.progressGame.usedRevives = 2;
+        car.SetDamage(2000);
+        PlayerLoop.RunFrames(90);
+        Assert.True(Revive.watchButton.gameObject.activeSelf);
+        Revive.watchButton.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.Equal(3, ProgressCokies.progressGame.usedRevives);
+        Assert.Equal(1000, car.Health);
+
+        PlayerLoop.Reset();
+        StartRace(1);
         ProgressCokies.progressGame.usedRevives = 1;
         ProgressCokies.shop.AddPremMoney(5 - ProgressCokies.shop.premMoney, "", "");
         car.SetDamage(2000);
