@@ -7,8 +7,15 @@ using UnityEngine.UI;
 using Xunit;
 
 // J39 revive, J40 pause/restart/exit, J41 finish and rewards, J42 chest reward, J43 race HUD.
-public class FinishTests : Scene
+public class FinishTests : Scene, IDisposable
 {
+    // A screen transition that a race left running when its scene was dropped would block the next test's loads.
+    void IDisposable.Dispose()
+    {
+        typeof(MANGameManager).GetField("transiting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        Dispose();
+    }
+
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     LogicHUDController hud;
 
@@ -76,6 +83,7 @@ public class FinishTests : Scene
             for (int i = 0; i < 6; i++) new GameObject("Task" + i, typeof(RectTransform), typeof(Text)).transform.SetParent(tasks.transform);
         v.PauseObject.AddComponent<Animator>();
         v.AreYouSure.SetActive(false);
+        v.EnemyPosition.gameObject.SetActive(false);
         ReviveHUDWindow revive = (ReviveHUDWindow)typeof(LogicHUDController).GetField("revive", Fields).GetValue(hud);
         foreach (GUIShopMagazine shop in root.GetComponentsInChildren<GUIShopMagazine>(true)) shop.gameObject.SetActive(false);
         foreach (GUIShopMegapack pack in root.GetComponentsInChildren<GUIShopMegapack>(true)) pack.gameObject.SetActive(false);
@@ -147,8 +155,6 @@ public class FinishTests : Scene
         Set(race, "_startPoint", start.transform);
         Set(race, "_finishPoint", finish.transform);
         Set(race, "_cameraControlls", cam.GetComponent<CONCameraController>());
-        // A transition that an earlier test left unfinished when its scene was dropped.
-        typeof(MANGameManager).GetField("transiting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         MANGameManager.StateChange(MANGameManager.eStates.Game, true);
         Call(race, "SetManagers", false);
         Call(race, "SetHudElements");
@@ -230,6 +236,10 @@ public class FinishTests : Scene
         Assert.True(ProgressCokies.levels.GetLevelByID(2).activatedLevel);
         Assert.True(ProgressCokies.progressGame.lastResult);
         Assert.Equal(1, ProgressCokies.Daily.missionPassed.count);
+        Assert.Equal(1, ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.MissionPassed).MyValues);
+        Assert.Equal(1, ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.BoxOpenWood).MyValues);
+        Assert.Equal("95", hud.HUD.FinishResult.Money.text);
+        Assert.Equal("100%", hud.HUD.FinishResult.HealthLeft.text);
         Assert.Equal(MANGameManager.eStates.FinishWin, MANGameManager.CurrentState);
         Assert.True(hud.HUD.FinishResult.gameObject.activeSelf);
         Assert.Equal(money + 100 + 25 + 20 + 50, ProgressCokies.shop.money);
@@ -252,6 +262,24 @@ public class FinishTests : Scene
         Assert.False(ProgressCokies.progressGame.lastResult);
         Assert.Equal(money + 80, ProgressCokies.shop.money);
         Assert.Equal("0", hud.HUD.FinishResult.RocketsLeft.text);
+    }
+
+    [Fact]
+    public void BossMissionIsLostAtTheLineWhileTheBossLivesAndWonOnceHeIsDead()
+    {
+        StartRace(3);
+        Finish();
+        Assert.Equal(1, ProgressCokies.levels.GetLevelByID(3).loses);
+        Assert.False(ProgressCokies.levels.GetLevelByID(3).won);
+
+        PlayerLoop.Reset();
+        StartRace(3);
+        Call(race, "OnBossDie", (CONEnemyControllerBase)null);
+        Finish();
+        Assert.True(ProgressCokies.levels.GetLevelByID(3).won);
+        Assert.Equal(1, ProgressCokies.progressGame.countKillBoss);
+        Assert.True(ProgressCokies.progressGame.ShowRateUs);
+        Assert.Equal(1, ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.KillBoss).MyValues);
     }
 
     [Fact]
@@ -288,8 +316,15 @@ public class FinishTests : Scene
         car.transform.position = new Vector3(50, 0, 0);
         CONPlayerControlls ally = UnityEngine.Object.Instantiate(Resources.Load("Cars/TestCar") as GameObject).GetComponent<CONPlayerControlls>();
         hud.RegisterSupport(ally);
+        GameObject prefab = Resources.Load("Cars/TestEnemy") as GameObject;
+        CONEnemyStatic enemy = prefab.AddComponent<CONEnemyStatic>();
+        enemy.deathGenerators = new GenerationEventInPool[0];
+        enemy.health = 400;
+        enemy = UnityEngine.Object.Instantiate(enemy, new Vector3(100, 0, 0), Quaternion.identity);
+        race.RegisterEnemy(enemy, false);
         PlayerLoop.RunFrames(1);
         ally.SetDamage(250);
+        enemy.SetDamage(300);
         PlayerLoop.RunFrames(1);
 
         Assert.Equal("3", hud.HUD.CountRockets.text);
@@ -298,6 +333,8 @@ public class FinishTests : Scene
         Assert.Equal(0.25f, hud.HUD.MyPos.value, 3);
         Assert.Equal(0.75f, ((Image)hud.HUD.SupportHpBar).fillAmount, 3);
         Assert.True(hud.HUD.FuelImage.fillAmount > 0.99f);
+        Assert.Equal(0.5f, hud.HUD.EnemyPosition.value, 3);
+        Assert.Equal(Mathf.Pow(0.25f, 0.85f), hud.progressItems[0].progressTransform.GetChild(0).GetComponent<Image>().fillAmount, 3);
     }
 
     [Fact]
