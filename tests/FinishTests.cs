@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -172,7 +171,7 @@ public class FinishTests : Scene, IDisposable
     }
 
     [Fact]
-    public void FreeReviveOnceThenForGoldAndNoneWhenGoldIsShort()
+    public void ReviveIsFreeOnceThenForGoldOrAVideoAndRefusedWithoutGold()
     {
         StartRace(1);
         car.SetDamage(2000);
@@ -316,6 +315,8 @@ public class FinishTests : Scene, IDisposable
         car.transform.position = new Vector3(50, 0, 0);
         CONPlayerControlls ally = UnityEngine.Object.Instantiate(Resources.Load("Cars/TestCar") as GameObject).GetComponent<CONPlayerControlls>();
         hud.RegisterSupport(ally);
+        hud.HUD.friendHp.Init(ally);
+        hud.HUD.friendHp.Active = true;
         GameObject prefab = Resources.Load("Cars/TestEnemy") as GameObject;
         CONEnemyStatic enemy = prefab.AddComponent<CONEnemyStatic>();
         enemy.deathGenerators = new GenerationEventInPool[0];
@@ -331,7 +332,8 @@ public class FinishTests : Scene, IDisposable
         Assert.Equal(Mathf.Pow(0.5f, 1.3f), hud.HUD.HpBarImage.fillAmount, 3);
         Assert.Equal(0.25f, hud.HUD.ProgressBar.fillAmount, 3);
         Assert.Equal(0.25f, hud.HUD.MyPos.value, 3);
-        Assert.Equal(0.75f, ((Image)hud.HUD.SupportHpBar).fillAmount, 3);
+        Assert.Equal(0.75f, hud.HUD.SupportHpBar.fillAmount, 3);
+        Assert.Equal(0.75f, hud.HUD.friendHp.pbr.fillAmount, 3);
         Assert.True(hud.HUD.FuelImage.fillAmount > 0.99f);
         Assert.Equal(0.5f, hud.HUD.EnemyPosition.value, 3);
         Assert.Equal(Mathf.Pow(0.25f, 0.85f), hud.progressItems[0].progressTransform.GetChild(0).GetComponent<Image>().fillAmount, 3);
