@@ -1,0 +1,243 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Lorvizo.Car2D.Modules;
+using Lorvizo.DebugModule;
+using MeBlueLocalNotification;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 16: the cheat menu, the debug scripts and the Car2D module settings file.
+public class DebugToolsTests : Scene
+{
+    const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+    // The buttons of the window that ModalWindow shows, as OnGUI would draw them.
+    static ButtonInfo[] Shown()
+    {
+        ModalWindow modal = ModalWindow.instance;
+        int shown = (int)typeof(ModalWindow).GetField("_shown", Private).GetValue(modal);
+        if (shown < 0)
+            return null;
+        object window = ((IList)typeof(ModalWindow).GetField("_windows", Private).GetValue(modal))[shown];
+        return (ButtonInfo[])window.GetType().GetField("buttons").GetValue(window);
+    }
+
+    static void Press(string name)
+    {
+        Shown().First(b => b.name == name).Invoke();
+    }
+
+    [Fact]
+    public void SixteenthTapOpensTheCheatMenuWhoseButtonsChangeProgress()
+    {
+        GlobalGame.Init();
+        Button tap = new GameObject("Cheat", typeof(Button), typeof(CheatActivator)).GetComponent<Button>();
+        PlayerLoop.RunFrames(1);
+        for (int i = 0; i < 15; i++)
+            tap.onClick.Invoke();
+        Assert.Null(Shown());
+        tap.onClick.Invoke();
+        Assert.Equal(34, Shown().Length);
+
+        int fuel = ProgressCokies.progressGame.CountFuel;
+        int gold = ProgressCokies.shop.premMoney;
+        Press("Fuel add");
+        Press("Add 5000 gold");
+        Assert.Equal(fuel + 50, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal(gold + 5000, ProgressCokies.shop.premMoney);
+        Press("End fuel");
+        Assert.Equal(0, ProgressCokies.progressGame.CountFuel);
+
+        Press("Open all cars");
+        Assert.All(ProgressCokies.shop.cars, c => Assert.True(c.bought));
+        Assert.Equal(ConfigLoader.CarUpgrade.Cars[1].CountBluePrint, ProgressCokies.shop.cars[1].bluePrint);
+        Press("Open all levels");
+        Assert.All(ConfigLoader.TaskRelations.tasks, t => Assert.True(ProgressCokies.levels.GetLevelByID(t.id).isOpen));
+        Press("Set Win levels");
+        Assert.All(ProgressCokies.levels.levelTasks, l => Assert.True(l.won && l.tookThePrize));
+
+        Press("All Achivs");
+        Assert.True(ProgressCokies.achivs.Magnat.activated);
+        Assert.Equal(10000, ProgressCokies.achivs.Magnat.currentCount);
+
+        Press("Double reset");
+        Assert.Equal(new DateTime(1, 1, 1), ProgressCokies.progressGame.doubleCoins);
+        Press("reset megapack");
+        Press("Active megapack 3");
+        Assert.Equal(new[] { true, true, true }, ProgressCokies.progressGame.ActiveMegapacks);
+        Assert.Equal(new[] { false, false, false }, ProgressCokies.progressGame.buyMegaPacks);
+
+        // Outside a race there is no manager, and Win Race and Time2Die do nothing.
+        Press("Win Race");
+        Press("Time2Die");
+
+        Press("Ads");
+        Assert.Equal(new[] { "ADMob Int", "ADMob Rew", "Unity Int", "Unity Rew" }, Shown().Select(b => b.name));
+        tap.onClick.Invoke();
+        Assert.Equal(34, Shown().Length);
+    }
+
+    [Fact]
+    public void ModuleSettingsAreSavedToDataPathAndLoadedBack()
+    {
+        GameObject car = new GameObject("Car");
+        car.SetActive(false);
+        CONVehicleController settings = car.AddComponent<CONVehicleController>();
+        Health health = car.AddComponent<Health>();
+        Engine engine = car.AddComponent<Engine>();
+        engine.Wheels = new System.Collections.Generic.List<WheelCollider>();
+        health.MaxHealth = 200;
+        health.Restore = true;
+        engine.MaxSpeed = 30;
+
+        settings.Save("Car1");
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "Car1.xml")));
+        health.MaxHealth = 5;
+        health.Restore = false;
+        engine.MaxSpeed = 1;
+        settings.Load("Car1");
+        Assert.Equal(200, health.MaxHealth);
+        Assert.Equal(200, health.HealthValue);
+        Assert.True(health.Restore);
+        Assert.Equal(30, engine.MaxSpeed);
+
+        health.MaxHealth = 80;
+        engine.MaxSpeed = 2;
+        settings.Save(health, "Car1");
+        settings.Load("Car1");
+        Assert.Equal(80, health.MaxHealth);
+        Assert.Equal(30, engine.MaxSpeed);
+
+        Assert.Throws<FileNotFoundException>(() => settings.Load("Missing"));
+    }
+
+    [Fact]
+    public void GoToDefaultSceneLoadsCrossMenuOnlyOutsideARace()
+    {
+        new GameObject("Go", typeof(TestGoToDefaultScene));
+        PlayerLoop.RunFrames(2);
+        Assert.Equal("CrossMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void CullingButtonsFlipOneLayerOrAll()
+    {
+        Camera cam = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.tag = "MainCamera";
+        cam.cullingMask = -1;
+        GameObject panel = new GameObject("Panel");
+        panel.SetActive(false);
+        TestCulling culling = panel.AddComponent<TestCulling>();
+        foreach (FieldInfo f in typeof(TestCulling).GetFields().Where(f => f.FieldType == typeof(Button)))
+            f.SetValue(culling, new GameObject(f.Name, typeof(Button)).GetComponent<Button>());
+        panel.SetActive(true);
+        PlayerLoop.RunFrames(1);
+
+        culling.enemy.onClick.Invoke();
+        Assert.Equal(~(1 << LayerMask.NameToLayer("Enemy")), cam.cullingMask);
+        culling.cullAll.onClick.Invoke();
+        Assert.Equal(0, cam.cullingMask);
+        culling.cullAll.onClick.Invoke();
+        culling.enemy.onClick.Invoke();
+        Assert.Equal(-1, cam.cullingMask);
+        Assert.True(DebugFacade.isDebug);
+        DebugFacade.isDebug = false;
+    }
+
+    [Fact]
+    public void NotificationTestButtonsScheduleAndCancel()
+    {
+        GlobalGame.Init();
+        LocalNotification.CancelAllNotification();
+        NotificationTimersTest[] tests = new NotificationTimersTest[3];
+        NotificationTimersTest.EtypeNotification[] types = { NotificationTimersTest.EtypeNotification.time, NotificationTimersTest.EtypeNotification.minut5, NotificationTimersTest.EtypeNotification.cancel };
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject go = new GameObject("N" + i, typeof(Button));
+            go.SetActive(false);
+            tests[i] = go.AddComponent<NotificationTimersTest>();
+            tests[i].type = types[i];
+            tests[i].timer = 30;
+            go.SetActive(true);
+        }
+        PlayerLoop.RunFrames(1);
+
+        tests[0].button.onClick.Invoke();
+        Assert.Contains(LocalNotification.Scheduled, n => n.message == "is time test 30");
+        tests[1].button.onClick.Invoke();
+        Assert.True(ProgressCokies.progressGame.ActiveMegapacks[1]);
+        Assert.True(LocalNotification.Scheduled.Count >= 2);
+        tests[2].button.onClick.Invoke();
+        Assert.Empty(LocalNotification.Scheduled);
+    }
+
+    [Fact]
+    public void MaterialFactoryKeepsOneMaterialPerShader()
+    {
+        var factory = new UnityEngine.PostProcessing.MaterialFactory();
+        Material bloom = factory.Get("Hidden/Post FX/Bloom");
+        Assert.Same(bloom, factory.Get("Hidden/Post FX/Bloom"));
+        Assert.Equal("PostFX - Bloom", bloom.name);
+        factory.Dispose();
+        Assert.NotSame(bloom, factory.Get("Hidden/Post FX/Bloom"));
+    }
+
+    [Fact]
+    public void VisualDebugScriptsRunOnTheirObjects()
+    {
+        GlobalGame.Init();
+        var errors = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        Camera cam = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.tag = "MainCamera";
+        GameObject menu = new GameObject("Menu");
+        menu.SetActive(false);
+        menu.AddComponent<LogicCrossMenu>().enabled = false;
+        menu.SetActive(true);
+        new GameObject("fkdlsa", typeof(fkdlsa));
+        new GameObject("Anim", typeof(Animator), typeof(dfklgjdf));
+        new GameObject("gdfgdfgd", typeof(gdfgdfgd));
+        new GameObject("rwqrwqr", typeof(rwqrwqr));
+        new GameObject("Script", typeof(TestScriptCanvas));
+        Material holo = new Material(Shader.Find("Standard"));
+        holo.SetFloat("_Glossiness", 0);
+        GameObject holographic = new GameObject("Holo", typeof(MeshRenderer));
+        holographic.GetComponent<MeshRenderer>().sharedMaterial = holo;
+        holographic.AddComponent<TestShaderHolographic>().dot = 0.5f;
+        GameObject parallax = new GameObject("Parallax", typeof(ParallaxTest));
+        parallax.transform.rotation = Quaternion.Euler(0, 45, 0);
+        new GameObject("Wheel", typeof(Rigidbody), typeof(ExampleWheelController));
+        GameObject plane = new GameObject("Plane", typeof(MeshFilter), typeof(MeshRenderer));
+        plane.GetComponent<MeshRenderer>().sharedMaterial = holo;
+        plane.AddComponent<UserExtensiblePlane>();
+        new GameObject("Merge", typeof(MergeMeshes), typeof(MergeMeshesManager));
+        new GameObject("Bench", typeof(TMPro.Examples.Benchmark03));
+        GameObject explosions = new GameObject("Explosions");
+        for (int i = 0; i < 10; i++)
+        {
+            GameObject e = new GameObject("Exp" + i);
+            e.SetActive(false);
+            e.transform.SetParent(explosions.transform);
+        }
+        explosions.AddComponent<TestExplosions>();
+        ScriptableObject.CreateInstance<SCRExample>();
+
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("", string.Join("\n", errors.Distinct()));
+        Assert.InRange(Enumerable.Range(0, 10).Count(i => explosions.transform.GetChild(i).gameObject.activeSelf), 2, 5);
+        UnityEngine.Object.Destroy(explosions);
+        Assert.True((bool)typeof(LogicCrossMenu).GetField("_blocked", Private).GetValue(menu.GetComponent<LogicCrossMenu>()));
+        Assert.Equal(0.5f, holo.GetFloat("_Glossiness"));
+        Assert.NotNull(GenerationEventInPool.GenerateDelegate);
+        Assert.Equal(Quaternion.identity, parallax.transform.rotation);
+        Assert.Equal(4, plane.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length);
+        PlayerLoop.RunFrames(150);
+        Assert.Empty(errors);
+    }
+}
