@@ -119,9 +119,52 @@ public class DebugToolsTests : Scene
     [Fact]
     public void GoToDefaultSceneLoadsCrossMenuOnlyOutsideARace()
     {
+        string scene = SceneManager.GetActiveScene().name;
+        GameObject race = new GameObject("Race");
+        race.AddComponent<MANRaceManager>().enabled = false;
+        race.AddComponent<TestGoToDefaultScene>();
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+
+        UnityEngine.Object.Destroy(race);
+        PlayerLoop.RunFrames(1);
         new GameObject("Go", typeof(TestGoToDefaultScene));
         PlayerLoop.RunFrames(2);
         Assert.Equal("CrossMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void LocalizationDialoguesShowEachMissionAndMendAMistypedKey()
+    {
+        GlobalGame.Init();
+        SCRTasksRelations.TaskItem[] tasks = ConfigLoader.TaskRelations.tasks;
+        tasks[0].name = "Mission 1";
+        tasks[0].realNameMission = tasks[0].dialog = "Fuel refilled. Let`s go!";
+        tasks[1].name = "Mission 2";
+        tasks[1].realNameMission = tasks[1].rewardDialog = "Open your chest, before it disappears!";
+        tasks[1].dialog = "Car upgrade is done. Time to battle";
+        GameObject go = new GameObject("Dialogues");
+        go.SetActive(false);
+        TestLocalizationDialogues dialogues = go.AddComponent<TestLocalizationDialogues>();
+        foreach (FieldInfo f in typeof(TestLocalizationDialogues).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
+            f.SetValue(dialogues, new GameObject(f.Name, f.FieldType).GetComponent(f.FieldType));
+        go.SetActive(true);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("Mission 1", dialogues.MissionName.text);
+        Assert.Equal("Fuel refilled. Let`s go!", dialogues.dialogue.text);
+
+        dialogues.next.onClick.Invoke();
+        Assert.Equal("Mission 2", dialogues.MissionName.text);
+        Assert.Equal("Open your chest, before it disappears!", dialogues.rewardDialogues.text);
+        Assert.Equal("ERROR", dialogues.dialogue.text);
+        Assert.Equal("Car upgrade is done. Time for battle!", tasks[1].dialog);
+
+        dialogues.next.onClick.Invoke();
+        dialogues.prev.onClick.Invoke();
+        dialogues.prev.onClick.Invoke();
+        Assert.Equal(0, dialogues.step);
+        dialogues.next.onClick.Invoke();
+        Assert.Equal("Car upgrade is done. Time for battle!", dialogues.dialogue.text);
     }
 
     [Fact]
