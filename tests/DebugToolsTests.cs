@@ -72,9 +72,13 @@ public class DebugToolsTests : Scene
         Assert.Equal(new[] { true, true, true }, ProgressCokies.progressGame.ActiveMegapacks);
         Assert.Equal(new[] { false, false, false }, ProgressCokies.progressGame.buyMegaPacks);
 
-        // Outside a race there is no manager, and Win Race and Time2Die do nothing.
-        Press("Win Race");
-        Press("Time2Die");
+        Press("show finish animation");
+        Assert.True(ProgressCokies.progressGame.WatchFinishAnimation);
+
+        // These need no race, map or HUD; outside a race Win Race and Time2Die do nothing.
+        foreach (string name in new[] { "Win Race", "Time2Die", "Disable/Enable HUD", "Login", "Logout", "Set Facebook scores", "Get Friends",
+            "ADV", "Request Fyber", "Refresh videos", "Refresh Daily Task", "Refresh Daily Mission", "arena open" })
+            Press(name);
 
         Press("Ads");
         Assert.Equal(new[] { "ADMob Int", "ADMob Rew", "Unity Int", "Unity Rew" }, Shown().Select(b => b.name));
@@ -235,7 +239,8 @@ public class DebugToolsTests : Scene
     {
         GlobalGame.Init();
         var errors = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        Action<string, LogType> log = (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        Application.logMessageReceived += log;
         Camera cam = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
         cam.tag = "MainCamera";
         GameObject menu = new GameObject("Menu");
@@ -271,16 +276,18 @@ public class DebugToolsTests : Scene
         ScriptableObject.CreateInstance<SCRExample>();
 
         PlayerLoop.RunFrames(5);
-        Assert.Equal("", string.Join("\n", errors.Distinct()));
+        Assert.Empty(errors);
         Assert.InRange(Enumerable.Range(0, 10).Count(i => explosions.transform.GetChild(i).gameObject.activeSelf), 2, 5);
         UnityEngine.Object.Destroy(explosions);
         Assert.True((bool)typeof(LogicCrossMenu).GetField("_blocked", Private).GetValue(menu.GetComponent<LogicCrossMenu>()));
         Assert.Equal(0.5f, holo.GetFloat("_Glossiness"));
         Assert.NotNull(GenerationEventInPool.GenerateDelegate);
+        GenerationEventInPool.GenerateDelegate = null;
         Assert.Equal(Quaternion.identity, parallax.transform.rotation);
         Assert.Equal(4, plane.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length);
         PlayerLoop.RunFrames(150);
+        Application.logMessageReceived -= log;
         Assert.Empty(errors);
     }
 }
