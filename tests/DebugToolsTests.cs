@@ -230,7 +230,10 @@ public class DebugToolsTests : Scene
         Material bloom = factory.Get("Hidden/Post FX/Bloom");
         Assert.Same(bloom, factory.Get("Hidden/Post FX/Bloom"));
         Assert.Equal("PostFX - Bloom", bloom.name);
+        Assert.Equal("PostFX - Grain", factory.Get("Grain").name);
         factory.Dispose();
+        PlayerLoop.RunFrames(1);
+        Assert.True(bloom == null);
         Assert.NotSame(bloom, factory.Get("Hidden/Post FX/Bloom"));
     }
 
@@ -263,6 +266,8 @@ public class DebugToolsTests : Scene
         GameObject plane = new GameObject("Plane", typeof(MeshFilter), typeof(MeshRenderer));
         plane.GetComponent<MeshRenderer>().sharedMaterial = holo;
         plane.AddComponent<UserExtensiblePlane>();
+        GameObject wide = UnityEngine.Object.Instantiate(plane);
+        wide.GetComponent<UserExtensiblePlane>().fieldSize = new Rect(0, 0, 2.4f, 3);
         new GameObject("Merge", typeof(MergeMeshes), typeof(MergeMeshesManager));
         new GameObject("Bench", typeof(TMPro.Examples.Benchmark03));
         GameObject explosions = new GameObject("Explosions");
@@ -285,6 +290,7 @@ public class DebugToolsTests : Scene
         GenerationEventInPool.GenerateDelegate = null;
         Assert.Equal(Quaternion.identity, parallax.transform.rotation);
         Assert.Equal(4, plane.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        Assert.Equal(24, wide.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length);
         PlayerLoop.RunFrames(150);
         Application.logMessageReceived -= log;
