@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RaceTests : Scene
+{
+    // Fills the serialized fields a scene would have linked with blank objects, as Unity's loader would.
+    static void Link(object o, int depth)
+    {
+        for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                object v = f.GetValue(o);
+                if (v is UnityEngine.Object && (UnityEngine.Object)v != null) continue;
+                if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (v == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(f.FieldType));
+                else if (f.FieldType == typeof(GameObject)) f.SetValue(o, new GameObject(f.Name, typeof(RectTransform)));
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
+                {
+                    var g = new GameObject(f.Name, typeof(RectTransform));
+                    g.SetActive(false);
+                    Component c = g.AddComponent(f.FieldType);
+                    f.SetValue(o, c);
+                    Link(c, depth - 1);
+                }
+                else if (v == null && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0
+                    && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                {
+                    object n = Activator.CreateInstance(f.FieldType);
+                    f.SetValue(o, n);
+                    Link(n, depth - 1);
+                }
+                else if (v != null && !(v is UnityEngine.Object) && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0)
+                    Link(v, depth - 1);
+            }
+    }
+
+    static void Set(object o, string name, object value)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new MissingFieldException(name);
+    }
+
+    static T Child<T>(GameObject parent) where T : Component
+    {
+        var g = new GameObject(typeof(T).Name);
+        g.transform.SetParent(parent.transform);
+        return g.AddComponent<T>();
+    }
+
+    readonly List<string> errors = new List<string>();
+
+    GameObject Level(int task)
+    {
+        GlobalGame.Init();
+        Assert.True(MANLevelBuilder.LoadLevel(task, false));
+        for (int i = 0; i < 300 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Lvl_01_0" + task; i++) PlayerLoop.RunFrames(1);
+        Application.logMessageReceived += (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        new GameObject("start") { tag = "Start" };
+        new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
+        var cam = new GameObject("cam") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        Link(cam.AddComponent<CONCameraController>(), 1);
+        new GameObject("pool").AddComponent<CarPoolEnemy>();
+        var sounds = AudioActionManager.Instance;
+        foreach (AudioAction a in new[] { sounds.OnStartMotor, sounds.OnLoopMotor, sounds.OnStopMotor }) a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
+        var hud = new GameObject("hud", typeof(RectTransform));
+        hud.SetActive(false);
+        var hudc = hud.AddComponent<LogicHUDController>();
+        Link(hudc, 2);
+        foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
+            bar.transform.SetParent(new GameObject("bar", typeof(RectTransform)).AddComponent<Image>().transform);
+        for (int i = 0; i < 10; i++) new GameObject("task").transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        hudc.HUD.gameObject.SetActive(true);
+        hud.SetActive(true);
+        var car = Resources.Load("Cars/Car_0") as GameObject;
+        car.AddComponent<Rigidbody>();
+        car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
+        var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
+        wheel.transform.SetParent(car.transform);
+        var vehicle = car.AddComponent<CONVehicleController>();
+        vehicle.wheels = new[] { wheel };
+        vehicle.graphWheels = new GameObject[0];
+        var player = car.AddComponent<CONPlayerControlls>();
+        Set(player, "_controlls", vehicle);
+        player.skinner = car.AddComponent<CONSkinnerController>();
+        Set(player, "_launcher", Child<ACTRocketLauncher>(car));
+        Set(player, "_weapons", new[] { Child<ACTWeapon>(car) });
+        player.ram = Child<ACTRam>(car);
+        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        var level = new GameObject("level");
+        level.SetActive(false);
+        level.AddComponent<MANRaceManager>();
+        level.AddComponent<MANLevelBuilder>().NameParallax = "";
+        return level;
+    }
+
+    [Fact]
+    public void LevelBuildPlacesTheXmlContentAndThePlayerCar()
+    {
+        var level = Level(1);
+        var pooled = new GameObject("enemy");
+        CarPoolEnemy.Instance.Pool.Add(new TypeCarInPool { stackGameObject = { new TypeCarInPool.CarInPool { GO = pooled } } });
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+
+        Assert.Equal("", string.Join("\n", errors));
+        Assert.Equal(new Vector3(300, 1, 0), GameObject.FindGameObjectWithTag("Finish").transform.position);
+        Assert.Equal(40, UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().transform.position.x);
+        var player = MANBaseManager.Instance.playerControlls;
+        Assert.Equal(new Vector3(-MANRaceManager.STARTDISTANCE, 1, 0), player.transform.position);
+        Assert.Same(player, LogicHUDController.Instance.player);
+        Assert.False(pooled.activeSelf);
+        Assert.Equal(new Vector3(-1000, -1000, -1000), pooled.transform.position);
+        Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+    }
+}
