@@ -82,11 +82,14 @@ public class RaceTests : Scene
         hudc.HUD.gameObject.SetActive(true);
         hud.SetActive(true);
         var car = Resources.Load("Cars/Car_0") as GameObject;
-        car.AddComponent<Rigidbody>();
-        car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
+        var engine = car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
+        engine.Torque = 100;
         var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
         wheel.transform.SetParent(car.transform);
         var vehicle = car.AddComponent<CONVehicleController>();
+        vehicle.useForce = true;
+        vehicle.rigid = car.AddComponent<Rigidbody>();
+        vehicle.EngineModule = engine;
         vehicle.wheels = new[] { wheel };
         vehicle.graphWheels = new GameObject[0];
         var player = car.AddComponent<CONPlayerControlls>();
@@ -121,5 +124,39 @@ public class RaceTests : Scene
         Assert.False(pooled.activeSelf);
         Assert.Equal(new Vector3(-1000, -1000, -1000), pooled.transform.position);
         Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+    }
+
+    [Fact]
+    public void DrivingByTheHudButtonsThenByTouchAfterTheSchemeChanges()
+    {
+        var level = Level(1);
+        var hud = LogicHUDController.Instance;
+        hud.Break.transform.SetParent(hud.TypeControlsOne.transform);
+        hud.Break.gameObject.SetActive(true);
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var rigid = MANBaseManager.Instance.playerControlls.Vehicle.rigid;
+        // Physics is not simulated: the car is put where its run-up to the start line would take it.
+        rigid.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+        float speed = rigid.velocity.x;
+        Assert.True(speed > 0);
+
+        Input.SetKey(KeyCode.Mouse0, true);
+        hud.Break.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+        PlayerLoop.RunFrames(10);
+        hud.Break.OnPointerExit(null);
+        Input.ResetInput();
+        Assert.True(rigid.velocity.x < speed);
+
+        speed = rigid.velocity.x;
+        MANBaseManager.Instance.OnEventValue("Change");
+        MANBaseManager.Instance.OnEventValue("Change");
+        Assert.Equal(0, ProgressCokies.progressGame.controls);
+        Assert.False(hud.TypeControlsOne.activeSelf);
+        Input.SetTouches(new Touch { phase = TouchPhase.Stationary, position = new Vector2(1000, 300) });
+        PlayerLoop.RunFrames(10);
+        Input.ResetInput();
+        Assert.True(rigid.velocity.x > speed);
     }
 }
