@@ -82,6 +82,9 @@ public class RaceTests : Scene
         hudc.HUD.gameObject.SetActive(true);
         hud.SetActive(true);
         var car = Resources.Load("Cars/Car_0") as GameObject;
+        car.tag = "Player";
+        car.layer = LayerMask.NameToLayer("Player");
+        car.AddComponent<BoxCollider>();
         var engine = car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
         engine.Torque = 100;
         var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
@@ -158,5 +161,51 @@ public class RaceTests : Scene
         PlayerLoop.RunFrames(10);
         Input.ResetInput();
         Assert.True(rigid.velocity.x > speed);
+    }
+
+    [Fact]
+    public void PickedRocketsAreFiredFromThePoolAndDamageWhatIsNear()
+    {
+        var level = Level(1);
+        var pool = new GameObject("pool").AddComponent<Pool>();
+        var missilePrefab = Resources.Load("Pool/Missile_1") as GameObject;
+        Link(missilePrefab.AddComponent<ACTMissileRocket>(), 1);
+        Set(pool, "serializedList", new List<PoolBase.PoolItem> { new PoolBase.PoolItem { name = "Missile_1", prefab = missilePrefab } });
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(1, 1, 0);
+        player.GetComponentInChildren<ACTRocketLauncher>().damage = 30;
+        PlayerLoop.RunFrames(2);
+        int rockets = player.Rockets;
+
+        var boosterObject = new GameObject("booster");
+        boosterObject.SetActive(false);
+        var booster = boosterObject.AddComponent<ACTBooster>();
+        Link(booster, 1);
+        boosterObject.SetActive(true);
+        booster.value = 2.9f;
+        booster.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        Assert.Equal(rockets + 2, player.Rockets);
+        Assert.False(booster.gameObject.activeSelf);
+
+        var wallObject = new GameObject("wall");
+        wallObject.SetActive(false);
+        var wall = wallObject.AddComponent<ACTDamageObject>();
+        Link(wall, 1);
+        wallObject.SetActive(true);
+        wall.Health = 100;
+        wall.gameObject.AddComponent<BoxCollider>();
+        wall.transform.position = new Vector3(4, 1, 0);
+        MANBaseManager.Instance.OnEventValue("Rocket");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(rockets + 1, player.Rockets);
+        var missile = UnityEngine.Object.FindObjectOfType<ACTMissileRocket>();
+        Assert.Equal(30, missile.damage);
+        missile.SendMessage("OnTriggerEnter", wall.GetComponent<Collider>());
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(70, wall.Health);
+        Assert.False(missile.gameObject.activeSelf);
+        Assert.Equal(100, player.Health);
     }
 }
