@@ -78,7 +78,8 @@ public class RaceTests : Scene
         Link(hudc, 2);
         foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
             bar.transform.SetParent(new GameObject("bar", typeof(RectTransform)).AddComponent<Image>().transform);
-        for (int i = 0; i < 10; i++) new GameObject("task").transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        for (int i = 0; i < 10; i++) new GameObject("task").AddComponent<Text>().transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        hudc.brifWindows.namesMission.Add(new GUIBriefingGame.MissionNames { typeTask = MANTaskManager.eTypeTask.KillEnemies, missionName = new GameObject().AddComponent<Text>() });
         hudc.HUD.gameObject.SetActive(true);
         hud.SetActive(true);
         var car = Resources.Load("Cars/Car_0") as GameObject;
@@ -207,5 +208,56 @@ public class RaceTests : Scene
         Assert.Equal(70, wall.Health);
         Assert.False(missile.gameObject.activeSelf);
         Assert.Equal(100, player.Health);
+    }
+
+    [Fact]
+    public void KillEnemiesMissionIsLostAtTheFinishWithoutTheKills()
+    {
+        var level = Level(2);
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var tasks = (MANTaskManager)typeof(MANBaseManager).GetField("_taskManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MANBaseManager.Instance);
+        Assert.Equal(MANTaskManager.eTypeTask.KillEnemies, tasks.currentTask);
+        var ends = new List<string>();
+        tasks.SetState += (won, over) => ends.Add(won + " " + over);
+        var player = MANBaseManager.Instance.playerControlls.transform;
+        player.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+        player.position = new Vector3(301, 1, 0);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "False CompletedTask" }, ends);
+    }
+
+    [Fact]
+    public void MissionRulesForBossTimeAndKills()
+    {
+        GlobalGame.Init();
+        var task = ConfigLoader.TaskRelations.Task(1);
+        var ends = new List<string>();
+        MANTaskManager.OnEvent log = (won, over) => ends.Add(won + " " + over);
+
+        task.task = MANTaskManager.eTypeTask.KillBoss;
+        var boss = new MANTaskManager();
+        boss.SetState += log;
+        boss.Init(1);
+        boss.OnPlayerFinish();
+        ProgressCokies.levels.GetLevelByID(1).rewardBluePrint = 1;
+        var replay = new MANTaskManager();
+        replay.Init(1);
+        Assert.Equal(MANTaskManager.eTypeTask.ToFinish, replay.currentTask);
+
+        task.task = MANTaskManager.eTypeTask.KillEnemiesByTime;
+        task.needValue = 2;
+        task.addValue = 30;
+        var kills = new MANTaskManager();
+        kills.SetState += log;
+        kills.Init(1);
+        kills.TimeSet = 29;
+        kills.OnKillEnemy();
+        kills.OnKillEnemy();
+        kills.OnPlayerFinish();
+        kills.TimeSet = 31;
+        kills.OnSupportDead();
+        Assert.Equal(new[] { "False CompletedTask", "True Finish", "False InNeedTime" }, ends);
     }
 }
