@@ -15,7 +15,7 @@ public class RaceTests : Scene
             {
                 if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                 object v = f.GetValue(o);
-                if (v is UnityEngine.Object && (UnityEngine.Object)v != null) continue;
+                if ((v is UnityEngine.Object && (UnityEngine.Object)v != null) || f.FieldType == typeof(GenerationEventInPool)) continue;
                 if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                 else if (v == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(f.FieldType));
                 else if (f.FieldType == typeof(GameObject)) f.SetValue(o, new GameObject(f.Name, typeof(RectTransform)));
@@ -56,6 +56,19 @@ public class RaceTests : Scene
         return g.AddComponent<T>();
     }
 
+    static CONVehicleController Vehicle(GameObject car)
+    {
+        var engine = car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
+        engine.Torque = 100;
+        var vehicle = car.AddComponent<CONVehicleController>();
+        vehicle.wheels = new[] { Child<WheelCollider>(car) };
+        vehicle.graphWheels = new GameObject[0];
+        vehicle.useForce = true;
+        vehicle.rigid = car.AddComponent<Rigidbody>();
+        vehicle.EngineModule = engine;
+        return vehicle;
+    }
+
     readonly List<string> errors = new List<string>();
 
     GameObject Level(int task)
@@ -78,7 +91,11 @@ public class RaceTests : Scene
         Link(hudc, 2);
         foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
             bar.transform.SetParent(new GameObject("bar", typeof(RectTransform)).AddComponent<Image>().transform);
-        for (int i = 0; i < 10; i++) new GameObject("task").AddComponent<Text>().transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        for (int i = 0; i < 10; i++)
+        {
+            var bar = new GameObject("task", typeof(Text), typeof(SmartLocalization.Editor.LocalizedText));
+            bar.transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        }
         hudc.brifWindows.namesMission.Add(new GUIBriefingGame.MissionNames { typeTask = MANTaskManager.eTypeTask.KillEnemies, missionName = new GameObject().AddComponent<Text>() });
         hudc.HUD.gameObject.SetActive(true);
         hud.SetActive(true);
@@ -259,5 +276,38 @@ public class RaceTests : Scene
         kills.TimeSet = 31;
         kills.OnSupportDead();
         Assert.Equal(new[] { "False CompletedTask", "True Finish", "False InNeedTime" }, ends);
+    }
+
+    [Fact]
+    public void AnActivatorSpawnsTheEnemyWhoseKillWinsTheKillMission()
+    {
+        var level = Level(2);
+        var prefab = Resources.Load("Enemies/Shooter") as GameObject;
+        var vehicle = Vehicle(prefab);
+        var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
+        Set(shooter, "_vehicle", vehicle);
+        shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        ConfigLoader.EnemyDifficulty.Items[0].go = prefab;
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var tasks = (MANTaskManager)typeof(MANBaseManager).GetField("_taskManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MANBaseManager.Instance);
+        var ends = new List<string>();
+        tasks.SetState += (won, over) => ends.Add(won + " " + over);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+
+        UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        var enemy = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        Assert.Equal(40, enemy.transform.position.x);
+        Assert.Equal(100, enemy.Health);
+        enemy.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(1, tasks.killedEnemies);
+        Assert.Equal(1, ProgressCokies.achivs.Rocket1.currentCount);
+        player.transform.position = new Vector3(301, 1, 0);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "True Finish" }, ends);
     }
 }
