@@ -69,6 +69,17 @@ public class RaceTests : Scene
         return vehicle;
     }
 
+    static void Shooter()
+    {
+        var prefab = Resources.Load("Enemies/Shooter") as GameObject;
+        var vehicle = Vehicle(prefab);
+        var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
+        Set(shooter, "_vehicle", vehicle);
+        shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        ConfigLoader.EnemyDifficulty.Items[0].go = prefab;
+    }
+
     readonly List<string> errors = new List<string>();
 
     GameObject Level(int task)
@@ -88,7 +99,7 @@ public class RaceTests : Scene
         var hud = new GameObject("hud", typeof(RectTransform));
         hud.SetActive(false);
         var hudc = hud.AddComponent<LogicHUDController>();
-        Link(hudc, 2);
+        Link(hudc, 3);
         foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
             bar.transform.SetParent(new GameObject("bar", typeof(RectTransform)).AddComponent<Image>().transform);
         for (int i = 0; i < 10; i++)
@@ -282,13 +293,7 @@ public class RaceTests : Scene
     public void AnActivatorSpawnsTheEnemyWhoseKillWinsTheKillMission()
     {
         var level = Level(2);
-        var prefab = Resources.Load("Enemies/Shooter") as GameObject;
-        var vehicle = Vehicle(prefab);
-        var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
-        Set(shooter, "_vehicle", vehicle);
-        shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
-        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
-        ConfigLoader.EnemyDifficulty.Items[0].go = prefab;
+        Shooter();
         level.SetActive(true);
         PlayerLoop.RunFrames(5);
         var tasks = (MANTaskManager)typeof(MANBaseManager).GetField("_taskManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MANBaseManager.Instance);
@@ -306,6 +311,37 @@ public class RaceTests : Scene
         PlayerLoop.RunFrames(60);
         Assert.Equal(1, tasks.killedEnemies);
         Assert.Equal(1, ProgressCokies.achivs.Rocket1.currentCount);
+        player.transform.position = new Vector3(301, 1, 0);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "True Finish" }, ends);
+    }
+
+    [Fact]
+    public void BossKillWinsTheBossMission()
+    {
+        var level = Level(1);
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.KillBoss;
+        ConfigLoader.TaskRelations.Task(1).bossOrder = 2;
+        Shooter();
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var tasks = (MANTaskManager)typeof(MANBaseManager).GetField("_taskManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MANBaseManager.Instance);
+        var ends = new List<string>();
+        tasks.SetState += (won, over) => ends.Add(won + " " + over);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+
+        var activator = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>();
+        activator.isBoss = true;
+        activator.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        PlayerLoop.RunFrames(2);
+        var boss = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        Assert.True(LogicHUDController.Instance.bossHpBar.gameObject.activeSelf);
+        boss.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
+        PlayerLoop.RunFrames(60);
+        Assert.True(tasks.bossDead);
+        Assert.Equal("", string.Join("\n", errors));
         player.transform.position = new Vector3(301, 1, 0);
         PlayerLoop.RunFrames(2);
         Assert.Equal(new[] { "True Finish" }, ends);
