@@ -73,6 +73,7 @@ public class RaceTests : Scene
     {
         var prefab = Resources.Load("Enemies/Shooter") as GameObject;
         var vehicle = Vehicle(prefab);
+        prefab.AddComponent<BoxCollider>();
         var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
         Set(shooter, "_vehicle", vehicle);
         shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
@@ -345,5 +346,34 @@ public class RaceTests : Scene
         player.transform.position = new Vector3(301, 1, 0);
         PlayerLoop.RunFrames(2);
         Assert.Equal(new[] { "True Finish" }, ends);
+    }
+
+    [Fact]
+    public void DeathMatchSpawnsItsCarsOnTimeThenOpensTheWayAndADeathZoneKills()
+    {
+        var level = Level(2);
+        Shooter();
+        var gate = new GameObject("gate").AddComponent<Animator>();
+        new GameObject("xml").AddComponent<XmlLevelBaseElement>().levelObj.Add(new TargetObjectXmlLevel(0, gate.gameObject, 0));
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(101, 1, 0);
+        PlayerLoop.RunFrames(2);
+
+        UnityEngine.Object.FindObjectOfType<ELLETECDeathMatch>().SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        PlayerLoop.RunFrames(10);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
+        PlayerLoop.RunFrames(20);
+        var enemy = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        Assert.Equal(new Vector3(120, 1, 0), enemy.transform.position);
+        Assert.Equal(200, enemy.Health);
+        Assert.False(gate.GetBool("Open"));
+        PlayerLoop.RunFrames(30);
+        Assert.True(gate.GetBool("Open"));
+
+        new GameObject("zone", typeof(BoxCollider)).AddComponent<ELLETECDeathZone>().SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
+        Assert.Equal(0, enemy.Health);
+        Assert.Equal("", string.Join("\n", errors));
     }
 }
