@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,7 +84,7 @@ public class RaceTests : Scene
 
     readonly List<string> errors = new List<string>();
 
-    GameObject Level(int task)
+    GameObject Level(int task, bool stealth = false)
     {
         GlobalGame.Init();
         Assert.True(MANLevelBuilder.LoadLevel(task, false));
@@ -134,7 +135,8 @@ public class RaceTests : Scene
         foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
         var level = new GameObject("level");
         level.SetActive(false);
-        level.AddComponent<MANRaceManager>();
+        if (stealth) level.AddComponent<MANStealthMissionManager>();
+        else level.AddComponent<MANRaceManager>();
         level.AddComponent<MANLevelBuilder>().NameParallax = "";
         return level;
     }
@@ -374,6 +376,38 @@ public class RaceTests : Scene
 
         new GameObject("zone", typeof(BoxCollider)).AddComponent<ELLETECDeathZone>().SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
         Assert.Equal(0, enemy.Health);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void TheftAutoSwitchesToTheStolenCarAndSendsTheFirstAlongTheWaypoints()
+    {
+        var level = Level(1, true);
+        var task = ConfigLoader.TaskRelations.Task(1);
+        task.task = MANTaskManager.eTypeTask.TheftAuto;
+        task.needValue = 60;
+        var car = Resources.Load("Cars/Car_0") as GameObject;
+        task.TheftAutoStartCar = new[] { car };
+        task.TheftAutoNextCar = new GameObject[] { null };
+        new GameObject("stolen") { tag = "StartStolen" }.transform.position = new Vector3(50, 1, 0);
+        var waypoints = new GameObject("waypoints") { tag = "WaypointXML" }.AddComponent<UnityStandardAssets.Utility.WaypointCircuit>();
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var first = MANBaseManager.Instance.playerControlls;
+        var second = UnityEngine.Object.FindObjectsOfType<CONPlayerControlls>().First(c => c != first);
+        Assert.Equal(50, second.transform.position.x);
+        Time.timeScale = 1; // the "dump_Tutorial" dialogue, which froze time, is closed
+        first.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+
+        first.transform.position = new Vector3(51, 1, 0);
+        PlayerLoop.RunFrames(30);
+        Time.timeScale = 1; // and the "Stealth" one
+        PlayerLoop.RunFrames(2);
+        Assert.Same(second, MANBaseManager.Instance.playerControlls);
+        Assert.Same(second, LogicHUDController.Instance.player);
+        Assert.Same(waypoints, first.GetComponent<UnityStandardAssets.Utility.WaypointProgressTracker>().circuit);
+        Assert.NotNull(first.GetComponent<CONEnemyControllerWaypoint>());
         Assert.Equal("", string.Join("\n", errors));
     }
 }
