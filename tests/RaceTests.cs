@@ -410,4 +410,31 @@ public class RaceTests : Scene
         Assert.NotNull(first.GetComponent<CONEnemyControllerWaypoint>());
         Assert.Equal("", string.Join("\n", errors));
     }
+
+    [Fact]
+    public void CameraZoomsOutWithSpeedUntilATriggerHoldsItsZoom()
+    {
+        var level = Level(1);
+        var camera = Camera.main.GetComponent<CONCameraController>();
+        camera.canChangeDistance = camera.canChangeDirection = true;
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+        float zoom = camera.addDistance;
+        PlayerLoop.RunFrames(10);
+        Assert.True(camera.addDistance < zoom);
+
+        var trigger = new GameObject("zoom", typeof(BoxCollider)).AddComponent<ELLETECCameraControlls>();
+        trigger.type = ELLETECCameraControlls.eTypeTrigger.ChangeZoom;
+        trigger.value = 8;
+        trigger.duration = 1;
+        trigger.holdValue = true;
+        trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        PlayerLoop.RunFrames(40);
+        Assert.Equal(8, camera.addDistance);
+        Assert.False(camera.canChangeDistance);
+        Assert.Equal("", string.Join("\n", errors));
+    }
 }
