@@ -437,4 +437,26 @@ public class RaceTests : Scene
         Assert.False(camera.canChangeDistance);
         Assert.Equal("", string.Join("\n", errors));
     }
+
+    [Fact]
+    public void ALevelWithoutItsXmlStillBuildsAndFuelPickupsOverflowIntoTheBoosterBar()
+    {
+        var level = Level(1);
+        ConfigLoader.TaskRelations.Task(1).xmlLoad = "Missing";
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("No level XML Missing", string.Join("\n", errors));
+        Assert.Equal(0, MANLevelBuilder.levelDifficulty);
+
+        var race = (MANRaceManager)MANBaseManager.Instance;
+        var player = race.playerControlls;
+        float capacity = player.startCapacity;
+        race.BuyBustersCar(SCRBoosters.ETypeBossters.fuel, 0.5f);
+        player.boosterFuel = 0;
+        race.Booster(ACTBooster.eTypeBooster.Benzine, 30, player);
+        Assert.Equal(capacity + 30, player.benzineCapacity);
+        Assert.Equal(30, player.boosterFuel);
+        race.Booster(ACTBooster.eTypeBooster.Benzine, 1000, player);
+        Assert.Equal(capacity / 2, player.boosterFuel);
+    }
 }
