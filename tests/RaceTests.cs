@@ -322,6 +322,8 @@ public class RaceTests : Scene
         PlayerLoop.RunFrames(2);
         var boss = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
         Assert.True(LogicHUDController.Instance.bossHpBar.gameObject.activeSelf);
+        Assert.Equal(0, Time.timeScale);
+        Time.timeScale = 1; // the "boss 2" dialogue is closed
         boss.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
         PlayerLoop.RunFrames(60);
         Assert.Equal("", string.Join("\n", errors));
