@@ -122,7 +122,11 @@ public class RaceTests : Scene
         var hudc = hud.AddComponent<LogicHUDController>();
         Link(hudc, 3);
         foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
-            bar.transform.SetParent(new GameObject("bar", typeof(RectTransform)).AddComponent<Image>().transform);
+        {
+            var frame = new GameObject("bar", typeof(RectTransform)).AddComponent<Image>();
+            frame.transform.SetParent(hud.transform);
+            bar.transform.SetParent(frame.transform);
+        }
         for (int i = 0; i < 10; i++)
         {
             var bar = new GameObject("task", typeof(Text), typeof(SmartLocalization.Editor.LocalizedText));
@@ -436,5 +440,26 @@ public class RaceTests : Scene
         Assert.Equal(30, player.boosterFuel);
         race.Booster(ACTBooster.eTypeBooster.Benzine, 1000, player);
         Assert.Equal(capacity / 2, player.boosterFuel);
+    }
+
+    [Fact]
+    public void EscortMissionIsLostWhenTheEscortDies()
+    {
+        var level = Level(1);
+        var prefab = Resources.Load("Cars/Support") as GameObject;
+        var support = prefab.AddComponent<CONSupportController>();
+        support.vehicle = Vehicle(prefab);
+        support.weapons = new[] { Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.Support;
+        ConfigLoader.TaskRelations.Task(1).carSupp = prefab;
+        Run(level);
+        var ends = Ends();
+        var escort = UnityEngine.Object.FindObjectOfType<CONSupportController>();
+        Assert.Same(escort, ((MANRaceManager)MANBaseManager.Instance)._playerManager.support);
+        escort.SetDamage(escort.Health, ACTDamageObject.eTypeDamage.None);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "False Support" }, ends);
+        Assert.Equal("", string.Join("\n", errors));
     }
 }
