@@ -1,0 +1,465 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RaceTests : Scene
+{
+    // Fills the serialized fields a scene would have linked with blank objects, as Unity's loader would.
+    static void Link(object o, int depth)
+    {
+        for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                object v = f.GetValue(o);
+                if ((v is UnityEngine.Object && (UnityEngine.Object)v != null) || f.FieldType == typeof(GenerationEventInPool)) continue;
+                if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (v == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(f.FieldType));
+                else if (f.FieldType == typeof(GameObject)) f.SetValue(o, new GameObject(f.Name, typeof(RectTransform)));
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
+                {
+                    var g = new GameObject(f.Name, typeof(RectTransform));
+                    g.SetActive(false);
+                    Component c = g.AddComponent(f.FieldType);
+                    f.SetValue(o, c);
+                    Link(c, depth - 1);
+                }
+                else if (v == null && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0
+                    && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                {
+                    object n = Activator.CreateInstance(f.FieldType);
+                    f.SetValue(o, n);
+                    Link(n, depth - 1);
+                }
+                else if (v != null && !(v is UnityEngine.Object) && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0)
+                    Link(v, depth - 1);
+            }
+    }
+
+    static void Set(object o, string name, object value)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new MissingFieldException(name);
+    }
+
+    static T Child<T>(GameObject parent) where T : Component
+    {
+        var g = new GameObject(typeof(T).Name);
+        g.transform.SetParent(parent.transform);
+        return g.AddComponent<T>();
+    }
+
+    static CONVehicleController Vehicle(GameObject car)
+    {
+        var engine = car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
+        engine.Torque = 100;
+        var vehicle = car.AddComponent<CONVehicleController>();
+        vehicle.wheels = new[] { Child<WheelCollider>(car) };
+        vehicle.graphWheels = new GameObject[0];
+        vehicle.useForce = true;
+        vehicle.rigid = car.AddComponent<Rigidbody>();
+        vehicle.EngineModule = engine;
+        return vehicle;
+    }
+
+    static void Shooter()
+    {
+        var prefab = Resources.Load("Enemies/Shooter") as GameObject;
+        var vehicle = Vehicle(prefab);
+        prefab.AddComponent<BoxCollider>();
+        var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
+        Set(shooter, "_vehicle", vehicle);
+        shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        ConfigLoader.EnemyDifficulty.Items[0].go = prefab;
+    }
+
+    readonly List<string> errors = new List<string>();
+
+    // Activates the level and puts the car where its run-up to the start line would take it (physics is not simulated).
+    static CONPlayerControlls Run(GameObject level)
+    {
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+        return player;
+    }
+
+    static List<string> Ends()
+    {
+        var tasks = (MANTaskManager)typeof(MANBaseManager).GetField("_taskManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MANBaseManager.Instance);
+        var ends = new List<string>();
+        tasks.SetState += (won, over) => ends.Add(won + " " + over);
+        return ends;
+    }
+
+    GameObject Level(int task, bool stealth = false)
+    {
+        GlobalGame.Init();
+        Assert.True(MANLevelBuilder.LoadLevel(task, false));
+        for (int i = 0; i < 300 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Lvl_01_0" + task; i++) PlayerLoop.RunFrames(1);
+        Application.logMessageReceived += (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        new GameObject("start") { tag = "Start" };
+        new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
+        var cam = new GameObject("cam") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        Link(cam.AddComponent<CONCameraController>(), 1);
+        new GameObject("pool").AddComponent<CarPoolEnemy>();
+        var sounds = AudioActionManager.Instance;
+        foreach (AudioAction a in new[] { sounds.OnStartMotor, sounds.OnLoopMotor, sounds.OnStopMotor }) a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
+        var hud = new GameObject("hud", typeof(RectTransform));
+        hud.SetActive(false);
+        var hudc = hud.AddComponent<LogicHUDController>();
+        Link(hudc, 3);
+        foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
+        {
+            var frame = new GameObject("bar", typeof(RectTransform)).AddComponent<Image>();
+            frame.transform.SetParent(hud.transform);
+            bar.transform.SetParent(frame.transform);
+        }
+        for (int i = 0; i < 10; i++)
+        {
+            var bar = new GameObject("task", typeof(Text), typeof(SmartLocalization.Editor.LocalizedText));
+            bar.transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        }
+        hudc.brifWindows.namesMission.Add(new GUIBriefingGame.MissionNames { typeTask = MANTaskManager.eTypeTask.KillEnemies, missionName = new GameObject().AddComponent<Text>() });
+        hudc.HUD.gameObject.SetActive(true);
+        hud.SetActive(true);
+        var car = Resources.Load("Cars/Car_0") as GameObject;
+        car.tag = "Player";
+        car.layer = LayerMask.NameToLayer("Player");
+        car.AddComponent<BoxCollider>();
+        var vehicle = Vehicle(car);
+        var player = car.AddComponent<CONPlayerControlls>();
+        Set(player, "_controlls", vehicle);
+        player.skinner = car.AddComponent<CONSkinnerController>();
+        Set(player, "_launcher", Child<ACTRocketLauncher>(car));
+        Set(player, "_weapons", new[] { Child<ACTWeapon>(car) });
+        player.ram = Child<ACTRam>(car);
+        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        var level = new GameObject("level");
+        level.SetActive(false);
+        if (stealth) level.AddComponent<MANStealthMissionManager>();
+        else level.AddComponent<MANRaceManager>();
+        level.AddComponent<MANLevelBuilder>().NameParallax = "";
+        return level;
+    }
+
+    [Fact]
+    public void LevelBuildPlacesTheXmlContentAndThePlayerCar()
+    {
+        var level = Level(1);
+        var pooled = new GameObject("enemy");
+        CarPoolEnemy.Instance.Pool.Add(new TypeCarInPool { stackGameObject = { new TypeCarInPool.CarInPool { GO = pooled } } });
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+
+        Assert.Equal("", string.Join("\n", errors));
+        Assert.Equal(new Vector3(300, 1, 0), GameObject.FindGameObjectWithTag("Finish").transform.position);
+        Assert.Equal(40, UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().transform.position.x);
+        var player = MANBaseManager.Instance.playerControlls;
+        Assert.Equal(new Vector3(-MANRaceManager.STARTDISTANCE, 1, 0), player.transform.position);
+        Assert.Same(player, LogicHUDController.Instance.player);
+        Assert.False(pooled.activeSelf);
+        Assert.Equal(new Vector3(-1000, -1000, -1000), pooled.transform.position);
+        Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+    }
+
+    [Fact]
+    public void DrivingByTheHudButtonsThenByTouchAfterTheSchemeChanges()
+    {
+        var level = Level(1);
+        var hud = LogicHUDController.Instance;
+        hud.Break.transform.SetParent(hud.TypeControlsOne.transform);
+        hud.Break.gameObject.SetActive(true);
+        var rigid = Run(level).Vehicle.rigid;
+        float speed = rigid.velocity.x;
+        Assert.True(speed > 0);
+
+        Input.SetKey(KeyCode.Mouse0, true);
+        hud.Break.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+        PlayerLoop.RunFrames(10);
+        hud.Break.OnPointerExit(null);
+        Input.ResetInput();
+        Assert.True(rigid.velocity.x < speed);
+
+        speed = rigid.velocity.x;
+        MANBaseManager.Instance.OnEventValue("Change");
+        MANBaseManager.Instance.OnEventValue("Change");
+        Assert.Equal(0, ProgressCokies.progressGame.controls);
+        Assert.False(hud.TypeControlsOne.activeSelf);
+        Input.SetTouches(new Touch { phase = TouchPhase.Stationary, position = new Vector2(1000, 300) });
+        PlayerLoop.RunFrames(10);
+        Input.ResetInput();
+        Assert.True(rigid.velocity.x > speed);
+    }
+
+    [Fact]
+    public void PickedRocketsAreFiredFromThePoolAndDamageWhatIsNear()
+    {
+        var level = Level(1);
+        var pool = new GameObject("pool").AddComponent<Pool>();
+        var missilePrefab = Resources.Load("Pool/Missile_1") as GameObject;
+        Link(missilePrefab.AddComponent<ACTMissileRocket>(), 1);
+        Set(pool, "serializedList", new List<PoolBase.PoolItem> { new PoolBase.PoolItem { name = "Missile_1", prefab = missilePrefab } });
+        var player = Run(level);
+        player.GetComponentInChildren<ACTRocketLauncher>().damage = 30;
+        int rockets = player.Rockets;
+
+        var boosterObject = new GameObject("booster");
+        boosterObject.SetActive(false);
+        var booster = boosterObject.AddComponent<ACTBooster>();
+        Link(booster, 1);
+        boosterObject.SetActive(true);
+        booster.value = 2.9f;
+        booster.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        Assert.Equal(rockets + 2, player.Rockets);
+        Assert.False(booster.gameObject.activeSelf);
+
+        var wallObject = new GameObject("wall");
+        wallObject.SetActive(false);
+        var wall = wallObject.AddComponent<ACTDamageObject>();
+        Link(wall, 1);
+        wallObject.SetActive(true);
+        wall.Health = 100;
+        wall.gameObject.AddComponent<BoxCollider>();
+        wall.transform.position = new Vector3(4, 1, 0);
+        MANBaseManager.Instance.OnEventValue("Rocket");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(rockets + 1, player.Rockets);
+        var missile = UnityEngine.Object.FindObjectOfType<ACTMissileRocket>();
+        Assert.Equal(30, missile.damage);
+        missile.SendMessage("OnTriggerEnter", wall.GetComponent<Collider>());
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(70, wall.Health);
+        Assert.False(missile.gameObject.activeSelf);
+        Assert.Equal(100, player.Health);
+    }
+
+    [Fact]
+    public void KillEnemiesMissionIsLostAtTheFinishWithoutTheKills()
+    {
+        var level = Level(2);
+        var player = Run(level).transform;
+        var ends = Ends();
+        player.position = new Vector3(301, 1, 0);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "False CompletedTask" }, ends);
+    }
+
+    [Fact]
+    public void MissionRulesForBossTimeAndKills()
+    {
+        GlobalGame.Init();
+        var task = ConfigLoader.TaskRelations.Task(1);
+        var ends = new List<string>();
+        MANTaskManager.OnEvent log = (won, over) => ends.Add(won + " " + over);
+
+        task.task = MANTaskManager.eTypeTask.KillBoss;
+        var boss = new MANTaskManager();
+        boss.SetState += log;
+        boss.Init(1);
+        boss.OnPlayerFinish();
+        ProgressCokies.levels.GetLevelByID(1).rewardBluePrint = 1;
+        var replay = new MANTaskManager();
+        replay.Init(1);
+        Assert.Equal(MANTaskManager.eTypeTask.ToFinish, replay.currentTask);
+
+        task.task = MANTaskManager.eTypeTask.KillEnemiesByTime;
+        task.needValue = 2;
+        task.addValue = 30;
+        var kills = new MANTaskManager();
+        kills.SetState += log;
+        kills.Init(1);
+        kills.TimeSet = 29;
+        kills.OnKillEnemy();
+        kills.OnKillEnemy();
+        kills.OnPlayerFinish();
+        kills.TimeSet = 31;
+        kills.OnSupportDead();
+        Assert.Equal(new[] { "False CompletedTask", "True Finish", "False InNeedTime" }, ends);
+    }
+
+    [Fact]
+    public void AnActivatorSpawnsTheEnemyWhoseKillWinsTheKillMission()
+    {
+        var level = Level(2);
+        Shooter();
+        var player = Run(level);
+        var ends = Ends();
+
+        UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        var enemy = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        Assert.Equal(40, enemy.transform.position.x);
+        Assert.Equal(100, enemy.Health);
+        enemy.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(1, ProgressCokies.achivs.Rocket1.currentCount);
+        player.transform.position = new Vector3(301, 1, 0);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "True Finish" }, ends);
+    }
+
+    [Fact]
+    public void BossKillWinsTheBossMission()
+    {
+        var level = Level(1);
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.KillBoss;
+        ConfigLoader.TaskRelations.Task(1).bossOrder = 2;
+        Shooter();
+        var player = Run(level);
+        var ends = Ends();
+
+        var activator = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>();
+        activator.isBoss = true;
+        activator.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        PlayerLoop.RunFrames(2);
+        var boss = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        Assert.True(LogicHUDController.Instance.bossHpBar.gameObject.activeSelf);
+        Assert.Equal(0, Time.timeScale);
+        Time.timeScale = 1; // the "boss 2" dialogue is closed
+        boss.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal("", string.Join("\n", errors));
+        player.transform.position = new Vector3(301, 1, 0);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "True Finish" }, ends);
+    }
+
+    [Fact]
+    public void DeathMatchSpawnsItsCarsOnTimeThenOpensTheWayAndADeathZoneKills()
+    {
+        var level = Level(2);
+        Shooter();
+        var gate = new GameObject("gate").AddComponent<Animator>();
+        new GameObject("xml").AddComponent<XmlLevelBaseElement>().levelObj.Add(new TargetObjectXmlLevel(0, gate.gameObject, 0));
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(101, 1, 0);
+        PlayerLoop.RunFrames(2);
+
+        UnityEngine.Object.FindObjectOfType<ELLETECDeathMatch>().SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        PlayerLoop.RunFrames(10);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
+        PlayerLoop.RunFrames(20);
+        var enemy = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        Assert.Equal(new Vector3(120, 1, 0), enemy.transform.position);
+        Assert.Equal(200, enemy.Health);
+        Assert.False(gate.GetBool("Open"));
+        PlayerLoop.RunFrames(30);
+        Assert.True(gate.GetBool("Open"));
+
+        new GameObject("zone", typeof(BoxCollider)).AddComponent<ELLETECDeathZone>().SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
+        Assert.Equal(0, enemy.Health);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void TheftAutoSwitchesToTheStolenCarAndSendsTheFirstAlongTheWaypoints()
+    {
+        var level = Level(1, true);
+        var task = ConfigLoader.TaskRelations.Task(1);
+        task.task = MANTaskManager.eTypeTask.TheftAuto;
+        task.needValue = 60;
+        var car = Resources.Load("Cars/Car_0") as GameObject;
+        task.TheftAutoStartCar = new[] { car };
+        task.TheftAutoNextCar = new GameObject[] { null };
+        new GameObject("stolen") { tag = "StartStolen" }.transform.position = new Vector3(50, 1, 0);
+        var waypoints = new GameObject("waypoints") { tag = "WaypointXML" }.AddComponent<UnityStandardAssets.Utility.WaypointCircuit>();
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        var first = MANBaseManager.Instance.playerControlls;
+        var second = UnityEngine.Object.FindObjectsOfType<CONPlayerControlls>().First(c => c != first);
+        Assert.Equal(50, second.transform.position.x);
+        Time.timeScale = 1; // the "dump_Tutorial" dialogue, which froze time, is closed
+        first.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+
+        first.transform.position = new Vector3(51, 1, 0);
+        PlayerLoop.RunFrames(30);
+        Time.timeScale = 1; // and the "Stealth" one
+        PlayerLoop.RunFrames(2);
+        Assert.Same(second, MANBaseManager.Instance.playerControlls);
+        Assert.Same(second, LogicHUDController.Instance.player);
+        Assert.Same(waypoints, first.GetComponent<UnityStandardAssets.Utility.WaypointProgressTracker>().circuit);
+        Assert.NotNull(first.GetComponent<CONEnemyControllerWaypoint>());
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void CameraZoomsOutWithSpeedUntilATriggerHoldsItsZoom()
+    {
+        var level = Level(1);
+        var camera = Camera.main.GetComponent<CONCameraController>();
+        camera.canChangeDistance = camera.canChangeDirection = true;
+        var player = Run(level);
+        float zoom = camera.addDistance;
+        PlayerLoop.RunFrames(10);
+        Assert.True(camera.addDistance < zoom);
+
+        var trigger = new GameObject("zoom", typeof(BoxCollider)).AddComponent<ELLETECCameraControlls>();
+        trigger.type = ELLETECCameraControlls.eTypeTrigger.ChangeZoom;
+        trigger.value = 8;
+        trigger.duration = 1;
+        trigger.holdValue = true;
+        trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        PlayerLoop.RunFrames(40);
+        Assert.Equal(8, camera.addDistance);
+        Assert.False(camera.canChangeDistance);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void ALevelWithoutItsXmlStillBuildsAndFuelPickupsOverflowIntoTheBoosterBar()
+    {
+        var level = Level(1);
+        ConfigLoader.TaskRelations.Task(1).xmlLoad = "Missing";
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("No level XML Missing", string.Join("\n", errors));
+        Assert.Equal(0, MANLevelBuilder.levelDifficulty);
+
+        var race = (MANRaceManager)MANBaseManager.Instance;
+        var player = race.playerControlls;
+        float capacity = player.startCapacity;
+        race.BuyBustersCar(SCRBoosters.ETypeBossters.fuel, 0.5f);
+        player.boosterFuel = 0;
+        race.Booster(ACTBooster.eTypeBooster.Benzine, 30, player);
+        Assert.Equal(capacity + 30, player.benzineCapacity);
+        Assert.Equal(30, player.boosterFuel);
+        race.Booster(ACTBooster.eTypeBooster.Benzine, 1000, player);
+        Assert.Equal(capacity / 2, player.boosterFuel);
+    }
+
+    [Fact]
+    public void EscortMissionIsLostWhenTheEscortDies()
+    {
+        var level = Level(1);
+        var prefab = Resources.Load("Cars/Support") as GameObject;
+        var support = prefab.AddComponent<CONSupportController>();
+        support.vehicle = Vehicle(prefab);
+        support.weapons = new[] { Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.Support;
+        ConfigLoader.TaskRelations.Task(1).carSupp = prefab;
+        Run(level);
+        var ends = Ends();
+        var escort = UnityEngine.Object.FindObjectOfType<CONSupportController>();
+        Assert.Same(escort, ((MANRaceManager)MANBaseManager.Instance)._playerManager.support);
+        escort.SetDamage(escort.Health, ACTDamageObject.eTypeDamage.None);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "False Support" }, ends);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+}
