@@ -180,10 +180,12 @@ public class SocialTests : Scene
         Assert.False(GameWrapper.isLoggedIn);
         Assert.Equal(0, PlayerPrefs.GetInt("GP_CONNENTED"));
         Assert.True(Linked(button, "loginGo").activeSelf);
+        double achieved = Achieved(GameWrapper.ACH_JUNIORMECH);
+        long kills = Score(GameWrapper.LEADERBOARD_KILLS);
         ProgressCokies.achivs.Mech1.IncreaseValue(5);
-        GameWrapper.LeaderboardKillsSubmit(7);
-        Assert.NotEqual(100.0, Achieved(GameWrapper.ACH_JUNIORMECH));
-        Assert.NotEqual(7, Score(GameWrapper.LEADERBOARD_KILLS));
+        GameWrapper.LeaderboardKillsSubmit(8);
+        Assert.Equal(achieved, Achieved(GameWrapper.ACH_JUNIORMECH));
+        Assert.Equal(kills, Score(GameWrapper.LEADERBOARD_KILLS));
 
         button.GetComponent<Button>().onClick.Invoke();
         Assert.True(GameWrapper.isLoggedIn);
