@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J7-J13, the garage: its scene is built as Unity's loader would, every serialized reference given an object.
+public class GarageTests : Scene
+{
+    Transform root;
+    readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
+    GUIGarageModel model;
+    GUIGarageView view;
+
+    GUIGarageModel Open()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        root = new GameObject("Garage").transform;
+        root.gameObject.SetActive(false);
+        for (int i = 1; i <= ConfigLoader.CarUpgrade.Cars.Count; i++)
+        {
+            GameObject car = Resources.Load<GameObject>("Cars/Car" + i);
+            car.AddComponent<Rigidbody>();
+            var skinner = car.AddComponent<CONSkinnerController>();
+            var skins = new CONSkinnerController.SkinItem[5];
+            for (int k = 0; k < skins.Length; k++)
+            {
+                skins[k].changeSkin = new[] { new GameObject("Skin") };
+                skins[k].changeSkin[0].transform.SetParent(new GameObject("Part").transform.parent = car.transform);
+                skins[k].addSkin = skins[k].changeSkin;
+            }
+            foreach (string f in new[] { "_damageUp", "_speedUp", "_healthUp", "_fuelUp" }) Set(skinner, f, skins);
+            Fill(skinner, car.transform, 1);
+            car.AddComponent<CONVehicleController>();
+            Fill(car.AddComponent<CONPlayerControlls>(), car.transform, 3);
+        }
+        foreach (Type t in new[] { typeof(GUIGarageModel), typeof(GUIGarageView), typeof(GUIUpperPanel), typeof(GUIShopMagazine) })
+            shared[t] = null;
+        foreach (Type t in new List<Type>(shared.Keys)) Make(t, root, 0);
+        model = (GUIGarageModel)shared[typeof(GUIGarageModel)];
+        view = (GUIGarageView)shared[typeof(GUIGarageView)];
+        var infos = new GUIGarageBuyInfo[4];
+        for (int i = 0; i < infos.Length; i++) infos[i] = (GUIGarageBuyInfo)Make(typeof(GUIGarageBuyInfo), root, 1, false);
+        Set(view, "infos", infos);
+        foreach (GUIGarageBricks bricks in root.GetComponentsInChildren<GUIGarageBricks>(true))
+        {
+            bricks.gameObject.AddComponent<RectTransform>();
+            Set(bricks, "_countUpgrades", 4);
+            for (int i = 0; i < 5; i++)
+            {
+                var brick = new GameObject("Brick", typeof(Image), typeof(Animator));
+                brick.transform.SetParent(bricks.transform, false);
+                Get<List<Animator>>(bricks, "_animators").Add(brick.GetComponent<Animator>());
+            }
+        }
+        root.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        return model;
+    }
+
+    Component Make(Type t, Transform parent, int depth, bool share = true)
+    {
+        Component c;
+        if (share && shared.TryGetValue(t, out c) && c) return c;
+        var go = new GameObject(t.Name);
+        go.transform.SetParent(parent, false);
+        c = go.AddComponent(t);
+        if (c is Camera) go.AddComponent<PositionComponent>();
+        if (share && shared.ContainsKey(t)) shared[t] = c;
+        Fill(c, go.transform, depth + 1);
+        return c;
+    }
+
+    void Fill(object o, Transform parent, int depth)
+    {
+        for (Type t = o.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly) continue;
+                object v = f.GetValue(o);
+                if (v is UnityEngine.Object ? (UnityEngine.Object)v : v != null && !f.FieldType.IsValueType) continue;
+                object n = New(f.FieldType, f.Name, parent, depth);
+                if (n != null) f.SetValue(o, n);
+            }
+    }
+
+    object New(Type t, string name, Transform parent, int depth)
+    {
+        if (typeof(Component).IsAssignableFrom(t))
+            return t.IsAbstract || depth > 6 && !shared.ContainsKey(t) ? null : Make(t, parent, depth);
+        if (t == typeof(GameObject))
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+        if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+        if (t.Assembly != typeof(GUIGarageModel).Assembly || !t.IsSerializable || t.IsEnum || depth > 6) return null;
+        object o = Activator.CreateInstance(t);
+        Fill(o, parent, depth + 1);
+        return o;
+    }
+
+    static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+    }
+
+    HorizontalScrollSnap Swipe(int car)
+    {
+        var select = (GUIGarageCarSelect)view.GetType().GetField("_garageSelect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+        select.scrollSnap.OnChange(car);
+        PlayerLoop.RunFrames(1);
+        return select.scrollSnap;
+    }
+
+    [Fact]
+    public void BackFromTheGarageDrivesTheChosenOwnedCar()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.cars[2].bought = true;
+        Open();
+        Assert.Equal(0, GUIGarageModel.currentCar);
+        Swipe(2);
+        Assert.Equal(2, GUIGarageModel.currentCar);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        Assert.Equal(2, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(2, ProgressCokies.progressGame.choosenNoBossCar);
+    }
+
+    static T Get<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    }
+
+    [Fact]
+    public void UpgradeTakesThePriceAndRaisesThePartWhenItsTimerEnds()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(500, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 3;
+        Open();
+        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+        var panel = Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("50", Get<Text>(panel, "_priceCoins").text);
+        Get<Button>(panel, "_buyUpgrade").onClick.Invoke();
+        Assert.Equal(450, ProgressCokies.shop.Money);
+        Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
+        ProgressCokies.Shop.TimersUpgrade timer = Assert.Single(ProgressCokies.shop.upgrades);
+        Assert.Equal(60f, timer.totalTime);
+        Assert.False(timer.ready);
+
+        timer.timerStart = timer.timerStart.AddSeconds(-61);
+        ProgressCokies.Save();
+        PlayerLoop.Reset();
+        Open();
+        Assert.True(ProgressCokies.shop.upgrades[0].ready);
+        GUIGarageBuyInfo info = Array.Find(Get<GUIGarageBuyInfo[]>(view, "infos"), i => i.upKey == "Armor" && i.Activated);
+        Get<Button>(info, "_setButton").onClick.Invoke();
+        Assert.Equal(1, ProgressCokies.shop.cars[0].armorProgress);
+        Assert.Empty(ProgressCokies.shop.upgrades);
+        Assert.Equal(1, ProgressCokies.Daily.upgrades.count);
+    }
+}
