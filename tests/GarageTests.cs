@@ -127,6 +127,8 @@ public class GarageTests : Scene
         Swipe(2);
         Assert.Equal(2, GUIGarageModel.currentCar);
         GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal(2, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(2, ProgressCokies.progressGame.choosenNoBossCar);
     }
