@@ -167,4 +167,63 @@ public class GarageTests : Scene
         Assert.Empty(ProgressCokies.shop.upgrades);
         Assert.Equal(1, ProgressCokies.Daily.upgrades.count);
     }
+
+    GUIGarageBuyInfo BuyArmor()
+    {
+        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Get<Button>(Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew"), "_buyUpgrade").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        return Array.Find(Get<GUIGarageBuyInfo[]>(view, "infos"), i => i.upKey == "Armor" && i.Activated);
+    }
+
+    [Fact]
+    public void GoldEndsAnUpgradeTimerAtOnce()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 1;
+        Open();
+        GUIGarageBuyInfo info = BuyArmor();
+        Get<Button>(info, "_boostButton").onClick.Invoke();
+        Assert.True(GUIUpperPanel.Instance.CoinsWindow.gameObject.activeSelf);
+        Assert.False(ProgressCokies.shop.upgrades[0].ready);
+
+        ProgressCokies.shop.AddPremMoney(5, "test", "");
+        Get<Button>(info, "_boostButton").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(4, ProgressCokies.shop.premMoney);
+        Assert.True(ProgressCokies.shop.upgrades[0].ready);
+        Assert.True(Get<Button>(info, "_setButton").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BlueprintsBuildACarAfterItsConstructionTime()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.lastid = 1;
+        ProgressCokies.shop.cars[1].BluePrint = 19;
+        ProgressCokies.shop.AddPremMoney(30, "test", "");
+        Open();
+        Swipe(1);
+        view.constructBtn.onClick.Invoke();
+        Assert.False(ProgressCokies.shop.cars[1].building);
+
+        ProgressCokies.shop.cars[1].BluePrint = 20;
+        view.constructBtn.onClick.Invoke();
+        Assert.True(ProgressCokies.shop.cars[1].building);
+        Assert.InRange((ProgressCokies.shop.cars[1].constructTime - DateTime.UtcNow).TotalSeconds, 1190, 1200);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("19", view.PriceText.text);
+        view.BuyBtn.onClick.Invoke();
+        Assert.Equal(11, ProgressCokies.shop.premMoney);
+        PlayerLoop.RunFrames(2);
+        Assert.True(view.buildBtn.gameObject.activeSelf);
+        view.buildBtn.onClick.Invoke();
+        Assert.True(ProgressCokies.shop.cars[1].bought);
+        Assert.False(ProgressCokies.shop.cars[1].building);
+        Assert.True(view.BlockChange);
+        PlayerLoop.RunFrames(120);
+        Assert.False(view.BlockChange);
+    }
 }
