@@ -226,4 +226,30 @@ public class GarageTests : Scene
         PlayerLoop.RunFrames(120);
         Assert.False(view.BlockChange);
     }
+
+    [Fact]
+    public void BossCarCooldownIsCutByAVideoAndSkippedWithGold()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        Assert.True(boss.isSpecialCar);
+        boss.bought = true;
+        boss.timeNextPlay = DateTime.UtcNow.AddMinutes(45);
+        Open();
+        Swipe(5);
+        Assert.True(view.SkipBossCar.gameObject.activeSelf);
+        Get<Button>(view.SkipBossCar, "btnWatch").onClick.Invoke();
+        PlayerLoop.RunFrames(2);
+        Assert.InRange((boss.timeNextPlay - DateTime.UtcNow).TotalMinutes, 14, 15);
+        Assert.Equal("15", Get<Text>(view.SkipBossCar, "_priceSkip").text);
+
+        ProgressCokies.shop.AddPremMoney(20, "test", "");
+        Get<Button>(view.SkipBossCar, "btnSkip").onClick.Invoke();
+        Assert.Equal(5, ProgressCokies.shop.premMoney);
+        Assert.True(boss.timeNextPlay < DateTime.UtcNow);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal(5, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(0, ProgressCokies.progressGame.choosenNoBossCar);
+    }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the legacy Unity Ads API (UnityEngine.Advertisements): no ads are loaded or shown. Once initialized
-// every placement is ready and a shown ad reports Finished to the caller's resultCallback; before that, Failed.
+// every placement is ready and a shown ad reports Finished to the caller's resultCallback on the next frame, when it
+// closes; before that, Failed.
 using System;
+using System.Collections;
 
 namespace UnityEngine.Advertisements
 {
@@ -23,7 +25,20 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId = null, ShowOptions showOptions = null)
         {
             if (showOptions != null && showOptions.resultCallback != null)
-                showOptions.resultCallback(isInitialized ? ShowResult.Finished : ShowResult.Failed);
+            {
+                var view = new GameObject("Advertisement").AddComponent<AdView>();
+                Object.DontDestroyOnLoad(view.gameObject);
+                view.StartCoroutine(Close(view, showOptions.resultCallback));
+            }
         }
+
+        static IEnumerator Close(AdView view, Action<ShowResult> callback)
+        {
+            yield return null;
+            Object.Destroy(view.gameObject);
+            callback(isInitialized ? ShowResult.Finished : ShowResult.Failed);
+        }
+
+        class AdView : MonoBehaviour { }
     }
 }
