@@ -252,4 +252,81 @@ public class GarageTests : Scene
         Assert.Equal(5, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(0, ProgressCokies.progressGame.choosenNoBossCar);
     }
+
+    [Fact]
+    public void PreviewPhotoIsCombinedAndSharedThroughFacebook()
+    {
+        Open();
+        GUIPhotoWindow photo = model.snapshotManager.photoWindow;
+        photo.gameObject.SetActive(false);
+        photo.goSucces.SetActive(false);
+        var rawRect = photo.renderTexture.gameObject.AddComponent<RectTransform>();
+        rawRect.sizeDelta = new Vector2(100, 100);
+        photo.icoTexture.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(20, 20);
+        photo.renderTexture.texture = new RenderTexture(8, 8, 0);
+        var logo = new Texture2D(2, 2);
+        for (int i = 0; i < 4; i++) logo.SetPixel(i % 2, i / 2, Color.red);
+        photo.icoTexture.sprite = Sprite.Create(logo, new Rect(0, 0, 2, 2), Vector2.zero);
+        var posts = new List<string>();
+        Action<string, LogType> log = (m, t) => { if (m.StartsWith("SPFacebook")) posts.Add(m); };
+        Application.logMessageReceived += log;
+
+        view.previewButton.onClick.Invoke();
+        Assert.True(model.rotator.PreviewMode);
+        Assert.True(model.snapshotManager.captureButton.gameObject.activeSelf);
+        model.snapshotManager.captureButton.onClick.Invoke();
+        PlayerLoop.RunFrames(2);
+        Assert.True(photo.gameObject.activeSelf);
+        Assert.Same(photo.newTexture, photo.renderTexture.texture);
+        Assert.Equal(Color.red, photo.newTexture.GetPixel(2, 3));
+        Assert.Equal(Color.clear, photo.newTexture.GetPixel(0, 0));
+
+        photo.shareButton.onClick.Invoke();
+        Assert.Empty(posts);
+        typeof(Lorvizo.Social.FBLeaderboard).GetProperty("IsUserLoggedIn").SetValue(null, true);
+        photo.shareButton.onClick.Invoke();
+        Assert.Single(posts);
+        Assert.True(photo.gameObject.activeSelf);
+        Assert.False(photo.goSucces.activeSelf);
+        typeof(Lorvizo.Social.FBLeaderboard).GetProperty("IsUserLoggedIn").SetValue(null, false);
+        Application.logMessageReceived -= log;
+
+        view.previewButton.onClick.Invoke();
+        Assert.False(model.rotator.PreviewMode);
+    }
+
+    [Fact]
+    public void FindPartsSendsThePlayerToTheMapOfMissionsThatDropThem()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.levels.GetLevelByID(2).isOpen = true;
+        Open();
+        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Get<Button>(Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew"), "_findBluePrint").onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal("Armor", LogicCrossMenu.MapLoadBlFind);
+        Assert.Equal(MANGameManager.eStates.Map, MANGameManager.CurrentState);
+        Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        LogicCrossMenu.MapLoadBlFind = string.Empty;
+    }
+
+    [Fact]
+    public void OnlyOpenMissionsWithTheBlueprintStillAheadCountForFindParts()
+    {
+        GlobalGame.Init();
+        var go = new GameObject("Panel");
+        go.SetActive(false);
+        var panel = go.AddComponent<GUIGarageBuyPanelNew>();
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
+        Assert.False(panel.IsFindBluePrintInReward("BluePrintArmor"));
+        level.isOpen = true;
+        Assert.True(panel.IsFindBluePrintInReward("BluePrintArmor"));
+        Assert.False(panel.IsFindBluePrintInReward("BluePrintFuel"));
+        level.rewardBluePrint = 1;
+        Assert.True(panel.IsFindBluePrintInReward("BluePrintArmor"));
+        level.rewardBluePrint = 2;
+        Assert.False(panel.IsFindBluePrintInReward("BluePrintArmor"));
+    }
 }
