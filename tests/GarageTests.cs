@@ -126,6 +126,7 @@ public class GarageTests : Scene
         Assert.Equal(0, GUIGarageModel.currentCar);
         Swipe(2);
         Assert.Equal(2, GUIGarageModel.currentCar);
+        Assert.Equal("20/60", Get<Text>(Get<object>(view, "_damageUpgrade"), "progressText").text);
         GUIUpperPanel.Instance.backButton.onClick.Invoke();
         PlayerLoop.RunFrames(300);
         Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -328,5 +329,78 @@ public class GarageTests : Scene
         Assert.True(panel.IsFindBluePrintInReward("BluePrintArmor"));
         level.rewardBluePrint = 2;
         Assert.False(panel.IsFindBluePrintInReward("BluePrintArmor"));
+    }
+
+    [Fact]
+    public void BossCarIsShownOnceBuiltAndBackKeepsTheCarForLockedOrCoolingOnes()
+    {
+        GlobalGame.Init();
+        Open();
+        Assert.Equal(5, model.CarsLoad.Count);
+        Swipe(3);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal(0, ProgressCokies.progressGame.choosenCar);
+
+        ProgressCokies.shop.cars[5].bought = true;
+        ProgressCokies.shop.cars[5].timeNextPlay = DateTime.UtcNow.AddMinutes(10);
+        Open();
+        Assert.Equal(6, model.CarsLoad.Count);
+        Swipe(5);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal(0, ProgressCokies.progressGame.choosenCar);
+    }
+
+    [Fact]
+    public void UpgradeMarkersTellWhatThePlayerCanPayAndMaxedPartsHaveNoBuy()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Shop.Car car = ProgressCokies.shop.cars[0];
+        car.speedProgress = 4;
+        ProgressCokies.shop.SetMoney(50, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 1;
+        ProgressCokies.shop.bluePrintDamage = 1;
+        Open();
+        Func<GUIGarageModel.MarkerUpgrade, GUIGarageModel.MarkerUpgrade.ETypeMarker> shown =
+            m => m.Markers.Find(x => x.go.activeSelf).type;
+        foreach (GUIGarageModel.MarkerUpgrade m in new[] { model.MarkerArmor, model.MarkerDamage, model.MarkerSpeed, model.MarkerFuel })
+            foreach (GUIGarageModel.MarkerUpgrade.ETypeMarker type in Enum.GetValues(typeof(GUIGarageModel.MarkerUpgrade.ETypeMarker)))
+                m.Markers.Add(new GUIGarageModel.MarkerUpgrade.MarkerStruct { type = type, go = new GameObject(type.ToString()) });
+        ProgressCokies.shop.bluePrintSpeed = 5;
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.green, shown(model.MarkerArmor));
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.yellow, shown(model.MarkerFuel));
+        ProgressCokies.shop.SetMoney(-1, "test", "");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.blue, shown(model.MarkerDamage));
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.none, shown(model.MarkerFuel));
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.none, shown(model.MarkerSpeed));
+
+        var panel = Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew");
+        Get<Button>(Get<object>(view, "_speedUpgrade"), "button").onClick.Invoke();
+        Assert.False(panel.gameObject.activeSelf);
+        Get<Button>(Get<object>(view, "_damageUpgrade"), "button").onClick.Invoke();
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.False(Get<Button>(panel, "_buyUpgrade").interactable);
+    }
+
+    [Fact]
+    public void BossCarUpgradesArePaidInGold()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        boss.bought = true;
+        boss.armorProgress = 3;
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.shop.AddPremMoney(50, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 4;
+        Open();
+        Swipe(5);
+        BuyArmor();
+        Assert.Equal(10, ProgressCokies.shop.premMoney);
+        Assert.Equal(100, ProgressCokies.shop.Money);
+        Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal(1800f, ProgressCokies.shop.upgrades[0].totalTime);
     }
 }
