@@ -55,6 +55,8 @@ public class GarageTests : Scene
                 Get<List<Animator>>(bricks, "_animators").Add(brick.GetComponent<Animator>());
             }
         }
+        foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
+            view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
         root.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
         return model;
@@ -402,5 +404,25 @@ public class GarageTests : Scene
         Assert.Equal(100, ProgressCokies.shop.Money);
         Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
         Assert.Equal(1800f, ProgressCokies.shop.upgrades[0].totalTime);
+    }
+
+    [Fact]
+    public void BossCarIsPaidWithGoldAndStartsWithThreeUpgrades()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.lastid = 1;
+        ProgressCokies.shop.cars[5].BluePrint = 1;
+        ProgressCokies.shop.AddPremMoney(350, "test", "");
+        Open();
+        Swipe(5);
+        Assert.True(view.payAndConstruct.gameObject.activeSelf);
+        Assert.False(view.constructBtn.gameObject.activeSelf);
+        view.payAndConstruct.onClick.Invoke();
+        Assert.Equal(50, ProgressCokies.shop.premMoney);
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        Assert.True(boss.bought);
+        Assert.Equal(new[] { 3, 3, 3, 3 }, new[] { boss.armorProgress, boss.damageProgress, boss.speedProgress, boss.fuelProgress });
+        Assert.Equal(new[] { true, true, false, false }, view.Stars.StarItems.ConvertAll(i => i.ActiveGo.activeSelf).ToArray());
+        Assert.Equal("+10%", view.Stars.StarItems[0].Value.text);
     }
 }
