@@ -13,7 +13,7 @@ public class GarageTests : Scene
     GUIGarageModel model;
     GUIGarageView view;
 
-    GUIGarageModel Open()
+    void Open()
     {
         GlobalGame.Init();
         ProgressCokies.progressGame.TutorialPassed = true;
@@ -22,14 +22,16 @@ public class GarageTests : Scene
         for (int i = 1; i <= ConfigLoader.CarUpgrade.Cars.Count; i++)
         {
             GameObject car = Resources.Load<GameObject>("Cars/Car" + i);
+            if (car.GetComponent<Rigidbody>()) continue;
             car.AddComponent<Rigidbody>();
             var skinner = car.AddComponent<CONSkinnerController>();
             var skins = new CONSkinnerController.SkinItem[5];
             for (int k = 0; k < skins.Length; k++)
             {
-                skins[k].changeSkin = new[] { new GameObject("Skin") };
-                skins[k].changeSkin[0].transform.SetParent(new GameObject("Part").transform.parent = car.transform);
-                skins[k].addSkin = skins[k].changeSkin;
+                var part = new GameObject("Part");
+                part.transform.SetParent(car.transform, false);
+                skins[k].changeSkin = skins[k].addSkin = new[] { new GameObject("Skin") };
+                skins[k].changeSkin[0].transform.SetParent(part.transform, false);
             }
             foreach (string f in new[] { "_damageUp", "_speedUp", "_healthUp", "_fuelUp" }) Set(skinner, f, skins);
             Fill(skinner, car.transform, 1);
@@ -59,7 +61,6 @@ public class GarageTests : Scene
             view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
         root.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
-        return model;
     }
 
     Component Make(Type t, Transform parent, int depth, bool share = true)
@@ -111,12 +112,10 @@ public class GarageTests : Scene
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
     }
 
-    HorizontalScrollSnap Swipe(int car)
+    void Swipe(int car)
     {
-        var select = (GUIGarageCarSelect)view.GetType().GetField("_garageSelect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-        select.scrollSnap.OnChange(car);
+        Get<GUIGarageCarSelect>(view, "_garageSelect").scrollSnap.OnChange(car);
         PlayerLoop.RunFrames(1);
-        return select.scrollSnap;
     }
 
     [Fact]
