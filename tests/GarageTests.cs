@@ -17,6 +17,8 @@ public class GarageTests : Scene
     {
         GlobalGame.Init();
         ProgressCokies.progressGame.TutorialPassed = true;
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        GUIGarageModel.LoadToCar = 0;
         root = new GameObject("Garage").transform;
         root.gameObject.SetActive(false);
         for (int i = 1; i <= ConfigLoader.CarUpgrade.Cars.Count; i++)
@@ -302,7 +304,7 @@ public class GarageTests : Scene
     {
         GlobalGame.Init();
         ProgressCokies.shop.SetMoney(100, "test", "");
-        ProgressCokies.levels.GetLevelByID(2).isOpen = true;
+        ProgressCokies.levels.GetLevelByID(1).isOpen = true;
         Open();
         Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
         PlayerLoop.RunFrames(1);
@@ -321,7 +323,8 @@ public class GarageTests : Scene
         var go = new GameObject("Panel");
         go.SetActive(false);
         var panel = go.AddComponent<GUIGarageBuyPanelNew>();
-        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
+        foreach (ProgressCokies.Levels.LevelsItem l in ProgressCokies.levels.levelTasks) l.isOpen = false;
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(1);
         Assert.False(panel.IsFindBluePrintInReward("BluePrintArmor"));
         level.isOpen = true;
         Assert.True(panel.IsFindBluePrintInReward("BluePrintArmor"));

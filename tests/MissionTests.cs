@@ -1,0 +1,403 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// J27 saloon task givers, J28 saloon rewards, J29 world map, J30 briefing and mission start, J31 pre-race boosters.
+public class MissionTests : Scene
+{
+    readonly List<string> loaded = new List<string>();
+
+    public MissionTests()
+    {
+        SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
+        GlobalGame.Init();
+        Activate(Make<GUIUpperPanel>());
+    }
+
+    [Fact]
+    public void BriefingStartSpendsFuelAndLoadsTheMissionThroughEmpty()
+    {
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, 1);
+        Assert.Equal("-5", Get<Text>(menu.briefWindow, "countFuel").text);
+
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal("Empty Lvl_01_01", string.Join(" ", loaded));
+        Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal(1, ProgressCokies.progressGame.IndexAlly);
+        Assert.True(ProgressCokies.progressGame.TutorialMapStart);
+    }
+
+    [Theory]
+    [InlineData(false, "Empty GarageScene", 0, 25)]
+    [InlineData(true, "Empty Lvl_01_02", 1, 20)]
+    public void AMissionForOneCarStartsOnlyWithThatCarElseTheGarageOpens(bool owned, string scenes, int car, int fuel)
+    {
+        ProgressCokies.shop.cars[1].bought = owned;
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, 2);
+
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(scenes, string.Join(" ", loaded));
+        Assert.Equal(car, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void SaloonTaskGiverGivesTheMissionAndStartsIt()
+    {
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+
+        Assert.True(saloon.dialogWindow.activeSelf);
+        Assert.Equal("Bandit road", Get<Text>(saloon, "missionName").text);
+        Assert.Equal("-5", saloon.CountFuelTxt.text);
+        Assert.Equal("+300", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+        saloon.skipText.onClick.Invoke();
+        PlayerLoop.RunFrames(3);
+        Assert.Equal("Drive to the town.<color=#00000000></color>", saloon.dialogPack.GetChild(0).GetComponent<Text>().text);
+
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.True(ProgressCokies.levels.GetLevelByID(1).isOpen);
+        Assert.Equal("Empty Lvl_01_01", string.Join(" ", loaded));
+        Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void SaloonPaysACompletedMissionsReward()
+    {
+        Won(1);
+        int money = ProgressCokies.shop.money, gold = ProgressCokies.shop.premMoney;
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+
+        Assert.True(saloon.dialogWindow.activeSelf);
+        Assert.Equal("+300", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+        Assert.Equal("+5", Get<GameObject>(saloon, "TextReward").transform.GetChild(1).GetComponent<Text>().text);
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+
+        Assert.Equal(money + 300, ProgressCokies.shop.money);
+        Assert.Equal(gold + 5, ProgressCokies.shop.premMoney);
+        Assert.True(ProgressCokies.levels.GetLevelByID(1).tookThePrize);
+    }
+
+    [Fact]
+    public void TwoPendingRewardsWaitForTheirGiversToBeTapped()
+    {
+        Won(1);
+        Won(2);
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+        Assert.False(saloon.dialogWindow.activeSelf);
+        for (int i = 0; i < 2; i++)
+            Assert.True(saloon.parentGO.GetChild(i).GetChild(1).gameObject.activeSelf);
+
+        saloon.parentGO.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("Gang hunt", Get<Text>(saloon, "missionName").text);
+        Assert.Equal("+3", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+    }
+
+    [Theory]
+    [InlineData(0, 3, 0)]
+    [InlineData(20, 0, 500)]
+    public void CarBlueprintRewardIsSubstitutedOnceTheCarIsCompleteAndLeadsToTheGarage(int held, int gained, int coins)
+    {
+        Won(2);
+        ProgressCokies.shop.cars[1].BluePrint = held;
+        int money = ProgressCokies.shop.money, armor = ProgressCokies.shop.bluePrintArmor;
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("+" + (gained + coins), Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(held + gained, ProgressCokies.shop.cars[1].BluePrint);
+        Assert.Equal(money + coins, ProgressCokies.shop.money);
+        Assert.Equal(armor + 2, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
+    }
+
+    [Fact]
+    public void MapShowsTheMissionsWithTheirStateRewardsAndDifficulty()
+    {
+        Won(1);
+        ProgressCokies.levels.GetLevelByID(1).rewardBluePrint = 1;
+        ProgressCokies.levels.GetLevelByID(2).activatedLevel = true;
+        MissionLoadMultiTasks map = CrossMenu(MANGameManager.eStates.Map).ViewObjectCrossmenu.Map;
+        PlayerLoop.RunFrames(5);
+
+        PrototypeScript card = Assert.Single(map.ListPrototype);
+        Assert.Equal("1. Bandit road", card.NameMission.text);
+        Assert.Equal(new[] { false, true, false }, Array.ConvertAll(card._rewardText, t => t.gameObject.activeSelf));
+        Assert.Equal("+ 2", card._rewardText[1].text);
+        Assert.Equal(new[] { true, false, false }, card.Stars.ConvertAll(star => star.activeSelf));
+        Assert.Equal(new[] { true, false, false }, Get<List<Image>>(card.difficulty, "difficulties").ConvertAll(skull => skull.gameObject.activeSelf));
+        List<SpamPosition> points = map.PointMap.ListNameScene.GetRange(0, 3);
+        Assert.Equal(new[] { "1", "2", "" }, points.ConvertAll(point => point.NamePoint.text));
+        Assert.Equal(new[] { true, true, false }, points.ConvertAll(point => point.NewMission.gameObject.activeSelf));
+        Assert.Equal(new[] { true, true, false }, points.ConvertAll(point => point.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void MapIgnoresAWonMissionBeforeTheBossAndSendsAnUntakenOneToItsTaskGiver()
+    {
+        Won(1);
+        ProgressCokies.levels.GetLevelByID(1).tookThePrize = true;
+        ProgressCokies.levels.GetLevelByID(2).activatedLevel = true;
+        LogicCrossMenu cross = CrossMenu(MANGameManager.eStates.Map);
+        MissionLoadMultiTasks map = cross.ViewObjectCrossmenu.Map;
+        PlayerLoop.RunFrames(5);
+
+        map.ListPrototype[0].ButtonMission.onClick.Invoke();
+        Assert.False(cross.ViewObjectCrossmenu.briefWindow.IsActive);
+
+        map.PointMap.ListNameScene[1].button.onClick.Invoke();
+        PlayerLoop.RunFrames(60);
+        SaloonMan saloon = cross.Saloon.GetComponent<SaloonMan>();
+        Assert.True(saloon.isActiveAndEnabled);
+        Assert.False(map.isActiveAndEnabled);
+        Assert.False(saloon.dialogWindow.activeSelf);
+        saloon.parentGO.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("Gang hunt", Get<Text>(saloon, "missionName").text);
+    }
+
+    [Fact]
+    public void BoostersBoughtBeforeTheRaceCostMoreEachTimeAndGoToTheCar()
+    {
+        Won(1);
+        Won(2);
+        ProgressCokies.shop.SetMoney(400 - ProgressCokies.shop.money, "test", "test");
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int rockets = car.Rockets;
+
+        brief.listBoosters[1].btn.onClick.Invoke();
+        brief.listBoosters[1].btn.onClick.Invoke();
+        brief.listBoosters[2].btn.onClick.Invoke();
+        Assert.Equal("200", brief.listBoosters[0].price.text);
+
+        Assert.Equal(150, ProgressCokies.shop.money);
+        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(rockets + 2, car.Rockets);
+        Assert.Equal(0f, car.boosterHp);
+    }
+
+    [Fact]
+    public void ABoosterIsFreeForAVideo()
+    {
+        Won(1);
+        Won(2);
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int money = ProgressCokies.shop.money;
+        brief.listBoosters[1].btnWatchVideo.onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(money, ProgressCokies.shop.money);
+    }
+
+    [Fact]
+    public void AllBoostersAreFreeOnceInTheFirstBriefingAfterTheTutorial()
+    {
+        Won(1);
+        int money = ProgressCokies.shop.money;
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int rockets = car.Rockets;
+        Assert.False(ProgressCokies.progressGame.takeTutorialBoosters);
+        Assert.Equal("The first boosters are on the house. Take them all!", Get<Text>(brief.dialogues, "dialogue").text);
+        Assert.False(brief.btnClose.gameObject.activeSelf);
+        foreach (GUIBriefingGame.BriefBoostersItem item in brief.listBoosters)
+            item.btnTakeBooster.onClick.Invoke();
+
+        Assert.True(ProgressCokies.progressGame.takeTutorialBoosters);
+        Assert.True(brief.btnClose.gameObject.activeSelf);
+        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(rockets + 2, car.Rockets);
+        Assert.Equal(money, ProgressCokies.shop.money);
+    }
+
+    // The race's HUD with its pre-race briefing, three booster slots, and the race manager that takes the boosters.
+    static GUIBriefingGame Briefing(out CONPlayerControlls car)
+    {
+        MANBaseManager.taskId = 2;
+        LogicHUDController hud = Make<LogicHUDController>();
+        GUIBriefingGame brief = hud.brifWindows = Make<GUIBriefingGame>(hud.gameObject, false);
+        hud.HUD.gameObject.AddComponent<RectTransform>();
+        Fill(hud.HUD, hud.HUD.gameObject, 0);
+        hud.HUD.Boosters = new[] { new GameObject("Health"), new GameObject("Fuel"), new GameObject("Rocket") };
+        Fill(brief.startBriefing, brief.startBriefing.gameObject, 0);
+        Fill(brief.upperBarGame, brief.upperBarGame.gameObject, 0);
+        Fill(brief.dialogues, brief.dialogues.gameObject, 0);
+        Fill(brief.noVideoAvailable, brief.noVideoAvailable.gameObject, 0);
+        for (int i = 0; i < 3; i++)
+        {
+            var item = new GUIBriefingGame.BriefBoostersItem();
+            Fill(item, brief.gameObject, 1);
+            brief.listBoosters.Add(item);
+        }
+        MANRaceManager race = Make<MANRaceManager>();
+        car = race.playerControlls = Make<CONPlayerControlls>();
+        Activate(hud);
+        brief.Init();
+        brief.BoosterAddValue += race.BuyBustersCar;
+        return brief;
+    }
+
+    static void Won(int id)
+    {
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(id);
+        level.isOpen = level.won = level.winRewardSalon = true;
+        level.countWon = 1;
+    }
+
+    SaloonMan Saloon()
+    {
+        return CrossMenu(MANGameManager.eStates.Saloon).Saloon.GetComponent<SaloonMan>();
+    }
+
+    // The CrossMenu scene opened on the saloon or the map. The saloon has two task givers, each with its marker, reward
+    // marker and hand; the map has a point for each mission and a card prototype.
+    static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
+    {
+        LogicCrossMenu.Enters.Clear();
+        LogicCrossMenu.StartState = state;
+        LogicCrossMenu cross = Make<LogicCrossMenu>();
+        cross.ViewObjectCrossmenu = Menu(cross.gameObject);
+        cross.boxRenderer = cross.gameObject.AddComponent<MeshRenderer>();
+        cross.tutorial = null;
+        SaloonMan saloon = Make<SaloonMan>(cross.gameObject, false);
+        cross.Saloon = saloon.gameObject;
+        Fill(Get<FBSaloonComplete>(saloon, "fbcomplete"), saloon.gameObject, 0);
+        saloon.transformLayout = saloon.parentGO.gameObject.AddComponent<GUITransformLayout>();
+        for (int i = 0; i < 2; i++)
+        {
+            Transform giver = Child(saloon.parentGO, "Giver" + i, typeof(RectTransform), typeof(Button), typeof(Image), typeof(CanvasGroup));
+            for (int j = 0; j < 3; j++)
+                Child(giver, "Mark" + j);
+            Child(saloon.TaskGiver.transform, "Mark" + i);
+            Child(saloon.dialogPack, "Line" + i, typeof(Text));
+            Child(Child(Get<GameObject>(saloon, "PrizeZone").transform, "Prize" + i), "Icon", typeof(RawImage));
+            Child(Get<GameObject>(saloon, "TextReward").transform, "Count" + i, typeof(Text));
+            Get<List<GameObject>>(saloon, "ListDialog").Add(Child(saloon.dialogWindow.transform, "Reward" + i, typeof(Text)).gameObject);
+        }
+        saloon.accept.gameObject.AddComponent<CanvasGroup>();
+        saloon.dialogWindow.SetActive(false);
+
+        cross.ViewObjectCrossmenu.RealMap.SetActive(false);
+        MissionLoadMultiTasks map = cross.ViewObjectCrossmenu.Map = Make<MissionLoadMultiTasks>(cross.ViewObjectCrossmenu.RealMap);
+        Set(map, "_saloon", saloon);
+        map.Saloon = saloon.gameObject;
+        var scroll = Child(map.transform, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
+        scroll.transform.SetSiblingIndex(1);
+        scroll.content = Child(scroll.transform, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+        map.PointMap.ListNameScene = new List<SpamPosition>();
+        foreach (SCRTasksRelations.TaskItem task in ConfigLoader.TaskRelations.tasks)
+        {
+            SpamPosition point = Make<SpamPosition>(scroll.content.gameObject);
+            point.gameObject.AddComponent<RectTransform>();
+            point.ListMission.Add(task.name);
+            map.PointMap.ListNameScene.Add(point);
+        }
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        PrototypeScript card = Make<PrototypeScript>(holder);
+        card.AvatarsGanters.AddComponent<RawImage>();
+        card._rewardText = new Text[3];
+        card.chestClose = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            card._rewardText[i] = Child(card.transform, "Count" + i, typeof(Text)).GetComponent<Text>();
+            card.chestClose[i] = Child(card.transform, "Chest" + i).gameObject;
+            card.Stars.Add(Child(card.transform, "Star" + i).gameObject);
+            Get<List<Image>>(card.difficulty, "difficulties").Add(Child(card.difficulty.transform, "Skull" + i, typeof(Image)).GetComponent<Image>());
+        }
+        map.Prototype = card.gameObject;
+        Activate(cross);
+        return cross;
+    }
+
+    static VisibleCrossMenu Menu(GameObject parent = null)
+    {
+        VisibleCrossMenu menu = Make<VisibleCrossMenu>(parent);
+        menu.briefWindow = Make<GUIBriefingWindow>(menu.gameObject, false);
+        Activate(menu);
+        return menu;
+    }
+
+    static Transform Child(Transform parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent, false);
+        return go.transform;
+    }
+
+    static void Activate(Component c)
+    {
+        c.gameObject.SetActive(true);
+    }
+
+    // A scene object as Unity loads it: created asleep, its serialized references filled with objects of their types
+    // (the project's own components stay on inactive objects, so they do not wake), then activated by the test.
+    static T Make<T>(GameObject parent = null, bool active = true) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+        }
+        T c = go.AddComponent<T>();
+        Fill(c, go, 0);
+        return c;
+    }
+
+    static void Fill(object target, GameObject owner, int depth)
+    {
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                Type ft = f.FieldType;
+                if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || !ft.IsValueType && f.GetValue(target) != null)
+                    continue;
+                bool engine = ft.Assembly == typeof(GameObject).Assembly;
+                if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                {
+                    var child = new GameObject(f.Name);
+                    child.transform.SetParent(owner.transform, false);
+                    child.SetActive(engine || ft == typeof(GameObject));
+                    f.SetValue(target, ft == typeof(GameObject) ? (object)child : child.AddComponent(ft));
+                }
+                else if (ft.IsArray)
+                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (depth < 2 && !engine && ft.Assembly != typeof(object).Assembly && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsEnum)
+                {
+                    object value = f.GetValue(target) ?? Activator.CreateInstance(ft);
+                    Fill(value, owner, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+}

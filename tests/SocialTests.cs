@@ -1,0 +1,324 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GooglePlayGames;
+using Lorvizo.Social;
+using MeBlueLocalNotification;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J52 Facebook, J53 Google Play Games, J54 cloud save, J55 local notifications, J56 analytics.
+public class SocialTests : Scene
+{
+    // Builds a scene object with T on it; every empty object or component field the scene would link gets one of its own.
+    static T Build<T>(Action<T> setup = null) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.GetValue(c) != null)
+                continue;
+            GameObject child = new GameObject(f.Name);
+            child.transform.SetParent(go.transform);
+            if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, child.AddComponent<CanvasGroup>().gameObject);
+            else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                f.SetValue(c, child.AddComponent(f.FieldType));
+        }
+        if (setup != null)
+            setup(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    static GameObject Linked(Component c, string field)
+    {
+        object v = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c);
+        return v is GameObject ? (GameObject)v : ((Component)v).gameObject;
+    }
+
+    static void SignedOutOfFacebook()
+    {
+        if (FBLeaderboard.IsUserLoggedIn)
+            FBLeaderboard.LogOut();
+    }
+
+    [Fact]
+    public void SettingsButtonLogsIntoFacebookAndOut()
+    {
+        GlobalGame.Init();
+        SignedOutOfFacebook();
+        SettingCrossMenu settings = Build<SettingCrossMenu>();
+        PlayerLoop.RunFrames(1);
+        Assert.True(Linked(settings, "SingIn").activeSelf);
+
+        settings.FaceBookLogout.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.True(FBLeaderboard.IsUserLoggedIn);
+        Assert.Equal("Local Player", FBLeaderboard.CurrentUser.username);
+        Assert.False(Linked(settings, "SingIn").activeSelf);
+        Assert.True(Linked(settings, "Logout").activeSelf);
+
+        settings.FaceBookLogout.onClick.Invoke();
+        Assert.False(FBLeaderboard.IsUserLoggedIn);
+        Assert.Null(FBLeaderboard.CurrentUser);
+        Assert.True(Linked(settings, "SingIn").activeSelf);
+        Assert.False(Linked(settings, "Logout").activeSelf);
+    }
+
+    [Fact]
+    public void FirstFacebookConnectOnTheSplashIsRewardedOnce()
+    {
+        Boot boot = Boot.Build();
+        PlayerLoop.RunFrames(1);
+        boot.ok.onClick.Invoke();
+        PlayerLoop.RunFrames(2);
+        SignedOutOfFacebook();
+        GUISplashScreenTap splash = UnityEngine.Object.FindObjectOfType<GUISplashScreenTap>();
+        int money = ProgressCokies.shop.money, gold = ProgressCokies.shop.premMoney, fuel = ProgressCokies.progressGame.CountFuel;
+
+        splash.fbButton.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(money + 500, ProgressCokies.shop.money);
+        Assert.Equal(gold + 10, ProgressCokies.shop.premMoney);
+        Assert.Equal(fuel + 5, ProgressCokies.progressGame.CountFuel);
+        Assert.True(splash.fbScreen.gameObject.activeSelf);
+        Assert.False(splash.fbButton.gameObject.activeSelf);
+
+        FBLeaderboard.LogOut();
+        splash.fbButton.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.True(FBLeaderboard.IsUserLoggedIn);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(money + 500, ProgressCokies.shop.money);
+        Assert.Equal(gold + 10, ProgressCokies.shop.premMoney);
+    }
+
+    [Fact]
+    public void FriendsListShowsOtherPlayersAndBotsButNotThePlayer()
+    {
+        GlobalGame.Init();
+        SignedOutOfFacebook();
+        FBLeaderboard.LogIn();
+        PlayerLoop.RunFrames(1);
+        FBLeaderboard.users.Add(new FBLeaderboard.User { username = "Ann", score = Helpers.EncodeScore(new[] { 3, 1, 2, 3, 4, 1 }) });
+        FBLeaderboard.BotUser.Add(new FBLeaderboard.User { username = "Bot", score = Helpers.EncodeScore(new[] { 5, 0, 4, 4, 4, 4 }) });
+        try
+        {
+            GUIFriendObject prototype = Build<GUIFriendObject>(o => o.cars = new[] { new GameObject("car0"), new GameObject("car1") });
+            foreach (GameObject car in prototype.cars)
+                car.transform.SetParent(prototype.transform);
+            GUIFriendList list = Build<GUIFriendList>(l => l.prototype = prototype);
+            prototype.transform.SetParent(list.transform);
+            list.Init();
+
+            GUIFriendObject[] shown = list.FriendToArray;
+            Assert.Equal(new[] { "Ann", "Bot" }, shown.Select(o => o.playerName.text).ToArray());
+            Assert.Equal("2", shown[0].damageText.text);
+            Assert.True(shown[0].cars[1].activeSelf);
+            Assert.False(shown[0].cars[0].activeSelf);
+            Assert.Equal("4", shown[1].fuelText.text);
+            Assert.True(shown[1].cars[0].activeSelf);
+            Assert.False(prototype.gameObject.activeSelf);
+        }
+        finally
+        {
+            FBLeaderboard.BotUser.Clear();
+            FBLeaderboard.LogOut();
+        }
+    }
+
+    [Fact]
+    public void PhotoShareLogsInFirstThenPosts()
+    {
+        GlobalGame.Init();
+        SignedOutOfFacebook();
+        int posts = SPFacebook.Instance.Posts.Count;
+        GUIPhotoWindow photo = Build<GUIPhotoWindow>();
+        PlayerLoop.RunFrames(1);
+        photo.content.text = "my car";
+        photo.goSucces.SetActive(false);
+
+        photo.shareButton.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.True(FBLeaderboard.IsUserLoggedIn);
+        Assert.Equal("my car", SPFacebook.Instance.Posts.Last());
+        Assert.True(photo.goSucces.activeSelf);
+        Assert.False(photo.gameObject.activeSelf);
+        Assert.Equal(posts + 1, SPFacebook.Instance.Posts.Count);
+        FBLeaderboard.LogOut();
+    }
+
+    static double Achieved(string id)
+    {
+        double percent = 0;
+        Social.LoadAchievements(all => percent = all.Where(a => a.id == id).Select(a => a.percentCompleted).FirstOrDefault());
+        return percent;
+    }
+
+    static long Score(string board)
+    {
+        long score = -1;
+        Social.LoadScores(board, scores => score = scores.Select(s => s.value).DefaultIfEmpty(-1).First());
+        return score;
+    }
+
+    [Fact]
+    public void GooglePlayButtonSignsOutAndInAndOnlyASignedInPlayerReports()
+    {
+        GlobalGame.Init();
+        GameWrapper.Connect();
+        GooglePlayButton button = Build<GooglePlayButton>(b => b.gameObject.AddComponent<Button>());
+        PlayerLoop.RunFrames(1);
+        Assert.True(Linked(button, "logoutGo").activeSelf);
+
+        button.GetComponent<Button>().onClick.Invoke();
+        Assert.False(GameWrapper.isLoggedIn);
+        Assert.Equal(0, PlayerPrefs.GetInt("GP_CONNENTED"));
+        Assert.True(Linked(button, "loginGo").activeSelf);
+        ProgressCokies.achivs.Mech1.IncreaseValue(5);
+        GameWrapper.LeaderboardKillsSubmit(7);
+        Assert.NotEqual(100.0, Achieved(GameWrapper.ACH_JUNIORMECH));
+        Assert.NotEqual(7, Score(GameWrapper.LEADERBOARD_KILLS));
+
+        button.GetComponent<Button>().onClick.Invoke();
+        Assert.True(GameWrapper.isLoggedIn);
+        Assert.Equal(1, PlayerPrefs.GetInt("GP_CONNENTED"));
+        Assert.True(Linked(button, "logoutGo").activeSelf);
+        ProgressCokies.achivs.Mech1.IncreaseValue(1);
+        GameWrapper.LeaderboardKillsSubmit(7);
+        GameWrapper.LeaderboardHighscoreSubmit(1200);
+        Assert.Equal(100.0, Achieved(GameWrapper.ACH_JUNIORMECH));
+        Assert.Equal(7, Score(GameWrapper.LEADERBOARD_KILLS));
+        Assert.Equal(1200, Score(GameWrapper.LEADERBOARD_HIGHSCORE));
+        Assert.Throws<Exception>(() => new ProgressCokies.Achievements.AchievementItem("Nobody").IncreaseValue(1));
+    }
+
+    [Fact]
+    public void CloudSaveWithMoreWonLevelsIsOfferedAndReplacesTheLocalProgress()
+    {
+        GlobalGame.Init();
+        GameWrapper.Connect();
+        Assert.False(ProgressCokies.HasCloud);
+        ProgressCokies.levels.GetLevelByID(1).won = true;
+        ProgressCokies.progressGame.lastid = 1;
+        ProgressCokies.shop.AddPremMoney(25, "test");
+        GameWrapper.SaveGameSave();
+        string cloud = Path.Combine(saveDir, "SavedGames", "dp");
+        Assert.Contains("<CloudProgress", File.ReadAllText(cloud));
+
+        ProgressCokies.levels.GetLevelByID(1).won = false;
+        ProgressCokies.shop.AddPremMoney(-25, "test");
+        GUICloudSave window = Build<GUICloudSave>();
+        PlayerLoop.RunFrames(1);
+        window.gameObject.SetActive(false);
+        ProgressCokies.OnCloudSaveAvailable += window.Show;
+        try
+        {
+            GameWrapper.Connect();
+            Assert.True(ProgressCokies.HasCloud);
+            Assert.True(window.gameObject.activeSelf && window.window1.activeSelf);
+            Assert.Equal("25", window.coinsNumber.text);
+
+            string offered = File.ReadAllText(cloud);
+            ProgressCokies.levels.GetLevelByID(2).won = true;
+            GameWrapper.SaveGameSave();
+            Assert.Equal(offered, File.ReadAllText(cloud));
+
+            window.btnYes.onClick.Invoke();
+            Assert.True(window.window2.activeSelf);
+            window.btnNo.onClick.Invoke();
+            Assert.True(window.window1.activeSelf);
+            Assert.Equal(0, ProgressCokies.shop.premMoney);
+
+            window.btnYes.onClick.Invoke();
+            window.btnYes.onClick.Invoke();
+            Assert.Equal(25, ProgressCokies.shop.premMoney);
+            Assert.True(ProgressCokies.levels.GetLevelByID(1).won);
+            for (int i = 0; i < 200 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "CrossMenu"; i++)
+                PlayerLoop.RunFrames(1);
+            PlayerLoop.RunFrames(30);
+            Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            ProgressCokies.OnCloudSaveAvailable -= window.Show;
+            ProgressCokies.HasCloud = false;
+        }
+    }
+
+    static double Delay(int id)
+    {
+        return LocalNotification.Scheduled.Single(n => n.id == id).delay.TotalSeconds;
+    }
+
+    [Fact]
+    public void LeavingTheAppSchedulesTheTimersAndComingBackCancelsThem()
+    {
+        GlobalGame.Init();
+        NotificationWrapper notifications = NotificationWrapper.Init();
+        ProgressCokies.progressGame.countFuel = 3;
+        ProgressCokies.progressGame.prevTimeDecrease = DateTime.UtcNow.AddSeconds(-30);
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 7200 });
+        ProgressCokies.gamesMission.countOpenBox = 1;
+        ProgressCokies.gamesMission.openNextBox = DateTime.UtcNow.AddHours(-1);
+
+        notifications.SendMessage("OnApplicationFocus", false);
+        float fuel = GlobalGame.Instance.TimeLeft + (GlobalGame.Instance.maxCapacity - 4) * GlobalGame.Instance.Cooldown;
+        Assert.InRange(Delay(NotificationWrapper.IDFUELTANK), fuel - 2, fuel + 1);
+        Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 7190, 7200);
+        Assert.Equal(600, Delay(NotificationWrapper.IDOPENNEXTCHEST));
+        Assert.InRange(Delay(NotificationWrapper.IDBOSSISNEAR), (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds - 2, (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds);
+        Assert.Equal("Dead Paradise", LocalNotification.Scheduled[0].title);
+
+        notifications.SendMessage("OnApplicationFocus", true);
+        Assert.Empty(LocalNotification.Scheduled);
+    }
+
+    [Fact]
+    public void NotificationsSkipAFullishTankAndFinishedTimers()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.countFuel = 11;
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow.AddHours(-3), totalTime = 3600 });
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 900 });
+        ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 1800 });
+
+        NotificationWrapper.Init().SendMessage("OnApplicationFocus", false);
+        Assert.DoesNotContain(LocalNotification.Scheduled, n => n.id == NotificationWrapper.IDFUELTANK || n.id == NotificationWrapper.IDOPENNEXTCHEST);
+        Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 890, 900);
+        DateTime tenOClock = DateTime.Today.AddDays(DateTime.Now.Hour < 10 ? 0 : 1).AddHours(10);
+        Assert.InRange(Delay(NotificationWrapper.IDOPENFIRSTCHEST), (tenOClock - DateTime.Now).TotalSeconds - 2, (tenOClock - DateTime.Now).TotalSeconds);
+        LocalNotification.CancelAllNotification();
+    }
+
+    [Fact]
+    public void AnalyticsGetTheEventsAndUserPropertiesWithTheirValues()
+    {
+        Amplitude.Calls.Clear();
+        Boot boot = Boot.Build();
+        PlayerLoop.RunFrames(1);
+        boot.ok.onClick.Invoke();
+        Assert.Equal(new[] { "trackSessionEvents True", "init YOUR_AMPLITUDE_API_KEY" }, Amplitude.Calls.Take(2).ToArray());
+        Assert.Contains("setUserProperties cohort_day=" + DateTime.UtcNow.ToString("yyyyMMdd"), Amplitude.Calls);
+
+        int gold = ProgressCokies.shop.premMoney;
+        ProgressCokies.shop.AddPremMoney(-5, "Skip timer");
+        Assert.Equal("logEvent Gold_Spend purchase_type=Skip timer, purchase_value=5", Amplitude.Calls[Amplitude.Calls.Count - 2]);
+        Assert.Equal("setUserProperties gold_balance=" + (gold - 5), Amplitude.Calls.Last());
+
+        ProgressCokies.progressGame.countFuel = 0;
+        Assert.False(MANGameManager.LoadLevelScene("Lvl_01_01"));
+        Assert.Equal("logEvent Not_Enough_Fuel", Amplitude.Calls.Last());
+
+        ProgressCokies.progressGame.startDate = DateTime.UtcNow.AddDays(-1);
+        ProgressCokies.progressGame.CheckInDays();
+        ProgressCokies.progressGame.startDate = DateTime.UtcNow.AddDays(-1);
+        ProgressCokies.progressGame.CheckInDays();
+        Assert.Equal("setUserProperties days_in_game=2", Amplitude.Calls.Last());
+    }
+}
