@@ -6,12 +6,20 @@ using UnityEngine.UI;
 using Xunit;
 
 // J7-J13, the garage: its scene is built as Unity's loader would, every serialized reference given an object.
-public class GarageTests : Scene
+public class GarageTests : Scene, IDisposable
 {
     Transform root;
     readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
     GUIGarageModel model;
     GUIGarageView view;
+
+    // The menu statics that back and find-parts set for a CrossMenu scene these tests never build.
+    void IDisposable.Dispose()
+    {
+        LogicCrossMenu.StartState = MANGameManager.eStates.CrossMenu;
+        LogicCrossMenu.MapLoadBlFind = string.Empty;
+        Dispose();
+    }
 
     void Open()
     {
@@ -313,7 +321,6 @@ public class GarageTests : Scene
         Assert.Equal("Armor", LogicCrossMenu.MapLoadBlFind);
         Assert.Equal(MANGameManager.eStates.Map, MANGameManager.CurrentState);
         Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        LogicCrossMenu.MapLoadBlFind = string.Empty;
     }
 
     [Fact]
