@@ -13,7 +13,14 @@ public class GarageTests : Scene, IDisposable
     GUIGarageModel model;
     GUIGarageView view;
 
-    // The menu statics that back and find-parts set for a CrossMenu scene these tests never build.
+    // The player is signed out of Google Play, so that upgrades report no achievement to the stand-in's store that
+    // other tests read; Dispose resets the menu statics that back and find-parts set for a CrossMenu never built here.
+    public GarageTests()
+    {
+        PlayerPrefs.SetInt("GP_CONNENTED", 0);
+        GameWrapper.Disconnect();
+    }
+
     void IDisposable.Dispose()
     {
         LogicCrossMenu.StartState = MANGameManager.eStates.CrossMenu;
