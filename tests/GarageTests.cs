@@ -36,9 +36,9 @@ public class GarageTests : Scene, IDisposable
         GUIGarageModel.LoadToCar = 0;
         root = new GameObject("Garage").transform;
         root.gameObject.SetActive(false);
-        for (int i = 1; i <= ConfigLoader.CarUpgrade.Cars.Count; i++)
+        foreach (CarUpgreding config in ConfigLoader.CarUpgrade.Cars)
         {
-            GameObject car = Resources.Load<GameObject>("Cars/Car" + i);
+            GameObject car = Resources.Load<GameObject>(config.CarPath);
             if (car.GetComponent<Rigidbody>()) continue;
             car.AddComponent<Rigidbody>();
             var skinner = car.AddComponent<CONSkinnerController>();
