@@ -1,0 +1,444 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J7-J13, the garage: its scene is built as Unity's loader would, every serialized reference given an object.
+public class GarageTests : Scene, IDisposable
+{
+    Transform root;
+    readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
+    GUIGarageModel model;
+    GUIGarageView view;
+
+    // The player is signed out of Google Play, so that upgrades report no achievement to the stand-in's store that
+    // other tests read; Dispose resets the menu statics that back and find-parts set for a CrossMenu never built here.
+    public GarageTests()
+    {
+        PlayerPrefs.SetInt("GP_CONNENTED", 0);
+        GameWrapper.Disconnect();
+    }
+
+    void IDisposable.Dispose()
+    {
+        LogicCrossMenu.StartState = MANGameManager.eStates.CrossMenu;
+        LogicCrossMenu.MapLoadBlFind = string.Empty;
+        Dispose();
+    }
+
+    void Open()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        GUIGarageModel.LoadToCar = 0;
+        root = new GameObject("Garage").transform;
+        root.gameObject.SetActive(false);
+        foreach (CarUpgreding config in ConfigLoader.CarUpgrade.Cars)
+        {
+            GameObject car = Resources.Load<GameObject>(config.CarPath);
+            if (car.GetComponent<Rigidbody>()) continue;
+            car.AddComponent<Rigidbody>();
+            var skinner = car.AddComponent<CONSkinnerController>();
+            var skins = new CONSkinnerController.SkinItem[5];
+            for (int k = 0; k < skins.Length; k++)
+            {
+                var part = new GameObject("Part");
+                part.transform.SetParent(car.transform, false);
+                skins[k].changeSkin = skins[k].addSkin = new[] { new GameObject("Skin") };
+                skins[k].changeSkin[0].transform.SetParent(part.transform, false);
+            }
+            foreach (string f in new[] { "_damageUp", "_speedUp", "_healthUp", "_fuelUp" }) Set(skinner, f, skins);
+            Fill(skinner, car.transform, 1);
+            car.AddComponent<CONVehicleController>();
+            Fill(car.AddComponent<CONPlayerControlls>(), car.transform, 3);
+        }
+        foreach (Type t in new[] { typeof(GUIGarageModel), typeof(GUIGarageView), typeof(GUIUpperPanel), typeof(GUIShopMagazine) })
+            shared[t] = null;
+        foreach (Type t in new List<Type>(shared.Keys)) Make(t, root, 0);
+        model = (GUIGarageModel)shared[typeof(GUIGarageModel)];
+        view = (GUIGarageView)shared[typeof(GUIGarageView)];
+        var infos = new GUIGarageBuyInfo[4];
+        for (int i = 0; i < infos.Length; i++) infos[i] = (GUIGarageBuyInfo)Make(typeof(GUIGarageBuyInfo), root, 1, false);
+        Set(view, "infos", infos);
+        foreach (GUIGarageBricks bricks in root.GetComponentsInChildren<GUIGarageBricks>(true))
+        {
+            bricks.gameObject.AddComponent<RectTransform>();
+            Set(bricks, "_countUpgrades", 4);
+            for (int i = 0; i < 5; i++)
+            {
+                var brick = new GameObject("Brick", typeof(Image), typeof(Animator));
+                brick.transform.SetParent(bricks.transform, false);
+                Get<List<Animator>>(bricks, "_animators").Add(brick.GetComponent<Animator>());
+            }
+        }
+        foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
+            view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
+        root.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+    }
+
+    Component Make(Type t, Transform parent, int depth, bool share = true)
+    {
+        Component c;
+        if (share && shared.TryGetValue(t, out c) && c) return c;
+        var go = new GameObject(t.Name);
+        go.transform.SetParent(parent, false);
+        c = go.AddComponent(t);
+        if (c is Camera) go.AddComponent<PositionComponent>();
+        if (share && shared.ContainsKey(t)) shared[t] = c;
+        Fill(c, go.transform, depth + 1);
+        return c;
+    }
+
+    void Fill(object o, Transform parent, int depth)
+    {
+        for (Type t = o.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly) continue;
+                object v = f.GetValue(o);
+                if (v is UnityEngine.Object ? (UnityEngine.Object)v : v != null && !f.FieldType.IsValueType) continue;
+                object n = New(f.FieldType, f.Name, parent, depth);
+                if (n != null) f.SetValue(o, n);
+            }
+    }
+
+    object New(Type t, string name, Transform parent, int depth)
+    {
+        if (typeof(Component).IsAssignableFrom(t))
+            return t.IsAbstract || depth > 6 && !shared.ContainsKey(t) ? null : Make(t, parent, depth);
+        if (t == typeof(GameObject))
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+        if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+        if (t.Assembly != typeof(GUIGarageModel).Assembly || !t.IsSerializable || t.IsEnum || depth > 6) return null;
+        object o = Activator.CreateInstance(t);
+        Fill(o, parent, depth + 1);
+        return o;
+    }
+
+    static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+    }
+
+    void Swipe(int car)
+    {
+        Get<GUIGarageCarSelect>(view, "_garageSelect").scrollSnap.OnChange(car);
+        PlayerLoop.RunFrames(1);
+    }
+
+    [Fact]
+    public void BackFromTheGarageDrivesTheChosenOwnedCar()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.cars[2].bought = true;
+        Open();
+        Assert.Equal(0, GUIGarageModel.currentCar);
+        Swipe(2);
+        Assert.Equal(2, GUIGarageModel.currentCar);
+        Assert.Equal("20/60", Get<Text>(Get<object>(view, "_damageUpgrade"), "progressText").text);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(2, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(2, ProgressCokies.progressGame.choosenNoBossCar);
+    }
+
+    static T Get<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    }
+
+    [Fact]
+    public void UpgradeTakesThePriceAndRaisesThePartWhenItsTimerEnds()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(500, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 3;
+        Open();
+        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+        var panel = Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("50", Get<Text>(panel, "_priceCoins").text);
+        Get<Button>(panel, "_buyUpgrade").onClick.Invoke();
+        Assert.Equal(450, ProgressCokies.shop.Money);
+        Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
+        ProgressCokies.Shop.TimersUpgrade timer = Assert.Single(ProgressCokies.shop.upgrades);
+        Assert.Equal(60f, timer.totalTime);
+        Assert.False(timer.ready);
+
+        timer.timerStart = timer.timerStart.AddSeconds(-61);
+        ProgressCokies.Save();
+        PlayerLoop.Reset();
+        Open();
+        Assert.True(ProgressCokies.shop.upgrades[0].ready);
+        GUIGarageBuyInfo info = Array.Find(Get<GUIGarageBuyInfo[]>(view, "infos"), i => i.upKey == "Armor" && i.Activated);
+        Get<Button>(info, "_setButton").onClick.Invoke();
+        Assert.Equal(1, ProgressCokies.shop.cars[0].armorProgress);
+        Assert.Empty(ProgressCokies.shop.upgrades);
+        Assert.Equal(1, ProgressCokies.Daily.upgrades.count);
+    }
+
+    GUIGarageBuyInfo BuyArmor()
+    {
+        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Get<Button>(Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew"), "_buyUpgrade").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        return Array.Find(Get<GUIGarageBuyInfo[]>(view, "infos"), i => i.upKey == "Armor" && i.Activated);
+    }
+
+    [Fact]
+    public void GoldEndsAnUpgradeTimerAtOnce()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 1;
+        Open();
+        GUIGarageBuyInfo info = BuyArmor();
+        Get<Button>(info, "_boostButton").onClick.Invoke();
+        Assert.True(GUIUpperPanel.Instance.CoinsWindow.gameObject.activeSelf);
+        Assert.False(ProgressCokies.shop.upgrades[0].ready);
+
+        ProgressCokies.shop.AddPremMoney(5, "test", "");
+        Get<Button>(info, "_boostButton").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(4, ProgressCokies.shop.premMoney);
+        Assert.True(ProgressCokies.shop.upgrades[0].ready);
+        Assert.True(Get<Button>(info, "_setButton").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BlueprintsBuildACarAfterItsConstructionTime()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.lastid = 1;
+        ProgressCokies.shop.cars[1].BluePrint = 19;
+        ProgressCokies.shop.AddPremMoney(30, "test", "");
+        Open();
+        Swipe(1);
+        view.constructBtn.onClick.Invoke();
+        Assert.False(ProgressCokies.shop.cars[1].building);
+
+        ProgressCokies.shop.cars[1].BluePrint = 20;
+        view.constructBtn.onClick.Invoke();
+        Assert.True(ProgressCokies.shop.cars[1].building);
+        Assert.InRange((ProgressCokies.shop.cars[1].constructTime - DateTime.UtcNow).TotalSeconds, 1190, 1200);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("19", view.PriceText.text);
+        view.BuyBtn.onClick.Invoke();
+        Assert.Equal(11, ProgressCokies.shop.premMoney);
+        PlayerLoop.RunFrames(2);
+        Assert.True(view.buildBtn.gameObject.activeSelf);
+        view.buildBtn.onClick.Invoke();
+        Assert.True(ProgressCokies.shop.cars[1].bought);
+        Assert.False(ProgressCokies.shop.cars[1].building);
+        Assert.True(view.BlockChange);
+        PlayerLoop.RunFrames(120);
+        Assert.False(view.BlockChange);
+    }
+
+    [Fact]
+    public void BossCarCooldownIsCutByAVideoAndSkippedWithGold()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        Assert.True(boss.isSpecialCar);
+        boss.bought = true;
+        boss.timeNextPlay = DateTime.UtcNow.AddMinutes(45);
+        Open();
+        Swipe(5);
+        Assert.True(view.SkipBossCar.gameObject.activeSelf);
+        Get<Button>(view.SkipBossCar, "btnWatch").onClick.Invoke();
+        PlayerLoop.RunFrames(2);
+        Assert.InRange((boss.timeNextPlay - DateTime.UtcNow).TotalMinutes, 14, 15);
+        Assert.Equal("15", Get<Text>(view.SkipBossCar, "_priceSkip").text);
+
+        ProgressCokies.shop.AddPremMoney(20, "test", "");
+        Get<Button>(view.SkipBossCar, "btnSkip").onClick.Invoke();
+        Assert.Equal(5, ProgressCokies.shop.premMoney);
+        Assert.True(boss.timeNextPlay < DateTime.UtcNow);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal(5, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(0, ProgressCokies.progressGame.choosenNoBossCar);
+    }
+
+    [Fact]
+    public void PreviewPhotoIsCombinedAndSharedThroughFacebook()
+    {
+        Open();
+        GUIPhotoWindow photo = model.snapshotManager.photoWindow;
+        photo.gameObject.SetActive(false);
+        photo.goSucces.SetActive(false);
+        var rawRect = photo.renderTexture.gameObject.AddComponent<RectTransform>();
+        rawRect.sizeDelta = new Vector2(100, 100);
+        photo.icoTexture.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(20, 20);
+        photo.renderTexture.texture = new RenderTexture(8, 8, 0);
+        var logo = new Texture2D(2, 2);
+        for (int i = 0; i < 4; i++) logo.SetPixel(i % 2, i / 2, Color.red);
+        photo.icoTexture.sprite = Sprite.Create(logo, new Rect(0, 0, 2, 2), Vector2.zero);
+        var posts = new List<string>();
+        Action<string, LogType> log = (m, t) => { if (m.StartsWith("SPFacebook")) posts.Add(m); };
+        Application.logMessageReceived += log;
+
+        view.previewButton.onClick.Invoke();
+        Assert.True(model.rotator.PreviewMode);
+        Assert.True(model.snapshotManager.captureButton.gameObject.activeSelf);
+        model.snapshotManager.captureButton.onClick.Invoke();
+        PlayerLoop.RunFrames(2);
+        Assert.True(photo.gameObject.activeSelf);
+        Assert.Same(photo.newTexture, photo.renderTexture.texture);
+        Assert.Equal(Color.red, photo.newTexture.GetPixel(2, 3));
+        Assert.Equal(Color.clear, photo.newTexture.GetPixel(0, 0));
+
+        photo.shareButton.onClick.Invoke();
+        Assert.Empty(posts);
+        typeof(Lorvizo.Social.FBLeaderboard).GetProperty("IsUserLoggedIn").SetValue(null, true);
+        photo.shareButton.onClick.Invoke();
+        Assert.Single(posts);
+        Assert.True(photo.gameObject.activeSelf);
+        Assert.False(photo.goSucces.activeSelf);
+        typeof(Lorvizo.Social.FBLeaderboard).GetProperty("IsUserLoggedIn").SetValue(null, false);
+        Application.logMessageReceived -= log;
+
+        view.previewButton.onClick.Invoke();
+        Assert.False(model.rotator.PreviewMode);
+    }
+
+    [Fact]
+    public void FindPartsSendsThePlayerToTheMapOfMissionsThatDropThem()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.levels.GetLevelByID(1).isOpen = true;
+        Open();
+        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Get<Button>(Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew"), "_findBluePrint").onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal("Armor", LogicCrossMenu.MapLoadBlFind);
+        Assert.Equal(MANGameManager.eStates.Map, MANGameManager.CurrentState);
+        Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void OnlyOpenMissionsWithTheBlueprintStillAheadCountForFindParts()
+    {
+        GlobalGame.Init();
+        var go = new GameObject("Panel");
+        go.SetActive(false);
+        var panel = go.AddComponent<GUIGarageBuyPanelNew>();
+        foreach (ProgressCokies.Levels.LevelsItem l in ProgressCokies.levels.levelTasks) l.isOpen = false;
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(1);
+        Assert.False(panel.IsFindBluePrintInReward("BluePrintArmor"));
+        level.isOpen = true;
+        Assert.True(panel.IsFindBluePrintInReward("BluePrintArmor"));
+        Assert.False(panel.IsFindBluePrintInReward("BluePrintFuel"));
+        level.rewardBluePrint = 1;
+        Assert.True(panel.IsFindBluePrintInReward("BluePrintArmor"));
+        level.rewardBluePrint = 2;
+        Assert.False(panel.IsFindBluePrintInReward("BluePrintArmor"));
+    }
+
+    [Fact]
+    public void BossCarIsShownOnceBuiltAndBackKeepsTheCarForLockedOrCoolingOnes()
+    {
+        GlobalGame.Init();
+        Open();
+        Assert.Equal(5, model.CarsLoad.Count);
+        Swipe(3);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal(0, ProgressCokies.progressGame.choosenCar);
+
+        ProgressCokies.shop.cars[5].bought = true;
+        ProgressCokies.shop.cars[5].timeNextPlay = DateTime.UtcNow.AddMinutes(10);
+        Open();
+        Assert.Equal(6, model.CarsLoad.Count);
+        Swipe(5);
+        GUIUpperPanel.Instance.backButton.onClick.Invoke();
+        PlayerLoop.RunFrames(300);
+        Assert.Equal(0, ProgressCokies.progressGame.choosenCar);
+    }
+
+    [Fact]
+    public void UpgradeMarkersTellWhatThePlayerCanPayAndMaxedPartsHaveNoBuy()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Shop.Car car = ProgressCokies.shop.cars[0];
+        car.speedProgress = 4;
+        ProgressCokies.shop.SetMoney(50, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 1;
+        ProgressCokies.shop.bluePrintDamage = 1;
+        Open();
+        Func<GUIGarageModel.MarkerUpgrade, GUIGarageModel.MarkerUpgrade.ETypeMarker> shown =
+            m => m.Markers.Find(x => x.go.activeSelf).type;
+        foreach (GUIGarageModel.MarkerUpgrade m in new[] { model.MarkerArmor, model.MarkerDamage, model.MarkerSpeed, model.MarkerFuel })
+            foreach (GUIGarageModel.MarkerUpgrade.ETypeMarker type in Enum.GetValues(typeof(GUIGarageModel.MarkerUpgrade.ETypeMarker)))
+                m.Markers.Add(new GUIGarageModel.MarkerUpgrade.MarkerStruct { type = type, go = new GameObject(type.ToString()) });
+        ProgressCokies.shop.bluePrintSpeed = 5;
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.green, shown(model.MarkerArmor));
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.yellow, shown(model.MarkerFuel));
+        ProgressCokies.shop.SetMoney(-1, "test", "");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.blue, shown(model.MarkerDamage));
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.none, shown(model.MarkerFuel));
+        Assert.Equal(GUIGarageModel.MarkerUpgrade.ETypeMarker.none, shown(model.MarkerSpeed));
+
+        var panel = Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew");
+        Get<Button>(Get<object>(view, "_speedUpgrade"), "button").onClick.Invoke();
+        Assert.False(panel.gameObject.activeSelf);
+        Get<Button>(Get<object>(view, "_damageUpgrade"), "button").onClick.Invoke();
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.False(Get<Button>(panel, "_buyUpgrade").interactable);
+    }
+
+    [Fact]
+    public void BossCarUpgradesArePaidInGold()
+    {
+        GlobalGame.Init();
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        boss.bought = true;
+        boss.armorProgress = 3;
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.shop.AddPremMoney(50, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 4;
+        Open();
+        Swipe(5);
+        BuyArmor();
+        Assert.Equal(10, ProgressCokies.shop.premMoney);
+        Assert.Equal(100, ProgressCokies.shop.Money);
+        Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal(1800f, ProgressCokies.shop.upgrades[0].totalTime);
+    }
+
+    [Fact]
+    public void BossCarIsPaidWithGoldAndStartsWithThreeUpgrades()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.lastid = 1;
+        ProgressCokies.shop.cars[5].BluePrint = 1;
+        ProgressCokies.shop.AddPremMoney(350, "test", "");
+        Open();
+        Swipe(5);
+        Assert.True(view.payAndConstruct.gameObject.activeSelf);
+        Assert.False(view.constructBtn.gameObject.activeSelf);
+        view.payAndConstruct.onClick.Invoke();
+        Assert.Equal(50, ProgressCokies.shop.premMoney);
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        Assert.True(boss.bought);
+        Assert.Equal(new[] { 3, 3, 3, 3 }, new[] { boss.armorProgress, boss.damageProgress, boss.speedProgress, boss.fuelProgress });
+        Assert.Equal(new[] { true, true, false, false }, view.Stars.StarItems.ConvertAll(i => i.ActiveGo.activeSelf).ToArray());
+        Assert.Equal("+10%", view.Stars.StarItems[0].Value.text);
+    }
+}
