@@ -17,22 +17,30 @@ public class OnboardingTests : Scene
         return c;
     }
 
+    // Null serialized fields get what Unity's loader gives: "", empty lists and arrays, new [Serializable] objects,
+    // and a child object for object references (project components, hidden as windows are, while depth lasts).
     static void Fill(Component c, int depth)
     {
         for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(HideInInspector), false)) continue;
-                Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                if (e != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(e) || e.IsAbstract)) continue;
-                if (!f.FieldType.IsArray && !(f.GetValue(c) as UnityEngine.Object))
-                    f.SetValue(c, Make(e, c, f.Name, depth));
-                else if (f.FieldType.IsArray && f.GetValue(c) == null)
+                Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft;
+                object v = f.GetValue(c);
+                bool make = (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e) && !e.IsAbstract)
+                    && (depth > 0 || e.Assembly == typeof(GameObject).Assembly);
+                if (ft == typeof(string) && v == null) f.SetValue(c, "");
+                else if (ft.IsArray && v == null)
                 {
-                    Array a = Array.CreateInstance(e, 1);
-                    a.SetValue(Make(e, c, f.Name, depth), 0);
-                    f.SetValue(c, a);
+                    Array arr = Array.CreateInstance(e, make ? 1 : 0);
+                    if (make) arr.SetValue(Make(e, c, f.Name, depth), 0);
+                    f.SetValue(c, arr);
                 }
+                else if (!ft.IsArray && typeof(Component).IsAssignableFrom(ft) && !(v as UnityEngine.Object) && c.GetComponent(ft))
+                    f.SetValue(c, c.GetComponent(ft));
+                else if (make && !(v as UnityEngine.Object)) f.SetValue(c, Make(e, c, f.Name, depth));
+                else if (v == null && ft.IsSerializable && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null
+                    && !typeof(Delegate).IsAssignableFrom(ft)) f.SetValue(c, Activator.CreateInstance(ft));
             }
     }
 
@@ -42,7 +50,11 @@ public class OnboardingTests : Scene
         go.transform.SetParent(owner.transform);
         if (t == typeof(GameObject)) return go;
         Component c = go.GetComponent(t) ?? go.AddComponent(t);
-        if (depth > 0 && c is MonoBehaviour && t.Assembly != typeof(GameObject).Assembly) Fill(c, depth - 1);
+        if (c is MonoBehaviour && t.Assembly != typeof(GameObject).Assembly)
+        {
+            go.SetActive(false);
+            Fill(c, depth - 1);
+        }
         return c;
     }
 
@@ -59,6 +71,7 @@ public class OnboardingTests : Scene
     {
         GlobalGame.Init();
         LogicHUDController hud = Build<LogicHUDController>("HUD");
+        hud.HUD.gameObject.SetActive(true);
         hud.gameObject.SetActive(true);
         new GameObject("Level").AddComponent<MANTutorialManager>();
         var trigger = new GameObject("Talk", typeof(BoxCollider)).AddComponent<ELLETECDialogue>();
@@ -75,5 +88,58 @@ public class OnboardingTests : Scene
 
         PlayerLoop.RunFrames(50);
         Assert.True(dialogue.GetComponentInChildren<Animator>().GetBool("CloseDialogue"));
+    }
+
+    // Lvl_01_00 as the scene and the HUD scene would hold it: camera, start and finish, enemy pool, HUD, level manager.
+    static MANTutorialManager TutorialLevel(out LogicHUDController hud)
+    {
+        var car = Resources.Load<GameObject>(ConfigLoader.CarUpgrade.PatchTutorialCar);
+        var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
+        wheel.transform.SetParent(car.transform);
+        car.AddComponent<BoxCollider>();
+        car.AddComponent<Rigidbody>();
+        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), 0);
+        Fill(car.AddComponent<CONVehicleController>(), 0);
+        car.GetComponent<CONVehicleController>().wheels = new[] { wheel };
+        Fill(car.AddComponent<CONPlayerControlls>(), 0);
+        new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController)) { tag = "MainCamera" };
+        new GameObject("Start") { tag = "Start" };
+        new GameObject("Finish") { tag = "Finish" }.transform.position = new Vector3(500f, 0f, 0f);
+        new GameObject("CarPoolEnemy").AddComponent<CarPoolEnemy>();
+        hud = Build<LogicHUDController>("HUD");
+        hud.HUD.gameObject.SetActive(true);
+        hud.gameObject.SetActive(true);
+        MANLevelBuilder level = Build<MANLevelBuilder>("Level");
+        level.NameParallax = "";
+        var manager = level.gameObject.AddComponent<MANTutorialManager>();
+        level.gameObject.SetActive(true);
+        return manager;
+    }
+
+    [Fact]
+    public void IntroTutorialTeachesTheControlsAndSkipLeadsToTheGarage()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANTutorialManager tutorial = TutorialLevel(out hud);
+        PlayerLoop.RunFrames(5);
+        Assert.True(tutorial.playerControlls.infiniteFuel);
+        Assert.True(tutorial._playerManager.disableRevive);
+
+        var tip = new GameObject("Tip", typeof(BoxCollider)).AddComponent<ELLETECTutorial>();
+        tip.type = ELLETECTutorial.eTypeTutorialTip.Rocket;
+        tip.SendMessage("OnTriggerEnter", tutorial.playerControlls.GetComponentInChildren<Collider>());
+        PlayerLoop.RunFrames(150);
+        Assert.True(Time.timeScale < 0.001f);
+        tutorial.OnEventValue("Gas");
+        Assert.Empty(tutorial.passedTutorials);
+        tutorial.OnEventValue("Rocket");
+        Assert.Equal(ELLETECTutorial.eTypeTutorialTip.Rocket, Assert.Single(tutorial.passedTutorials));
+        PlayerLoop.RunFrames(120);
+        Assert.Equal(MANBaseManager.MAXTIMESCALE, Time.timeScale, 2);
+
+        hud.HUD.SkipCinematics.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 }
