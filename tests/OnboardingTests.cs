@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,40 +9,56 @@ using Xunit;
 public class OnboardingTests : Scene
 {
     // The scene object with every empty serialized object field given a child object, as the scene asset would.
-    static T Build<T>(string name) where T : Component
+    static T Build<T>(string name, int depth = 2) where T : Component
     {
         var go = new GameObject(name);
         go.SetActive(false);
         T c = go.AddComponent<T>();
-        Fill(c, 2);
+        Fill(c, depth);
         return c;
     }
 
     // Null serialized fields get what Unity's loader gives: "", empty lists and arrays, new [Serializable] objects,
     // and a child object for object references (project components, hidden as windows are, while depth lasts).
-    static void Fill(Component c, int depth)
+    static void Fill(Component c, int depth) { Fill(c, c, depth, 0); }
+
+    static void Fill(object o, Component c, int depth, int nest)
     {
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        for (Type t = o.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(HideInInspector), false)) continue;
                 Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft;
-                object v = f.GetValue(c);
+                object v = f.GetValue(o);
                 bool make = (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e) && !e.IsAbstract)
                     && (depth > 0 || e.Assembly == typeof(GameObject).Assembly);
-                if (ft == typeof(string) && v == null) f.SetValue(c, "");
+                if (ft == typeof(string) && v == null) f.SetValue(o, "");
+                else if (v == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
                 else if (ft.IsArray && v == null)
                 {
                     Array arr = Array.CreateInstance(e, make ? 1 : 0);
                     if (make) arr.SetValue(Make(e, c, f.Name, depth), 0);
-                    f.SetValue(c, arr);
+                    f.SetValue(o, arr);
                 }
-                else if (!ft.IsArray && typeof(Component).IsAssignableFrom(ft) && !(v as UnityEngine.Object) && c.GetComponent(ft))
-                    f.SetValue(c, c.GetComponent(ft));
-                else if (make && !(v as UnityEngine.Object)) f.SetValue(c, Make(e, c, f.Name, depth));
-                else if (v == null && ft.IsSerializable && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null
-                    && !typeof(Delegate).IsAssignableFrom(ft)) f.SetValue(c, Activator.CreateInstance(ft));
+                else if (!ft.IsArray && typeof(Component).IsAssignableFrom(ft) && !(v as UnityEngine.Object) && Above(c, ft))
+                    f.SetValue(o, Above(c, ft));
+                else if (make && !ft.IsArray && !(v as UnityEngine.Object)) f.SetValue(o, Make(e, c, f.Name, depth));
+                else if (ft.IsSerializable && !ft.IsAbstract && !ft.IsPrimitive && !ft.IsEnum && nest < 3 && ft.Assembly == typeof(GUIUpperPanel).Assembly
+                    && (ft.IsValueType || ft.GetConstructor(Type.EmptyTypes) != null))
+                {
+                    if (v == null) v = Activator.CreateInstance(ft);
+                    Fill(v, c, depth, nest + 1);
+                    f.SetValue(o, v);
+                }
             }
+    }
+
+    // A reference to a component of the object or of one above it, as scenes link a window to its owner.
+    static Component Above(Component c, Type t)
+    {
+        for (Transform p = c.transform; p != null; p = p.parent)
+            if (p.GetComponent(t)) return p.GetComponent(t);
+        return null;
     }
 
     static object Make(Type t, Component owner, string name, int depth)
@@ -56,6 +73,23 @@ public class OnboardingTests : Scene
             Fill(c, depth - 1);
         }
         return c;
+    }
+
+    // A car prefab as the game's car prefabs hold it: body, wheel, engine, controller, player controls and skins.
+    static void Car(string path)
+    {
+        var car = Resources.Load<GameObject>(path);
+        if (car.GetComponent<CONPlayerControlls>()) return;
+        var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
+        wheel.transform.SetParent(car.transform);
+        car.AddComponent<BoxCollider>();
+        car.AddComponent<Rigidbody>();
+        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), 0);
+        Fill(car.AddComponent<CONVehicleController>(), 0);
+        car.GetComponent<CONVehicleController>().wheels = new[] { wheel };
+        Fill(car.AddComponent<CONSkinnerController>(), 0);
+        Fill(car.AddComponent<ACTRocketLauncher>(), 0);
+        Fill(car.AddComponent<CONPlayerControlls>(), 0);
     }
 
     static Collider Body(string name, string tag)
@@ -93,15 +127,7 @@ public class OnboardingTests : Scene
     // Lvl_01_00 as the scene and the HUD scene would hold it: camera, start and finish, enemy pool, HUD, level manager.
     static MANTutorialManager TutorialLevel(out LogicHUDController hud)
     {
-        var car = Resources.Load<GameObject>(ConfigLoader.CarUpgrade.PatchTutorialCar);
-        var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
-        wheel.transform.SetParent(car.transform);
-        car.AddComponent<BoxCollider>();
-        car.AddComponent<Rigidbody>();
-        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), 0);
-        Fill(car.AddComponent<CONVehicleController>(), 0);
-        car.GetComponent<CONVehicleController>().wheels = new[] { wheel };
-        Fill(car.AddComponent<CONPlayerControlls>(), 0);
+        Car(ConfigLoader.CarUpgrade.PatchTutorialCar);
         new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController)) { tag = "MainCamera" };
         new GameObject("Start") { tag = "Start" };
         new GameObject("Finish") { tag = "Finish" }.transform.position = new Vector3(500f, 0f, 0f);
@@ -141,5 +167,24 @@ public class OnboardingTests : Scene
         hud.HUD.SkipCinematics.onClick.Invoke();
         PlayerLoop.RunFrames(5);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void FirstGarageVisitAssemblesTheFirstCarAndStartsTheFirstMissionWithoutFuel()
+    {
+        GlobalGame.Init();
+        int fuel = ProgressCokies.progressGame.CountFuel;
+        foreach (CarUpgreding c in ConfigLoader.CarUpgrade.Cars) Car(c.CarPath);
+        GUIUpperPanel top = Build<GUIUpperPanel>("UpperPanel");
+        top.gameObject.SetActive(true);
+        GUIGarageModel garage = Build<GUIGarageModel>("Garage", 3);
+        foreach (Camera cam in garage.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
+        garage.view.gameObject.SetActive(true);
+        garage.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        Assert.True(ProgressCokies.progressGame.TutorialPassed);
+        Assert.False(ProgressCokies.shop.cars[0].bought);
+        GUIDialogueController dialogue = garage.view.dialogue;
+        Assert.Equal("Easy, kid. They took your family, but your car is still here.", dialogue.GetComponentInChildren<Text>().text);
     }
 }
