@@ -184,7 +184,33 @@ public class OnboardingTests : Scene
         PlayerLoop.RunFrames(2);
         Assert.True(ProgressCokies.progressGame.TutorialPassed);
         Assert.False(ProgressCokies.shop.cars[0].bought);
+        for (Transform t = garage.view.SkinnerCars[0].transform; t != null; t = t.parent) t.gameObject.SetActive(true);
         GUIDialogueController dialogue = garage.view.dialogue;
-        Assert.Equal("Easy, kid. They took your family, but your car is still here.", dialogue.GetComponentInChildren<Text>().text);
+        Text line = dialogue.GetComponentInChildren<Text>();
+        Button next = dialogue.GetComponentInChildren<Button>();
+        Animator animator = dialogue.GetComponentInChildren<Animator>();
+        Assert.Equal("Easy, kid. They took your family, but your car is still here.", line.text);
+
+        next.onClick.Invoke();
+        Assert.True(garage.view.NameCars.activeSelf);
+        animator.CrossFade("hudDialogueOn", 0.2f);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal("Let me patch it up. We will get them back.", line.text);
+        animator.Play("hudDialogueOn");
+        PlayerLoop.RunFrames(2);
+
+        next.onClick.Invoke();
+        Assert.True(animator.GetBool("CloseDialogue"));
+        animator.Play("hudDialogueDeath");
+        PlayerLoop.RunFrames(2);
+        Assert.True(ProgressCokies.shop.cars[0].bought);
+        PlayerLoop.RunFrames(300);
+        Assert.True(dialogue.gameObject.activeSelf);
+        Assert.Equal("She runs again. Go and find them!", line.text);
+        animator.Play("hudDialogueOn");
+        next.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
     }
 }

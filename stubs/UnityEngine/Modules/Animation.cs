@@ -1,5 +1,5 @@
 // Stand-in for Unity's animation: Animator and Animation keep their parameters and the state played; nothing is
-// animated, there are no transitions and clip lengths are 0. AnimationCurve evaluates its keys linearly.
+// animated, a CrossFade is a transition that lasts until the next Play, and clip lengths are 0. AnimationCurve evaluates its keys linearly.
 using System;
 using System.Collections.Generic;
 
@@ -26,17 +26,17 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
-        string m_State;
+        string m_State, m_Next;
 
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_State = stateName; }
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_State = stateName; m_Next = null; }
 
         // Only the name is kept, so a state played by hash has no name to match.
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_State = null; }
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { m_State = stateName; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { m_Next = stateName; }
 
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
@@ -55,15 +55,18 @@ namespace UnityEngine
             return m_Parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T);
         }
 
+        // Unity returns an Animator to its default state when it is disabled or its object deactivated.
+        void OnDisable() { m_State = m_Next = null; }
+
         public void Rebind()
         {
             m_Parameters.Clear();
-            m_State = null;
+            m_State = m_Next = null;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(m_State); }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(null); }
-        public bool IsInTransition(int layerIndex) { return false; }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(m_Next); }
+        public bool IsInTransition(int layerIndex) { return m_Next != null; }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
     }
 
