@@ -169,17 +169,24 @@ public class OnboardingTests : Scene
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
+    // GarageScene with its top bar, the garage window and the car prefabs it loads; activate it to open.
+    static GUIGarageModel Garage()
+    {
+        foreach (CarUpgreding c in ConfigLoader.CarUpgrade.Cars) Car(c.CarPath);
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        GUIGarageModel garage = Build<GUIGarageModel>("Garage", 3);
+        foreach (Camera cam in garage.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
+        garage.view.gameObject.SetActive(true);
+        garage.view.tutorialData.gameObject.SetActive(true);
+        return garage;
+    }
+
     [Fact]
     public void FirstGarageVisitAssemblesTheFirstCarAndStartsTheFirstMissionWithoutFuel()
     {
         GlobalGame.Init();
         int fuel = ProgressCokies.progressGame.CountFuel;
-        foreach (CarUpgreding c in ConfigLoader.CarUpgrade.Cars) Car(c.CarPath);
-        GUIUpperPanel top = Build<GUIUpperPanel>("UpperPanel");
-        top.gameObject.SetActive(true);
-        GUIGarageModel garage = Build<GUIGarageModel>("Garage", 3);
-        foreach (Camera cam in garage.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
-        garage.view.gameObject.SetActive(true);
+        GUIGarageModel garage = Garage();
         garage.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
         Assert.True(ProgressCokies.progressGame.TutorialPassed);
@@ -212,5 +219,38 @@ public class OnboardingTests : Scene
         PlayerLoop.RunFrames(5);
         Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void UpgradeTutorialPlaysItsGarageDialogueOnce()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.upgradeCar;
+        GUIGarageModel garage = Garage();
+        garage.view.tutorialData.tutorialGarage.Add(new GUIDataTutorial.Tutorials { type = GUIDataTutorial.eTypeTurorial.upgradeCar, NameDialog = "TutMechanicEnd" });
+        garage.view.TutorialArrow.SetActive(false);
+        garage.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+
+        GUIDialogueController dialogue = garage.view.tutorialData.dialog;
+        Assert.True(dialogue.gameObject.activeSelf);
+        Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
+        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.True(garage.view.TutorialArrow.activeSelf);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
+    }
+
+    [Fact]
+    public void GarageDropsATutorialItHasNoDialogueFor()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.collectCar;
+        GUIGarageModel garage = Garage();
+        garage.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
+        Assert.False(garage.view.tutorialData.dialog.gameObject.activeSelf);
     }
 }
