@@ -163,9 +163,27 @@ public class OnboardingTests : Scene
         Assert.Equal(ELLETECTutorial.eTypeTutorialTip.Rocket, Assert.Single(tutorial.passedTutorials));
         PlayerLoop.RunFrames(120);
         Assert.Equal(MANBaseManager.MAXTIMESCALE, Time.timeScale, 2);
+        tip.SendMessage("OnTriggerEnter", tutorial.playerControlls.GetComponentInChildren<Collider>());
+        PlayerLoop.RunFrames(30);
+        Assert.Equal(MANBaseManager.MAXTIMESCALE, Time.timeScale, 2);
 
         hud.HUD.SkipCinematics.onClick.Invoke();
         PlayerLoop.RunFrames(5);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void WreckedIntroCarLeadsThroughTheFamilyLostScreenToTheGarage()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANTutorialManager tutorial = TutorialLevel(out hud);
+        PlayerLoop.RunFrames(5);
+
+        tutorial.playerControlls.SetDamage(1e6f);
+        PlayerLoop.RunFrames(30);
+        Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        PlayerLoop.RunFrames(60);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
@@ -252,5 +270,31 @@ public class OnboardingTests : Scene
         PlayerLoop.RunFrames(2);
         Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
         Assert.False(garage.view.tutorialData.dialog.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
+    {
+        GlobalGame.Init();
+        var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
+        FieldInfo delay = typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance);
+        delay.SetValue(hint, 1f);
+        typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
+        Animator hintAnimator = hint.GetComponentInChildren<Animator>(true);
+        GUIDialogueController dialogue = hint.GetComponentInChildren<GUIDialogueController>(true);
+        hint.gameObject.SetActive(true);
+        dialogue.ShowDialogPack(ConfigLoader.Dialogue("TutMechanic"));
+
+        PlayerLoop.RunFrames(20);
+        Assert.False(hintAnimator.GetBool("Show"));
+        PlayerLoop.RunFrames(15);
+        Assert.True(hintAnimator.GetBool("Show"));
+
+        hintAnimator.ResetTrigger("Show");
+        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(20);
+        Assert.False(hintAnimator.GetBool("Show"));
+        PlayerLoop.RunFrames(15);
+        Assert.True(hintAnimator.GetBool("Show"));
     }
 }
