@@ -122,6 +122,12 @@ public class OnboardingTests : Scene
 
         PlayerLoop.RunFrames(50);
         Assert.True(dialogue.GetComponentInChildren<Animator>().GetBool("CloseDialogue"));
+
+        var typo = new GameObject("Typo", typeof(BoxCollider)).AddComponent<ELLETECDialogue>();
+        typo.dialogueName = "TutMechanik";
+        Assert.Null(ConfigLoader.Dialogue(typo.dialogueName));
+        typo.SendMessage("OnTriggerEnter", Body("car", "Player"));
+        Assert.True(typo.gameObject.activeSelf);
     }
 
     // Lvl_01_00 as the scene and the HUD scene would hold it: camera, start and finish, enemy pool, HUD, level manager.
@@ -229,7 +235,7 @@ public class OnboardingTests : Scene
         animator.Play("hudDialogueDeath");
         PlayerLoop.RunFrames(2);
         Assert.True(ProgressCokies.shop.cars[0].bought);
-        PlayerLoop.RunFrames(300);
+        PlayerLoop.RunFrames(40);
         Assert.True(dialogue.gameObject.activeSelf);
         Assert.Equal("She runs again. Go and find them!", line.text);
         animator.Play("hudDialogueOn");
@@ -277,8 +283,7 @@ public class OnboardingTests : Scene
     {
         GlobalGame.Init();
         var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
-        FieldInfo delay = typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance);
-        delay.SetValue(hint, 1f);
+        typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 1f);
         typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
         Animator hintAnimator = hint.GetComponentInChildren<Animator>(true);
         GUIDialogueController dialogue = hint.GetComponentInChildren<GUIDialogueController>(true);
