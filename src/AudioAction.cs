@@ -141,6 +141,7 @@ public class AudioAction
                 }
                 playList.RemoveAt(0);
             }
+            yield return null;
             if (_loopSound)
                 PlayInTurn();
         }

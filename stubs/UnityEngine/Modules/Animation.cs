@@ -135,6 +135,7 @@ namespace UnityEngine
     {
         [SerializeField] Keyframe[] m_Curve;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { m_Curve = keys; }
 
         public Keyframe[] keys { get { return m_Curve; } set { m_Curve = value; } }
