@@ -282,6 +282,7 @@ public class OnboardingTests : Scene
     public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
     {
         GlobalGame.Init();
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
         var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
         typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 1f);
         typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
