@@ -122,6 +122,7 @@ public class FinishTests : Scene, IDisposable
         Social.localUser.GetType().GetProperty("authenticated").SetValue(Social.localUser, false);
         GlobalGame.Init();
         MANBaseManager.taskId = MANLevelBuilder.taskId = taskId;
+        MANLevelBuilder.testScene = false;
         BuildHud();
         GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController));
         cam.tag = "MainCamera";

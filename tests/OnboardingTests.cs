@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J2 intro tutorial, J3 garage onboarding, J4 context tutorials, J44 dialogues.
+public class OnboardingTests : Scene
+{
+    // The scene object with every empty serialized object field given a child object, as the scene asset would.
+    static T Build<T>(string name, int depth = 2) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        Fill(c, depth);
+        return c;
+    }
+
+    // Null serialized fields get what Unity's loader gives: "", empty lists and arrays, new [Serializable] objects,
+    // and a child object for object references (project components, hidden as windows are, while depth lasts).
+    static void Fill(Component c, int depth) { Fill(c, c, depth, 0); }
+
+    static void Fill(object o, Component c, int depth, int nest)
+    {
+        for (Type t = o.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(HideInInspector), false)) continue;
+                Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft;
+                object v = f.GetValue(o);
+                bool make = (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e) && !e.IsAbstract)
+                    && (depth > 0 || e.Assembly == typeof(GameObject).Assembly);
+                if (ft == typeof(string) && v == null) f.SetValue(o, "");
+                else if (v == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                else if (ft.IsArray && v == null)
+                {
+                    Array arr = Array.CreateInstance(e, make ? 1 : 0);
+                    if (make) arr.SetValue(Make(e, c, f.Name, depth), 0);
+                    f.SetValue(o, arr);
+                }
+                else if (!ft.IsArray && typeof(Component).IsAssignableFrom(ft) && !(v as UnityEngine.Object) && Above(c, ft))
+                    f.SetValue(o, Above(c, ft));
+                else if (make && !ft.IsArray && !(v as UnityEngine.Object)) f.SetValue(o, Make(e, c, f.Name, depth));
+                else if (ft.IsSerializable && !ft.IsAbstract && !ft.IsPrimitive && !ft.IsEnum && nest < 3 && ft.Assembly == typeof(GUIUpperPanel).Assembly
+                    && (ft.IsValueType || ft.GetConstructor(Type.EmptyTypes) != null))
+                {
+                    if (v == null) v = Activator.CreateInstance(ft);
+                    Fill(v, c, depth, nest + 1);
+                    f.SetValue(o, v);
+                }
+            }
+    }
+
+    // A reference to a component of the object or of one above it, as scenes link a window to its owner.
+    static Component Above(Component c, Type t)
+    {
+        for (Transform p = c.transform; p != null; p = p.parent)
+            if (p.GetComponent(t)) return p.GetComponent(t);
+        return null;
+    }
+
+    static object Make(Type t, Component owner, string name, int depth)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(owner.transform);
+        if (t == typeof(GameObject)) return go;
+        Component c = go.GetComponent(t) ?? go.AddComponent(t);
+        if (c is MonoBehaviour && t.Assembly != typeof(GameObject).Assembly)
+        {
+            go.SetActive(false);
+            Fill(c, depth - 1);
+        }
+        return c;
+    }
+
+    // A car prefab as the game's car prefabs hold it: body, wheel, engine, controller, player controls and skins.
+    static void Car(string path)
+    {
+        var car = Resources.Load<GameObject>(path);
+        if (car.GetComponent<CONPlayerControlls>()) return;
+        var wheel = new GameObject("wheel").AddComponent<WheelCollider>();
+        wheel.transform.SetParent(car.transform);
+        car.AddComponent<BoxCollider>();
+        car.AddComponent<Rigidbody>();
+        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), 0);
+        Fill(car.AddComponent<CONVehicleController>(), 0);
+        car.GetComponent<CONVehicleController>().wheels = new[] { wheel };
+        Fill(car.AddComponent<CONSkinnerController>(), 0);
+        Fill(car.AddComponent<ACTRocketLauncher>(), 0);
+        Fill(car.AddComponent<CONPlayerControlls>(), 0);
+    }
+
+    static Collider Body(string name, string tag)
+    {
+        var car = new GameObject(name) { tag = tag };
+        var body = new GameObject("body", typeof(BoxCollider));
+        body.transform.SetParent(car.transform);
+        return body.GetComponent<Collider>();
+    }
+
+    [Fact]
+    public void LevelTriggerShowsItsDialogueOnceToThePlayerAndHidesIt()
+    {
+        GlobalGame.Init();
+        LogicHUDController hud = Build<LogicHUDController>("HUD");
+        hud.HUD.gameObject.SetActive(true);
+        hud.gameObject.SetActive(true);
+        new GameObject("Level").AddComponent<MANTutorialManager>();
+        var trigger = new GameObject("Talk", typeof(BoxCollider)).AddComponent<ELLETECDialogue>();
+        trigger.dialogueName = "TutMechanicEnd";
+        PlayerLoop.RunFrames(2);
+
+        trigger.SendMessage("OnTriggerEnter", Body("rock", "Untagged"));
+        Assert.True(trigger.gameObject.activeSelf);
+        trigger.SendMessage("OnTriggerEnter", Body("car", "Player"));
+        Assert.False(trigger.gameObject.activeSelf);
+        GUIDialogueController dialogue = hud.HUD.dialogue;
+        Assert.True(dialogue.gameObject.activeSelf);
+        Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
+
+        PlayerLoop.RunFrames(50);
+        Assert.True(dialogue.GetComponentInChildren<Animator>().GetBool("CloseDialogue"));
+
+        var typo = new GameObject("Typo", typeof(BoxCollider)).AddComponent<ELLETECDialogue>();
+        typo.dialogueName = "TutMechanik";
+        Assert.Null(ConfigLoader.Dialogue(typo.dialogueName));
+        typo.SendMessage("OnTriggerEnter", Body("car", "Player"));
+        Assert.True(typo.gameObject.activeSelf);
+    }
+
+    // Lvl_01_00 as the scene and the HUD scene would hold it: camera, start and finish, enemy pool, HUD, level manager.
+    static MANTutorialManager TutorialLevel(out LogicHUDController hud)
+    {
+        Car(ConfigLoader.CarUpgrade.PatchTutorialCar);
+        new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController)) { tag = "MainCamera" };
+        new GameObject("Start") { tag = "Start" };
+        new GameObject("Finish") { tag = "Finish" }.transform.position = new Vector3(500f, 0f, 0f);
+        new GameObject("CarPoolEnemy").AddComponent<CarPoolEnemy>();
+        hud = Build<LogicHUDController>("HUD");
+        hud.HUD.gameObject.SetActive(true);
+        hud.gameObject.SetActive(true);
+        MANLevelBuilder level = Build<MANLevelBuilder>("Level");
+        level.NameParallax = "";
+        var manager = level.gameObject.AddComponent<MANTutorialManager>();
+        level.gameObject.SetActive(true);
+        return manager;
+    }
+
+    [Fact]
+    public void IntroTutorialTeachesTheControlsAndSkipLeadsToTheGarage()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANTutorialManager tutorial = TutorialLevel(out hud);
+        PlayerLoop.RunFrames(5);
+        Assert.True(tutorial.playerControlls.infiniteFuel);
+        Assert.True(tutorial._playerManager.disableRevive);
+
+        var tip = new GameObject("Tip", typeof(BoxCollider)).AddComponent<ELLETECTutorial>();
+        tip.type = ELLETECTutorial.eTypeTutorialTip.Rocket;
+        tip.SendMessage("OnTriggerEnter", tutorial.playerControlls.GetComponentInChildren<Collider>());
+        PlayerLoop.RunFrames(150);
+        Assert.True(Time.timeScale < 0.001f);
+        tutorial.OnEventValue("Gas");
+        Assert.Empty(tutorial.passedTutorials);
+        tutorial.OnEventValue("Rocket");
+        Assert.Equal(ELLETECTutorial.eTypeTutorialTip.Rocket, Assert.Single(tutorial.passedTutorials));
+        PlayerLoop.RunFrames(120);
+        Assert.Equal(MANBaseManager.MAXTIMESCALE, Time.timeScale, 2);
+        tip.SendMessage("OnTriggerEnter", tutorial.playerControlls.GetComponentInChildren<Collider>());
+        PlayerLoop.RunFrames(30);
+        Assert.Equal(MANBaseManager.MAXTIMESCALE, Time.timeScale, 2);
+
+        hud.HUD.SkipCinematics.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void WreckedIntroCarLeadsThroughTheFamilyLostScreenToTheGarage()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANTutorialManager tutorial = TutorialLevel(out hud);
+        PlayerLoop.RunFrames(5);
+
+        tutorial.playerControlls.SetDamage(1e6f);
+        PlayerLoop.RunFrames(30);
+        Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    // GarageScene with its top bar, the garage window and the car prefabs it loads; activate it to open.
+    static GUIGarageModel Garage()
+    {
+        foreach (CarUpgreding c in ConfigLoader.CarUpgrade.Cars) Car(c.CarPath);
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        GUIGarageModel garage = Build<GUIGarageModel>("Garage", 3);
+        foreach (Camera cam in garage.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
+        foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
+            garage.view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
+        garage.view.gameObject.SetActive(true);
+        garage.view.tutorialData.gameObject.SetActive(true);
+        return garage;
+    }
+
+    [Fact]
+    public void FirstGarageVisitAssemblesTheFirstCarAndStartsTheFirstMissionWithoutFuel()
+    {
+        GlobalGame.Init();
+        int fuel = ProgressCokies.progressGame.CountFuel;
+        GUIGarageModel garage = Garage();
+        garage.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        Assert.True(ProgressCokies.progressGame.TutorialPassed);
+        Assert.False(ProgressCokies.shop.cars[0].bought);
+        for (Transform t = garage.view.SkinnerCars[0].transform; t != null; t = t.parent) t.gameObject.SetActive(true);
+        GUIDialogueController dialogue = garage.view.dialogue;
+        Text line = dialogue.GetComponentInChildren<Text>();
+        Button next = dialogue.GetComponentInChildren<Button>();
+        Animator animator = dialogue.GetComponentInChildren<Animator>();
+        Assert.Equal("Easy, kid. They took your family, but your car is still here.", line.text);
+
+        next.onClick.Invoke();
+        Assert.True(garage.view.NameCars.activeSelf);
+        animator.CrossFade("hudDialogueOn", 0.2f);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal("Let me patch it up. We will get them back.", line.text);
+        animator.Play("hudDialogueOn");
+        PlayerLoop.RunFrames(2);
+
+        next.onClick.Invoke();
+        Assert.True(animator.GetBool("CloseDialogue"));
+        animator.Play("hudDialogueDeath");
+        PlayerLoop.RunFrames(2);
+        Assert.True(ProgressCokies.shop.cars[0].bought);
+        PlayerLoop.RunFrames(40);
+        Assert.True(dialogue.gameObject.activeSelf);
+        Assert.Equal("She runs again. Go and find them!", line.text);
+        animator.Play("hudDialogueOn");
+        next.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void UpgradeTutorialPlaysItsGarageDialogueOnce()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.upgradeCar;
+        GUIGarageModel garage = Garage();
+        garage.view.tutorialData.tutorialGarage.Add(new GUIDataTutorial.Tutorials { type = GUIDataTutorial.eTypeTurorial.upgradeCar, NameDialog = "TutMechanicEnd" });
+        garage.view.TutorialArrow.SetActive(false);
+        garage.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+
+        GUIDialogueController dialogue = garage.view.tutorialData.dialog;
+        Assert.True(dialogue.gameObject.activeSelf);
+        Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
+        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.True(garage.view.TutorialArrow.activeSelf);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
+    }
+
+    [Fact]
+    public void GarageDropsATutorialItHasNoDialogueFor()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TutorialPassed = true;
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.collectCar;
+        GUIGarageModel garage = Garage();
+        garage.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
+        Assert.False(garage.view.tutorialData.dialog.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
+    {
+        GlobalGame.Init();
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
+        typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 1f);
+        typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
+        Animator hintAnimator = hint.GetComponentInChildren<Animator>(true);
+        GUIDialogueController dialogue = hint.GetComponentInChildren<GUIDialogueController>(true);
+        hint.gameObject.SetActive(true);
+        dialogue.ShowDialogPack(ConfigLoader.Dialogue("TutMechanic"));
+
+        PlayerLoop.RunFrames(20);
+        Assert.False(hintAnimator.GetBool("Show"));
+        PlayerLoop.RunFrames(15);
+        Assert.True(hintAnimator.GetBool("Show"));
+
+        hintAnimator.ResetTrigger("Show");
+        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(20);
+        Assert.False(hintAnimator.GetBool("Show"));
+        PlayerLoop.RunFrames(15);
+        Assert.True(hintAnimator.GetBool("Show"));
+    }
+}
