@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using Lorvizo.Social;
 using Xunit;
 
 // J7-J13, the garage: its scene is built as Unity's loader would, every serialized reference given an object.
@@ -13,8 +14,11 @@ public class GarageTests : Scene, IDisposable
     GUIGarageModel model;
     GUIGarageView view;
 
+    static readonly FieldInfo transiting = typeof(MANGameManager).GetField("transiting", BindingFlags.Static | BindingFlags.NonPublic);
+
     // The player is signed out of Google Play, so that upgrades report no achievement to the stand-in's store that
-    // other tests read; Dispose resets the menu statics that back and find-parts set for a CrossMenu never built here.
+    // other tests read; Dispose resets the menu statics that back and find-parts set for a CrossMenu never built here,
+    // and the screen transition a failed test may leave running.
     public GarageTests()
     {
         PlayerPrefs.SetInt("GP_CONNENTED", 0);
@@ -25,6 +29,7 @@ public class GarageTests : Scene, IDisposable
     {
         LogicCrossMenu.StartState = MANGameManager.eStates.CrossMenu;
         LogicCrossMenu.MapLoadBlFind = string.Empty;
+        transiting.SetValue(null, false);
         Dispose();
     }
 
@@ -52,14 +57,22 @@ public class GarageTests : Scene, IDisposable
             }
             foreach (string f in new[] { "_damageUp", "_speedUp", "_healthUp", "_fuelUp" }) Set(skinner, f, skins);
             Fill(skinner, car.transform, 1);
-            car.AddComponent<CONVehicleController>();
+            Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), car.transform, 3);
+            Fill(car.AddComponent<CONVehicleController>(), car.transform, 3);
             Fill(car.AddComponent<CONPlayerControlls>(), car.transform, 3);
         }
-        foreach (Type t in new[] { typeof(GUIGarageModel), typeof(GUIGarageView), typeof(GUIUpperPanel), typeof(GUIShopMagazine) })
+        foreach (Type t in new[] { typeof(GUIGarageModel), typeof(GUIGarageView), typeof(GUIUpperPanel), typeof(GUIShopMagazine), typeof(HorizontalScrollSnap) })
             shared[t] = null;
         foreach (Type t in new List<Type>(shared.Keys)) Make(t, root, 0);
         model = (GUIGarageModel)shared[typeof(GUIGarageModel)];
         view = (GUIGarageView)shared[typeof(GUIGarageView)];
+        var shop = (GUIShopMagazine)shared[typeof(GUIShopMagazine)];
+        foreach (SCRShopMagazine.eTypePurchases type in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
+        {
+            var tab = new GUIShopMagazine.ShopTypeButton { typePanel = type };
+            Fill(tab, shop.transform, 1);
+            shop.typeButton.Add(tab);
+        }
         var infos = new GUIGarageBuyInfo[4];
         for (int i = 0; i < infos.Length; i++) infos[i] = (GUIGarageBuyInfo)Make(typeof(GUIGarageBuyInfo), root, 1, false);
         Set(view, "infos", infos);
@@ -197,6 +210,24 @@ public class GarageTests : Scene, IDisposable
     }
 
     [Fact]
+    public void AnUpgradeTimerRunsOutWhileTheGarageIsOpen()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 1;
+        Open();
+        GUIGarageBuyInfo info = BuyArmor();
+        PlayerLoop.RunFrames(1780);
+        Assert.False(ProgressCokies.shop.upgrades[0].ready);
+        Assert.False(Get<Button>(info, "_setButton").gameObject.activeSelf);
+        PlayerLoop.RunFrames(30);
+        Assert.True(ProgressCokies.shop.upgrades[0].ready);
+        Assert.True(Get<Button>(info, "_setButton").gameObject.activeSelf);
+        Get<Button>(info, "_setButton").onClick.Invoke();
+        Assert.Equal(1, ProgressCokies.shop.cars[0].armorProgress);
+    }
+
+    [Fact]
     public void GoldEndsAnUpgradeTimerAtOnce()
     {
         GlobalGame.Init();
@@ -222,7 +253,7 @@ public class GarageTests : Scene, IDisposable
         GlobalGame.Init();
         ProgressCokies.progressGame.lastid = 1;
         ProgressCokies.shop.cars[1].BluePrint = 19;
-        ProgressCokies.shop.AddPremMoney(30, "test", "");
+        ProgressCokies.shop.AddPremMoney(10, "test", "");
         Open();
         Swipe(1);
         view.constructBtn.onClick.Invoke();
@@ -234,6 +265,11 @@ public class GarageTests : Scene, IDisposable
         Assert.InRange((ProgressCokies.shop.cars[1].constructTime - DateTime.UtcNow).TotalSeconds, 1190, 1200);
         PlayerLoop.RunFrames(1);
         Assert.Equal("19", view.PriceText.text);
+        DateTime ready = ProgressCokies.shop.cars[1].constructTime;
+        view.BuyBtn.onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.Prem, 3 }, Shop());
+        Assert.Equal(ready, ProgressCokies.shop.cars[1].constructTime);
+        ProgressCokies.shop.AddPremMoney(20, "test", "");
         view.BuyBtn.onClick.Invoke();
         Assert.Equal(11, ProgressCokies.shop.premMoney);
         PlayerLoop.RunFrames(2);
@@ -275,6 +311,7 @@ public class GarageTests : Scene, IDisposable
     [Fact]
     public void PreviewPhotoIsCombinedAndSharedThroughFacebook()
     {
+        if (FBLeaderboard.IsUserLoggedIn) FBLeaderboard.LogOut();
         Open();
         GUIPhotoWindow photo = model.snapshotManager.photoWindow;
         photo.gameObject.SetActive(false);
@@ -286,9 +323,8 @@ public class GarageTests : Scene, IDisposable
         var logo = new Texture2D(2, 2);
         for (int i = 0; i < 4; i++) logo.SetPixel(i % 2, i / 2, Color.red);
         photo.icoTexture.sprite = Sprite.Create(logo, new Rect(0, 0, 2, 2), Vector2.zero);
-        var posts = new List<string>();
-        Action<string, LogType> log = (m, t) => { if (m.StartsWith("SPFacebook")) posts.Add(m); };
-        Application.logMessageReceived += log;
+        List<string> posts = SPFacebook.Instance.Posts;
+        int before = posts.Count;
 
         view.previewButton.onClick.Invoke();
         Assert.True(model.rotator.PreviewMode);
@@ -300,18 +336,88 @@ public class GarageTests : Scene, IDisposable
         Assert.Equal(Color.red, photo.newTexture.GetPixel(2, 3));
         Assert.Equal(Color.clear, photo.newTexture.GetPixel(0, 0));
 
+        photo.content.text = "my car";
         photo.shareButton.onClick.Invoke();
-        Assert.Empty(posts);
-        typeof(Lorvizo.Social.FBLeaderboard).GetProperty("IsUserLoggedIn").SetValue(null, true);
+        Assert.Equal(before, posts.Count);
+        PlayerLoop.RunFrames(1);
+        Assert.True(FBLeaderboard.IsUserLoggedIn);
+        Assert.Equal(new[] { "my car" }, posts.GetRange(before, posts.Count - before));
+        Assert.True(photo.goSucces.activeSelf);
+        Assert.False(photo.gameObject.activeSelf);
+
+        photo.goSucces.SetActive(false);
+        model.snapshotManager.captureButton.onClick.Invoke();
+        PlayerLoop.RunFrames(2);
+        photo.content.text = "again";
         photo.shareButton.onClick.Invoke();
-        Assert.Single(posts);
-        Assert.True(photo.gameObject.activeSelf);
-        Assert.False(photo.goSucces.activeSelf);
-        typeof(Lorvizo.Social.FBLeaderboard).GetProperty("IsUserLoggedIn").SetValue(null, false);
-        Application.logMessageReceived -= log;
+        Assert.Equal("again", posts[posts.Count - 1]);
+        Assert.Equal(before + 2, posts.Count);
+        Assert.True(photo.goSucces.activeSelf);
+        FBLeaderboard.LogOut();
 
         view.previewButton.onClick.Invoke();
         Assert.False(model.rotator.PreviewMode);
+    }
+
+    // The shop that a transition opened (its tab and picked card); its back button then returns to the garage.
+    int[] Shop()
+    {
+        PlayerLoop.RunFrames(3);
+        Assert.False((bool)transiting.GetValue(null));
+        GUIUpperPanel upper = GUIUpperPanel.Instance;
+        Assert.Equal(GUIUpperPanel.eTypePanel.Shop, upper.typePanel);
+        int[] shown = { upper._newShopPanel.typeButton.FindIndex(b => b.ArrowClick.activeSelf), Get<List<GUISlotMagazine>>(upper._newShopPanel, "slots").FindIndex(s => s.Selector.activeSelf) };
+        upper.backShopButton.onClick.Invoke();
+        PlayerLoop.RunFrames(3);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Garage, upper.typePanel);
+        Assert.False(upper._newShopPanel.gameObject.activeSelf);
+        return shown;
+    }
+
+    // Back from the shop the garage shows the car again with no buy panel, so each try opens the panel anew.
+    [Fact]
+    public void ShortOfCoinsGoldOrBlueprintsTheShopOpensAndNothingIsSpent()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.SetMoney(10, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 1;
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        boss.bought = true;
+        boss.armorProgress = 3;
+        DateTime cooldown = boss.timeNextPlay = DateTime.UtcNow.AddMinutes(45);
+        Open();
+        var panel = Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew");
+        Action armor = () =>
+        {
+            Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+            PlayerLoop.RunFrames(1);
+        };
+        armor();
+        Get<Button>(panel, "_buyUpgrade").onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.Coins, 0 }, Shop());
+
+        ProgressCokies.shop.SetMoney(90, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 0;
+        armor();
+        Get<Button>(panel, "_buyUpgrade").onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.BluePrint, 1 }, Shop());
+        armor();
+        Get<Button>(panel, "_findBluePrint").onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.BluePrint, 1 }, Shop());
+        Assert.Equal(string.Empty, LogicCrossMenu.MapLoadBlFind);
+
+        Swipe(5);
+        armor();
+        Get<Button>(panel, "_buyUpgrade").onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.Prem, 3 }, Shop());
+        Get<Button>(view.SkipBossCar, "btnSkip").onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.Prem, 3 }, Shop());
+
+        Assert.Equal(100, ProgressCokies.shop.Money);
+        Assert.Equal(0, ProgressCokies.shop.premMoney);
+        Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
+        Assert.Empty(ProgressCokies.shop.upgrades);
+        Assert.Equal(cooldown, boss.timeNextPlay);
     }
 
     [Fact]
@@ -428,11 +534,15 @@ public class GarageTests : Scene, IDisposable
         GlobalGame.Init();
         ProgressCokies.progressGame.lastid = 1;
         ProgressCokies.shop.cars[5].BluePrint = 1;
-        ProgressCokies.shop.AddPremMoney(350, "test", "");
+        ProgressCokies.shop.AddPremMoney(100, "test", "");
         Open();
         Swipe(5);
         Assert.True(view.payAndConstruct.gameObject.activeSelf);
         Assert.False(view.constructBtn.gameObject.activeSelf);
+        view.payAndConstruct.onClick.Invoke();
+        Assert.Equal(new[] { (int)SCRShopMagazine.eTypePurchases.Prem, 3 }, Shop());
+        Assert.False(ProgressCokies.shop.cars[5].bought);
+        ProgressCokies.shop.AddPremMoney(250, "test", "");
         view.payAndConstruct.onClick.Invoke();
         Assert.Equal(50, ProgressCokies.shop.premMoney);
         ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
