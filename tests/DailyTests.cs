@@ -38,6 +38,7 @@ public class DailyTests : Scene
         return b;
     }
 
+    // The CrossMenu scene's menu logic and upper bar (the bar's shop panel is not in these scenes).
     static void Menu()
     {
         GameObject go = Go("LogicCrossMenu");
@@ -49,6 +50,13 @@ public class DailyTests : Scene
         menu.PointObjectWeek = Go("Week");
         menu.PointObjectBox = Go("Box");
         menu.boxRenderer = Add<MeshRenderer>("Chest");
+        GameObject bar = Go("UpperPanel");
+        bar.SetActive(false);
+        GUIUpperPanel upper = Wire(bar.AddComponent<GUIUpperPanel>());
+        GameObject shop = Go("Shop", bar.transform);
+        shop.SetActive(false);
+        upper._newShopPanel = shop.AddComponent<GUIShopMagazine>();
+        bar.SetActive(true);
     }
 
     // The menu chest window as the CrossMenu scene holds it, with the three-card reward window.
@@ -99,12 +107,6 @@ public class DailyTests : Scene
         Set(box, "animatorSkipTime", Add<Animator>("SkipTime"));
         PlayerLoop.RunFrames(1);
         return box;
-    }
-
-    // A tap as Unity's event system makes it: an exception in a listener is logged, not thrown.
-    static void Tap(Button b)
-    {
-        try { b.onClick.Invoke(); } catch (Exception e) { Debug.LogException(e); }
     }
 
     // Opens the chest from the menu window and takes the card of the box tapped.
@@ -243,6 +245,7 @@ public class DailyTests : Scene
 
     static GUIWeekGameTasks WeekWindow()
     {
+        Menu();
         GameObject root = Go("WeekTasks");
         root.SetActive(false);
         GUIWeekGameTasks w = root.AddComponent<GUIWeekGameTasks>();
@@ -304,7 +307,7 @@ public class DailyTests : Scene
         Assert.True(m.HasCompliteGameMission);
         Assert.False(w.ClaimeBtn.interactable);
 
-        Tap(MissionItem(w, SCRDailyMission.eTypeTask.MissionPassed).Claim);
+        MissionItem(w, SCRDailyMission.eTypeTask.MissionPassed).Claim.onClick.Invoke();
         Assert.Equal(money + 100, ProgressCokies.shop.Money);
         Assert.True(m.GetMission(SCRDailyMission.eTypeTask.MissionPassed).isComplete);
         Assert.Equal(1, m.GetMission(SCRDailyMission.eTypeTask.Complete).MyValues);
@@ -312,22 +315,22 @@ public class DailyTests : Scene
 
         // Two kamikadze kills pay the first stage; the second needs five.
         GUIGameMissionItem kamikadze = MissionItem(w, SCRDailyMission.eTypeTask.KamikadzeKilled);
-        Tap(kamikadze.Claim);
+        kamikadze.Claim.onClick.Invoke();
         ProgressCokies.GameMission.GameMissionItem k = m.GetMission(SCRDailyMission.eTypeTask.KamikadzeKilled);
         Assert.Equal(5, ProgressCokies.shop.premMoney);
         Assert.Equal(1, k.CountComplited);
         Assert.False(k.isComplete);
         k.MyValues = 5;
-        Tap(kamikadze.Claim);
+        kamikadze.Claim.onClick.Invoke();
         Assert.Equal(15, ProgressCokies.shop.premMoney);
         Assert.True(k.isComplete);
-        Tap(kamikadze.Claim);
+        kamikadze.Claim.onClick.Invoke();
         Assert.Equal(15, ProgressCokies.shop.premMoney);
         Assert.True(w.ClaimeBtn.interactable);
 
         // All done: blueprints of car 4, shown in the garage.
-        Tap(w.ClaimeBtn);
-        Tap(w.ClaimeBtn);
+        w.ClaimeBtn.onClick.Invoke();
+        w.ClaimeBtn.onClick.Invoke();
         Assert.Equal(10, ProgressCokies.shop.cars[4].BluePrint);
         Assert.True(m.AllMissionComplite);
         Assert.Equal(4, GUIGarageModel.LoadToCar);
@@ -364,86 +367,176 @@ public class DailyTests : Scene
         Assert.Equal(0, m.daydailyreward);
     }
 
-    // The saloon's Exactor giver with what its accept path reads; the upper bar it hooks on enabling is not in this scene.
+    // Each empty serialized engine reference (also inside the component's structs) gets an object of its own, as the scene holds one.
+    static T Wire<T>(T c) where T : Component
+    {
+        Fill(c, c.transform);
+        return c;
+    }
+
+    static void Fill(object target, Transform parent)
+    {
+        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            Type t = f.FieldType;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+                continue;
+            if (t.IsValueType && t.Assembly == typeof(SaloonMan).Assembly && !t.IsEnum)
+            {
+                object v = f.GetValue(target);
+                Fill(v, parent);
+                f.SetValue(target, v);
+            }
+            else if (f.GetValue(target) == null && (t == typeof(GameObject) || t.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(t)))
+            {
+                GameObject go = Go(f.Name, parent);
+                f.SetValue(target, t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t));
+            }
+        }
+    }
+
+    // A task giver with its new-task mark, reward mark and tutorial hand.
+    static void Giver(Transform row, GameObject go)
+    {
+        go.transform.SetParent(row);
+        foreach (Type t in new[] { typeof(RectTransform), typeof(Button), typeof(Image), typeof(CanvasGroup) }) go.AddComponent(t);
+        for (int i = 0; i < 3; i++) Go("Mark" + i, go.transform);
+    }
+
+    // The CrossMenu scene on the saloon, under the upper bar: two mission givers and the Exactor, last in their row.
     static SaloonMan Saloon()
     {
+        Menu();
         GameObject go = Go("Saloon");
         go.SetActive(false);
-        SaloonMan s = go.AddComponent<SaloonMan>();
-        s.enabled = false;
-        s.accept = Add<Button>("Accept");
-        s.closeBtn = Add<Button>("Close");
-        s.closeBtnTab = Add<Button>("CloseTab");
-        s.skipText = Add<Button>("Skip");
-        s.transformLayout = Add<GUITransformLayout>("Layout");
-        s.transformLayout.enabled = false;
-        s.AcceptTxt = Add<Text>("AcceptTxt");
-        s.ContinueTxt = Add<Text>("ContinueTxt");
-        s.TaskGiver = Go("Exactor");
-        FBSaloonComplete fb = Add<FBSaloonComplete>("Prints");
-        fb.parent = Go("PrintsPanel");
-        fb.need = Add<Text>("Need");
-        Set(s, "fbcomplete", fb);
+        SaloonMan s = Wire(go.AddComponent<SaloonMan>());
+        Set(s, "fbcomplete", Wire(Add<FBSaloonComplete>("Prints", go.transform)));
+        s.transformLayout = s.parentGO.gameObject.AddComponent<GUITransformLayout>();
+        for (int i = 0; i < 2; i++) Giver(s.parentGO, Go("Giver" + i));
+        Giver(s.parentGO, s.TaskGiver);
+        for (int i = 0; i < 2; i++)
+        {
+            Add<Text>("Line" + i, s.dialogPack);
+            Add<RawImage>("Icon", Go("Prize" + i, Get<GameObject>(s, "PrizeZone").transform).transform);
+            Add<Text>("Count" + i, Get<GameObject>(s, "TextReward").transform);
+        }
+        Set(s, "_missionText", Add<SmartLocalization.Editor.LocalizedText>("MissionText", go.transform));
+        s.accept.gameObject.AddComponent<CanvasGroup>();
+        s.dialogWindow.SetActive(false);
         go.SetActive(true);
+        PlayerLoop.RunFrames(2);
         return s;
     }
 
+    static void TapExactor(SaloonMan s)
+    {
+        s.TaskGiver.GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(20);
+        s.skipText.onClick.Invoke();
+        PlayerLoop.RunFrames(20);
+    }
+
+    // The Exactor comes to the saloon for the first blueprint type that the open levels' boxes still hold.
     [Fact]
-    public void ExactorCollectsBlueprintsFromWinBoxesThenPays()
+    public void ExactorQuestFromTheSaloonCollectsBlueprintsFromWinBoxesThenPays()
     {
         GlobalGame.Init();
         ProgressCokies.GameMission m = ProgressCokies.gamesMission;
         ProgressCokies.GameMission.GameMissionItem exactor = m.GetMission(SCRDailyMission.eTypeTask.Exactor);
-        m.ExactorisInit = true;
+        m.gameDays = 1;
+        foreach (int id in new[] { 1, 2 }) ProgressCokies.levels.GetLevelByID(id).isOpen = true;
+        // Level 1's armour box is taken: fuel (its second kind) is asked for.
+        ProgressCokies.levels.GetLevelByID(1).rewardBluePrint = 2;
         SaloonMan saloon = Saloon();
+        Assert.True(m.ExactorisInit);
+        Assert.Equal(1, m.indexCoefExactor);
+        Assert.True(saloon.TaskGiver.activeSelf);
+        Assert.True(saloon.TaskGiver.transform.GetChild(0).gameObject.activeSelf);
+
+        TapExactor(saloon);
+        Assert.Equal("Bring me the blueprints.<color=#00000000></color>", saloon.dialogPack.GetChild(0).GetComponent<Text>().text);
+        Assert.Equal("+500", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
         saloon.accept.onClick.Invoke();
         Assert.True(m.isUseExactor);
-        Assert.Equal("0/3", Get<FBSaloonComplete>(saloon, "fbcomplete").need.text);
+        Assert.Equal("0/1", Get<FBSaloonComplete>(saloon, "fbcomplete").need.text);
+        int money = ProgressCokies.shop.Money;
 
-        // Armour blueprints from the level's boxes go to the quest, the one past three to the player; fuel ones to the player.
-        SCRTasksRelations.TaskItem task = ConfigLoader.TaskRelations.Task(1);
+        // Handing in before the blueprint is there pays nothing and shows the map for it.
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(100);
+        Assert.Equal("BluePrintFuel", MissionLoadMultiTasks.findBl);
+        Assert.False(saloon.gameObject.activeSelf);
+        Assert.Equal(money, ProgressCokies.shop.Money);
+        MissionLoadMultiTasks.findBl = string.Empty;
+
+        // Fuel blueprints from level 2's boxes go to the quest, the one past its need to the player; armour ones to the player.
+        SCRTasksRelations.TaskItem task = ConfigLoader.TaskRelations.Task(2);
         DPRewards.Reward[] rewards = task.rewards;
-        task.rewards = new[] { new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 }, new DPRewards.Reward { TypeReward = "BluePrintFuel", Suma = 1 },
-            new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 } };
-        MANBaseManager.taskId = 1;
+        task.rewards = new[] { new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 }, new DPRewards.Reward { TypeReward = "BluePrintFuel", Suma = 2 } };
+        MANBaseManager.taskId = 2;
         try
         {
             GameObject finish = Go("FinishWindow");
             finish.SetActive(false);
             RewardWinBox box = finish.AddComponent<RewardWinBox>();
             box.GetRewardFromBox();
-            Assert.Equal(2, exactor.MyValues);
-            Assert.Equal(0, ProgressCokies.shop.bluePrintArmor);
+            Assert.Equal(0, exactor.MyValues);
+            Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
             box.GetRewardFromBox();
-            Assert.Equal(2, exactor.MyValues);
+            Assert.Equal(1, exactor.MyValues);
             Assert.Equal(1, ProgressCokies.shop.bluePrintFuel);
-            box.GetRewardFromBox();
-            Assert.Equal(3, exactor.MyValues);
-            Assert.Equal(1, ProgressCokies.shop.bluePrintArmor);
         }
         finally { task.rewards = rewards; MANBaseManager.taskId = -1; }
 
-        int money = ProgressCokies.shop.Money;
-        Tap(saloon.accept);
+        // Back in the saloon the Exactor waits with the reward mark and pays.
+        saloon.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+        Assert.True(saloon.TaskGiver.transform.GetChild(1).gameObject.activeSelf);
+        TapExactor(saloon);
+        Assert.True(saloon.RewardTxt.gameObject.activeSelf);
+        Assert.Equal("1/1", Get<FBSaloonComplete>(saloon, "fbcomplete").need.text);
+        saloon.accept.onClick.Invoke();
         Assert.True(exactor.isComplete);
         Assert.Equal(1, m.dayMissionExactor);
         Assert.Equal(money + 500, ProgressCokies.shop.Money);
         Assert.Equal(10, ProgressCokies.shop.premMoney);
+        Assert.False(saloon.TaskGiver.activeSelf);
+    }
+    static void Reopen(SaloonMan s)
+    {
+        s.gameObject.SetActive(false);
+        s.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
     }
 
     [Fact]
-    public void UnfinishedExactorBlueprintsReturnOnTheNextDay()
+    public void ExactorReturnsUnfinishedBlueprintsOnTheNextDayAndComesOnlyFromDayTwoForBlueprintsLeft()
     {
         GlobalGame.Init();
         ProgressCokies.GameMission m = ProgressCokies.gamesMission;
-        m.ExactorisInit = true;
-        m.indexCoefExactor = 1;
-        Saloon().accept.onClick.Invoke();
+        m.gameDays = 1;
+        foreach (int id in new[] { 1, 2 }) ProgressCokies.levels.GetLevelByID(id).isOpen = true;
+        SaloonMan saloon = Saloon();
+        Assert.Equal(0, m.indexCoefExactor);
+        TapExactor(saloon);
+        saloon.accept.onClick.Invoke();
         m.GetMission(SCRDailyMission.eTypeTask.Exactor).MyValues = 1;
 
         m.Refresh();
-        Assert.Equal(1, ProgressCokies.shop.bluePrintFuel);
+        Assert.Equal(1, ProgressCokies.shop.bluePrintArmor);
         Assert.False(m.isUseExactor);
+        Assert.False(m.ExactorisInit);
         Assert.Equal(0, m.GetMission(SCRDailyMission.eTypeTask.Exactor).MyValues);
+
+        // No open level's boxes hold a blueprint still, or it is the first day: no Exactor.
+        foreach (int id in new[] { 1, 2 }) ProgressCokies.levels.GetLevelByID(id).rewardBluePrint = 3;
+        Reopen(saloon);
+        Assert.False(m.ExactorisInit);
+        Assert.False(saloon.TaskGiver.activeSelf);
+        foreach (int id in new[] { 1, 2 }) ProgressCokies.levels.GetLevelByID(id).rewardBluePrint = 0;
+        m.gameDays = 0;
+        Reopen(saloon);
+        Assert.False(m.ExactorisInit);
+        Assert.False(saloon.TaskGiver.activeSelf);
     }
 }
