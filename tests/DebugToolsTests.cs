@@ -3,8 +3,10 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Collections.Generic;
 using Lorvizo.Car2D.Modules;
 using Lorvizo.DebugModule;
+using Lorvizo.Social;
 using MeBlueLocalNotification;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -35,6 +37,7 @@ public class DebugToolsTests : Scene
     [Fact]
     public void SixteenthTapOpensTheCheatMenuWhoseButtonsChangeProgress()
     {
+        Link(Resources.Load<GameObject>("Logic/LoadSorryGuys").AddComponent<GUIAdvertWindow>(), 1);
         GlobalGame.Init();
         Button tap = new GameObject("Cheat", typeof(Button), typeof(CheatActivator)).GetComponent<Button>();
         PlayerLoop.RunFrames(1);
@@ -52,6 +55,18 @@ public class DebugToolsTests : Scene
         Assert.Equal(gold + 5000, ProgressCokies.shop.premMoney);
         Press("End fuel");
         Assert.Equal(0, ProgressCokies.progressGame.CountFuel);
+
+        ProgressCokies.Shop.Car boss = ProgressCokies.shop.cars[5];
+        Assert.True(boss.isSpecialCar && !boss.bought);
+        Press("Boss Car ");
+        Assert.True(boss.bought);
+        Assert.Equal(new[] { 4, 4, 4, 4 }, new[] { boss.armorProgress, boss.damageProgress, boss.fuelProgress, boss.speedProgress });
+        Assert.InRange((boss.timeNextPlay - DateTime.UtcNow).TotalSeconds, 50, 60);
+        boss.speedProgress = 2;
+        Press("Boss Car ");
+        Assert.Equal(2, boss.speedProgress);
+        Press("Refresh boss car");
+        Assert.True(boss.timeNextPlay <= DateTime.UtcNow);
 
         Press("Open all cars");
         Assert.All(ProgressCokies.shop.cars, c => Assert.True(c.bought));
@@ -74,16 +89,52 @@ public class DebugToolsTests : Scene
 
         Press("show finish animation");
         Assert.True(ProgressCokies.progressGame.WatchFinishAnimation);
+        Press("restore finish animation");
+        Assert.False(ProgressCokies.progressGame.WatchFinishAnimation);
+
+        ProgressCokies.Daily.upgrades.count = 3;
+        ProgressCokies.Daily.claimedReward = true;
+        Press("Refresh Daily Task");
+        Assert.Equal(0, ProgressCokies.Daily.upgrades.count);
+        Assert.False(ProgressCokies.Daily.claimedReward);
+        ProgressCokies.GameMission missions = ProgressCokies.gamesMission;
+        int days = missions.gameDays;
+        missions.countOpenBox = 2;
+        missions.claimedDayliReward = true;
+        Press("Refresh Daily Mission");
+        Assert.Equal(days + 1, missions.gameDays);
+        Assert.Equal(0, missions.countOpenBox);
+        Assert.False(missions.claimedDayliReward);
+
+        Press("Login");
+        PlayerLoop.RunFrames(1);
+        Assert.True(FBLeaderboard.IsUserLoggedIn);
+        Assert.Equal("Local Player", FBLeaderboard.users.Single().username);
+        Press("Set Facebook scores");
+        Press("Get Friends");
+        Press("Logout");
+        Assert.False(FBLeaderboard.IsUserLoggedIn);
+        Assert.Empty(FBLeaderboard.users);
 
         // These need no race, map or HUD; outside a race Win Race and Time2Die do nothing.
-        foreach (string name in new[] { "Win Race", "Time2Die", "Disable/Enable HUD", "Login", "Logout", "Set Facebook scores", "Get Friends",
-            "ADV", "Request Fyber", "Refresh videos", "Refresh Daily Task", "Refresh Daily Mission", "arena open" })
+        foreach (string name in new[] { "Win Race", "Time2Die", "Disable/Enable HUD", "ADV", "Request Fyber", "arena open" })
             Press(name);
 
         Press("Ads");
         Assert.Equal(new[] { "ADMob Int", "ADMob Rew", "Unity Int", "Unity Rew" }, Shown().Select(b => b.name));
+        Press("ADMob Rew");
+        Press("Unity Rew");
+        Press("Unity Rew");
+        Assert.False(AdvertWrapper.instance.GetNextAd(AdvertWrapper.eRewardVideoType.Revive));
+        Press("Unity Int");
+        Assert.True(AdvertWrapper.instance.ActiveWindowAdvert);
+        Assert.Equal(1, PlayerPrefs.GetInt("deadParadiseInterstitialShow"));
+        Press("ADMob Int");
+        PlayerLoop.RunFrames(2);
         tap.onClick.Invoke();
         Assert.Equal(34, Shown().Length);
+        Press("Refresh videos");
+        Assert.True(AdvertWrapper.instance.GetNextAd(AdvertWrapper.eRewardVideoType.Revive));
     }
 
     [Fact]
@@ -251,7 +302,7 @@ public class DebugToolsTests : Scene
         menu.AddComponent<LogicCrossMenu>().enabled = false;
         menu.SetActive(true);
         new GameObject("fkdlsa", typeof(fkdlsa));
-        new GameObject("Anim", typeof(Animator), typeof(dfklgjdf));
+        dfklgjdf replay = new GameObject("Anim", typeof(Animator), typeof(dfklgjdf)).GetComponent<dfklgjdf>();
         new GameObject("gdfgdfgd", typeof(gdfgdfgd));
         new GameObject("rwqrwqr", typeof(rwqrwqr));
         new GameObject("Script", typeof(TestScriptCanvas));
@@ -262,8 +313,10 @@ public class DebugToolsTests : Scene
         holographic.AddComponent<TestShaderHolographic>().dot = 0.5f;
         GameObject parallax = new GameObject("Parallax", typeof(ParallaxTest));
         parallax.transform.rotation = Quaternion.Euler(0, 45, 0);
-        new GameObject("Wheel", typeof(Rigidbody), typeof(ExampleWheelController));
         GameObject plane = new GameObject("Plane", typeof(MeshFilter), typeof(MeshRenderer));
+        ExampleWheelController wheel = new GameObject("Wheel", typeof(Rigidbody), typeof(ExampleWheelController)).GetComponent<ExampleWheelController>();
+        wheel.acceleration = 600;
+        wheel.motionVectorRenderer = new GameObject("Motion", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
         plane.GetComponent<MeshRenderer>().sharedMaterial = holo;
         plane.AddComponent<UserExtensiblePlane>();
         GameObject wide = UnityEngine.Object.Instantiate(plane);
@@ -292,8 +345,167 @@ public class DebugToolsTests : Scene
         Assert.Equal(4, plane.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(24, wide.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length);
+
+        Input.SetKey(KeyCode.UpArrow, true);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(0.12f, wheel.motionVectorRenderer.material.GetFloat("_MotionAmount"), 4);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(0.25f, wheel.motionVectorRenderer.material.GetFloat("_MotionAmount"));
+        Assert.Equal(-100, wheel.GetComponent<Rigidbody>().angularVelocity.x, 3);
+        Input.ResetInput();
         PlayerLoop.RunFrames(150);
+        Assert.InRange(replay.time, 0, 2);
         Application.logMessageReceived -= log;
         Assert.Empty(errors);
+    }
+
+    // A race of the given mission as RaceTests builds it, cut to what the cheats and CONTestTurnObject reach.
+    static GameObject Race(int task)
+    {
+        GlobalGame.Init();
+        Assert.True(MANLevelBuilder.LoadLevel(task, false));
+        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Lvl_01_0" + task; i++) PlayerLoop.RunFrames(1);
+        new GameObject("start") { tag = "Start" };
+        new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
+        var cam = new GameObject("cam") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        Link(cam.AddComponent<CONCameraController>(), 1);
+        foreach (AudioAction a in new[] { AudioActionManager.Instance.OnStartMotor, AudioActionManager.Instance.OnLoopMotor, AudioActionManager.Instance.OnStopMotor })
+            a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
+        new GameObject("pool").AddComponent<CarPoolEnemy>();
+        var hud = new GameObject("hud", typeof(RectTransform), typeof(Canvas));
+        hud.SetActive(false);
+        var hudc = hud.AddComponent<LogicHUDController>();
+        Link(hudc, 3);
+        foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
+            bar.transform.SetParent(new GameObject("bar", typeof(RectTransform), typeof(Image)).transform);
+        for (int i = 0; i < 10; i++)
+            new GameObject("task", typeof(Text), typeof(SmartLocalization.Editor.LocalizedText)).transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
+        hudc.HUD.gameObject.SetActive(true);
+        GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
+        box.AddComponent<Canvas>();
+        Link(box.AddComponent<RewardWinBox>(), 1);
+        hud.SetActive(true);
+        var car = Resources.Load("Cars/Car_0") as GameObject;
+        var player = car.AddComponent<CONPlayerControlls>();
+        Set(player, "_controlls", Vehicle(car));
+        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        var level = new GameObject("level");
+        level.SetActive(false);
+        level.AddComponent<MANRaceManager>();
+        level.AddComponent<MANLevelBuilder>().NameParallax = "";
+        return level;
+    }
+
+    // Activates the level and puts the car past the start line, as its run-up would.
+    static CONPlayerControlls Start(GameObject level)
+    {
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        CONPlayerControlls player = MANBaseManager.Instance.playerControlls;
+        player.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(5);
+        return player;
+    }
+
+    static CONVehicleController Vehicle(GameObject car)
+    {
+        var engine = car.AddComponent<Engine>();
+        engine.Torque = 100;
+        var vehicle = car.AddComponent<CONVehicleController>();
+        vehicle.wheels = new[] { Child<WheelCollider>(car) };
+        vehicle.graphWheels = new GameObject[0];
+        vehicle.useForce = true;
+        vehicle.rigid = car.AddComponent<Rigidbody>();
+        vehicle.EngineModule = engine;
+        return vehicle;
+    }
+
+    static T Child<T>(GameObject parent) where T : Component
+    {
+        var g = new GameObject(typeof(T).Name);
+        g.transform.SetParent(parent.transform);
+        return g.AddComponent<T>();
+    }
+
+    static void Set(object o, string name, object value)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+    }
+
+    // Fills the serialized fields a scene would have linked with blank objects, as Unity's loader would.
+    static void Link(object o, int depth)
+    {
+        for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                object v = f.GetValue(o);
+                if ((v is UnityEngine.Object && (UnityEngine.Object)v != null) || f.FieldType == typeof(GenerationEventInPool)) continue;
+                if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (v == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(f.FieldType));
+                else if (f.FieldType == typeof(GameObject)) f.SetValue(o, new GameObject(f.Name, typeof(RectTransform)));
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
+                {
+                    var g = new GameObject(f.Name, typeof(RectTransform));
+                    g.SetActive(false);
+                    Component c = g.AddComponent(f.FieldType);
+                    f.SetValue(o, c);
+                    Link(c, depth - 1);
+                }
+                else if (v == null && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0
+                    && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                {
+                    object n = Activator.CreateInstance(f.FieldType);
+                    f.SetValue(o, n);
+                    Link(n, depth - 1);
+                }
+                else if (v != null && !(v is UnityEngine.Object) && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0)
+                    Link(v, depth - 1);
+            }
+    }
+
+    [Fact]
+    public void RaceCheatsMakeThePlayerImmortalWinOrDieBesideATestTurnObject()
+    {
+        var errors = new List<string>();
+        Action<string, LogType> log = (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        GameObject level = Race(1);
+        Application.logMessageReceived += log;
+        GameObject turn = new GameObject("Turn");
+        turn.SetActive(false);
+        CONVehicleController vehicle = Vehicle(turn);
+        vehicle.EngineModule.MaxSpeed = 30;
+        Set(turn.AddComponent<CONTestTurnObject>(), "_vehicle", vehicle);
+        foreach (MonoBehaviour c in turn.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        turn.SetActive(true);
+        CONPlayerControlls player = Start(level);
+        Assert.True(vehicle.rigid.velocity.x > 0);
+
+        GlobalGame.EnableCheats();
+        Press("Set immortals");
+        Assert.True(player.immortal && player.infiniteFuel);
+        Press("Time2Die");
+        Assert.Equal(100, player.Health);
+        Press("Disable/Enable HUD");
+        Assert.False(LogicHUDController.Instance.GetComponent<Canvas>().enabled);
+        Press("Set immortals");
+        Assert.False(player.immortal || player.infiniteFuel);
+        Press("Time2Die");
+        Assert.Equal(0, player.Health);
+        PlayerLoop.RunFrames(100);
+        Assert.Equal(MANGameManager.eStates.Revive, MANGameManager.CurrentState);
+        Application.logMessageReceived -= log;
+        Assert.Empty(errors);
+
+        Start(Race(2));
+        Press("Win Race");
+        PlayerLoop.RunFrames(100);
+        Assert.True(ProgressCokies.levels.GetLevelByID(2).won);
+        Assert.False(ProgressCokies.levels.GetLevelByID(1).won);
     }
 }
