@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -49,6 +50,33 @@ public class MissionTests : Scene
         Assert.Equal(scenes, string.Join(" ", loaded));
         Assert.Equal(car, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+    }
+
+    [Fact]
+    public void WithTooLittleFuelTheMissionStaysAndTheShopOpens()
+    {
+        GlobalGame.Instance.SetFuel(3 - ProgressCokies.progressGame.CountFuel, "test", "test");
+        GUIShopMagazine shop = GUIUpperPanel.Instance._newShopPanel;
+        Fill(shop, shop.gameObject, 0);
+        foreach (Component part in new Component[] { Get<GUISlotMagazine>(shop, "prototype"), shop.BestOfferWindow, shop.MegaPack })
+            Fill(part, part.gameObject, 0);
+        shop.MegaPack.megapacks = new List<GUISlotMegapack>();
+        foreach (SCRShopMagazine.eTypePurchases tab in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
+        {
+            var button = new GUIShopMagazine.ShopTypeButton { typePanel = tab };
+            Fill(button, shop.gameObject, 1);
+            shop.typeButton.Add(button);
+        }
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, 1);
+
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Empty(loaded);
+        Assert.Equal(3, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal(GUIUpperPanel.eTypePanel.Shop, GUIUpperPanel.Instance.typePanel);
+        Assert.True(shop.typeButton[(int)SCRShopMagazine.eTypePurchases.Fuel].ArrowClick.activeSelf);
     }
 
     [Fact]
@@ -152,6 +180,21 @@ public class MissionTests : Scene
     }
 
     [Fact]
+    public void TappingAnOpenMissionOnTheMapOpensItsBriefing()
+    {
+        Won(1);
+        ProgressCokies.levels.GetLevelByID(2).isOpen = true;
+        LogicCrossMenu cross = CrossMenu(MANGameManager.eStates.Map);
+        PlayerLoop.RunFrames(5);
+        Assert.False(cross.ViewObjectCrossmenu.briefWindow.IsActive);
+
+        cross.ViewObjectCrossmenu.Map.PointMap.ListNameScene[1].button.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.True(cross.ViewObjectCrossmenu.briefWindow.IsActive);
+        Assert.Equal(2, cross.ViewObjectCrossmenu.briefWindow.ActiveIdTask);
+    }
+
+    [Fact]
     public void MapIgnoresAWonMissionBeforeTheBossAndSendsAnUntakenOneToItsTaskGiver()
     {
         Won(1);
@@ -176,36 +219,49 @@ public class MissionTests : Scene
     }
 
     [Fact]
-    public void BoostersBoughtBeforeTheRaceCostMoreEachTimeAndGoToTheCar()
+    public void TheRaceOpensWithItsBriefingWhereBoostersCostMoreEachTimeGoToTheCarAndCloseStartsTheMotor()
     {
         Won(1);
         Won(2);
         ProgressCokies.shop.SetMoney(400 - ProgressCokies.shop.money, "test", "test");
+        AdvertWrapper.instance.AddBoosterMinutes();
         GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
         int rockets = car.Rockets;
+        Assert.Equal(MANGameManager.eStates.BriefGame, MANGameManager.CurrentState);
+        Assert.Equal(new[] { false, true }, brief.namesMission.ConvertAll(name => name.go.activeSelf));
+        Assert.True(brief.listBoosters.TrueForAll(item => item.btn.gameObject.activeSelf && !item.btnWatchVideo.gameObject.activeSelf));
 
         brief.listBoosters[1].btn.onClick.Invoke();
         brief.listBoosters[1].btn.onClick.Invoke();
         brief.listBoosters[2].btn.onClick.Invoke();
         Assert.Equal("200", brief.listBoosters[0].price.text);
-
         Assert.Equal(150, ProgressCokies.shop.money);
-        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(car.benzineCapacity * 0.3f, car.boosterFuel);
         Assert.Equal(rockets + 2, car.Rockets);
         Assert.Equal(0f, car.boosterHp);
+        Assert.Equal(new[] { false, true, true }, Array.ConvertAll(LogicHUDController.Instance.HUD.Boosters, slot => slot.activeSelf));
+        Assert.False(car.GetComponents<AudioSource>().Any(motor => motor.enabled));
+
+        brief.btnClose.onClick.Invoke();
+        Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+        Assert.True(car.GetComponents<AudioSource>().Any(motor => motor.enabled));
     }
 
     [Fact]
-    public void ABoosterIsFreeForAVideo()
+    public void OneRandomBoosterIsFreeForAVideoThenTheOfferCoolsDown()
     {
         Won(1);
         Won(2);
         GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
-        int money = ProgressCokies.shop.money;
-        brief.listBoosters[1].btnWatchVideo.onClick.Invoke();
+        int money = ProgressCokies.shop.money, rockets = car.Rockets;
+        int slot = brief.listBoosters.FindIndex(item => item.btnWatchVideo.gameObject.activeSelf);
+        Assert.Single(brief.listBoosters, item => item.btnWatchVideo.gameObject.activeSelf);
+
+        brief.listBoosters[slot].btnWatchVideo.onClick.Invoke();
         PlayerLoop.RunFrames(10);
-        Assert.Equal(300f, car.boosterFuel);
+        Assert.Equal(new[] { slot == 0, slot == 1, slot == 2 }, new[] { car.boosterHp > 0, car.boosterFuel > 0, car.Rockets > rockets });
         Assert.Equal(money, ProgressCokies.shop.money);
+        Assert.DoesNotContain(brief.listBoosters, item => item.btnWatchVideo.gameObject.activeSelf);
     }
 
     [Fact]
@@ -223,20 +279,44 @@ public class MissionTests : Scene
 
         Assert.True(ProgressCokies.progressGame.takeTutorialBoosters);
         Assert.True(brief.btnClose.gameObject.activeSelf);
-        Assert.Equal(300f, car.boosterFuel);
+        Assert.True(car.boosterHp > 0);
+        Assert.Equal(car.benzineCapacity * 0.3f, car.boosterFuel);
         Assert.Equal(rockets + 2, car.Rockets);
         Assert.Equal(money, ProgressCokies.shop.money);
     }
 
-    // The race's HUD with its pre-race briefing, three booster slots, and the race manager that takes the boosters.
-    static GUIBriefingGame Briefing(out CONPlayerControlls car)
+    [Fact]
+    public void TheFirstMissionsRaceHasNoBriefingAndStartsTheMotorAtOnce()
     {
-        MANBaseManager.taskId = 2;
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        Assert.False(brief.gameObject.activeSelf);
+        Assert.False(LogicHUDController.Instance.HUD.Boosters[0].transform.parent.gameObject.activeSelf);
+        Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
+        Assert.True(car.GetComponents<AudioSource>().Any(motor => motor.enabled));
+    }
+
+    // The race scene of mission 2 as MANLevelBuilder starts it: its Start and Finish markers, the camera, the enemy pool,
+    // the HUD with its pre-race briefing (three booster slots) and the player car's prefab; activating the level runs
+    // the HUD load and MANRaceManager.SetAllElements, which opens the briefing once a mission is won.
+    GUIBriefingGame Briefing(out CONPlayerControlls car)
+    {
+        Assert.True(MANLevelBuilder.LoadLevel(2, false));
+        PlayerLoop.RunFrames(200);
+        Assert.Equal("Empty Lvl_01_02", string.Join(" ", loaded));
+        new GameObject("start") { tag = "Start" };
+        new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
+        CONCameraController cam = Make<CONCameraController>();
+        cam.tag = "MainCamera";
+        cam.gameObject.AddComponent<Camera>();
+        Activate(cam);
+        new GameObject("pool").AddComponent<CarPoolEnemy>();
         LogicHUDController hud = Make<LogicHUDController>();
         GUIBriefingGame brief = hud.brifWindows = Make<GUIBriefingGame>(hud.gameObject, false);
+        hud.gameObject.AddComponent<RectTransform>();
         hud.HUD.gameObject.AddComponent<RectTransform>();
         Fill(hud.HUD, hud.HUD.gameObject, 0);
-        hud.HUD.Boosters = new[] { new GameObject("Health"), new GameObject("Fuel"), new GameObject("Rocket") };
+        hud.HUD.Boosters = new[] { "Health", "Fuel", "Rocket" }.Select(n => Child(hud.HUD.transform, n).gameObject).ToArray();
+        Array.ForEach(hud.HUD.Boosters, slot => slot.SetActive(false));
         Fill(brief.startBriefing, brief.startBriefing.gameObject, 0);
         Fill(brief.upperBarGame, brief.upperBarGame.gameObject, 0);
         Fill(brief.dialogues, brief.dialogues.gameObject, 0);
@@ -247,11 +327,38 @@ public class MissionTests : Scene
             Fill(item, brief.gameObject, 1);
             brief.listBoosters.Add(item);
         }
-        MANRaceManager race = Make<MANRaceManager>();
-        car = race.playerControlls = Make<CONPlayerControlls>();
+        foreach (MANTaskManager.eTypeTask task in new[] { MANTaskManager.eTypeTask.ToFinish, MANTaskManager.eTypeTask.KillEnemies })
+        {
+            Text name = Child(brief.transform, task.ToString(), typeof(Text)).GetComponent<Text>();
+            brief.namesMission.Add(new GUIBriefingGame.MissionNames { go = name.gameObject, missionName = name, typeTask = task });
+        }
+        for (int i = 0; i < 4; i++)
+            Child((i < 2 ? hud.HUD.TaskParent : hud.HUD.TaskParentPause).transform, "Task", typeof(Text));
+        foreach (Image bar in new[] { hud.HUD.HpBarImage, hud.HUD.SupportHpBar })
+            bar.transform.SetParent(Child(hud.transform, "Frame", typeof(RectTransform), typeof(Image)), false);
+        hud.HUD.StatPlayer.AddComponent<RectTransform>();
+        hud.HUD.PauseObject.AddComponent<Animator>();
+        Activate(hud.HUD);
         Activate(hud);
-        brief.Init();
-        brief.BoosterAddValue += race.BuyBustersCar;
+        foreach (AudioAction a in new[] { AudioActionManager.Instance.OnStartMotor, AudioActionManager.Instance.OnLoopMotor, AudioActionManager.Instance.OnStopMotor })
+            a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
+        var prefab = Resources.Load("Cars/Car_0") as GameObject;
+        var engine = prefab.AddComponent<Lorvizo.Car2D.Modules.Engine>();
+        var vehicle = prefab.AddComponent<CONVehicleController>();
+        vehicle.wheels = new WheelCollider[0];
+        vehicle.EngineModule = engine;
+        Fill(vehicle, prefab, 0);
+        CONPlayerControlls player = prefab.AddComponent<CONPlayerControlls>();
+        Fill(player, prefab, 0);
+        Fill(player.skinner, prefab, 0);
+        Set(player, "_controlls", vehicle);
+        var level = new GameObject("level");
+        level.SetActive(false);
+        level.AddComponent<MANRaceManager>();
+        level.AddComponent<MANLevelBuilder>().NameParallax = "";
+        level.SetActive(true);
+        PlayerLoop.RunFrames(5);
+        car = MANBaseManager.Instance.playerControlls;
         return brief;
     }
 
