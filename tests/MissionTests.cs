@@ -56,17 +56,7 @@ public class MissionTests : Scene
     public void WithTooLittleFuelTheMissionStaysAndTheShopOpens()
     {
         GlobalGame.Instance.SetFuel(3 - ProgressCokies.progressGame.CountFuel, "test", "test");
-        GUIShopMagazine shop = GUIUpperPanel.Instance._newShopPanel;
-        Fill(shop, shop.gameObject, 0);
-        foreach (Component part in new Component[] { Get<GUISlotMagazine>(shop, "prototype"), shop.BestOfferWindow, shop.MegaPack })
-            Fill(part, part.gameObject, 0);
-        shop.MegaPack.megapacks = new List<GUISlotMegapack>();
-        foreach (SCRShopMagazine.eTypePurchases tab in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
-        {
-            var button = new GUIShopMagazine.ShopTypeButton { typePanel = tab };
-            Fill(button, shop.gameObject, 1);
-            shop.typeButton.Add(button);
-        }
+        GUIShopMagazine shop = Shop(GUIUpperPanel.Instance._newShopPanel);
         VisibleCrossMenu menu = Menu();
         menu.SetBriefing(true, 1);
 
@@ -226,7 +216,8 @@ public class MissionTests : Scene
         ProgressCokies.shop.SetMoney(400 - ProgressCokies.shop.money, "test", "test");
         AdvertWrapper.instance.AddBoosterMinutes();
         GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
-        int rockets = car.Rockets;
+        ProgressCokies.GameMission.GameMissionItem used = ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.UseBoosters);
+        int rockets = car.Rockets, uses = used.MyValues;
         Assert.Equal(MANGameManager.eStates.BriefGame, MANGameManager.CurrentState);
         Assert.Equal(new[] { false, true }, brief.namesMission.ConvertAll(name => name.go.activeSelf));
         Assert.True(brief.listBoosters.TrueForAll(item => item.btn.gameObject.activeSelf && !item.btnWatchVideo.gameObject.activeSelf));
@@ -236,6 +227,7 @@ public class MissionTests : Scene
         brief.listBoosters[2].btn.onClick.Invoke();
         Assert.Equal("200", brief.listBoosters[0].price.text);
         Assert.Equal(150, ProgressCokies.shop.money);
+        Assert.Equal(uses + 2, used.MyValues);
         Assert.Equal(car.benzineCapacity * 0.3f, car.boosterFuel);
         Assert.Equal(rockets + 2, car.Rockets);
         Assert.Equal(0f, car.boosterHp);
@@ -245,6 +237,25 @@ public class MissionTests : Scene
         brief.btnClose.onClick.Invoke();
         Assert.Equal(MANGameManager.eStates.Game, MANGameManager.CurrentState);
         Assert.True(car.GetComponents<AudioSource>().Any(motor => motor.enabled));
+    }
+
+    [Fact]
+    public void ABoosterBeyondTheCoinsIsNotGivenAndTheCoinShopOpens()
+    {
+        Won(1);
+        Won(2);
+        ProgressCokies.shop.SetMoney(50 - ProgressCokies.shop.money, "test", "test");
+        AdvertWrapper.instance.AddBoosterMinutes();
+        GUIBriefingGame brief = Briefing(out CONPlayerControlls car);
+        int rockets = car.Rockets;
+
+        brief.listBoosters[2].btn.onClick.Invoke();
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(50, ProgressCokies.shop.money);
+        Assert.Equal(rockets, car.Rockets);
+        Assert.False(brief.listBoosters[2].isBuy);
+        Assert.True(brief.upperBarGame.shop.gameObject.activeSelf && brief.upperBarGame.UpperBar.activeSelf);
+        Assert.True(brief.upperBarGame.shop.typeButton[(int)SCRShopMagazine.eTypePurchases.Coins].ArrowClick.activeSelf);
     }
 
     [Fact]
@@ -274,8 +285,14 @@ public class MissionTests : Scene
         Assert.False(ProgressCokies.progressGame.takeTutorialBoosters);
         Assert.Equal("The first boosters are on the house. Take them all!", Get<Text>(brief.dialogues, "dialogue").text);
         Assert.False(brief.btnClose.gameObject.activeSelf);
+        Assert.DoesNotContain(brief.listBoosters, item => item.btnTakeBooster.gameObject.activeSelf || item.btn.gameObject.activeSelf);
+        Get<Button>(brief.dialogues, "nextButton").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
         foreach (GUIBriefingGame.BriefBoostersItem item in brief.listBoosters)
+        {
+            Assert.True(item.btnTakeBooster.gameObject.activeSelf);
             item.btnTakeBooster.onClick.Invoke();
+        }
 
         Assert.True(ProgressCokies.progressGame.takeTutorialBoosters);
         Assert.True(brief.btnClose.gameObject.activeSelf);
@@ -296,13 +313,14 @@ public class MissionTests : Scene
     }
 
     // The race scene of mission 2 as MANLevelBuilder starts it: its Start and Finish markers, the camera, the enemy pool,
-    // the HUD with its pre-race briefing (three booster slots) and the player car's prefab; activating the level runs
-    // the HUD load and MANRaceManager.SetAllElements, which opens the briefing once a mission is won.
+    // the HUD with its upper panel and pre-race briefing (three booster slots) and the player car's prefab; activating
+    // the level runs the HUD load and MANRaceManager.SetAllElements, which opens the briefing once a mission is won.
     GUIBriefingGame Briefing(out CONPlayerControlls car)
     {
         Assert.True(MANLevelBuilder.LoadLevel(2, false));
         PlayerLoop.RunFrames(200);
         Assert.Equal("Empty Lvl_01_02", string.Join(" ", loaded));
+        Activate(Make<GUIUpperPanel>());
         new GameObject("start") { tag = "Start" };
         new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
         CONCameraController cam = Make<CONCameraController>();
@@ -319,6 +337,7 @@ public class MissionTests : Scene
         Array.ForEach(hud.HUD.Boosters, slot => slot.SetActive(false));
         Fill(brief.startBriefing, brief.startBriefing.gameObject, 0);
         Fill(brief.upperBarGame, brief.upperBarGame.gameObject, 0);
+        Shop(brief.upperBarGame.shop);
         Fill(brief.dialogues, brief.dialogues.gameObject, 0);
         Fill(brief.noVideoAvailable, brief.noVideoAvailable.gameObject, 0);
         for (int i = 0; i < 3; i++)
@@ -360,6 +379,22 @@ public class MissionTests : Scene
         PlayerLoop.RunFrames(5);
         car = MANBaseManager.Instance.playerControlls;
         return brief;
+    }
+
+    // A shop panel as the scene holds it: its slot prototype, best offer, megapacks and a tab for each kind of purchase.
+    static GUIShopMagazine Shop(GUIShopMagazine shop)
+    {
+        Fill(shop, shop.gameObject, 0);
+        foreach (Component part in new Component[] { Get<GUISlotMagazine>(shop, "prototype"), shop.BestOfferWindow, shop.MegaPack })
+            Fill(part, part.gameObject, 0);
+        shop.MegaPack.megapacks = new List<GUISlotMegapack>();
+        foreach (SCRShopMagazine.eTypePurchases tab in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
+        {
+            var button = new GUIShopMagazine.ShopTypeButton { typePanel = tab };
+            Fill(button, shop.gameObject, 1);
+            shop.typeButton.Add(button);
+        }
+        return shop;
     }
 
     static void Won(int id)
