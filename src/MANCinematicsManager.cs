@@ -118,6 +118,14 @@ public class MANCinematicsManager : MANBaseManager
         _started = true;
     }
 
+    public override void CreatePlayerCar()
+    {
+        _player = (GameObject)Instantiate(Resources.Load(ConfigLoader.CarUpgrade.PatchTutorialCar));
+        _player.transform.position = _startPoint.position;
+        playerControlls = _player.GetComponent<CONPlayerControlls>();
+        SetCameraAndPlayer();
+    }
+
     protected override void SetCameraAndPlayer()
     {
         playerControlls.autoAccelerating = true;

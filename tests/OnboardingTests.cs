@@ -131,7 +131,7 @@ public class OnboardingTests : Scene
     }
 
     // Lvl_01_00 as the scene and the HUD scene would hold it: camera, start and finish, enemy pool, HUD, level manager.
-    static MANTutorialManager TutorialLevel(out LogicHUDController hud)
+    static T TutorialLevel<T>(out LogicHUDController hud) where T : MANBaseManager
     {
         Car(ConfigLoader.CarUpgrade.PatchTutorialCar);
         new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController)) { tag = "MainCamera" };
@@ -143,7 +143,7 @@ public class OnboardingTests : Scene
         hud.gameObject.SetActive(true);
         MANLevelBuilder level = Build<MANLevelBuilder>("Level");
         level.NameParallax = "";
-        var manager = level.gameObject.AddComponent<MANTutorialManager>();
+        var manager = level.gameObject.AddComponent<T>();
         level.gameObject.SetActive(true);
         return manager;
     }
@@ -153,7 +153,7 @@ public class OnboardingTests : Scene
     {
         Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
         LogicHUDController hud;
-        MANTutorialManager tutorial = TutorialLevel(out hud);
+        MANTutorialManager tutorial = TutorialLevel<MANTutorialManager>(out hud);
         PlayerLoop.RunFrames(5);
         Assert.True(tutorial.playerControlls.infiniteFuel);
         Assert.True(tutorial._playerManager.disableRevive);
@@ -178,19 +178,48 @@ public class OnboardingTests : Scene
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
-    [Fact]
-    public void WreckedIntroCarLeadsThroughTheFamilyLostScreenToTheGarage()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void WreckedIntroCarLeadsThroughTheFamilyLostScreenToTheGarage(bool cinematic)
     {
         Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
         LogicHUDController hud;
-        MANTutorialManager tutorial = TutorialLevel(out hud);
+        MANBaseManager level = cinematic ? (MANBaseManager)TutorialLevel<MANCinematicsManager>(out hud) : TutorialLevel<MANTutorialManager>(out hud);
         PlayerLoop.RunFrames(5);
 
-        tutorial.playerControlls.SetDamage(1e6f);
+        level.playerControlls.SetDamage(1e6f);
         PlayerLoop.RunFrames(30);
         Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         PlayerLoop.RunFrames(60);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void IntroCinematicDrivesTheTutorialCarEasesTheCameraInAndSkipLeadsToTheGarage()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANCinematicsManager cinematic = TutorialLevel<MANCinematicsManager>(out hud);
+        PlayerLoop.RunFrames(5);
+        CONCameraController cam = Camera.main.GetComponent<CONCameraController>();
+        Assert.Equal(ConfigLoader.CarUpgrade.PatchTutorialCar.Split('/')[1] + "(Clone)", cinematic.playerControlls.name);
+        Assert.True(cinematic.playerControlls.autoAccelerating);
+        cinematic.playerControlls.Accelerate(0f);
+        Assert.Equal(1, cinematic.playerControlls.CurrentAcceleration);
+        Assert.True(cam.addDirection < -10f);
+        Assert.False(hud.ActiveSkipCinematic);
+        PlayerLoop.RunFrames(150);
+        Assert.InRange(cam.addDirection, -10f, -1f);
+        PlayerLoop.RunFrames(250);
+        Assert.Equal(0f, cam.addDirection, 2);
+        Assert.True(hud.ActiveSkipCinematic);
+
+        Amplitude.Calls.Clear();
+        hud.HUD.SkipCinematics.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Contains("logEvent Tutorial step_name=Cinematics", Amplitude.Calls);
     }
 
     // GarageScene with its top bar, the garage window and the car prefabs it loads; activate it to open.
