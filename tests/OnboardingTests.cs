@@ -6,8 +6,28 @@ using UnityEngine.UI;
 using Xunit;
 
 // J2 intro tutorial, J3 garage onboarding, J4 context tutorials, J44 dialogues.
-public class OnboardingTests : Scene
+public class OnboardingTests : Scene, IDisposable
 {
+    readonly GUIDataTutorial.eTypeTurorial pendingTutorial = GUIGarageModel.ShowTutorial;
+    readonly int loadToCar = GUIGarageModel.LoadToCar;
+    readonly Stack<GUIUpperPanel.eTypePanel> enters = LogicCrossMenu.Enters;
+
+    // The garage and menu statics start as in a new process and are left as they were found.
+    public OnboardingTests()
+    {
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        GUIGarageModel.LoadToCar = 0;
+        LogicCrossMenu.Enters = new Stack<GUIUpperPanel.eTypePanel>();
+    }
+
+    void IDisposable.Dispose()
+    {
+        GUIGarageModel.ShowTutorial = pendingTutorial;
+        GUIGarageModel.LoadToCar = loadToCar;
+        LogicCrossMenu.Enters = enters;
+        Dispose();
+    }
+
     // The scene object with every empty serialized object field given a child object, as the scene asset would.
     static T Build<T>(string name, int depth = 2) where T : Component
     {
@@ -276,12 +296,76 @@ public class OnboardingTests : Scene
         Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
     }
 
+    // The CrossMenu scene opened on the saloon as MissionTests builds it, the top bar in front, with mission 2 won and
+    // its reward (car 1 blueprints and 2 armour blueprints) waiting.
+    static SaloonMan SaloonWithReward()
+    {
+        GlobalGame.Init();
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
+        level.isOpen = level.won = level.winRewardSalon = true;
+        level.countWon = 1;
+        var cross = (LogicCrossMenu)typeof(MissionTests).GetMethod("CrossMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { MANGameManager.eStates.Saloon });
+        PlayerLoop.RunFrames(10);
+        return cross.Saloon.GetComponent<SaloonMan>();
+    }
+
     [Fact]
-    public void UpgradeTutorialPlaysItsGarageDialogueOnce()
+    public void SaloonRewardOfTheSecondArmourBlueprintSendsThePlayerToTheUpgradeTutorial()
+    {
+        SaloonMan saloon = SaloonWithReward();
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.upgradeCar, GUIGarageModel.ShowTutorial);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        ProgressCokies.Load();
+        Assert.True(ProgressCokies.progressGame.showFirstGarage);
+        Assert.False(ProgressCokies.progressGame.showCollectCar);
+    }
+
+    // The upgrade tutorial is shown once; a reward that brings car 1's first blueprint asks for the collect-car
+    // tutorial once, unless the upgrade tutorial is due.
+    [Theory]
+    [InlineData(3, true, false, GUIDataTutorial.eTypeTurorial.none)]
+    [InlineData(1, true, false, GUIDataTutorial.eTypeTurorial.collectCar)]
+    [InlineData(1, false, false, GUIDataTutorial.eTypeTurorial.upgradeCar)]
+    [InlineData(1, true, true, GUIDataTutorial.eTypeTurorial.none)]
+    public void SaloonRewardAsksForEachContextTutorialOnce(int carBlueprints, bool upgradeShown, bool collectShown, GUIDataTutorial.eTypeTurorial tutorial)
+    {
+        DPRewards.Reward reward = ConfigLoader.TaskRelations.Task(2).rewardInSalon[0];
+        int sum = reward.Suma;
+        reward.Suma = carBlueprints;
+        try
+        {
+            SaloonMan saloon = SaloonWithReward();
+            ProgressCokies.progressGame.showFirstGarage = upgradeShown;
+            ProgressCokies.progressGame.showCollectCar = collectShown;
+            saloon.accept.onClick.Invoke();
+            PlayerLoop.RunFrames(200);
+
+            Assert.Equal(carBlueprints, ProgressCokies.shop.cars[1].BluePrint);
+            Assert.Equal(tutorial, GUIGarageModel.ShowTutorial);
+            Assert.True(ProgressCokies.progressGame.showFirstGarage);
+            Assert.Equal(collectShown || carBlueprints == 1, ProgressCokies.progressGame.showCollectCar);
+            Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            reward.Suma = sum;
+        }
+    }
+
+    // The garage opened with a context tutorial pending.
+    [Theory]
+    [InlineData(GUIDataTutorial.eTypeTurorial.upgradeCar)]
+    [InlineData(GUIDataTutorial.eTypeTurorial.collectCar)]
+    public void GaragePlaysThePendingTutorialsDialogueOnceOrDropsOneItHasNoDialogueFor(GUIDataTutorial.eTypeTurorial pending)
     {
         GlobalGame.Init();
         ProgressCokies.progressGame.TutorialPassed = true;
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.upgradeCar;
+        GUIGarageModel.ShowTutorial = pending;
         GUIGarageModel garage = Garage();
         garage.view.tutorialData.tutorialGarage.Add(new GUIDataTutorial.Tutorials { type = GUIDataTutorial.eTypeTurorial.upgradeCar, NameDialog = "TutMechanicEnd" });
         garage.view.TutorialArrow.SetActive(false);
@@ -289,31 +373,25 @@ public class OnboardingTests : Scene
         PlayerLoop.RunFrames(2);
 
         GUIDialogueController dialogue = garage.view.tutorialData.dialog;
-        Assert.True(dialogue.gameObject.activeSelf);
-        Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
-        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
-        Assert.True(garage.view.TutorialArrow.activeSelf);
+        bool upgrade = pending == GUIDataTutorial.eTypeTurorial.upgradeCar;
+        Assert.Equal(upgrade, dialogue.gameObject.activeSelf);
+        Assert.Equal(!upgrade, GUIUpperPanel.Instance.ButtonsInteractable);
+        if (upgrade)
+        {
+            Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
+            Assert.False(garage.view.previewButton.gameObject.activeSelf);
+            dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+            Assert.True(garage.view.TutorialArrow.activeSelf);
+            Assert.True(garage.view.previewButton.gameObject.activeSelf);
+            Assert.True(GUIUpperPanel.Instance.ButtonsInteractable);
+        }
         Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
-    }
-
-    [Fact]
-    public void GarageDropsATutorialItHasNoDialogueFor()
-    {
-        GlobalGame.Init();
-        ProgressCokies.progressGame.TutorialPassed = true;
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.collectCar;
-        GUIGarageModel garage = Garage();
-        garage.gameObject.SetActive(true);
-        PlayerLoop.RunFrames(2);
-        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
-        Assert.False(garage.view.tutorialData.dialog.gameObject.activeSelf);
     }
 
     [Fact]
     public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
     {
         GlobalGame.Init();
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
         var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
         typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 1f);
         typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
