@@ -296,24 +296,61 @@ public class OnboardingTests : Scene, IDisposable
         Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
     }
 
-    // The CrossMenu scene opened on the saloon as MissionTests builds it, the top bar in front, with mission 2 won and
-    // its reward (car 1 blueprints and 2 armour blueprints) waiting.
-    static SaloonMan SaloonWithReward()
+    // The CrossMenu scene opened on the saloon (or on another panel) as MissionTests builds it, the top bar in front; with
+    // a reward, mission 2 is won and its reward (car 1 blueprints and 2 armour blueprints) waits.
+    static SaloonMan Saloon(bool reward)
     {
         GlobalGame.Init();
-        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
         ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
-        level.isOpen = level.won = level.winRewardSalon = true;
-        level.countWon = 1;
-        var cross = (LogicCrossMenu)typeof(MissionTests).GetMethod("CrossMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { MANGameManager.eStates.Saloon });
+        level.isOpen = level.won = level.winRewardSalon = reward;
+        level.countWon = reward ? 1 : 0;
+        return CrossMenu(MANGameManager.eStates.Saloon).Saloon.GetComponent<SaloonMan>();
+    }
+
+    static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
+    {
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        var cross = (LogicCrossMenu)typeof(MissionTests).GetMethod("CrossMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { state });
         PlayerLoop.RunFrames(10);
-        return cross.Saloon.GetComponent<SaloonMan>();
+        return cross;
+    }
+
+    static GameObject Hint(SaloonMan saloon, string name)
+    {
+        return (GameObject)typeof(SaloonMan).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(saloon);
+    }
+
+    // While fewer than 20 missions are won, the saloon points at its task givers 2 s after their dialogue closes; the
+    // player's own tap on a giver, not the saloon's opening of it, marks the saloon tutorial done.
+    [Fact]
+    public void SaloonPointsAtItsTaskGiverUntilThePlayerTapsOne()
+    {
+        SaloonMan saloon = Saloon(false);
+        Transform giver = saloon.parentGO.Find("Giver0");
+        GameObject hand = giver.GetChild(giver.childCount - 1).gameObject;
+        Assert.True(saloon.dialogWindow.activeSelf);
+        Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        Assert.False(ProgressCokies.progressGame.TutorialSaloonMission);
+
+        saloon.closeBtn.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        PlayerLoop.RunFrames(40);
+        Assert.True(Hint(saloon, "ParentTutorial").activeSelf);
+        Assert.True(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        Assert.True(hand.activeSelf);
+
+        giver.GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        Assert.False(hand.activeSelf);
+        Assert.True(ProgressCokies.progressGame.TutorialSaloonMission);
     }
 
     [Fact]
     public void SaloonRewardOfTheSecondArmourBlueprintSendsThePlayerToTheUpgradeTutorial()
     {
-        SaloonMan saloon = SaloonWithReward();
+        SaloonMan saloon = Saloon(true);
         saloon.accept.onClick.Invoke();
         PlayerLoop.RunFrames(200);
 
@@ -339,7 +376,7 @@ public class OnboardingTests : Scene, IDisposable
         reward.Suma = carBlueprints;
         try
         {
-            SaloonMan saloon = SaloonWithReward();
+            SaloonMan saloon = Saloon(true);
             ProgressCokies.progressGame.showFirstGarage = upgradeShown;
             ProgressCokies.progressGame.showCollectCar = collectShown;
             saloon.accept.onClick.Invoke();
@@ -355,6 +392,51 @@ public class OnboardingTests : Scene, IDisposable
         {
             reward.Suma = sum;
         }
+    }
+
+    // The map opened over the first missions' briefing is the map tutorial: taps on its points are ignored.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void MapOpenedOverTheFirstBriefingIgnoresTapsOnItsPoints(bool overBriefing)
+    {
+        GlobalGame.Init();
+        ProgressCokies.Levels.LevelsItem first = ProgressCokies.levels.GetLevelByID(1);
+        first.isOpen = first.won = first.tookThePrize = true;
+        ProgressCokies.levels.GetLevelByID(2).activatedLevel = true;
+        LogicCrossMenu cross = CrossMenu(overBriefing ? MANGameManager.eStates.CrossMenu : MANGameManager.eStates.Map);
+        if (overBriefing)
+        {
+            cross.SetBriefing(2);
+            cross.ViewObjectCrossmenu.SetVisibleMap(true);
+            PlayerLoop.RunFrames(5);
+        }
+        cross.ViewObjectCrossmenu.Map.PointMap.ListNameScene[1].button.onClick.Invoke();
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(!overBriefing, cross.Saloon.activeSelf);
+    }
+
+    // The menu's arrows, as the scene sets them: garage for the first mission, saloon for the second, map from the
+    // second to the third; they show only in the tap tutorial.
+    [Theory]
+    [InlineData(true, 0, true, false, false)]
+    [InlineData(true, 1, false, true, true)]
+    [InlineData(false, 1, false, false, false)]
+    public void CrossMenuArrowsPointAtTheTapTutorialsStepByMissionsWon(bool tap, int won, bool garage, bool saloon, bool map)
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TapTutorial = tap;
+        if (won > 0) ProgressCokies.levels.GetLevelByID(1).won = true;
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        LogicCrossMenu menu = Build<LogicCrossMenu>("CrossMenu");
+        GUITutorialCrossmenu arrows = menu.tutorial;
+        arrows.saloonArrow.from = arrows.saloonArrow.to = arrows.mapArrow.from = 1;
+        arrows.mapArrow.to = 2;
+        menu.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+
+        Assert.Equal(won, ProgressCokies.levels.CountWonLevels);
+        Assert.Equal(new[] { garage, saloon, map }, new[] { arrows.garageArrow.go.activeSelf, arrows.saloonArrow.go.activeSelf, arrows.mapArrow.go.activeSelf });
     }
 
     // The garage opened with a context tutorial pending.
