@@ -300,7 +300,6 @@ public class OnboardingTests : Scene, IDisposable
     // a reward, mission 2 is won and its reward (car 1 blueprints and 2 armour blueprints) waits.
     static SaloonMan Saloon(bool reward)
     {
-        GlobalGame.Init();
         ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
         level.isOpen = level.won = level.winRewardSalon = reward;
         level.countWon = reward ? 1 : 0;
@@ -321,13 +320,17 @@ public class OnboardingTests : Scene, IDisposable
     }
 
     // While fewer than 20 missions are won, the saloon points at its task givers 2 s after their dialogue closes; the
-    // player's own tap on a giver, not the saloon's opening of it, marks the saloon tutorial done.
+    // player's own tap on a giver, not the saloon's opening of it, marks the saloon tutorial done; the mission's start
+    // ends the tap tutorial (no back button meanwhile).
     [Fact]
     public void SaloonPointsAtItsTaskGiverUntilThePlayerTapsOne()
     {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TapTutorial = true;
         SaloonMan saloon = Saloon(false);
         Transform giver = saloon.parentGO.Find("Giver0");
         GameObject hand = giver.GetChild(giver.childCount - 1).gameObject;
+        Assert.False(GUIUpperPanel.Instance.backButton.gameObject.activeSelf);
         Assert.True(saloon.dialogWindow.activeSelf);
         Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
         Assert.False(ProgressCokies.progressGame.TutorialSaloonMission);
@@ -345,11 +348,19 @@ public class OnboardingTests : Scene, IDisposable
         Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
         Assert.False(hand.activeSelf);
         Assert.True(ProgressCokies.progressGame.TutorialSaloonMission);
+
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+        Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        ProgressCokies.Load();
+        Assert.True(ProgressCokies.progressGame.TutorialSaloonMission);
+        Assert.False(ProgressCokies.progressGame.TapTutorial);
     }
 
     [Fact]
     public void SaloonRewardOfTheSecondArmourBlueprintSendsThePlayerToTheUpgradeTutorial()
     {
+        GlobalGame.Init();
         SaloonMan saloon = Saloon(true);
         saloon.accept.onClick.Invoke();
         PlayerLoop.RunFrames(200);
@@ -376,7 +387,8 @@ public class OnboardingTests : Scene, IDisposable
         reward.Suma = carBlueprints;
         try
         {
-            SaloonMan saloon = Saloon(true);
+            GlobalGame.Init();
+        SaloonMan saloon = Saloon(true);
             ProgressCokies.progressGame.showFirstGarage = upgradeShown;
             ProgressCokies.progressGame.showCollectCar = collectShown;
             saloon.accept.onClick.Invoke();
