@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J2 intro tutorial, J3 garage onboarding, J4 context tutorials, J44 dialogues.
+// J2 intro tutorial and cinematic, J3 garage onboarding, J4 context tutorials, J44 dialogues.
 public class OnboardingTests : Scene, IDisposable
 {
     readonly GUIDataTutorial.eTypeTurorial pendingTutorial = GUIGarageModel.ShowTutorial;
