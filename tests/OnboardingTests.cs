@@ -5,9 +5,29 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J2 intro tutorial, J3 garage onboarding, J4 context tutorials, J44 dialogues.
-public class OnboardingTests : Scene
+// J2 intro tutorial and cinematic, J3 garage onboarding, J4 context tutorials, J44 dialogues.
+public class OnboardingTests : Scene, IDisposable
 {
+    readonly GUIDataTutorial.eTypeTurorial pendingTutorial = GUIGarageModel.ShowTutorial;
+    readonly int loadToCar = GUIGarageModel.LoadToCar;
+    readonly Stack<GUIUpperPanel.eTypePanel> enters = LogicCrossMenu.Enters;
+
+    // The garage and menu statics start as in a new process and are left as they were found.
+    public OnboardingTests()
+    {
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        GUIGarageModel.LoadToCar = 0;
+        LogicCrossMenu.Enters = new Stack<GUIUpperPanel.eTypePanel>();
+    }
+
+    void IDisposable.Dispose()
+    {
+        GUIGarageModel.ShowTutorial = pendingTutorial;
+        GUIGarageModel.LoadToCar = loadToCar;
+        LogicCrossMenu.Enters = enters;
+        Dispose();
+    }
+
     // The scene object with every empty serialized object field given a child object, as the scene asset would.
     static T Build<T>(string name, int depth = 2) where T : Component
     {
@@ -131,7 +151,7 @@ public class OnboardingTests : Scene
     }
 
     // Lvl_01_00 as the scene and the HUD scene would hold it: camera, start and finish, enemy pool, HUD, level manager.
-    static MANTutorialManager TutorialLevel(out LogicHUDController hud)
+    static T TutorialLevel<T>(out LogicHUDController hud) where T : MANBaseManager
     {
         Car(ConfigLoader.CarUpgrade.PatchTutorialCar);
         new GameObject("Main Camera", typeof(Camera), typeof(CONCameraController)) { tag = "MainCamera" };
@@ -143,7 +163,7 @@ public class OnboardingTests : Scene
         hud.gameObject.SetActive(true);
         MANLevelBuilder level = Build<MANLevelBuilder>("Level");
         level.NameParallax = "";
-        var manager = level.gameObject.AddComponent<MANTutorialManager>();
+        var manager = level.gameObject.AddComponent<T>();
         level.gameObject.SetActive(true);
         return manager;
     }
@@ -153,7 +173,7 @@ public class OnboardingTests : Scene
     {
         Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
         LogicHUDController hud;
-        MANTutorialManager tutorial = TutorialLevel(out hud);
+        MANTutorialManager tutorial = TutorialLevel<MANTutorialManager>(out hud);
         PlayerLoop.RunFrames(5);
         Assert.True(tutorial.playerControlls.infiniteFuel);
         Assert.True(tutorial._playerManager.disableRevive);
@@ -178,19 +198,48 @@ public class OnboardingTests : Scene
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
-    [Fact]
-    public void WreckedIntroCarLeadsThroughTheFamilyLostScreenToTheGarage()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void WreckedIntroCarLeadsThroughTheFamilyLostScreenToTheGarage(bool cinematic)
     {
         Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
         LogicHUDController hud;
-        MANTutorialManager tutorial = TutorialLevel(out hud);
+        MANBaseManager level = cinematic ? (MANBaseManager)TutorialLevel<MANCinematicsManager>(out hud) : TutorialLevel<MANTutorialManager>(out hud);
         PlayerLoop.RunFrames(5);
 
-        tutorial.playerControlls.SetDamage(1e6f);
+        level.playerControlls.SetDamage(1e6f);
         PlayerLoop.RunFrames(30);
         Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         PlayerLoop.RunFrames(60);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void IntroCinematicDrivesTheTutorialCarEasesTheCameraInAndSkipLeadsToTheGarage()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANCinematicsManager cinematic = TutorialLevel<MANCinematicsManager>(out hud);
+        PlayerLoop.RunFrames(5);
+        CONCameraController cam = Camera.main.GetComponent<CONCameraController>();
+        Assert.Equal(ConfigLoader.CarUpgrade.PatchTutorialCar.Split('/')[1] + "(Clone)", cinematic.playerControlls.name);
+        Assert.True(cinematic.playerControlls.autoAccelerating);
+        cinematic.playerControlls.Accelerate(0f);
+        Assert.Equal(1, cinematic.playerControlls.CurrentAcceleration);
+        Assert.True(cam.addDirection < -10f);
+        Assert.False(hud.ActiveSkipCinematic);
+        PlayerLoop.RunFrames(150);
+        Assert.InRange(cam.addDirection, -10f, -1f);
+        PlayerLoop.RunFrames(250);
+        Assert.Equal(0f, cam.addDirection, 2);
+        Assert.True(hud.ActiveSkipCinematic);
+
+        Amplitude.Calls.Clear();
+        hud.HUD.SkipCinematics.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Contains("logEvent Tutorial step_name=Cinematics", Amplitude.Calls);
     }
 
     // GarageScene with its top bar, the garage window and the car prefabs it loads; activate it to open.
@@ -247,12 +296,170 @@ public class OnboardingTests : Scene
         Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
     }
 
+    // The CrossMenu scene opened on the saloon (or on another panel) as MissionTests builds it, the top bar in front; with
+    // a reward, mission 2 is won and its reward (car 1 blueprints and 2 armour blueprints) waits.
+    static SaloonMan Saloon(bool reward)
+    {
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
+        level.isOpen = level.won = level.winRewardSalon = reward;
+        level.countWon = reward ? 1 : 0;
+        return CrossMenu(MANGameManager.eStates.Saloon).Saloon.GetComponent<SaloonMan>();
+    }
+
+    static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
+    {
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        var cross = (LogicCrossMenu)typeof(MissionTests).GetMethod("CrossMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { state });
+        PlayerLoop.RunFrames(10);
+        return cross;
+    }
+
+    static GameObject Hint(SaloonMan saloon, string name)
+    {
+        return (GameObject)typeof(SaloonMan).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(saloon);
+    }
+
+    // While fewer than 20 missions are won, the saloon points at its task givers 2 s after their dialogue closes; the
+    // player's own tap on a giver, not the saloon's opening of it, marks the saloon tutorial done; the mission's start
+    // ends the tap tutorial (no back button meanwhile).
     [Fact]
-    public void UpgradeTutorialPlaysItsGarageDialogueOnce()
+    public void SaloonPointsAtItsTaskGiverUntilThePlayerTapsOne()
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TapTutorial = true;
+        SaloonMan saloon = Saloon(false);
+        Transform giver = saloon.parentGO.Find("Giver0");
+        GameObject hand = giver.GetChild(giver.childCount - 1).gameObject;
+        Assert.False(GUIUpperPanel.Instance.backButton.gameObject.activeSelf);
+        Assert.True(saloon.dialogWindow.activeSelf);
+        Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        Assert.False(ProgressCokies.progressGame.TutorialSaloonMission);
+
+        saloon.closeBtn.onClick.Invoke();
+        PlayerLoop.RunFrames(30);
+        Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        PlayerLoop.RunFrames(40);
+        Assert.True(Hint(saloon, "ParentTutorial").activeSelf);
+        Assert.True(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        Assert.True(hand.activeSelf);
+
+        giver.GetComponent<Button>().onClick.Invoke();
+        PlayerLoop.RunFrames(10);
+        Assert.False(Hint(saloon, "TutorialSaloonMission").activeSelf);
+        Assert.False(hand.activeSelf);
+        Assert.True(ProgressCokies.progressGame.TutorialSaloonMission);
+
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+        Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        ProgressCokies.Load();
+        Assert.True(ProgressCokies.progressGame.TutorialSaloonMission);
+        Assert.False(ProgressCokies.progressGame.TapTutorial);
+    }
+
+    [Fact]
+    public void SaloonRewardOfTheSecondArmourBlueprintSendsThePlayerToTheUpgradeTutorial()
+    {
+        GlobalGame.Init();
+        SaloonMan saloon = Saloon(true);
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.upgradeCar, GUIGarageModel.ShowTutorial);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        ProgressCokies.Load();
+        Assert.True(ProgressCokies.progressGame.showFirstGarage);
+        Assert.False(ProgressCokies.progressGame.showCollectCar);
+    }
+
+    // The upgrade tutorial is shown once; a reward that brings car 1's first blueprint asks for the collect-car
+    // tutorial once, unless the upgrade tutorial is due.
+    [Theory]
+    [InlineData(3, true, false, GUIDataTutorial.eTypeTurorial.none)]
+    [InlineData(1, true, false, GUIDataTutorial.eTypeTurorial.collectCar)]
+    [InlineData(1, false, false, GUIDataTutorial.eTypeTurorial.upgradeCar)]
+    [InlineData(1, true, true, GUIDataTutorial.eTypeTurorial.none)]
+    public void SaloonRewardAsksForEachContextTutorialOnce(int carBlueprints, bool upgradeShown, bool collectShown, GUIDataTutorial.eTypeTurorial tutorial)
+    {
+        DPRewards.Reward reward = ConfigLoader.TaskRelations.Task(2).rewardInSalon[0];
+        int sum = reward.Suma;
+        reward.Suma = carBlueprints;
+        try
+        {
+            GlobalGame.Init();
+        SaloonMan saloon = Saloon(true);
+            ProgressCokies.progressGame.showFirstGarage = upgradeShown;
+            ProgressCokies.progressGame.showCollectCar = collectShown;
+            saloon.accept.onClick.Invoke();
+            PlayerLoop.RunFrames(200);
+
+            Assert.Equal(carBlueprints, ProgressCokies.shop.cars[1].BluePrint);
+            Assert.Equal(tutorial, GUIGarageModel.ShowTutorial);
+            Assert.True(ProgressCokies.progressGame.showFirstGarage);
+            Assert.Equal(collectShown || carBlueprints == 1, ProgressCokies.progressGame.showCollectCar);
+            Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            reward.Suma = sum;
+        }
+    }
+
+    // The map opened over the first missions' briefing is the map tutorial: taps on its points are ignored.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void MapOpenedOverTheFirstBriefingIgnoresTapsOnItsPoints(bool overBriefing)
+    {
+        GlobalGame.Init();
+        ProgressCokies.Levels.LevelsItem first = ProgressCokies.levels.GetLevelByID(1);
+        first.isOpen = first.won = first.tookThePrize = true;
+        ProgressCokies.levels.GetLevelByID(2).activatedLevel = true;
+        LogicCrossMenu cross = CrossMenu(overBriefing ? MANGameManager.eStates.CrossMenu : MANGameManager.eStates.Map);
+        if (overBriefing)
+        {
+            cross.SetBriefing(2);
+            cross.ViewObjectCrossmenu.SetVisibleMap(true);
+            PlayerLoop.RunFrames(5);
+        }
+        cross.ViewObjectCrossmenu.Map.PointMap.ListNameScene[1].button.onClick.Invoke();
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(!overBriefing, cross.Saloon.activeSelf);
+    }
+
+    // The menu's arrows, as the scene sets them: garage for the first mission, saloon for the second, map from the
+    // second to the third; they show only in the tap tutorial.
+    [Theory]
+    [InlineData(true, 0, true, false, false)]
+    [InlineData(true, 1, false, true, true)]
+    [InlineData(false, 1, false, false, false)]
+    public void CrossMenuArrowsPointAtTheTapTutorialsStepByMissionsWon(bool tap, int won, bool garage, bool saloon, bool map)
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.TapTutorial = tap;
+        if (won > 0) ProgressCokies.levels.GetLevelByID(1).won = true;
+        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        LogicCrossMenu menu = Build<LogicCrossMenu>("CrossMenu");
+        GUITutorialCrossmenu arrows = menu.tutorial;
+        arrows.saloonArrow.from = arrows.saloonArrow.to = arrows.mapArrow.from = 1;
+        arrows.mapArrow.to = 2;
+        menu.gameObject.SetActive(true);
+        PlayerLoop.RunFrames(2);
+
+        Assert.Equal(won, ProgressCokies.levels.CountWonLevels);
+        Assert.Equal(new[] { garage, saloon, map }, new[] { arrows.garageArrow.go.activeSelf, arrows.saloonArrow.go.activeSelf, arrows.mapArrow.go.activeSelf });
+    }
+
+    // The garage opened with a context tutorial pending.
+    [Theory]
+    [InlineData(GUIDataTutorial.eTypeTurorial.upgradeCar)]
+    [InlineData(GUIDataTutorial.eTypeTurorial.collectCar)]
+    public void GaragePlaysThePendingTutorialsDialogueOnceOrDropsOneItHasNoDialogueFor(GUIDataTutorial.eTypeTurorial pending)
     {
         GlobalGame.Init();
         ProgressCokies.progressGame.TutorialPassed = true;
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.upgradeCar;
+        GUIGarageModel.ShowTutorial = pending;
         GUIGarageModel garage = Garage();
         garage.view.tutorialData.tutorialGarage.Add(new GUIDataTutorial.Tutorials { type = GUIDataTutorial.eTypeTurorial.upgradeCar, NameDialog = "TutMechanicEnd" });
         garage.view.TutorialArrow.SetActive(false);
@@ -260,31 +467,25 @@ public class OnboardingTests : Scene
         PlayerLoop.RunFrames(2);
 
         GUIDialogueController dialogue = garage.view.tutorialData.dialog;
-        Assert.True(dialogue.gameObject.activeSelf);
-        Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
-        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
-        Assert.True(garage.view.TutorialArrow.activeSelf);
+        bool upgrade = pending == GUIDataTutorial.eTypeTurorial.upgradeCar;
+        Assert.Equal(upgrade, dialogue.gameObject.activeSelf);
+        Assert.Equal(!upgrade, GUIUpperPanel.Instance.ButtonsInteractable);
+        if (upgrade)
+        {
+            Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
+            Assert.False(garage.view.previewButton.gameObject.activeSelf);
+            dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+            Assert.True(garage.view.TutorialArrow.activeSelf);
+            Assert.True(garage.view.previewButton.gameObject.activeSelf);
+            Assert.True(GUIUpperPanel.Instance.ButtonsInteractable);
+        }
         Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
-    }
-
-    [Fact]
-    public void GarageDropsATutorialItHasNoDialogueFor()
-    {
-        GlobalGame.Init();
-        ProgressCokies.progressGame.TutorialPassed = true;
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.collectCar;
-        GUIGarageModel garage = Garage();
-        garage.gameObject.SetActive(true);
-        PlayerLoop.RunFrames(2);
-        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
-        Assert.False(garage.view.tutorialData.dialog.gameObject.activeSelf);
     }
 
     [Fact]
     public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
     {
         GlobalGame.Init();
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
         var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
         typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 1f);
         typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
