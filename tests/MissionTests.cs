@@ -411,7 +411,7 @@ public class MissionTests : Scene
 
     // The CrossMenu scene opened on the saloon or the map. The saloon has two task givers, each with its marker, reward
     // marker and hand; the map has a point for each mission and a card prototype.
-    static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
+    internal static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
     {
         LogicCrossMenu.Enters.Clear();
         LogicCrossMenu.StartState = state;

@@ -309,7 +309,7 @@ public class OnboardingTests : Scene, IDisposable
     static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
     {
         Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
-        var cross = (LogicCrossMenu)typeof(MissionTests).GetMethod("CrossMenu", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { state });
+        var cross = MissionTests.CrossMenu(state);
         PlayerLoop.RunFrames(10);
         return cross;
     }
