@@ -194,10 +194,16 @@ public class ShopTests : Scene, IDisposable
         Assert.Equal(0, ProgressCokies.shop.cars[1].BluePrint);
 
         ProgressCokies.shop.AddPremMoney(50, "test");
+        ProgressCokies.shop.cars[3].BluePrint = 35;
         shop.typeButton[(int)SCRShopMagazine.eTypePurchases.CarsBluePrints].btnType.onClick.Invoke();
         slots[2].buyProduct.onClick.Invoke();
         Assert.Equal(10, ProgressCokies.shop.premMoney);
-        Assert.Equal(5, ProgressCokies.shop.cars[3].BluePrint);
+        Assert.Equal(40, ProgressCokies.shop.cars[3].BluePrint);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.collectCar, GUIGarageModel.ShowTutorial);
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        Assert.True(ProgressCokies.progressGame.showCollectCar);
+        Frames(60);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     [Fact]
