@@ -6,28 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // J2 intro tutorial and cinematic, J3 garage onboarding, J4 context tutorials, J44 dialogues.
-public class OnboardingTests : Scene, IDisposable
+public class OnboardingTests : Scene
 {
-    readonly GUIDataTutorial.eTypeTurorial pendingTutorial = GUIGarageModel.ShowTutorial;
-    readonly int loadToCar = GUIGarageModel.LoadToCar;
-    readonly Stack<GUIUpperPanel.eTypePanel> enters = LogicCrossMenu.Enters;
-
-    // The garage and menu statics start as in a new process and are left as they were found.
-    public OnboardingTests()
-    {
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
-        GUIGarageModel.LoadToCar = 0;
-        LogicCrossMenu.Enters = new Stack<GUIUpperPanel.eTypePanel>();
-    }
-
-    void IDisposable.Dispose()
-    {
-        GUIGarageModel.ShowTutorial = pendingTutorial;
-        GUIGarageModel.LoadToCar = loadToCar;
-        LogicCrossMenu.Enters = enters;
-        Dispose();
-    }
-
     // The scene object with every empty serialized object field given a child object, as the scene asset would.
     static T Build<T>(string name, int depth = 2) where T : Component
     {

@@ -200,7 +200,6 @@ public class ShopTests : Scene, IDisposable
         Assert.Equal(10, ProgressCokies.shop.premMoney);
         Assert.Equal(40, ProgressCokies.shop.cars[3].BluePrint);
         Assert.Equal(GUIDataTutorial.eTypeTurorial.collectCar, GUIGarageModel.ShowTutorial);
-        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
         Assert.True(ProgressCokies.progressGame.showCollectCar);
         Frames(60);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
