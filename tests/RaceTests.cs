@@ -70,16 +70,41 @@ public class RaceTests : Scene
         return vehicle;
     }
 
+    // An enemy prefab as the scene asset would hold it: a car (when the kind drives), a collider, the controller, a gun.
+    static T Enemy<T>(string name) where T : CONEnemyControllerBase
+    {
+        var prefab = Resources.Load("Enemies/" + name) as GameObject;
+        var vehicle = typeof(CONEnemyVehicle).IsAssignableFrom(typeof(T)) ? Vehicle(prefab) : null;
+        prefab.AddComponent<BoxCollider>();
+        var enemy = prefab.AddComponent<T>();
+        if (vehicle != null) Set(enemy, "_vehicle", vehicle);
+        var shooter = enemy as CONEnemyShootable;
+        if (shooter != null) shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        return enemy;
+    }
+
     static void Shooter()
     {
-        var prefab = Resources.Load("Enemies/Shooter") as GameObject;
-        var vehicle = Vehicle(prefab);
-        prefab.AddComponent<BoxCollider>();
-        var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
-        Set(shooter, "_vehicle", vehicle);
-        shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
-        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
-        ConfigLoader.EnemyDifficulty.Items[0].go = prefab;
+        ConfigLoader.EnemyDifficulty.Items[0].go = Enemy<CONEnemyVehicleShoot>("Shooter").gameObject;
+    }
+
+    // Adds a difficulty item for the prefab with the shooter's stats; returns its index.
+    static int Item(CONEnemyControllerBase prefab)
+    {
+        var items = ConfigLoader.EnemyDifficulty.Items;
+        items.Add(new UnitDifficultItem { name = prefab.name, go = prefab.gameObject, reward = 7, Units = items[0].Units });
+        return items.Count - 1;
+    }
+
+    static object Get(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(o);
+        }
+        throw new MissingFieldException(name);
     }
 
     readonly List<string> errors = new List<string>();
@@ -258,6 +283,59 @@ public class RaceTests : Scene
     }
 
     [Fact]
+    public void EnemyKindsSpawnChargeAndDropTheirKillRewards()
+    {
+        var level = Level(1);
+        Shooter();
+        var kamikazePrefab = Enemy<CONEnemyVehicleKamikadze>("Kamikaze");
+        Set(kamikazePrefab, "_damageSuicide", 30f);
+        var spawnerPrefab = Enemy<CONEnemySpawner>("Spawner");
+        spawnerPrefab.cooldownSpawn = 0.5f;
+        var wreckPrefab = Enemy<CONEnemyStatic>("Wreck");
+        wreckPrefab.rewards = new[] { new CONEnemyControllerBase.RewardItem { killReward = Pool.eTypePool.Health_Booster_Reward, chanceValue = 1 } };
+        var boosterPrefab = Resources.Load("Pool/Health_Booster_Reward") as GameObject;
+        var healthBox = boosterPrefab.AddComponent<ACTBooster>();
+        healthBox.type = ACTBooster.eTypeBooster.Health;
+        Link(healthBox, 1);
+        Set(new GameObject("pool").AddComponent<Pool>(), "serializedList", new List<PoolBase.PoolItem> { new PoolBase.PoolItem { name = "Health_Booster_Reward", prefab = boosterPrefab } });
+        int kamikazeItem = Item(kamikazePrefab), spawnerItem = Item(spawnerPrefab), wreckItem = Item(wreckPrefab);
+        var player = Run(level);
+        var race = MANBaseManager.Instance;
+
+        var kamikaze = MANSpawnerManager.SpawnEnemyVehicle(kamikazeItem, 1, new Vector3(20, 1, 0));
+        var wreck = MANSpawnerManager.SpawnEnemyVehicle(wreckItem, 1, new Vector3(10, 1, 0));
+        Assert.Null(wreck); // not a vehicle, though spawned and registered
+        var wreckEnemy = UnityEngine.Object.FindObjectOfType<CONEnemyStatic>();
+        PlayerLoop.RunFrames(5);
+        kamikaze.SendMessage("OnCollisionEnter", new Collision { collider = player.GetComponent<Collider>() });
+        wreckEnemy.SetImpulseDamage(500, Vector3.zero);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(0, kamikaze.Health);
+        Assert.Equal(70, player.Health);
+        Assert.Equal(1, ProgressCokies.Daily.kamikadzeKilled.count);
+        Assert.Equal(1, (int)Get(race, "kills"));
+        Assert.Equal(14f, (float)Get(race, "moneyEarned"));
+        Assert.Equal(0, (int)Get(race, "comboKills"));
+        var drop = UnityEngine.Object.FindObjectOfType<ACTBooster>();
+        Assert.True(drop.gameObject.activeInHierarchy);
+        Assert.Equal("Health_Booster_Reward", drop.name.Substring(0, 21));
+
+        var spawner = MANSpawnerManager.SpawnEnemyVehicle(spawnerItem, 1, new Vector3(1, 1, 0));
+        PlayerLoop.RunFrames(20);
+        var shooters = UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>();
+        Assert.Single(shooters);
+        Assert.Equal(-14, shooters[0].transform.position.x);
+        spawner.SetDamage(spawner.Health, ACTDamageObject.eTypeDamage.Rocket);
+        shooters[0].SetDamage(500, ACTDamageObject.eTypeDamage.Ram);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(3, (int)Get(race, "kills"));
+        Assert.Equal(1, (int)Get(race, "comboKills"));
+        Assert.Equal(10, (int)Get(race, "moneyComboKill"));
+        Assert.Equal(1, ProgressCokies.achivs.RoadRoller.currentCount);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
     public void MissionRulesForBossTimeAndKills()
     {
         GlobalGame.Init();
@@ -310,13 +388,46 @@ public class RaceTests : Scene
         Assert.Equal(new[] { "True Finish" }, ends);
     }
 
+    static GameObject[] Objects(int n)
+    {
+        return Enumerable.Range(0, n).Select(i => new GameObject("o" + i)).ToArray();
+    }
+
+    // The CanvasFinishRewardUPD prefab (a canvas with its chest boxes), placed as the HUD scene holds it: under the
+    // hidden finish window.
+    static void FinishBox()
+    {
+        var prefab = Resources.Load("CanvasFinishRewardUPD") as GameObject;
+        prefab.AddComponent<Canvas>();
+        var box = prefab.AddComponent<RewardWinBox>();
+        box.parents = Objects(4);
+        box.AnimatorBox = new Animator[4];
+        box.contextReward = new CardRewardInfo[4];
+        for (int i = 0; i < 4; i++)
+        {
+            box.AnimatorBox[i] = Child<Animator>(prefab);
+            box.contextReward[i] = Child<CardRewardInfo>(prefab);
+        }
+        Link(box, 1);
+        var hud = LogicHUDController.Instance.HUD;
+        hud.FinishResult.rewardGo = Objects(7);
+        hud.ParentBox.transform.SetParent(hud.FinishResult.transform);
+        var frame = new GameObject("fuel");
+        frame.transform.SetParent(new GameObject("bars").transform);
+        hud.FuelImage.transform.SetParent(frame.transform);
+    }
+
     [Fact]
-    public void BossKillWinsTheBossMission()
+    public void BossKillWinsTheBossMissionAndSavesTheBossFlags()
     {
         var level = Level(1);
         ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.KillBoss;
         ConfigLoader.TaskRelations.Task(1).bossOrder = 2;
         Shooter();
+        FinishBox();
+        var bar = LogicHUDController.Instance.bossHpBar;
+        bar.bossesPortraits = Objects(3);
+        bar.KillBoss.PortretBoss = Objects(3);
         var player = Run(level);
         var ends = Ends();
 
@@ -325,15 +436,29 @@ public class RaceTests : Scene
         activator.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
         PlayerLoop.RunFrames(2);
         var boss = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
-        Assert.True(LogicHUDController.Instance.bossHpBar.gameObject.activeSelf);
+        Assert.True(bar.gameObject.activeSelf);
+        Assert.Equal(new[] { false, true, false }, bar.bossesPortraits.Select(p => p.activeSelf));
         Assert.Equal(0, Time.timeScale);
         Time.timeScale = 1; // the "boss 2" dialogue is closed
+        boss.SetDamage(30, ACTDamageObject.eTypeDamage.Rocket);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(0.7f, bar.pbr.fillAmount, 3);
         boss.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
-        PlayerLoop.RunFrames(60);
-        Assert.Equal("", string.Join("\n", errors));
+        PlayerLoop.RunFrames(1);
+        Assert.False(bar.gameObject.activeSelf);
+        Assert.Equal(new[] { false, true, false }, bar.KillBoss.PortretBoss.Select(p => p.activeSelf));
+        Assert.False(bar.KillBoss.gameObject.activeSelf); // the death animation (of no length here) has played
+        PlayerLoop.RunFrames(59);
         player.transform.position = new Vector3(301, 1, 0);
-        PlayerLoop.RunFrames(2);
+        PlayerLoop.RunFrames(100);
         Assert.Equal(new[] { "True Finish" }, ends);
+        Assert.Equal(1, ProgressCokies.progressGame.countKillBoss);
+        Assert.True(ProgressCokies.progressGame.ShowRateUs);
+        Assert.Equal(1, ProgressCokies.achivs.Boss2.currentCount);
+        Assert.Equal(0, ProgressCokies.achivs.Boss1.currentCount);
+        Assert.True(ProgressCokies.levels.GetLevelByID(1).won);
+        Assert.Equal(1, ProgressCokies.levels.GetLevelByID(1).rewardBluePrint);
+        Assert.Equal("", string.Join("\n", errors));
     }
 
     [Fact]
