@@ -336,6 +336,86 @@ public class RaceTests : Scene
     }
 
     [Fact]
+    public void RocketCarsFireOnlyNearThePlayerAndGrenadeCarsDropOneFromAbove()
+    {
+        var level = Level(1);
+        Shooter();
+        var missilePrefab = Resources.Load("Pool/Missile_1") as GameObject;
+        Link(missilePrefab.AddComponent<ACTMissileRocket>(), 1);
+        var grenadePrefab = Resources.Load("Pool/Granade") as GameObject;
+        Set(new GameObject("pool").AddComponent<Pool>(), "serializedList", new List<PoolBase.PoolItem>
+        {
+            new PoolBase.PoolItem { name = "Missile_1", prefab = missilePrefab },
+            new PoolBase.PoolItem { name = "Granade", prefab = grenadePrefab }
+        });
+        var rocketPrefab = Enemy<CONEnemyVehicleRocket>("RocketCar");
+        rocketPrefab.rocketLauncher = Child<ACTRocketLauncher>(rocketPrefab.gameObject);
+        rocketPrefab.rocketLauncher.damage = 20;
+        rocketPrefab.rocketCooldown = 1;
+        var throwerPrefab = Enemy<CONEnemyThrowGranade>("Thrower");
+        throwerPrefab.granade = Pool.eTypePool.Granade;
+        int rocketItem = Item(rocketPrefab), throwerItem = Item(throwerPrefab);
+        var player = Run(level);
+
+        var rocketCar = MANSpawnerManager.SpawnEnemyVehicle(rocketItem, 1, new Vector3(30, 1, 0));
+        PlayerLoop.RunFrames(60);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ACTMissileRocket>());
+        rocketCar.transform.position = new Vector3(8, 1, 0);
+        PlayerLoop.RunFrames(1);
+        var missile = UnityEngine.Object.FindObjectOfType<ACTMissileRocket>();
+        Assert.Equal(20, missile.damage);
+        Assert.Contains("Enemy", missile.doNotTouch);
+        Assert.Equal(new[] { player.transform }, missile.possibleTargets);
+
+        var low = MANSpawnerManager.SpawnEnemyVehicle(throwerItem, 1, new Vector3(0, 1, 0));
+        var high = MANSpawnerManager.SpawnEnemyVehicle(throwerItem, 1, new Vector3(0, 4, 0));
+        PlayerLoop.RunFrames(30);
+        var grenades = Pool.instance.poolList["Granade"].objects;
+        Assert.Single(grenades);
+        Assert.True(grenades[0].activeSelf);
+        Assert.Equal(new Vector3(0, 3, 0), grenades[0].transform.position);
+        PlayerLoop.RunFrames(150);
+        Assert.False(high.gameObject.activeSelf);
+        Assert.True(low.gameObject.activeSelf);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void RescuedCompanionJoinsAtItsTriggerFollowsThePlayerAndItsDeathLoses()
+    {
+        var level = Level(1);
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.RescueFriend;
+        var trigger = new GameObject("friend", typeof(BoxCollider)).AddComponent<ELLETECCompanionActivator>();
+        trigger.transform.position = new Vector3(20, 1, 0);
+        trigger.position = new Vector3(0, 0, 3);
+        trigger.activationPoint = 5;
+        LogicHUDController.Instance.HUD.CountRocketFb.transform.SetParent(new GameObject("ally rockets").transform);
+        var player = Run(level);
+        var ends = Ends();
+        var companion = ((MANRaceManager)MANBaseManager.Instance)._playerManager.companionControlls;
+        Assert.False(companion.gameObject.activeSelf);
+        Assert.Equal(new Vector3(20, 1, 3), companion.transform.position);
+
+        trigger.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
+        Assert.False(companion.gameObject.activeSelf);
+        trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        Assert.True(companion.gameObject.activeSelf);
+        Assert.Equal(25, companion.GetComponent<CONCompanionController>().activationDistance);
+        Assert.True(LogicHUDController.Instance.HUD.friendHp.Active);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(player.Direction + 2.5f, companion.Direction);
+        Assert.Equal(0, companion.Vehicle.rigid.velocity.x);
+        player.transform.position = new Vector3(30, 1, 0);
+        PlayerLoop.RunFrames(10);
+        Assert.True(companion.Vehicle.rigid.velocity.x > 0);
+
+        companion.SetDamage(companion.Health, ACTDamageObject.eTypeDamage.None);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "False Support" }, ends);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
     public void MissionRulesForBossTimeAndKills()
     {
         GlobalGame.Init();
@@ -542,6 +622,62 @@ public class RaceTests : Scene
         PlayerLoop.RunFrames(40);
         Assert.Equal(8, camera.addDistance);
         Assert.False(camera.canChangeDistance);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void CameraAndAnimationTriggersAnswerOnlyThePlayer()
+    {
+        var level = Level(1);
+        var camera = Camera.main.GetComponent<CONCameraController>();
+        var player = Run(level).GetComponent<Collider>();
+        var other = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>();
+        float field = Camera.main.fieldOfView;
+        Func<ELLETECCameraControlls.eTypeTrigger, float, bool, ELLETECCameraControlls> trigger = (type, value, hold) =>
+        {
+            var t = new GameObject("camera trigger", typeof(BoxCollider)).AddComponent<ELLETECCameraControlls>();
+            t.type = type;
+            t.value = value;
+            t.duration = 0.5f;
+            t.addValue = 3;
+            t.holdValue = hold;
+            return t;
+        };
+
+        var move = trigger(ELLETECCameraControlls.eTypeTrigger.Move, 4, true);
+        move.SendMessage("OnTriggerEnter", other);
+        PlayerLoop.RunFrames(20);
+        Assert.True(camera.canChangeDirection);
+        Assert.NotEqual(4, camera.addDirection);
+        move.SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(4, camera.addDirection);
+        Assert.False(camera.canChangeDirection);
+
+        trigger(ELLETECCameraControlls.eTypeTrigger.ChangePerspective, 2, true).SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(2, camera.addDistance);
+        Assert.Equal(field + 6, Camera.main.fieldOfView);
+        Assert.False(camera.canChangeDistance);
+        trigger(ELLETECCameraControlls.eTypeTrigger.ChangePerspective, 2, false).SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(field, Camera.main.fieldOfView);
+        Assert.True(camera.canChangeDistance);
+
+        trigger(ELLETECCameraControlls.eTypeTrigger.Shake, 0.3f, false).SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(5);
+        Assert.True((bool)Get(camera, "_isShaking"));
+        PlayerLoop.RunFrames(20);
+        Assert.False((bool)Get(camera, "_isShaking"));
+
+        var gate = new GameObject("gate").AddComponent<Animator>();
+        var animation = new GameObject("animation trigger", typeof(BoxCollider)).AddComponent<ELLETECAnimationActivator>();
+        animation.targetAnimator = gate;
+        animation.trigger = "Open";
+        animation.SendMessage("OnTriggerEnter", other);
+        Assert.False(gate.GetBool("Open"));
+        animation.SendMessage("OnTriggerEnter", player);
+        Assert.True(gate.GetBool("Open"));
         Assert.Equal("", string.Join("\n", errors));
     }
 
