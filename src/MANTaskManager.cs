@@ -113,7 +113,10 @@ public class MANTaskManager {
         {
             _currentTime = value;
             if (needTime && _currentTime > _timeSet && SetState != null)
+            {
+                needTime = false;
                 SetState(false, eTypeOver.ByTime);
+            }
         }
     }
     public float NeedTime { get { return !needTime ? -1f : _timeSet; } }

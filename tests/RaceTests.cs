@@ -554,42 +554,66 @@ public class RaceTests : Scene
         player.transform.position = new Vector3(101, 1, 0);
         PlayerLoop.RunFrames(2);
 
-        UnityEngine.Object.FindObjectOfType<ELLETECDeathMatch>().SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        var match = UnityEngine.Object.FindObjectOfType<ELLETECDeathMatch>();
+        match.carItems.Add(new DeathZoneCars { typeCar = 0, onTime = 0.5f, coords = new Vector3(80, 1, 0), difficulty = 1 });
+        match.carItems.Add(new DeathZoneCars { typeCar = 0, onTime = 0.5f, coords = new Vector3(140, 1, 0), difficulty = 1 });
+        match.carItems.Add(new DeathZoneCars { typeCar = 0, onTime = 5, coords = new Vector3(130, 1, 0), difficulty = 1 });
+        match.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
+        PlayerLoop.RunFrames(30);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
+        match.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
         PlayerLoop.RunFrames(10);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
         PlayerLoop.RunFrames(20);
-        var enemy = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        var cars = UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>().OrderBy(c => c.transform.position.x).ToArray();
+        Assert.Equal(3, cars.Length);
+        Assert.Equal(Vector3.forward, cars[0].Vehicle.DirVectored); // behind the player: drives on
+        Assert.Equal(Vector3.back, cars[2].Vehicle.DirVectored); // far ahead: turned to face the player
+        var enemy = cars[1];
         Assert.Equal(new Vector3(120, 1, 0), enemy.transform.position);
         Assert.Equal(200, enemy.Health);
         Assert.False(gate.GetBool("Open"));
+        match.SendMessage("OnTriggerEnter", player.GetComponent<Collider>()); // once only: the clock is not reset
         PlayerLoop.RunFrames(30);
         Assert.True(gate.GetBool("Open"));
+        PlayerLoop.RunFrames(120);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>().Length); // the car due after the end never comes
 
         new GameObject("zone", typeof(BoxCollider)).AddComponent<ELLETECDeathZone>().SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
         Assert.Equal(0, enemy.Health);
         Assert.Equal("", string.Join("\n", errors));
     }
 
-    [Fact]
-    public void TheftAutoSwitchesToTheStolenCarAndSendsTheFirstAlongTheWaypoints()
+    // A theft-auto level: the start car, the stolen car at x 50 and the route the first car takes to its end.
+    UnityStandardAssets.Utility.WaypointCircuit TheftAuto(int seconds)
     {
         var level = Level(1, true);
         var task = ConfigLoader.TaskRelations.Task(1);
         task.task = MANTaskManager.eTypeTask.TheftAuto;
-        task.needValue = 60;
+        task.needValue = seconds;
         var car = Resources.Load("Cars/Car_0") as GameObject;
         task.TheftAutoStartCar = new[] { car };
         task.TheftAutoNextCar = new GameObject[] { null };
         new GameObject("stolen") { tag = "StartStolen" }.transform.position = new Vector3(50, 1, 0);
         var waypoints = new GameObject("waypoints") { tag = "WaypointXML" }.AddComponent<UnityStandardAssets.Utility.WaypointCircuit>();
+        foreach (float x in new[] { 60f, 90f }) new GameObject("point").transform.SetParent(waypoints.transform);
+        waypoints.transform.GetChild(0).position = new Vector3(60, 1, 3);
+        waypoints.transform.GetChild(1).position = new Vector3(90, 1, 3);
         level.SetActive(true);
-        PlayerLoop.RunFrames(5);
+        PlayerLoop.RunFrames(20);
+        Time.timeScale = 1; // the "dump_Tutorial" dialogue, which froze time, is closed
+        MANBaseManager.Instance.playerControlls.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+        return waypoints;
+    }
+
+    [Fact]
+    public void TheftAutoSwitchesToTheStolenCarAndTheFirstExplodesAtItsRouteEnd()
+    {
+        var waypoints = TheftAuto(60);
         var first = MANBaseManager.Instance.playerControlls;
         var second = UnityEngine.Object.FindObjectsOfType<CONPlayerControlls>().First(c => c != first);
         Assert.Equal(50, second.transform.position.x);
-        Time.timeScale = 1; // the "dump_Tutorial" dialogue, which froze time, is closed
-        first.transform.position = new Vector3(1, 1, 0);
-        PlayerLoop.RunFrames(2);
 
         first.transform.position = new Vector3(51, 1, 0);
         PlayerLoop.RunFrames(30);
@@ -599,7 +623,28 @@ public class RaceTests : Scene
         Assert.Same(second, LogicHUDController.Instance.player);
         Assert.Same(waypoints, first.GetComponent<UnityStandardAssets.Utility.WaypointProgressTracker>().circuit);
         Assert.NotNull(first.GetComponent<CONEnemyControllerWaypoint>());
+        first.transform.position = new Vector3(70, 1, 3);
+        PlayerLoop.RunFrames(2);
+        Assert.True(first.gameObject.activeSelf);
+        first.transform.position = new Vector3(89, 1, 3);
+        PlayerLoop.RunFrames(2);
+        Assert.False(first.gameObject.activeSelf);
         Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void TheftAutoIsLostAndTheStartCarBlownUpWhenTimeRunsOut()
+    {
+        TheftAuto(2);
+        var first = MANBaseManager.Instance.playerControlls;
+        var ends = Ends();
+        PlayerLoop.RunFrames(30);
+        Assert.Empty(ends);
+        Assert.True(first.gameObject.activeSelf);
+        PlayerLoop.RunFrames(40);
+        Assert.Single(ends, "False InNeedTime"); // once, not again each frame until the finish screen
+
+        Assert.False(first.gameObject.activeSelf);
     }
 
     [Fact]
