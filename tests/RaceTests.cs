@@ -70,16 +70,41 @@ public class RaceTests : Scene
         return vehicle;
     }
 
+    // An enemy prefab as the scene asset would hold it: a car (when the kind drives), a collider, the controller, a gun.
+    static T Enemy<T>(string name) where T : CONEnemyControllerBase
+    {
+        var prefab = Resources.Load("Enemies/" + name) as GameObject;
+        var vehicle = typeof(CONEnemyVehicle).IsAssignableFrom(typeof(T)) ? Vehicle(prefab) : null;
+        prefab.AddComponent<BoxCollider>();
+        var enemy = prefab.AddComponent<T>();
+        if (vehicle != null) Set(enemy, "_vehicle", vehicle);
+        var shooter = enemy as CONEnemyShootable;
+        if (shooter != null) shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        return enemy;
+    }
+
     static void Shooter()
     {
-        var prefab = Resources.Load("Enemies/Shooter") as GameObject;
-        var vehicle = Vehicle(prefab);
-        prefab.AddComponent<BoxCollider>();
-        var shooter = prefab.AddComponent<CONEnemyVehicleShoot>();
-        Set(shooter, "_vehicle", vehicle);
-        shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
-        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
-        ConfigLoader.EnemyDifficulty.Items[0].go = prefab;
+        ConfigLoader.EnemyDifficulty.Items[0].go = Enemy<CONEnemyVehicleShoot>("Shooter").gameObject;
+    }
+
+    // Adds a difficulty item for the prefab with the shooter's stats; returns its index.
+    static int Item(CONEnemyControllerBase prefab)
+    {
+        var items = ConfigLoader.EnemyDifficulty.Items;
+        items.Add(new UnitDifficultItem { name = prefab.name, go = prefab.gameObject, reward = 7, Units = items[0].Units });
+        return items.Count - 1;
+    }
+
+    static object Get(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(o);
+        }
+        throw new MissingFieldException(name);
     }
 
     readonly List<string> errors = new List<string>();
@@ -258,6 +283,139 @@ public class RaceTests : Scene
     }
 
     [Fact]
+    public void EnemyKindsSpawnChargeAndDropTheirKillRewards()
+    {
+        var level = Level(1);
+        Shooter();
+        var kamikazePrefab = Enemy<CONEnemyVehicleKamikadze>("Kamikaze");
+        Set(kamikazePrefab, "_damageSuicide", 30f);
+        var spawnerPrefab = Enemy<CONEnemySpawner>("Spawner");
+        spawnerPrefab.cooldownSpawn = 0.5f;
+        var wreckPrefab = Enemy<CONEnemyStatic>("Wreck");
+        wreckPrefab.rewards = new[] { new CONEnemyControllerBase.RewardItem { killReward = Pool.eTypePool.Health_Booster_Reward, chanceValue = 1 } };
+        var boosterPrefab = Resources.Load("Pool/Health_Booster_Reward") as GameObject;
+        var healthBox = boosterPrefab.AddComponent<ACTBooster>();
+        healthBox.type = ACTBooster.eTypeBooster.Health;
+        Link(healthBox, 1);
+        Set(new GameObject("pool").AddComponent<Pool>(), "serializedList", new List<PoolBase.PoolItem> { new PoolBase.PoolItem { name = "Health_Booster_Reward", prefab = boosterPrefab } });
+        int kamikazeItem = Item(kamikazePrefab), spawnerItem = Item(spawnerPrefab), wreckItem = Item(wreckPrefab);
+        var player = Run(level);
+        var race = MANBaseManager.Instance;
+
+        var kamikaze = MANSpawnerManager.SpawnEnemyVehicle(kamikazeItem, 1, new Vector3(20, 1, 0));
+        var wreck = MANSpawnerManager.SpawnEnemyVehicle(wreckItem, 1, new Vector3(10, 1, 0));
+        Assert.Null(wreck); // not a vehicle, though spawned and registered
+        var wreckEnemy = UnityEngine.Object.FindObjectOfType<CONEnemyStatic>();
+        PlayerLoop.RunFrames(5);
+        kamikaze.SendMessage("OnCollisionEnter", new Collision { collider = player.GetComponent<Collider>() });
+        wreckEnemy.SetImpulseDamage(500, Vector3.zero);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(0, kamikaze.Health);
+        Assert.Equal(70, player.Health);
+        Assert.Equal(1, ProgressCokies.Daily.kamikadzeKilled.count);
+        Assert.Equal(1, (int)Get(race, "kills"));
+        Assert.Equal(14f, (float)Get(race, "moneyEarned"));
+        Assert.Equal(0, (int)Get(race, "comboKills"));
+        var drop = UnityEngine.Object.FindObjectOfType<ACTBooster>();
+        Assert.True(drop.gameObject.activeInHierarchy);
+        Assert.Equal("Health_Booster_Reward", drop.name.Substring(0, 21));
+
+        var spawner = MANSpawnerManager.SpawnEnemyVehicle(spawnerItem, 1, new Vector3(1, 1, 0));
+        PlayerLoop.RunFrames(20);
+        var shooters = UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>();
+        Assert.Single(shooters);
+        Assert.Equal(-14, shooters[0].transform.position.x);
+        spawner.SetDamage(spawner.Health, ACTDamageObject.eTypeDamage.Rocket);
+        shooters[0].SetDamage(500, ACTDamageObject.eTypeDamage.Ram);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(3, (int)Get(race, "kills"));
+        Assert.Equal(1, (int)Get(race, "comboKills"));
+        Assert.Equal(10, (int)Get(race, "moneyComboKill"));
+        Assert.Equal(1, ProgressCokies.achivs.RoadRoller.currentCount);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void RocketCarsFireOnlyNearThePlayerAndGrenadeCarsDropOneFromAbove()
+    {
+        var level = Level(1);
+        Shooter();
+        var missilePrefab = Resources.Load("Pool/Missile_1") as GameObject;
+        Link(missilePrefab.AddComponent<ACTMissileRocket>(), 1);
+        var grenadePrefab = Resources.Load("Pool/Granade") as GameObject;
+        Set(new GameObject("pool").AddComponent<Pool>(), "serializedList", new List<PoolBase.PoolItem>
+        {
+            new PoolBase.PoolItem { name = "Missile_1", prefab = missilePrefab },
+            new PoolBase.PoolItem { name = "Granade", prefab = grenadePrefab }
+        });
+        var rocketPrefab = Enemy<CONEnemyVehicleRocket>("RocketCar");
+        rocketPrefab.rocketLauncher = Child<ACTRocketLauncher>(rocketPrefab.gameObject);
+        rocketPrefab.rocketLauncher.damage = 20;
+        rocketPrefab.rocketCooldown = 1;
+        var throwerPrefab = Enemy<CONEnemyThrowGranade>("Thrower");
+        throwerPrefab.granade = Pool.eTypePool.Granade;
+        int rocketItem = Item(rocketPrefab), throwerItem = Item(throwerPrefab);
+        var player = Run(level);
+
+        var rocketCar = MANSpawnerManager.SpawnEnemyVehicle(rocketItem, 1, new Vector3(30, 1, 0));
+        PlayerLoop.RunFrames(60);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ACTMissileRocket>());
+        rocketCar.transform.position = new Vector3(8, 1, 0);
+        PlayerLoop.RunFrames(1);
+        var missile = UnityEngine.Object.FindObjectOfType<ACTMissileRocket>();
+        Assert.Equal(20, missile.damage);
+        Assert.Contains("Enemy", missile.doNotTouch);
+        Assert.Equal(new[] { player.transform }, missile.possibleTargets);
+
+        var low = MANSpawnerManager.SpawnEnemyVehicle(throwerItem, 1, new Vector3(0, 1, 0));
+        var high = MANSpawnerManager.SpawnEnemyVehicle(throwerItem, 1, new Vector3(0, 4, 0));
+        PlayerLoop.RunFrames(30);
+        var grenades = Pool.instance.poolList["Granade"].objects;
+        Assert.Single(grenades);
+        Assert.True(grenades[0].activeSelf);
+        Assert.Equal(new Vector3(0, 3, 0), grenades[0].transform.position);
+        PlayerLoop.RunFrames(150);
+        Assert.False(high.gameObject.activeSelf);
+        Assert.True(low.gameObject.activeSelf);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void RescuedCompanionJoinsAtItsTriggerFollowsThePlayerAndItsDeathLoses()
+    {
+        var level = Level(1);
+        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.RescueFriend;
+        var trigger = new GameObject("friend", typeof(BoxCollider)).AddComponent<ELLETECCompanionActivator>();
+        trigger.transform.position = new Vector3(20, 1, 0);
+        trigger.position = new Vector3(0, 0, 3);
+        trigger.activationPoint = 5;
+        LogicHUDController.Instance.HUD.CountRocketFb.transform.SetParent(new GameObject("ally rockets").transform);
+        var player = Run(level);
+        var ends = Ends();
+        var companion = ((MANRaceManager)MANBaseManager.Instance)._playerManager.companionControlls;
+        Assert.False(companion.gameObject.activeSelf);
+        Assert.Equal(new Vector3(20, 1, 3), companion.transform.position);
+
+        trigger.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
+        Assert.False(companion.gameObject.activeSelf);
+        trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        Assert.True(companion.gameObject.activeSelf);
+        Assert.Equal(25, companion.GetComponent<CONCompanionController>().activationDistance);
+        Assert.True(LogicHUDController.Instance.HUD.friendHp.Active);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(player.Direction + 2.5f, companion.Direction);
+        Assert.Equal(0, companion.Vehicle.rigid.velocity.x);
+        player.transform.position = new Vector3(30, 1, 0);
+        PlayerLoop.RunFrames(10);
+        Assert.True(companion.Vehicle.rigid.velocity.x > 0);
+
+        companion.SetDamage(companion.Health, ACTDamageObject.eTypeDamage.None);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "False Support" }, ends);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
     public void MissionRulesForBossTimeAndKills()
     {
         GlobalGame.Init();
@@ -310,13 +468,46 @@ public class RaceTests : Scene
         Assert.Equal(new[] { "True Finish" }, ends);
     }
 
+    static GameObject[] Objects(int n)
+    {
+        return Enumerable.Range(0, n).Select(i => new GameObject("o" + i)).ToArray();
+    }
+
+    // The CanvasFinishRewardUPD prefab (a canvas with its chest boxes), placed as the HUD scene holds it: under the
+    // hidden finish window.
+    static void FinishBox()
+    {
+        var prefab = Resources.Load("CanvasFinishRewardUPD") as GameObject;
+        prefab.AddComponent<Canvas>();
+        var box = prefab.AddComponent<RewardWinBox>();
+        box.parents = Objects(4);
+        box.AnimatorBox = new Animator[4];
+        box.contextReward = new CardRewardInfo[4];
+        for (int i = 0; i < 4; i++)
+        {
+            box.AnimatorBox[i] = Child<Animator>(prefab);
+            box.contextReward[i] = Child<CardRewardInfo>(prefab);
+        }
+        Link(box, 1);
+        var hud = LogicHUDController.Instance.HUD;
+        hud.FinishResult.rewardGo = Objects(7);
+        hud.ParentBox.transform.SetParent(hud.FinishResult.transform);
+        var frame = new GameObject("fuel");
+        frame.transform.SetParent(new GameObject("bars").transform);
+        hud.FuelImage.transform.SetParent(frame.transform);
+    }
+
     [Fact]
-    public void BossKillWinsTheBossMission()
+    public void BossKillWinsTheBossMissionAndSavesTheBossFlags()
     {
         var level = Level(1);
         ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.KillBoss;
         ConfigLoader.TaskRelations.Task(1).bossOrder = 2;
         Shooter();
+        FinishBox();
+        var bar = LogicHUDController.Instance.bossHpBar;
+        bar.bossesPortraits = Objects(3);
+        bar.KillBoss.PortretBoss = Objects(3);
         var player = Run(level);
         var ends = Ends();
 
@@ -325,15 +516,29 @@ public class RaceTests : Scene
         activator.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
         PlayerLoop.RunFrames(2);
         var boss = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
-        Assert.True(LogicHUDController.Instance.bossHpBar.gameObject.activeSelf);
+        Assert.True(bar.gameObject.activeSelf);
+        Assert.Equal(new[] { false, true, false }, bar.bossesPortraits.Select(p => p.activeSelf));
         Assert.Equal(0, Time.timeScale);
         Time.timeScale = 1; // the "boss 2" dialogue is closed
+        boss.SetDamage(30, ACTDamageObject.eTypeDamage.Rocket);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(0.7f, bar.pbr.fillAmount, 3);
         boss.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
-        PlayerLoop.RunFrames(60);
-        Assert.Equal("", string.Join("\n", errors));
+        PlayerLoop.RunFrames(1);
+        Assert.False(bar.gameObject.activeSelf);
+        Assert.Equal(new[] { false, true, false }, bar.KillBoss.PortretBoss.Select(p => p.activeSelf));
+        Assert.False(bar.KillBoss.gameObject.activeSelf); // the death animation (of no length here) has played
+        PlayerLoop.RunFrames(59);
         player.transform.position = new Vector3(301, 1, 0);
-        PlayerLoop.RunFrames(2);
+        PlayerLoop.RunFrames(100);
         Assert.Equal(new[] { "True Finish" }, ends);
+        Assert.Equal(1, ProgressCokies.progressGame.countKillBoss);
+        Assert.True(ProgressCokies.progressGame.ShowRateUs);
+        Assert.Equal(1, ProgressCokies.achivs.Boss2.currentCount);
+        Assert.Equal(0, ProgressCokies.achivs.Boss1.currentCount);
+        Assert.True(ProgressCokies.levels.GetLevelByID(1).won);
+        Assert.Equal(1, ProgressCokies.levels.GetLevelByID(1).rewardBluePrint);
+        Assert.Equal("", string.Join("\n", errors));
     }
 
     [Fact]
@@ -349,42 +554,66 @@ public class RaceTests : Scene
         player.transform.position = new Vector3(101, 1, 0);
         PlayerLoop.RunFrames(2);
 
-        UnityEngine.Object.FindObjectOfType<ELLETECDeathMatch>().SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        var match = UnityEngine.Object.FindObjectOfType<ELLETECDeathMatch>();
+        match.carItems.Add(new DeathZoneCars { typeCar = 0, onTime = 0.5f, coords = new Vector3(80, 1, 0), difficulty = 1 });
+        match.carItems.Add(new DeathZoneCars { typeCar = 0, onTime = 0.5f, coords = new Vector3(140, 1, 0), difficulty = 1 });
+        match.carItems.Add(new DeathZoneCars { typeCar = 0, onTime = 5, coords = new Vector3(130, 1, 0), difficulty = 1 });
+        match.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
+        PlayerLoop.RunFrames(30);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
+        match.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
         PlayerLoop.RunFrames(10);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
         PlayerLoop.RunFrames(20);
-        var enemy = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
+        var cars = UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>().OrderBy(c => c.transform.position.x).ToArray();
+        Assert.Equal(3, cars.Length);
+        Assert.Equal(Vector3.forward, cars[0].Vehicle.DirVectored); // behind the player: drives on
+        Assert.Equal(Vector3.back, cars[2].Vehicle.DirVectored); // far ahead: turned to face the player
+        var enemy = cars[1];
         Assert.Equal(new Vector3(120, 1, 0), enemy.transform.position);
         Assert.Equal(200, enemy.Health);
         Assert.False(gate.GetBool("Open"));
+        match.SendMessage("OnTriggerEnter", player.GetComponent<Collider>()); // once only: the clock is not reset
         PlayerLoop.RunFrames(30);
         Assert.True(gate.GetBool("Open"));
+        PlayerLoop.RunFrames(120);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>().Length); // the car due after the end never comes
 
         new GameObject("zone", typeof(BoxCollider)).AddComponent<ELLETECDeathZone>().SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
         Assert.Equal(0, enemy.Health);
         Assert.Equal("", string.Join("\n", errors));
     }
 
-    [Fact]
-    public void TheftAutoSwitchesToTheStolenCarAndSendsTheFirstAlongTheWaypoints()
+    // A theft-auto level: the start car, the stolen car at x 50 and the route the first car takes to its end.
+    UnityStandardAssets.Utility.WaypointCircuit TheftAuto(int seconds)
     {
         var level = Level(1, true);
         var task = ConfigLoader.TaskRelations.Task(1);
         task.task = MANTaskManager.eTypeTask.TheftAuto;
-        task.needValue = 60;
+        task.needValue = seconds;
         var car = Resources.Load("Cars/Car_0") as GameObject;
         task.TheftAutoStartCar = new[] { car };
         task.TheftAutoNextCar = new GameObject[] { null };
         new GameObject("stolen") { tag = "StartStolen" }.transform.position = new Vector3(50, 1, 0);
         var waypoints = new GameObject("waypoints") { tag = "WaypointXML" }.AddComponent<UnityStandardAssets.Utility.WaypointCircuit>();
+        foreach (float x in new[] { 60f, 90f }) new GameObject("point").transform.SetParent(waypoints.transform);
+        waypoints.transform.GetChild(0).position = new Vector3(60, 1, 3);
+        waypoints.transform.GetChild(1).position = new Vector3(90, 1, 3);
         level.SetActive(true);
-        PlayerLoop.RunFrames(5);
+        PlayerLoop.RunFrames(20);
+        Time.timeScale = 1; // the "dump_Tutorial" dialogue, which froze time, is closed
+        MANBaseManager.Instance.playerControlls.transform.position = new Vector3(1, 1, 0);
+        PlayerLoop.RunFrames(2);
+        return waypoints;
+    }
+
+    [Fact]
+    public void TheftAutoSwitchesToTheStolenCarAndTheFirstExplodesAtItsRouteEnd()
+    {
+        var waypoints = TheftAuto(60);
         var first = MANBaseManager.Instance.playerControlls;
         var second = UnityEngine.Object.FindObjectsOfType<CONPlayerControlls>().First(c => c != first);
         Assert.Equal(50, second.transform.position.x);
-        Time.timeScale = 1; // the "dump_Tutorial" dialogue, which froze time, is closed
-        first.transform.position = new Vector3(1, 1, 0);
-        PlayerLoop.RunFrames(2);
 
         first.transform.position = new Vector3(51, 1, 0);
         PlayerLoop.RunFrames(30);
@@ -394,7 +623,28 @@ public class RaceTests : Scene
         Assert.Same(second, LogicHUDController.Instance.player);
         Assert.Same(waypoints, first.GetComponent<UnityStandardAssets.Utility.WaypointProgressTracker>().circuit);
         Assert.NotNull(first.GetComponent<CONEnemyControllerWaypoint>());
+        first.transform.position = new Vector3(70, 1, 3);
+        PlayerLoop.RunFrames(2);
+        Assert.True(first.gameObject.activeSelf);
+        first.transform.position = new Vector3(89, 1, 3);
+        PlayerLoop.RunFrames(2);
+        Assert.False(first.gameObject.activeSelf);
         Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void TheftAutoIsLostAndTheStartCarBlownUpWhenTimeRunsOut()
+    {
+        TheftAuto(2);
+        var first = MANBaseManager.Instance.playerControlls;
+        var ends = Ends();
+        PlayerLoop.RunFrames(30);
+        Assert.Empty(ends);
+        Assert.True(first.gameObject.activeSelf);
+        PlayerLoop.RunFrames(40);
+        Assert.Single(ends, "False InNeedTime"); // once, not again each frame until the finish screen
+
+        Assert.False(first.gameObject.activeSelf);
     }
 
     [Fact]
@@ -417,6 +667,62 @@ public class RaceTests : Scene
         PlayerLoop.RunFrames(40);
         Assert.Equal(8, camera.addDistance);
         Assert.False(camera.canChangeDistance);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void CameraAndAnimationTriggersAnswerOnlyThePlayer()
+    {
+        var level = Level(1);
+        var camera = Camera.main.GetComponent<CONCameraController>();
+        var player = Run(level).GetComponent<Collider>();
+        var other = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>();
+        float field = Camera.main.fieldOfView;
+        Func<ELLETECCameraControlls.eTypeTrigger, float, bool, ELLETECCameraControlls> trigger = (type, value, hold) =>
+        {
+            var t = new GameObject("camera trigger", typeof(BoxCollider)).AddComponent<ELLETECCameraControlls>();
+            t.type = type;
+            t.value = value;
+            t.duration = 0.5f;
+            t.addValue = 3;
+            t.holdValue = hold;
+            return t;
+        };
+
+        var move = trigger(ELLETECCameraControlls.eTypeTrigger.Move, 4, true);
+        move.SendMessage("OnTriggerEnter", other);
+        PlayerLoop.RunFrames(20);
+        Assert.True(camera.canChangeDirection);
+        Assert.NotEqual(4, camera.addDirection);
+        move.SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(4, camera.addDirection);
+        Assert.False(camera.canChangeDirection);
+
+        trigger(ELLETECCameraControlls.eTypeTrigger.ChangePerspective, 2, true).SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(2, camera.addDistance);
+        Assert.Equal(field + 6, Camera.main.fieldOfView);
+        Assert.False(camera.canChangeDistance);
+        trigger(ELLETECCameraControlls.eTypeTrigger.ChangePerspective, 2, false).SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(field, Camera.main.fieldOfView);
+        Assert.True(camera.canChangeDistance);
+
+        trigger(ELLETECCameraControlls.eTypeTrigger.Shake, 0.3f, false).SendMessage("OnTriggerEnter", player);
+        PlayerLoop.RunFrames(5);
+        Assert.True((bool)Get(camera, "_isShaking"));
+        PlayerLoop.RunFrames(20);
+        Assert.False((bool)Get(camera, "_isShaking"));
+
+        var gate = new GameObject("gate").AddComponent<Animator>();
+        var animation = new GameObject("animation trigger", typeof(BoxCollider)).AddComponent<ELLETECAnimationActivator>();
+        animation.targetAnimator = gate;
+        animation.trigger = "Open";
+        animation.SendMessage("OnTriggerEnter", other);
+        Assert.False(gate.GetBool("Open"));
+        animation.SendMessage("OnTriggerEnter", player);
+        Assert.True(gate.GetBool("Open"));
         Assert.Equal("", string.Join("\n", errors));
     }
 
