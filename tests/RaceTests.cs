@@ -416,6 +416,33 @@ public class RaceTests : Scene
     }
 
     [Fact]
+    public void RammersChargeThePlayersLaneAndBackOffAfterAHitSideRammersFlankBothSides()
+    {
+        var level = Level(1);
+        Shooter();
+        int ramItem = Item(Enemy<CONEnemyVehicleRam>("Ram")), sideItem = Item(Enemy<CONEnemyVehicleSideRam>("SideRam"));
+        var player = Run(level);
+
+        var ram = MANSpawnerManager.SpawnEnemyVehicle(ramItem, 1, new Vector3(-5, 1, 0));
+        var left = MANSpawnerManager.SpawnEnemyVehicle(sideItem, 1, new Vector3(-20, 1, 0));
+        var right = MANSpawnerManager.SpawnEnemyVehicle(sideItem, 1, new Vector3(-20, 1, 1));
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(player.Direction, ram.Direction);
+        Assert.Equal(1, (int)Get(ram.Vehicle, "_nitro"));
+        Assert.Equal(1, (float)Get(ram.Vehicle, "_acceleration"));
+        Assert.Equal(new[] { player.Direction + 2, player.Direction - 2 }, new[] { left.Direction, right.Direction });
+
+        ram.SendMessage("OnCollisionEnter", new Collision { collider = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>() });
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(1, (int)Get(ram.Vehicle, "_nitro"));
+        ram.SendMessage("OnCollisionEnter", new Collision { collider = player.GetComponent<Collider>() });
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(0, (int)Get(ram.Vehicle, "_nitro"));
+        Assert.True((float)Get(ram.Vehicle, "_acceleration") <= 0);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
     public void MissionRulesForBossTimeAndKills()
     {
         GlobalGame.Init();
@@ -749,7 +776,7 @@ public class RaceTests : Scene
     }
 
     [Fact]
-    public void EscortMissionIsLostWhenTheEscortDies()
+    public void EscortKeepsItsLaneAndPaceAndItsMissionIsLostWhenItIsWrecked()
     {
         var level = Level(1);
         var prefab = Resources.Load("Cars/Support") as GameObject;
@@ -762,8 +789,23 @@ public class RaceTests : Scene
         Run(level);
         var ends = Ends();
         var escort = UnityEngine.Object.FindObjectOfType<CONSupportController>();
+        var player = MANBaseManager.Instance.playerControlls;
         Assert.Same(escort, ((MANRaceManager)MANBaseManager.Instance)._playerManager.support);
-        escort.SetDamage(escort.Health, ACTDamageObject.eTypeDamage.None);
+        float lane = escort.transform.position.z;
+        Assert.NotEqual(player.Direction, lane);
+        escort.transform.position = player.transform.position + new Vector3(8, 0, lane);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(lane, escort.Direction);
+        Assert.Equal(0, (float)Get(escort.vehicle, "_acceleration"));
+        escort.transform.position = player.transform.position + new Vector3(6, 0, lane);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(1, (float)Get(escort.vehicle, "_acceleration"));
+
+        // Overturned and still against the road for over a second, the escort is lost.
+        escort.transform.rotation = Quaternion.Euler(180, 0, 0);
+        escort.vehicle.rigid.velocity = Vector3.zero;
+        var road = new Collision { collider = new GameObject("road", typeof(BoxCollider)).GetComponent<Collider>() };
+        for (int i = 0; i < 30; i++) escort.SendMessage("OnCollisionStay", road);
         PlayerLoop.RunFrames(2);
         Assert.Equal(new[] { "False Support" }, ends);
         Assert.Equal("", string.Join("\n", errors));
