@@ -336,7 +336,7 @@ public class RaceTests : Scene
     }
 
     [Fact]
-    public void RocketCarsFireOnlyNearThePlayerAndGrenadeCarsDropOneFromAbove()
+    public void TurretsAndBikesShootRocketCarsFireOnlyNearThePlayerAndGrenadeCarsDropOneFromAbove()
     {
         var level = Level(1);
         Shooter();
@@ -354,8 +354,20 @@ public class RaceTests : Scene
         rocketPrefab.rocketCooldown = 1;
         var throwerPrefab = Enemy<CONEnemyThrowGranade>("Thrower");
         throwerPrefab.granade = Pool.eTypePool.Granade;
-        int rocketItem = Item(rocketPrefab), throwerItem = Item(throwerPrefab);
+        var bikePrefab = Enemy<CONEnemyVehicleShoot>("Bike");
+        bikePrefab.typeCar = CONEnemyVehicleShoot.eTypeShootVehicle.MotorCycle;
+        int rocketItem = Item(rocketPrefab), throwerItem = Item(throwerPrefab), turretItem = Item(Enemy<CONEnemyShootable>("Turret")), bikeItem = Item(bikePrefab);
         var player = Run(level);
+
+        MANSpawnerManager.SpawnEnemyVehicle(turretItem, 1, new Vector3(30, 1, 0));
+        var turret = UnityEngine.Object.FindObjectOfType<CONEnemyShootable>();
+        PlayerLoop.RunFrames(1);
+        Assert.True(turret.weapons[0].canShoot);
+        Assert.Equal(5, turret.weapons[0].damage);
+        Assert.Contains(player.transform, turret.weapons[0].targets);
+        var bike = MANSpawnerManager.SpawnEnemyVehicle(bikeItem, 1, new Vector3(30, 1, 0));
+        bike.SetDamage(500, ACTDamageObject.eTypeDamage.None);
+        Assert.Equal(1, ProgressCokies.Daily.motorcyclesKilled.count);
 
         var rocketCar = MANSpawnerManager.SpawnEnemyVehicle(rocketItem, 1, new Vector3(30, 1, 0));
         PlayerLoop.RunFrames(60);
@@ -632,6 +644,33 @@ public class RaceTests : Scene
         MANBaseManager.Instance.playerControlls.transform.position = new Vector3(1, 1, 0);
         PlayerLoop.RunFrames(2);
         return waypoints;
+    }
+
+    [Fact]
+    public void DamageTriggersHurtACarOnceWhileItIsInsideThem()
+    {
+        var player = Run(Level(1));
+        var receiver = Child<ACTTriggerReceiver>(player.gameObject);
+        receiver.damageObj = player;
+        Func<float, Collider> trigger = damage =>
+        {
+            var t = new GameObject("spikes", typeof(BoxCollider)) { tag = "DamageTrigger" };
+            t.AddComponent<ELLETECDamageTrigger>().damage = damage;
+            return t.GetComponent<Collider>();
+        };
+        Collider spikes = trigger(10), fire = trigger(25);
+        float health = player.Health;
+
+        receiver.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
+        Assert.Equal(health, player.Health);
+        receiver.SendMessage("OnTriggerEnter", spikes);
+        receiver.SendMessage("OnTriggerEnter", fire);
+        Assert.Equal(health - 10, player.Health);
+        receiver.SendMessage("OnTriggerExit", spikes);
+        receiver.SendMessage("OnTriggerExit", fire);
+        receiver.SendMessage("OnCollisionEnter", new Collision { collider = fire });
+        Assert.Equal(health - 35, player.Health);
+        Assert.Equal("", string.Join("\n", errors));
     }
 
     [Fact]
