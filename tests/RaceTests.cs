@@ -332,6 +332,12 @@ public class RaceTests : Scene
         Assert.Equal(1, (int)Get(race, "comboKills"));
         Assert.Equal(10, (int)Get(race, "moneyComboKill"));
         Assert.Equal(1, ProgressCokies.achivs.RoadRoller.currentCount);
+        // The combo opened the nitro: the camera swings ahead and shakes while it burns.
+        var camera = Camera.main.GetComponent<CONCameraController>();
+        race.OnEventValue("Nitro");
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(0, (int)Get(race, "comboKillsCounter"));
+        Assert.True((bool)Get(camera, "_isShaking"));
         Assert.Equal("", string.Join("\n", errors));
     }
 
