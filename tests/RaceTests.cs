@@ -332,11 +332,17 @@ public class RaceTests : Scene
         Assert.Equal(1, (int)Get(race, "comboKills"));
         Assert.Equal(10, (int)Get(race, "moneyComboKill"));
         Assert.Equal(1, ProgressCokies.achivs.RoadRoller.currentCount);
+        // The combo opened the nitro: the camera swings ahead and shakes while it burns.
+        var camera = Camera.main.GetComponent<CONCameraController>();
+        race.OnEventValue("Nitro");
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(0, (int)Get(race, "comboKillsCounter"));
+        Assert.True((bool)Get(camera, "_isShaking"));
         Assert.Equal("", string.Join("\n", errors));
     }
 
     [Fact]
-    public void RocketCarsFireOnlyNearThePlayerAndGrenadeCarsDropOneFromAbove()
+    public void TurretsAndBikesShootRocketCarsFireOnlyNearThePlayerAndGrenadeCarsDropOneFromAbove()
     {
         var level = Level(1);
         Shooter();
@@ -354,8 +360,20 @@ public class RaceTests : Scene
         rocketPrefab.rocketCooldown = 1;
         var throwerPrefab = Enemy<CONEnemyThrowGranade>("Thrower");
         throwerPrefab.granade = Pool.eTypePool.Granade;
-        int rocketItem = Item(rocketPrefab), throwerItem = Item(throwerPrefab);
+        var bikePrefab = Enemy<CONEnemyVehicleShoot>("Bike");
+        bikePrefab.typeCar = CONEnemyVehicleShoot.eTypeShootVehicle.MotorCycle;
+        int rocketItem = Item(rocketPrefab), throwerItem = Item(throwerPrefab), turretItem = Item(Enemy<CONEnemyShootable>("Turret")), bikeItem = Item(bikePrefab);
         var player = Run(level);
+
+        MANSpawnerManager.SpawnEnemyVehicle(turretItem, 1, new Vector3(30, 1, 0));
+        var turret = UnityEngine.Object.FindObjectOfType<CONEnemyShootable>();
+        PlayerLoop.RunFrames(1);
+        Assert.True(turret.weapons[0].canShoot);
+        Assert.Equal(5, turret.weapons[0].damage);
+        Assert.Contains(player.transform, turret.weapons[0].targets);
+        var bike = MANSpawnerManager.SpawnEnemyVehicle(bikeItem, 1, new Vector3(30, 1, 0));
+        bike.SetDamage(500, ACTDamageObject.eTypeDamage.None);
+        Assert.Equal(1, ProgressCokies.Daily.motorcyclesKilled.count);
 
         var rocketCar = MANSpawnerManager.SpawnEnemyVehicle(rocketItem, 1, new Vector3(30, 1, 0));
         PlayerLoop.RunFrames(60);
@@ -412,6 +430,33 @@ public class RaceTests : Scene
         companion.SetDamage(companion.Health, ACTDamageObject.eTypeDamage.None);
         PlayerLoop.RunFrames(2);
         Assert.Equal(new[] { "False Support" }, ends);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void RammersChargeThePlayersLaneAndBackOffAfterAHitSideRammersFlankBothSides()
+    {
+        var level = Level(1);
+        Shooter();
+        int ramItem = Item(Enemy<CONEnemyVehicleRam>("Ram")), sideItem = Item(Enemy<CONEnemyVehicleSideRam>("SideRam"));
+        var player = Run(level);
+
+        var ram = MANSpawnerManager.SpawnEnemyVehicle(ramItem, 1, new Vector3(-5, 1, 0));
+        var left = MANSpawnerManager.SpawnEnemyVehicle(sideItem, 1, new Vector3(-20, 1, 0));
+        var right = MANSpawnerManager.SpawnEnemyVehicle(sideItem, 1, new Vector3(-20, 1, 1));
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(player.Direction, ram.Direction);
+        Assert.Equal(1, (int)Get(ram.Vehicle, "_nitro"));
+        Assert.Equal(1, (float)Get(ram.Vehicle, "_acceleration"));
+        Assert.Equal(new[] { player.Direction + 2, player.Direction - 2 }, new[] { left.Direction, right.Direction });
+
+        ram.SendMessage("OnCollisionEnter", new Collision { collider = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>() });
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(1, (int)Get(ram.Vehicle, "_nitro"));
+        ram.SendMessage("OnCollisionEnter", new Collision { collider = player.GetComponent<Collider>() });
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(0, (int)Get(ram.Vehicle, "_nitro"));
+        Assert.True((float)Get(ram.Vehicle, "_acceleration") <= 0);
         Assert.Equal("", string.Join("\n", errors));
     }
 
@@ -608,6 +653,33 @@ public class RaceTests : Scene
     }
 
     [Fact]
+    public void DamageTriggersHurtACarOnceWhileItIsInsideThem()
+    {
+        var player = Run(Level(1));
+        var receiver = Child<ACTTriggerReceiver>(player.gameObject);
+        receiver.damageObj = player;
+        Func<float, Collider> trigger = damage =>
+        {
+            var t = new GameObject("spikes", typeof(BoxCollider)) { tag = "DamageTrigger" };
+            t.AddComponent<ELLETECDamageTrigger>().damage = damage;
+            return t.GetComponent<Collider>();
+        };
+        Collider spikes = trigger(10), fire = trigger(25);
+        float health = player.Health;
+
+        receiver.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
+        Assert.Equal(health, player.Health);
+        receiver.SendMessage("OnTriggerEnter", spikes);
+        receiver.SendMessage("OnTriggerEnter", fire);
+        Assert.Equal(health - 10, player.Health);
+        receiver.SendMessage("OnTriggerExit", spikes);
+        receiver.SendMessage("OnTriggerExit", fire);
+        receiver.SendMessage("OnCollisionEnter", new Collision { collider = fire });
+        Assert.Equal(health - 35, player.Health);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
     public void TheftAutoSwitchesToTheStolenCarAndTheFirstExplodesAtItsRouteEnd()
     {
         var waypoints = TheftAuto(60);
@@ -749,7 +821,7 @@ public class RaceTests : Scene
     }
 
     [Fact]
-    public void EscortMissionIsLostWhenTheEscortDies()
+    public void EscortKeepsItsLaneAndPaceAndItsMissionIsLostWhenItIsWrecked()
     {
         var level = Level(1);
         var prefab = Resources.Load("Cars/Support") as GameObject;
@@ -762,8 +834,23 @@ public class RaceTests : Scene
         Run(level);
         var ends = Ends();
         var escort = UnityEngine.Object.FindObjectOfType<CONSupportController>();
+        var player = MANBaseManager.Instance.playerControlls;
         Assert.Same(escort, ((MANRaceManager)MANBaseManager.Instance)._playerManager.support);
-        escort.SetDamage(escort.Health, ACTDamageObject.eTypeDamage.None);
+        float lane = escort.transform.position.z;
+        Assert.NotEqual(player.Direction, lane);
+        escort.transform.position = player.transform.position + new Vector3(8, 0, lane);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(lane, escort.Direction);
+        Assert.Equal(0, (float)Get(escort.vehicle, "_acceleration"));
+        escort.transform.position = player.transform.position + new Vector3(6, 0, lane);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(1, (float)Get(escort.vehicle, "_acceleration"));
+
+        // Overturned and still against the road for over a second, the escort is lost.
+        escort.transform.rotation = Quaternion.Euler(180, 0, 0);
+        escort.vehicle.rigid.velocity = Vector3.zero;
+        var road = new Collision { collider = new GameObject("road", typeof(BoxCollider)).GetComponent<Collider>() };
+        for (int i = 0; i < 30; i++) escort.SendMessage("OnCollisionStay", road);
         PlayerLoop.RunFrames(2);
         Assert.Equal(new[] { "False Support" }, ends);
         Assert.Equal("", string.Join("\n", errors));
