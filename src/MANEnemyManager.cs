@@ -228,7 +228,6 @@ public class MANEnemyManager : MonoBehaviour {
 
 		if (rewards [index2].killReward != Pool.eTypePool.None) {
 			GameObject element = Pool.Element(enemy.transform.position, rewards[index2].killReward);
-			element.SetActive(true);
 			ACTBooster booster = element.GetComponentInChildren<ACTBooster>();
 
 			float offset_to_pass = _player.Direction;

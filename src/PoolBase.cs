@@ -1,6 +1,6 @@
 /*
  * Keeps pooled objects by type name under a pool root. Add registers a type with its prefab
- * Resources/Pool/<name> and makes count inactive copies; spawnAtPoint hands out an inactive copy at
+ * Resources/Pool/<name> and makes count inactive copies; spawnAtPoint switches on a free copy at
  * a point, making a new one when all are in use, and returns null for an unknown type. The lookup
  * is rebuilt from a serialized list, so pools made in the editor survive into play.
  */
@@ -66,6 +66,7 @@ public class PoolBase : MonoBehaviour
         if (!poolList.TryGetValue(name, out item)) return null;
         GameObject go = item.objects.Find(o => o != null && !o.activeSelf) ?? NewObject(item);
         go.transform.position = point;
+        go.SetActive(true);
         return go;
     }
 

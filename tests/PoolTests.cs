@@ -11,15 +11,15 @@ public class PoolTests : Scene
         pool.Add("Bullet", 1);
 
         GameObject first = pool.spawnAtPoint("Bullet", new Vector3(1, 2, 3));
-        Assert.False(first.activeSelf);
+        Assert.True(first.activeSelf);
         Assert.Equal(new Vector3(1, 2, 3), first.transform.position);
-        Assert.Same(first, pool.spawnAtPoint("Bullet", Vector3.zero));
 
-        first.SetActive(true);
         GameObject second = pool.spawnAtPoint("Bullet", Vector3.zero);
         Assert.NotSame(first, second);
         Assert.Same(pool.transform, second.transform.parent);
         Assert.Null(pool.spawnAtPoint("Missile_1", Vector3.zero));
+        first.SetActive(false);
+        Assert.Same(first, pool.spawnAtPoint("Bullet", Vector3.zero));
     }
 
     [Fact]
