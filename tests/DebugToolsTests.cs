@@ -37,7 +37,7 @@ public class DebugToolsTests : Scene
     [Fact]
     public void SixteenthTapOpensTheCheatMenuWhoseButtonsChangeProgress()
     {
-        Link(Resources.Load<GameObject>("Logic/LoadSorryGuys").AddComponent<GUIAdvertWindow>(), 1);
+        RaceTests.Link(Resources.Load<GameObject>("Logic/LoadSorryGuys").AddComponent<GUIAdvertWindow>(), 1);
         GlobalGame.Init();
         Button tap = new GameObject("Cheat", typeof(Button), typeof(CheatActivator)).GetComponent<Button>();
         PlayerLoop.RunFrames(1);
@@ -369,14 +369,14 @@ public class DebugToolsTests : Scene
         new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
         var cam = new GameObject("cam") { tag = "MainCamera" };
         cam.AddComponent<Camera>();
-        Link(cam.AddComponent<CONCameraController>(), 1);
+        RaceTests.Link(cam.AddComponent<CONCameraController>(), 1);
         foreach (AudioAction a in new[] { AudioActionManager.Instance.OnStartMotor, AudioActionManager.Instance.OnLoopMotor, AudioActionManager.Instance.OnStopMotor })
             a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
         new GameObject("pool").AddComponent<CarPoolEnemy>();
         var hud = new GameObject("hud", typeof(RectTransform), typeof(Canvas));
         hud.SetActive(false);
         var hudc = hud.AddComponent<LogicHUDController>();
-        Link(hudc, 3);
+        RaceTests.Link(hudc, 3);
         foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
             bar.transform.SetParent(new GameObject("bar", typeof(RectTransform), typeof(Image)).transform);
         for (int i = 0; i < 10; i++)
@@ -384,12 +384,12 @@ public class DebugToolsTests : Scene
         hudc.HUD.gameObject.SetActive(true);
         GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
         box.AddComponent<Canvas>();
-        Link(box.AddComponent<RewardWinBox>(), 1);
+        RaceTests.Link(box.AddComponent<RewardWinBox>(), 1);
         hud.SetActive(true);
         var car = Resources.Load("Cars/Car_0") as GameObject;
         var player = car.AddComponent<CONPlayerControlls>();
-        Set(player, "_controlls", Vehicle(car));
-        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        RaceTests.Set(player, "_controlls", RaceTests.Vehicle(car));
+        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) RaceTests.Link(c, 1);
         var level = new GameObject("level");
         level.SetActive(false);
         level.AddComponent<MANRaceManager>();
@@ -408,67 +408,6 @@ public class DebugToolsTests : Scene
         return player;
     }
 
-    static CONVehicleController Vehicle(GameObject car)
-    {
-        var engine = car.AddComponent<Engine>();
-        engine.Torque = 100;
-        var vehicle = car.AddComponent<CONVehicleController>();
-        vehicle.wheels = new[] { Child<WheelCollider>(car) };
-        vehicle.graphWheels = new GameObject[0];
-        vehicle.useForce = true;
-        vehicle.rigid = car.AddComponent<Rigidbody>();
-        vehicle.EngineModule = engine;
-        return vehicle;
-    }
-
-    static T Child<T>(GameObject parent) where T : Component
-    {
-        var g = new GameObject(typeof(T).Name);
-        g.transform.SetParent(parent.transform);
-        return g.AddComponent<T>();
-    }
-
-    static void Set(object o, string name, object value)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-    }
-
-    // Fills the serialized fields a scene would have linked with blank objects, as Unity's loader would.
-    static void Link(object o, int depth)
-    {
-        for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-                object v = f.GetValue(o);
-                if ((v is UnityEngine.Object && (UnityEngine.Object)v != null) || f.FieldType == typeof(GenerationEventInPool)) continue;
-                if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                else if (v == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(f.FieldType));
-                else if (f.FieldType == typeof(GameObject)) f.SetValue(o, new GameObject(f.Name, typeof(RectTransform)));
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
-                {
-                    var g = new GameObject(f.Name, typeof(RectTransform));
-                    g.SetActive(false);
-                    Component c = g.AddComponent(f.FieldType);
-                    f.SetValue(o, c);
-                    Link(c, depth - 1);
-                }
-                else if (v == null && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0
-                    && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
-                {
-                    object n = Activator.CreateInstance(f.FieldType);
-                    f.SetValue(o, n);
-                    Link(n, depth - 1);
-                }
-                else if (v != null && !(v is UnityEngine.Object) && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0)
-                    Link(v, depth - 1);
-            }
-    }
-
     [Fact]
     public void RaceCheatsMakeThePlayerImmortalWinOrDieBesideATestTurnObject()
     {
@@ -478,10 +417,10 @@ public class DebugToolsTests : Scene
         Application.logMessageReceived += log;
         GameObject turn = new GameObject("Turn");
         turn.SetActive(false);
-        CONVehicleController vehicle = Vehicle(turn);
+        CONVehicleController vehicle = RaceTests.Vehicle(turn);
         vehicle.EngineModule.MaxSpeed = 30;
-        Set(turn.AddComponent<CONTestTurnObject>(), "_vehicle", vehicle);
-        foreach (MonoBehaviour c in turn.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        RaceTests.Set(turn.AddComponent<CONTestTurnObject>(), "_vehicle", vehicle);
+        foreach (MonoBehaviour c in turn.GetComponentsInChildren<MonoBehaviour>(true)) RaceTests.Link(c, 1);
         turn.SetActive(true);
         CONPlayerControlls player = Start(level);
         Assert.True(vehicle.rigid.velocity.x > 0);

@@ -9,7 +9,7 @@ using Xunit;
 public class RaceTests : Scene
 {
     // Fills the serialized fields a scene would have linked with blank objects, as Unity's loader would.
-    static void Link(object o, int depth)
+    internal static void Link(object o, int depth)
     {
         for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -40,7 +40,7 @@ public class RaceTests : Scene
             }
     }
 
-    static void Set(object o, string name, object value)
+    internal static void Set(object o, string name, object value)
     {
         for (Type t = o.GetType(); t != null; t = t.BaseType)
         {
@@ -50,14 +50,14 @@ public class RaceTests : Scene
         throw new MissingFieldException(name);
     }
 
-    static T Child<T>(GameObject parent) where T : Component
+    internal static T Child<T>(GameObject parent) where T : Component
     {
         var g = new GameObject(typeof(T).Name);
         g.transform.SetParent(parent.transform);
         return g.AddComponent<T>();
     }
 
-    static CONVehicleController Vehicle(GameObject car)
+    internal static CONVehicleController Vehicle(GameObject car)
     {
         var engine = car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
         engine.Torque = 100;
