@@ -58,6 +58,7 @@ public class MANRaceManager : MANBaseManager {
 		_inited = true;
 		_taskManager.TimeSet = _timeElapsed;
 		_deathManager.Update();
+		LogicHUDController.Instance.SetDeathMatch(_deathManager.NeedTime - _deathManager.TimeElapsed, _deathManager.Activated);
 	}
 
 	public override void SetAllElements() {

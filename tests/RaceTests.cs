@@ -606,9 +606,13 @@ public class RaceTests : Scene
         match.SendMessage("OnTriggerEnter", UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>());
         PlayerLoop.RunFrames(30);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
+        Text timer = LogicHUDController.Instance.HUD.DeathMatchTimer;
+        Assert.False(timer.gameObject.activeSelf);
         match.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
         PlayerLoop.RunFrames(10);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>());
+        Assert.True(timer.gameObject.activeSelf);
+        Assert.Equal("00:01", timer.text);
         PlayerLoop.RunFrames(20);
         var cars = UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>().OrderBy(c => c.transform.position.x).ToArray();
         Assert.Equal(3, cars.Length);
@@ -621,6 +625,7 @@ public class RaceTests : Scene
         match.SendMessage("OnTriggerEnter", player.GetComponent<Collider>()); // once only: the clock is not reset
         PlayerLoop.RunFrames(30);
         Assert.True(gate.GetBool("Open"));
+        Assert.False(timer.gameObject.activeSelf);
         PlayerLoop.RunFrames(120);
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<CONEnemyVehicleShoot>().Length); // the car due after the end never comes
 
