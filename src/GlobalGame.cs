@@ -1,5 +1,6 @@
 // The game's services hub: Init starts the persistent services and the saved progress once; the fuel economy gives
-// a unit back every Cooldown seconds while the tank is below capacity; analytics events and user properties go to Amplitude.
+// a unit back every Cooldown seconds while the tank is below capacity, and fuel spent counts for the daily task and
+// the week mission "FuelUsed" (as coins gained count in Shop.SetMoney); analytics events and user properties go to Amplitude.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +71,11 @@ public class GlobalGame : MonoBehaviour
 		if (ProgressCokies.progressGame.CountFuel + value < 0)
 			return false;
 		ProgressCokies.progressGame.CountFuel += value;
+		if (value < 0)
+		{
+			ProgressCokies.Daily.fuelUsed.count -= value;
+			ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.FuelUsed).MyValues -= value;
+		}
 		return true;
 	}
 

@@ -31,6 +31,8 @@ public class MissionTests : Scene
 
         Assert.Equal("Empty Lvl_01_01", string.Join(" ", loaded));
         Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
+        Assert.Equal(5, ProgressCokies.Daily.fuelUsed.count);
+        Assert.Equal(5, ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.FuelUsed).MyValues);
         Assert.Equal(1, ProgressCokies.progressGame.IndexAlly);
         Assert.True(ProgressCokies.progressGame.TutorialMapStart);
     }
