@@ -4,7 +4,8 @@
  * gives every such renderer one shared material. MergeMaterials copies the textures, packs them,
  * clones the first material with the atlas as its main texture, and passes the packed rectangles
  * to ChangeObjectsInScene. The rectangles come back in material-list order, which is how each
- * renderer finds its slot. Start calls Merge when mergeOnAwake is set.
+ * renderer finds its slot. Merge does this for the renderers under this object; Start calls it when
+ * mergeOnAwake is set.
  */
 using System.Linq;
 using UnityEngine;
@@ -35,6 +36,8 @@ public class MergeMeshes : MonoBehaviour
     }
     public void Merge()
     {
+        MeshRenderer[] meshes = GetComponentsInChildren<MeshRenderer>();
+        MergeMaterials(meshes.Select(m => m.sharedMaterial).Distinct().ToList(), meshes);
     }
 
     void CombineMeshes(MeshRenderer[] meshes, Material mat)

@@ -321,7 +321,18 @@ public class DebugToolsTests : Scene
         plane.AddComponent<UserExtensiblePlane>();
         GameObject wide = UnityEngine.Object.Instantiate(plane);
         wide.GetComponent<UserExtensiblePlane>().fieldSize = new Rect(0, 0, 2.4f, 3);
-        new GameObject("Merge", typeof(MergeMeshes), typeof(MergeMeshesManager));
+        GameObject merge = new GameObject("Merge");
+        merge.SetActive(false);
+        foreach (string part in new[] { "A", "B" })
+        {
+            GameObject g = new GameObject(part, typeof(MeshFilter), typeof(MeshRenderer));
+            g.transform.SetParent(merge.transform);
+            g.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[2], uv = new[] { Vector2.zero, new Vector2(0.5f, 0.5f) } };
+            g.GetComponent<MeshRenderer>().sharedMaterial = new Material(holo) { mainTexture = new Texture2D(64, 64) };
+        }
+        merge.AddComponent<MergeMeshes>();
+        merge.AddComponent<MergeMeshesManager>();
+        merge.SetActive(true);
         new GameObject("Bench", typeof(TMPro.Examples.Benchmark03));
         GameObject explosions = new GameObject("Explosions");
         for (int i = 0; i < 10; i++)
@@ -342,6 +353,11 @@ public class DebugToolsTests : Scene
         Assert.NotNull(GenerationEventInPool.GenerateDelegate);
         GenerationEventInPool.GenerateDelegate = null;
         Assert.Equal(Quaternion.identity, parallax.transform.rotation);
+        MeshRenderer[] merged = merge.GetComponentsInChildren<MeshRenderer>();
+        Assert.Same(merged[0].sharedMaterial, merged[1].sharedMaterial);
+        Assert.Equal(128, merged[0].sharedMaterial.mainTexture.width);
+        Assert.Equal(new Vector2(0.25f, 0.5f), merged[0].GetComponent<MeshFilter>().sharedMesh.uv[1]);
+        Assert.Equal(new Vector2(0.75f, 0.5f), merged[1].GetComponent<MeshFilter>().sharedMesh.uv[1]);
         Assert.Equal(4, plane.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(24, wide.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length);
