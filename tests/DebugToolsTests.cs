@@ -375,53 +375,14 @@ public class DebugToolsTests : Scene
         Assert.Empty(errors);
     }
 
-    // A race of the given mission as RaceTests builds it, cut to what the cheats and CONTestTurnObject reach.
+    // A race of the given mission as RaceTests builds it, with the HUD's canvas and finish chest that the cheats reach.
     static GameObject Race(int task)
     {
-        GlobalGame.Init();
-        Assert.True(MANLevelBuilder.LoadLevel(task, false));
-        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Lvl_01_0" + task; i++) PlayerLoop.RunFrames(1);
-        new GameObject("start") { tag = "Start" };
-        new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
-        var cam = new GameObject("cam") { tag = "MainCamera" };
-        cam.AddComponent<Camera>();
-        RaceTests.Link(cam.AddComponent<CONCameraController>(), 1);
-        foreach (AudioAction a in new[] { AudioActionManager.Instance.OnStartMotor, AudioActionManager.Instance.OnLoopMotor, AudioActionManager.Instance.OnStopMotor })
-            a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
-        new GameObject("pool").AddComponent<CarPoolEnemy>();
-        var hud = new GameObject("hud", typeof(RectTransform), typeof(Canvas));
-        hud.SetActive(false);
-        var hudc = hud.AddComponent<LogicHUDController>();
-        RaceTests.Link(hudc, 3);
-        foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
-            bar.transform.SetParent(new GameObject("bar", typeof(RectTransform), typeof(Image)).transform);
-        for (int i = 0; i < 10; i++)
-            new GameObject("task", typeof(Text), typeof(SmartLocalization.Editor.LocalizedText)).transform.SetParent((i < 5 ? hudc.HUD.TaskParent : hudc.HUD.TaskParentPause).transform);
-        hudc.HUD.gameObject.SetActive(true);
-        GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
-        box.AddComponent<Canvas>();
-        RaceTests.Link(box.AddComponent<RewardWinBox>(), 1);
-        hud.SetActive(true);
-        var car = Resources.Load("Cars/Car_0") as GameObject;
-        var player = car.AddComponent<CONPlayerControlls>();
-        RaceTests.Set(player, "_controlls", RaceTests.Vehicle(car));
-        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) RaceTests.Link(c, 1);
-        var level = new GameObject("level");
-        level.SetActive(false);
-        level.AddComponent<MANRaceManager>();
-        level.AddComponent<MANLevelBuilder>().NameParallax = "";
+        RaceTests.Load(task);
+        GameObject level = RaceTests.Build();
+        LogicHUDController.Instance.gameObject.AddComponent<Canvas>();
+        RaceTests.FinishBox();
         return level;
-    }
-
-    // Activates the level and puts the car past the start line, as its run-up would.
-    static CONPlayerControlls Start(GameObject level)
-    {
-        level.SetActive(true);
-        PlayerLoop.RunFrames(5);
-        CONPlayerControlls player = MANBaseManager.Instance.playerControlls;
-        player.transform.position = new Vector3(1, 1, 0);
-        PlayerLoop.RunFrames(5);
-        return player;
     }
 
     [Fact]
@@ -438,7 +399,7 @@ public class DebugToolsTests : Scene
         RaceTests.Set(turn.AddComponent<CONTestTurnObject>(), "_vehicle", vehicle);
         foreach (MonoBehaviour c in turn.GetComponentsInChildren<MonoBehaviour>(true)) RaceTests.Link(c, 1);
         turn.SetActive(true);
-        CONPlayerControlls player = Start(level);
+        CONPlayerControlls player = RaceTests.Run(level);
         Assert.True(vehicle.rigid.velocity.x > 0);
 
         GlobalGame.EnableCheats();
@@ -457,7 +418,7 @@ public class DebugToolsTests : Scene
         Application.logMessageReceived -= log;
         Assert.Empty(errors);
 
-        Start(Race(2));
+        RaceTests.Run(Race(2));
         Press("Win Race");
         PlayerLoop.RunFrames(100);
         Assert.True(ProgressCokies.levels.GetLevelByID(2).won);

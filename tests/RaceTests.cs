@@ -110,7 +110,7 @@ public class RaceTests : Scene
     readonly List<string> errors = new List<string>();
 
     // Activates the level and puts the car where its run-up to the start line would take it (physics is not simulated).
-    static CONPlayerControlls Run(GameObject level)
+    internal static CONPlayerControlls Run(GameObject level)
     {
         level.SetActive(true);
         PlayerLoop.RunFrames(5);
@@ -130,10 +130,21 @@ public class RaceTests : Scene
 
     GameObject Level(int task, bool stealth = false)
     {
+        Load(task);
+        Application.logMessageReceived += (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+        return Build(stealth);
+    }
+
+    internal static void Load(int task)
+    {
         GlobalGame.Init();
         Assert.True(MANLevelBuilder.LoadLevel(task, false));
         for (int i = 0; i < 300 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Lvl_01_0" + task; i++) PlayerLoop.RunFrames(1);
-        Application.logMessageReceived += (m, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+    }
+
+    // The race scene's objects around the loaded level, with the level manager not yet started.
+    internal static GameObject Build(bool stealth = false)
+    {
         new GameObject("start") { tag = "Start" };
         new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
         var cam = new GameObject("cam") { tag = "MainCamera" };
@@ -520,7 +531,7 @@ public class RaceTests : Scene
 
     // The CanvasFinishRewardUPD prefab (a canvas with its chest boxes), placed as the HUD scene holds it: under the
     // hidden finish window.
-    static void FinishBox()
+    internal static void FinishBox()
     {
         var prefab = Resources.Load("CanvasFinishRewardUPD") as GameObject;
         prefab.AddComponent<Canvas>();
