@@ -234,6 +234,9 @@ public class GUIGarageModel : MonoBehaviour
                 view._animatorTutorial.SetBool("ShowTutorial", false);
                 view.UpgradeTutorials.SetActive(false);
                 MANInputBackManager.Instance.RegisterAction(GetBack);
+                if (ProgressCokies.progressGame.ShowRateUs && !ProgressCokies.progressGame.rated)
+                    view.rateusWindow.gameObject.SetActive(true);
+                ProgressCokies.progressGame.ShowRateUs = false;
             }
             else
             {

@@ -128,10 +128,9 @@ public class GlobalGame : MonoBehaviour
 		SetUserProperties(new Dictionary<string, object> { { name, value } });
 	}
 
+	// The service adds the value to the player's running total.
 	public void AddUserProperty(string name, int value)
 	{
-		object old;
-		_userProperties.TryGetValue(name, out old);
-		UpdateUserProperty(name, (old is int ? (int)old : 0) + value);
+		Amplitude.Instance.addUserProperty(name, value);
 	}
 }

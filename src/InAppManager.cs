@@ -1,4 +1,5 @@
-// The in-app purchase wrapper over the billing store: a paid purchase calls the caller back with its product id, a
+// The in-app purchase wrapper over the billing store: a paid purchase marks the player as a payer (countBuys,
+// lastPremBuy) and calls the caller back with its product id, a
 // failed or cancelled one raises OnPurchaseCancel; restored product ids go to OnRetrieve.
 using System;
 using UnityEngine.Purchasing;
@@ -15,7 +16,11 @@ public class InAppManager
 		Store.Instance.Purchase(purchase.ToString(), (productId, paid) =>
 		{
 			if (paid)
+			{
+				ProgressCokies.progressGame.countBuys++;
+				ProgressCokies.shop.lastPremBuy = productId;
 				onPurchased(productId);
+			}
 			else if (OnPurchaseCancel != null)
 				OnPurchaseCancel(productId, "Purchase failed or cancelled");
 		});

@@ -46,7 +46,7 @@ public class LogicCrossMenu : MonoBehaviour
 
 	public bool IsTutorial
 	{
-		get { return ProgressCokies.progressGame.TapTutorial; }
+		get { return ProgressCokies.progressGame.showTutorial && ProgressCokies.progressGame.TapTutorial; }
 	}
 
 	public bool IsActiveBriefing
@@ -74,6 +74,7 @@ public class LogicCrossMenu : MonoBehaviour
 		ViewObjectCrossmenu.LeaderBoardButton.onClick.AddListener(GameWrapper.LeaderboardHighscoresShow);
 		ViewObjectCrossmenu.weekMission.onClose = ActiveMarkerCrossMenu;
 		ProgressCokies.OnCloudSaveAvailable += ViewObjectCrossmenu.cloudSave.Show;
+		GUIUpperPanel.Instance._newShopPanel.OnClose += UnBlock;
 		MANInputBackManager.Instance.DestroyAll();
 		MANInputBackManager.Instance.RegisterAction(OnBackKey);
 
@@ -94,11 +95,15 @@ public class LogicCrossMenu : MonoBehaviour
 		SetMaterialBox();
 		if (tutorial != null)
 			tutorial.SetTutorial(IsTutorial ? ProgressCokies.levels.CountWonLevels : -1);
+		if (ProgressCokies.HasCloud)
+			ViewObjectCrossmenu.cloudSave.Show();
 	}
 
 	void OnDestroy()
 	{
 		ProgressCokies.OnCloudSaveAvailable -= ViewObjectCrossmenu.cloudSave.Show;
+		if (GUIUpperPanel.Instance != null)
+			GUIUpperPanel.Instance._newShopPanel.OnClose -= UnBlock;
 		MANInputBackManager.Instance.DestroyLast(OnBackKey);
 		if (Instance == this)
 			Instance = null;

@@ -69,6 +69,10 @@ public class MANGameManager : GameBase
     {
         if (transiting)
             return true;
+        // a boss car cooling down after its last mission gives way to the car chosen before it
+        ProgressCokies.Shop.Car car = ProgressCokies.shop.cars[ProgressCokies.progressGame.choosenCar];
+        if (car.isSpecialCar && car.timeNextPlay > System.DateTime.UtcNow)
+            ProgressCokies.progressGame.choosenCar = ProgressCokies.progressGame.choosenNoBossCar;
         //if we should check fuel count
         int priceFuel = DPGameConfig.GetNeedFuel(ProgressCokies.progressGame.choosenCar);
 
@@ -85,6 +89,9 @@ public class MANGameManager : GameBase
         
         if (haveFuel)
         {
+            car = ProgressCokies.shop.cars[ProgressCokies.progressGame.choosenCar];
+            if (decreaseFuel && car.isSpecialCar)
+                car.timeNextPlay = System.DateTime.UtcNow.AddMinutes(ConfigLoader.CarUpgrade.Cars[ProgressCokies.progressGame.choosenCar].TimeReload);
             _prevScene = _currentScene;
 
             instance.StartCoroutine(LoadLevelAsync(scenes, true, true, emptySceneLoad));

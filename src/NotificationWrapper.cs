@@ -305,6 +305,7 @@ public class NotificationWrapper : MonoBehaviour {
 			SetNotificationUpgrade ();
 			SetNotificationOpenNextBox ();
             SetNotificationReadyToBuild();
+            BossCarNotification();
             SetNotificationMegapacks();
 			SetNotificationMegapacks500();
 			SetNotificationTimeMegapacks();

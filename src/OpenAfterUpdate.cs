@@ -219,7 +219,7 @@ public class OpenAfterUpdate
 			}
 			catch (Exception e)
 			{
-				Debug.Log(string.Format("formation save {0} link error {1}", task.id, e));
+				Debug.Log(string.Format("formation save {0} link error {1}", saves[i].id, e));
 			}
 			try
 			{
@@ -238,7 +238,7 @@ public class OpenAfterUpdate
 			}
 			catch (Exception e)
 			{
-				Debug.Log(string.Format("open save {0} link error {1}", task.id, e));
+				Debug.Log(string.Format("open save {0} link error {1}", saves[i].id, e));
 			}
 		}
 		saves.Clear();
@@ -266,7 +266,7 @@ public class OpenAfterUpdate
 			}
 			catch (Exception e)
 			{
-				Debug.Log(string.Format("close level {0} link error {1}", task.id, e));
+				Debug.Log(string.Format("close level {0} link error {1}", saves[i].id, e));
 			}
 		}
 	}

@@ -321,6 +321,7 @@ public class SocialTests : Scene
         ProgressCokies.progressGame.CheckInDays();
         ProgressCokies.progressGame.startDate = DateTime.UtcNow.AddDays(-1);
         ProgressCokies.progressGame.CheckInDays();
-        Assert.Equal("setUserProperties days_in_game=2", Amplitude.Calls.Last());
+        // Each new day is added to the total the service holds for the player, not set from a count that a restart loses.
+        Assert.Equal(new[] { "addUserProperty days_in_game=1", "addUserProperty days_in_game=1" }, Amplitude.Calls.Where(c => c.Contains("days_in_game")));
     }
 }

@@ -1,6 +1,8 @@
 // Stands in for the AdColony Unity SDK (AdColony.Ads and its option and ad classes). No ad is shown:
 // a request for a configured zone fills and a shown ad closes, each reported through the callbacks
-// on the next frame. The SDK's enums and IAds are in src/AdColony/AdColony.cs.
+// on the next frame; an ad of a rewarded zone grants its reward before it closes. Which zones are
+// rewarded is the ad network's zone setting: a host names them in RewardedZones.
+// The SDK's enums and IAds are in src/AdColony/AdColony.cs.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,6 +35,8 @@ namespace AdColony
         public static Action<InterstitialAd> OnClosed;
         public static Action<string, bool, string, int> OnRewardGranted;
 
+        public static readonly List<string> RewardedZones = new List<string>();
+
         private static readonly List<string> zones = new List<string>();
         private static readonly Queue<Action> pending = new Queue<Action>();
         private static Ads dispatcher;
@@ -58,6 +62,8 @@ namespace AdColony
         {
             Post(() =>
             {
+                if (OnRewardGranted != null && RewardedZones.Contains(ad.ZoneId))
+                    OnRewardGranted(ad.ZoneId, true, string.Empty, 1);
                 if (OnClosed != null)
                     OnClosed(ad);
             });

@@ -36,6 +36,11 @@ public class Amplitude
         Record("setUserProperties" + Describe(properties));
     }
 
+    public void addUserProperty(string property, int value)
+    {
+        Record("addUserProperty " + property + "=" + value);
+    }
+
     private static string Describe(IDictionary<string, object> properties)
     {
         return properties == null ? string.Empty : " " + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value).ToArray());
