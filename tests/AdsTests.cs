@@ -27,6 +27,28 @@ public class AdsTests : Scene
         Assert.InRange(reset.TotalMinutes, 58, 60);
     }
 
+    // The AdColony fallback: its rewarded zone's grant pays the request and counts against its cap, as Unity Ads' does.
+    [Fact]
+    public void AdColonyRewardPaysTheRequestAndLowersTheCap()
+    {
+        Launch();
+        AdColony.Ads.RewardedZones.Add("YOUR_REWARD_ZONE_ID");
+        try
+        {
+            PlayerLoop.RunFrames(1);
+            var log = new List<string>();
+            Request(Video.Chest, "chest", log);
+            AdvertWrapper.instance.ShowRewardAdMob();
+            PlayerLoop.RunFrames(1);
+            Assert.Equal(new[] { "chest True", "chest True" }, log);
+            Assert.Equal(2, PlayerPrefs.GetInt("deadParadiseRewardAdChest"));
+        }
+        finally
+        {
+            AdColony.Ads.RewardedZones.Clear();
+        }
+    }
+
     [Fact]
     public void UsedCapsComeBackWhenTheirResetTimeOrANewDayComes()
     {

@@ -41,6 +41,23 @@ public class BootTests : Scene
         Assert.True(ProgressCokies.levels.GetLevelByID(2).activatedLevel);
     }
 
+    // A saved mission that the config no longer holds is logged by its saved id, and the rest of the start runs.
+    [Fact]
+    public void StartLogsASavedMissionTheConfigLacksAndCarriesOn()
+    {
+        GlobalGame.Init();
+        ProgressCokies.levels.levelTasks.Add(new ProgressCokies.Levels.LevelsItem { id = 999 });
+        ProgressCokies.Save();
+        PlayerLoop.Reset();
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (message, type) => log.Add(message);
+
+        GlobalGame.Init();
+        Assert.Contains(log, m => m.StartsWith("formation save 999 link error"));
+        Assert.True(AdvertWrapper.instance.CheckRewardVideo(AdvertWrapper.eRewardVideoType.Reward));
+        Assert.NotNull(DPPrices.GetCarUpgrade(1, 1, "rocket"));
+    }
+
     [Fact]
     public void VersionLabelShowsTheBundleVersion()
     {

@@ -89,6 +89,7 @@ public class GarageTests : Scene, IDisposable
         }
         foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
             view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
+        view.rateusWindow.gameObject.SetActive(false);
         root.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
     }
@@ -306,6 +307,52 @@ public class GarageTests : Scene, IDisposable
         PlayerLoop.RunFrames(300);
         Assert.Equal(5, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(0, ProgressCokies.progressGame.choosenNoBossCar);
+    }
+
+    // A mission started with the boss car sends it to cool down for its TimeReload; the next start takes the car chosen
+    // before it, the garage offers the skip, and leaving the app schedules the notice of its end.
+    [Fact]
+    public void BossCarCoolsDownFromTheMissionItStartsAndTheNextTakesTheCarBeforeIt()
+    {
+        GlobalGame.Init();
+        ProgressCokies.shop.cars[2].bought = ProgressCokies.shop.cars[5].bought = true;
+        ProgressCokies.progressGame.choosenNoBossCar = 2;
+        ProgressCokies.progressGame.choosenCar = 5;
+        int fuel = ProgressCokies.progressGame.CountFuel;
+        Assert.True(MANLevelBuilder.LoadLevel(1));
+        Assert.InRange((ProgressCokies.shop.cars[5].timeNextPlay - DateTime.UtcNow).TotalMinutes, 59, 60);
+        Assert.Equal(5, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(fuel - DPGameConfig.GetNeedFuel(5), ProgressCokies.progressGame.CountFuel);
+        PlayerLoop.RunFrames(60);
+
+        DateTime cooled = ProgressCokies.shop.cars[5].timeNextPlay;
+        fuel = ProgressCokies.progressGame.CountFuel;
+        Assert.True(MANLevelBuilder.LoadLevel(1));
+        Assert.Equal(2, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(cooled, ProgressCokies.shop.cars[5].timeNextPlay);
+        Assert.Equal(fuel - DPGameConfig.GetNeedFuel(2), ProgressCokies.progressGame.CountFuel);
+        PlayerLoop.RunFrames(60);
+
+        NotificationWrapper.Init().SendMessage("OnApplicationFocus", false);
+        Assert.Contains(MeBlueLocalNotification.LocalNotification.Scheduled, n => n.id == NotificationWrapper.IDBOSSCARCOMPLETE);
+        MeBlueLocalNotification.LocalNotification.CancelAllNotification();
+        Open();
+        Swipe(5);
+        Assert.True(view.SkipBossCar.gameObject.activeSelf);
+    }
+
+    // After a boss win the garage asks for a rating once, unless the player has rated.
+    [Theory]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void GarageAsksForARatingAfterABossWinUnlessRated(bool rated, bool asked)
+    {
+        GlobalGame.Init();
+        ProgressCokies.progressGame.ShowRateUs = true;
+        ProgressCokies.progressGame.rated = rated;
+        Open();
+        Assert.Equal(asked, view.rateusWindow.gameObject.activeSelf);
+        Assert.False(ProgressCokies.progressGame.ShowRateUs);
     }
 
     [Fact]

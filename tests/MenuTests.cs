@@ -414,6 +414,53 @@ public class MenuTests : Scene
         Assert.Equal(GUIUpperPanel.eTypePanel.Garage, LogicCrossMenu.Enters.Peek());
     }
 
+    // The shop blocks the menu's taps while it is open, and gives them back when it closes.
+    [Fact]
+    public void MenuTakesTapsAgainOnceTheShopCloses()
+    {
+        GlobalGame.Init();
+        LogicCrossMenu menu = CrossMenu();
+        GUIUpperPanel bar = GUIUpperPanel.Instance;
+        Get<Button>(bar, "_coinsButton").onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Tap(menu.mapObject);
+        Assert.False(menu.ViewObjectCrossmenu.RealMap.activeSelf);
+
+        bar.backShopButton.onClick.Invoke();
+        PlayerLoop.RunFrames(5);
+        Tap(menu.mapObject);
+        Assert.Equal(MANGameManager.eStates.Map, MANGameManager.CurrentState);
+        Assert.True(menu.ViewObjectCrossmenu.RealMap.activeSelf);
+    }
+
+    // J54 after a reinstall: the saved game read while the game starts, before any menu, is offered when the menu starts.
+    [Fact]
+    public void CloudCopyFoundAtTheStartIsOfferedWhenTheMenuOpens()
+    {
+        GlobalGame.Init();
+        GameWrapper.Connect();
+        ProgressCokies.levels.GetLevelByID(1).won = true;
+        ProgressCokies.progressGame.lastid = 1;
+        GameWrapper.SaveGameSave();
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+        PlayerLoop.Reset();
+        try
+        {
+            GlobalGame.Init();
+            GameWrapper.Connect(); // GameWrapper.Init's sign-in, which a new process makes once
+            Assert.Equal(0, ProgressCokies.levels.CountWonLevels);
+            Assert.True(ProgressCokies.HasCloud);
+            LogicCrossMenu menu = CrossMenu();
+            Assert.True(menu.ViewObjectCrossmenu.cloudSave.gameObject.activeSelf);
+            Assert.True(menu.ViewObjectCrossmenu.cloudSave.window1.activeSelf);
+        }
+        finally
+        {
+            ProgressCokies.HasCloud = false;
+        }
+    }
+
     [Fact]
     public void TopBarIgnoresShopButtonsInTheTapTutorialAndHidesFuelWhenInfinite()
     {

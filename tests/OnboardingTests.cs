@@ -409,15 +409,17 @@ public class OnboardingTests : Scene
     }
 
     // The menu's arrows, as the scene sets them: garage for the first mission, saloon for the second, map from the
-    // second to the third; they show only in the tap tutorial.
+    // second to the third; they show only in the tap tutorial, and not when the settings' tutorial toggle is off.
     [Theory]
-    [InlineData(true, 0, true, false, false)]
-    [InlineData(true, 1, false, true, true)]
-    [InlineData(false, 1, false, false, false)]
-    public void CrossMenuArrowsPointAtTheTapTutorialsStepByMissionsWon(bool tap, int won, bool garage, bool saloon, bool map)
+    [InlineData(true, true, 0, true, false, false)]
+    [InlineData(true, true, 1, false, true, true)]
+    [InlineData(false, true, 1, false, false, false)]
+    [InlineData(true, false, 1, false, false, false)]
+    public void CrossMenuArrowsPointAtTheTapTutorialsStepByMissionsWon(bool tap, bool toggle, int won, bool garage, bool saloon, bool map)
     {
         GlobalGame.Init();
         ProgressCokies.progressGame.TapTutorial = tap;
+        ProgressCokies.progressGame.showTutorial = toggle;
         if (won > 0) ProgressCokies.levels.GetLevelByID(1).won = true;
         Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
         LogicCrossMenu menu = Build<LogicCrossMenu>("CrossMenu");

@@ -132,6 +132,11 @@ public class ShopTests : Scene, IDisposable
         Assert.Equal(150, ProgressCokies.shop.premMoney);
         Assert.True(ProgressCokies.shop.isBuyPrem);
         InAppManager.OnPurchaseCancel = null;
+        // The player now counts as a payer (no interstitials, no disable-ads mark), and the next gold spent is reported after the pack.
+        Assert.Equal(1, ProgressCokies.progressGame.countBuys);
+        ProgressCokies.shop.AddPremMoney(-10, "Skip timer");
+        Assert.Contains("logEvent Next_Buy_After_hardBuy purchase_type=Skip timer, purchase_value=10, productId=Premium2", Amplitude.Calls);
+        ProgressCokies.shop.AddPremMoney(10, "test");
 
         ProgressCokies.Save();
         PlayerLoop.Reset();
