@@ -43,6 +43,8 @@ public class LogicCrossMenu : MonoBehaviour
 
 	[NonSerialized] public bool IsRewarded;
 	bool _blocked;
+	// The cloud copy is offered once a session, by the menu that is there when it is found or by the next one.
+	static bool _cloudOffered;
 
 	public bool IsTutorial
 	{
@@ -73,7 +75,7 @@ public class LogicCrossMenu : MonoBehaviour
 		ViewObjectCrossmenu.AchieventButton.onClick.AddListener(GameWrapper.AchievementsShow);
 		ViewObjectCrossmenu.LeaderBoardButton.onClick.AddListener(GameWrapper.LeaderboardHighscoresShow);
 		ViewObjectCrossmenu.weekMission.onClose = ActiveMarkerCrossMenu;
-		ProgressCokies.OnCloudSaveAvailable += ViewObjectCrossmenu.cloudSave.Show;
+		ProgressCokies.OnCloudSaveAvailable += OfferCloud;
 		GUIUpperPanel.Instance._newShopPanel.OnClose += UnBlock;
 		MANInputBackManager.Instance.DestroyAll();
 		MANInputBackManager.Instance.RegisterAction(OnBackKey);
@@ -95,13 +97,19 @@ public class LogicCrossMenu : MonoBehaviour
 		SetMaterialBox();
 		if (tutorial != null)
 			tutorial.SetTutorial(IsTutorial ? ProgressCokies.levels.CountWonLevels : -1);
-		if (ProgressCokies.HasCloud)
-			ViewObjectCrossmenu.cloudSave.Show();
+		if (ProgressCokies.HasCloud && !_cloudOffered)
+			OfferCloud();
+	}
+
+	void OfferCloud()
+	{
+		_cloudOffered = true;
+		ViewObjectCrossmenu.cloudSave.Show();
 	}
 
 	void OnDestroy()
 	{
-		ProgressCokies.OnCloudSaveAvailable -= ViewObjectCrossmenu.cloudSave.Show;
+		ProgressCokies.OnCloudSaveAvailable -= OfferCloud;
 		if (GUIUpperPanel.Instance != null)
 			GUIUpperPanel.Instance._newShopPanel.OnClose -= UnBlock;
 		MANInputBackManager.Instance.DestroyLast(OnBackKey);

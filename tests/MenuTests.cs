@@ -454,10 +454,16 @@ public class MenuTests : Scene
             LogicCrossMenu menu = CrossMenu();
             Assert.True(menu.ViewObjectCrossmenu.cloudSave.gameObject.activeSelf);
             Assert.True(menu.ViewObjectCrossmenu.cloudSave.window1.activeSelf);
+
+            // Once a session: the menu built again (after an answer, or back from a race) does not ask again.
+            PlayerLoop.Reset();
+            GlobalGame.Init();
+            Assert.False(CrossMenu().ViewObjectCrossmenu.cloudSave.gameObject.activeSelf);
         }
         finally
         {
             ProgressCokies.HasCloud = false;
+            typeof(LogicCrossMenu).GetField("_cloudOffered", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
     }
 
