@@ -361,8 +361,6 @@ public class MissionTests : Scene
         hud.HUD.PauseObject.AddComponent<Animator>();
         Activate(hud.HUD);
         Activate(hud);
-        foreach (AudioAction a in new[] { AudioActionManager.Instance.OnStartMotor, AudioActionManager.Instance.OnLoopMotor, AudioActionManager.Instance.OnStopMotor })
-            a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
         var prefab = Resources.Load("Cars/Car_0") as GameObject;
         var engine = prefab.AddComponent<Lorvizo.Car2D.Modules.Engine>();
         var vehicle = prefab.AddComponent<CONVehicleController>();

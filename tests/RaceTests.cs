@@ -151,8 +151,6 @@ public class RaceTests : Scene
         cam.AddComponent<Camera>();
         Link(cam.AddComponent<CONCameraController>(), 1);
         new GameObject("pool").AddComponent<CarPoolEnemy>();
-        var sounds = AudioActionManager.Instance;
-        foreach (AudioAction a in new[] { sounds.OnStartMotor, sounds.OnLoopMotor, sounds.OnStopMotor }) a.clips[0].clip = Resources.Load<AudioClip>("Audio/motor");
         var hud = new GameObject("hud", typeof(RectTransform));
         hud.SetActive(false);
         var hudc = hud.AddComponent<LogicHUDController>();
