@@ -317,8 +317,11 @@ public class MissionTests : Scene
     // The race scene of mission 2 as MANLevelBuilder starts it: its Start and Finish markers, the camera, the enemy pool,
     // the HUD with its upper panel and pre-race briefing (three booster slots) and the player car's prefab; activating
     // the level runs the HUD load and MANRaceManager.SetAllElements, which opens the briefing once a mission is won.
+    // Mission 2 is driven in its own car, which the briefing window chooses before the start.
     GUIBriefingGame Briefing(out CONPlayerControlls car)
     {
+        ProgressCokies.shop.cars[1].bought = true;
+        ProgressCokies.progressGame.choosenCar = ConfigLoader.TaskRelations.Task(2).needCar;
         Assert.True(MANLevelBuilder.LoadLevel(2, false));
         PlayerLoop.RunFrames(200);
         Assert.Equal("Empty Lvl_01_02", string.Join(" ", loaded));
@@ -361,7 +364,7 @@ public class MissionTests : Scene
         hud.HUD.PauseObject.AddComponent<Animator>();
         Activate(hud.HUD);
         Activate(hud);
-        var prefab = Resources.Load("Cars/Car_0") as GameObject;
+        var prefab = Resources.Load(ConfigLoader.CarUpgrade.Cars[1].CarPath) as GameObject;
         var engine = prefab.AddComponent<Lorvizo.Car2D.Modules.Engine>();
         var vehicle = prefab.AddComponent<CONVehicleController>();
         vehicle.wheels = new WheelCollider[0];
