@@ -241,7 +241,7 @@ public class ShopTests : Scene, IDisposable
         ProgressCokies.levels.GetLevelByID(1).won = true;
         OpenShop(SCRShopMagazine.eTypePurchases.Coins);
         Assert.Equal(new[] { 0, 1 }, ConfigLoader.ShowMegapacksLevels.GetShowMegapack(1));
-        Assert.InRange((ProgressCokies.progressGame.TimeCloseMegaPack[0] - DateTime.UtcNow).TotalHours, 23.9, 24);
+        Assert.InRange((ProgressCokies.progressGame.TimeCloseMegaPack[1] - DateTime.UtcNow).TotalHours, 23.9, 24);
 
         upper.ChangeTypePanel(GUIUpperPanel.eTypePanel.Crossmenu);
         Assert.True(upper.specialOffer.gameObject.activeSelf);
@@ -250,23 +250,23 @@ public class ShopTests : Scene, IDisposable
         Frames(60);
         Assert.True(shop.MegaPack.Active);
         Assert.True(shop.MegaPack.megapacks[1].SelectedmegaPack.activeSelf);
-        Assert.StartsWith("23:59:", shop.MegaPack.megapacks[0].TimeRemains.text);
+        Assert.StartsWith("23:59:", shop.MegaPack.megapacks[1].TimeRemains.text);
         Assert.False(shop.MegaPack.megapacks[2].gameObject.activeSelf);
-        Assert.InRange(shop.MegaPack.megapacks[1].value, 490, 499);
+        Assert.InRange(shop.MegaPack.megapacks[0].value, 490, 499);
 
-        shop.MegaPack.megapacks[1].BuyPrem.onClick.Invoke();
+        shop.MegaPack.megapacks[0].BuyPrem.onClick.Invoke();
         Assert.False(ProgressCokies.progressGame.InfinityFuel);
         Store.Instance = new PaidStore();
-        shop.MegaPack.megapacks[1].BuyPrem.onClick.Invoke();
+        shop.MegaPack.megapacks[0].BuyPrem.onClick.Invoke();
         Frames(1);
         Assert.True(ProgressCokies.progressGame.InfinityFuel);
         Assert.Equal(10, ProgressCokies.shop.cars[4].BluePrint);
         Assert.Equal(1, ProgressCokies.progressGame.countBuyMegapack);
-        Assert.False(shop.MegaPack.megapacks[1].gameObject.activeSelf);
+        Assert.False(shop.MegaPack.megapacks[0].gameObject.activeSelf);
 
         ProgressCokies.levels.GetLevelByID(2).won = true;
-        ProgressCokies.progressGame.TimeCloseMegaPack[0] = DateTime.UtcNow.AddSeconds(-1);
-        Assert.Equal(new[] { 1, 2 }, ConfigLoader.ShowMegapacksLevels.GetShowMegapack(2));
+        ProgressCokies.progressGame.TimeCloseMegaPack[1] = DateTime.UtcNow.AddSeconds(-1);
+        Assert.Equal(new[] { 0, 2 }, ConfigLoader.ShowMegapacksLevels.GetShowMegapack(2));
         Assert.True(ProgressCokies.progressGame.TimeCloseMegaPack[2] > DateTime.UtcNow.AddYears(999));
         shop.MegaPack.megapacks[2].BuyPrem.onClick.Invoke();
         Assert.InRange((ProgressCokies.progressGame.doubleCoins - DateTime.UtcNow).TotalDays, 2.99, 3);
