@@ -221,6 +221,7 @@ public class DailyTests : Scene
         Assert.True(upgrades.Claim.gameObject.activeSelf);
         Assert.False(missions.Claim.gameObject.activeSelf);
         Assert.Equal("1/3", missions.ProgressText.text);
+        Assert.Equal("Upgrade your car 3 times", upgrades.Description.text);
         // Kamikadze kills count only once more than two levels are won.
         Assert.Null(TaskItem(w, daily.kamikadzeKilled));
 
@@ -493,6 +494,7 @@ public class DailyTests : Scene
         PlayerLoop.RunFrames(2);
         Assert.True(saloon.TaskGiver.transform.GetChild(1).gameObject.activeSelf);
         TapExactor(saloon);
+        Assert.Equal("Here is your pay.<color=#00000000></color>", saloon.dialogPack.GetChild(0).GetComponent<Text>().text);
         Assert.True(saloon.RewardTxt.gameObject.activeSelf);
         Assert.Equal("1/1", Get<FBSaloonComplete>(saloon, "fbcomplete").need.text);
         saloon.accept.onClick.Invoke();

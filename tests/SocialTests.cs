@@ -225,6 +225,7 @@ public class SocialTests : Scene
             Assert.True(ProgressCokies.HasCloud);
             Assert.True(window.gameObject.activeSelf && window.window1.activeSelf);
             Assert.Equal("25", window.coinsNumber.text);
+            Assert.Equal("Lvl 1", window.levelNumber.text);
 
             string offered = File.ReadAllText(cloud);
             ProgressCokies.levels.GetLevelByID(2).won = true;
@@ -268,6 +269,8 @@ public class SocialTests : Scene
         ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 7200 });
         ProgressCokies.gamesMission.countOpenBox = 1;
         ProgressCokies.gamesMission.openNextBox = DateTime.UtcNow.AddHours(-1);
+        ProgressCokies.levels.GetLevelByID(1).won = true;
+        Assert.True(ConfigLoader.ShowMegapacksLevels.GetActiveWindow());
 
         notifications.SendMessage("OnApplicationFocus", false);
         float fuel = GlobalGame.Instance.TimeLeft + (GlobalGame.Instance.maxCapacity - 4) * GlobalGame.Instance.Cooldown;
@@ -276,6 +279,11 @@ public class SocialTests : Scene
         Assert.Equal(600, Delay(NotificationWrapper.IDOPENNEXTCHEST));
         Assert.InRange(Delay(NotificationWrapper.IDBOSSISNEAR), (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds - 2, (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds);
         Assert.Equal("Dead Paradise", LocalNotification.Scheduled[0].title);
+        Assert.InRange(Delay(NotificationWrapper.IDPEOPLESPECIALOFFER), 146180, 146190);
+        Assert.InRange(Delay(NotificationWrapper.IDIDPEOPLESPECIALOFFEROTHER), 41465, 41475);
+        Assert.InRange(Delay(NotificationWrapper.IDTIMESPECIAL), 82790, 82800);
+        Assert.Equal("Hurry! Only 500 left.", LocalNotification.Scheduled.Single(n => n.id == NotificationWrapper.IDIDPEOPLESPECIALOFFEROTHER).message);
+        Assert.Equal("Offer ends in 5 min.", LocalNotification.Scheduled.Single(n => n.id == NotificationWrapper.IDTIMESPECIALMINUT).message);
 
         notifications.SendMessage("OnApplicationFocus", true);
         Assert.Empty(LocalNotification.Scheduled);
