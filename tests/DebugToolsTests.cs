@@ -406,7 +406,7 @@ public class DebugToolsTests : Scene
         Press("Set immortals");
         Assert.True(player.immortal && player.infiniteFuel);
         Press("Time2Die");
-        Assert.Equal(100, player.Health);
+        Assert.Equal(player.MaxHealth, player.Health);
         Press("Disable/Enable HUD");
         Assert.False(LogicHUDController.Instance.GetComponent<Canvas>().enabled);
         Press("Set immortals");

@@ -195,6 +195,33 @@ public class OnboardingTests : Scene
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
+    // Once the opening animation ends, the player drives at half health and the intro ends when hits bring it to MinHp.
+    [Fact]
+    public void IntroHandsOverAtHalfHealthAndEndsOnlyWhenHitsBringItToTheMinimum()
+    {
+        Assert.Equal("Lvl_01_00", Boot.Build().TapThrough());
+        LogicHUDController hud;
+        MANTutorialManager tutorial = TutorialLevel<MANTutorialManager>(out hud);
+        PlayerLoop.RunFrames(5);
+        CONPlayerControlls car = tutorial.playerControlls;
+        // The opening animation leaves the camera behind the car when it ends.
+        Camera.main.transform.position = new Vector3(-20f, 0f, 0f);
+        PlayerLoop.RunFrames(2);
+        tutorial.animationStartEnded = true;
+        for (int i = 0; i < 600 && car.autoAccelerating; i++) PlayerLoop.RunFrames(1);
+        Assert.False(car.autoAccelerating);
+        Assert.Equal(car.MaxHealth / 2, car.Health);
+        Assert.Equal(500, car.MinHp);
+
+        car.SetDamage(car.Health - 510);
+        PlayerLoop.RunFrames(200);
+        Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        car.SetDamage(20);
+        Assert.Equal(500, car.Health);
+        PlayerLoop.RunFrames(200);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
     [Fact]
     public void IntroCinematicDrivesTheTutorialCarEasesTheCameraInAndSkipLeadsToTheGarage()
     {

@@ -277,7 +277,7 @@ public class RaceTests : Scene
         PlayerLoop.RunFrames(2);
         Assert.Equal(70, wall.Health);
         Assert.False(missile.gameObject.activeSelf);
-        Assert.Equal(100, player.Health);
+        Assert.Equal(player.MaxHealth, player.Health);
     }
 
     [Fact]
@@ -320,7 +320,7 @@ public class RaceTests : Scene
         wreckEnemy.SetImpulseDamage(500, Vector3.zero);
         PlayerLoop.RunFrames(60);
         Assert.Equal(0, kamikaze.Health);
-        Assert.Equal(70, player.Health);
+        Assert.Equal(player.MaxHealth - 30, player.Health);
         Assert.Equal(1, ProgressCokies.Daily.kamikadzeKilled.count);
         Assert.Equal(1, (int)Get(race, "kills"));
         Assert.Equal(14f, (float)Get(race, "moneyEarned"));
