@@ -182,6 +182,7 @@ public class GarageTests : Scene, IDisposable
         var panel = Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew");
         PlayerLoop.RunFrames(1);
         Assert.Equal("50", Get<Text>(panel, "_priceCoins").text);
+        Assert.Equal("Armor", Get<Text>(panel, "_level").text);
         Get<Button>(panel, "_buyUpgrade").onClick.Invoke();
         Assert.Equal(450, ProgressCokies.shop.Money);
         Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
