@@ -126,11 +126,11 @@ public class MissionTests : Scene
         saloon.parentGO.GetChild(1).GetComponent<Button>().onClick.Invoke();
         PlayerLoop.RunFrames(10);
         Assert.Equal("Gang hunt", Get<Text>(saloon, "missionName").text);
-        Assert.Equal("+3", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
+        Assert.Equal("+1", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
     }
 
     [Theory]
-    [InlineData(0, 3, 0)]
+    [InlineData(0, 1, 0)]
     [InlineData(20, 0, 500)]
     public void CarBlueprintRewardIsSubstitutedOnceTheCarIsCompleteAndLeadsToTheGarage(int held, int gained, int coins)
     {

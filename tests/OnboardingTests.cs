@@ -364,6 +364,8 @@ public class OnboardingTests : Scene
         Assert.False(ProgressCokies.progressGame.TapTutorial);
     }
 
+    // Mission 2's reward brings the second armour blueprint and car 1's first: the upgrade tutorial takes the garage
+    // visit, and the collect-car one is counted as asked for.
     [Fact]
     public void SaloonRewardOfTheSecondArmourBlueprintSendsThePlayerToTheUpgradeTutorial()
     {
@@ -373,44 +375,35 @@ public class OnboardingTests : Scene
         PlayerLoop.RunFrames(200);
 
         Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
+        Assert.Equal(1, ProgressCokies.shop.cars[1].BluePrint);
         Assert.Equal(GUIDataTutorial.eTypeTurorial.upgradeCar, GUIGarageModel.ShowTutorial);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         ProgressCokies.Load();
         Assert.True(ProgressCokies.progressGame.showFirstGarage);
-        Assert.False(ProgressCokies.progressGame.showCollectCar);
+        Assert.True(ProgressCokies.progressGame.showCollectCar);
     }
 
-    // The upgrade tutorial is shown once; a reward that brings car 1's first blueprint asks for the collect-car
-    // tutorial once, unless the upgrade tutorial is due.
+    // The upgrade tutorial is shown once; mission 2's reward, car 1's first blueprint, asks for the collect-car
+    // tutorial once; a car that held blueprints before does not.
     [Theory]
-    [InlineData(3, true, false, GUIDataTutorial.eTypeTurorial.none)]
-    [InlineData(1, true, false, GUIDataTutorial.eTypeTurorial.collectCar)]
-    [InlineData(1, false, false, GUIDataTutorial.eTypeTurorial.upgradeCar)]
-    [InlineData(1, true, true, GUIDataTutorial.eTypeTurorial.none)]
-    public void SaloonRewardAsksForEachContextTutorialOnce(int carBlueprints, bool upgradeShown, bool collectShown, GUIDataTutorial.eTypeTurorial tutorial)
+    [InlineData(2, true, false, GUIDataTutorial.eTypeTurorial.none)]
+    [InlineData(0, true, false, GUIDataTutorial.eTypeTurorial.collectCar)]
+    [InlineData(0, true, true, GUIDataTutorial.eTypeTurorial.none)]
+    public void SaloonRewardAsksForEachContextTutorialOnce(int held, bool upgradeShown, bool collectShown, GUIDataTutorial.eTypeTurorial tutorial)
     {
-        DPRewards.Reward reward = ConfigLoader.TaskRelations.Task(2).rewardInSalon[0];
-        int sum = reward.Suma;
-        reward.Suma = carBlueprints;
-        try
-        {
-            GlobalGame.Init();
+        GlobalGame.Init();
+        ProgressCokies.shop.cars[1].BluePrint = held;
         SaloonMan saloon = Saloon(true);
-            ProgressCokies.progressGame.showFirstGarage = upgradeShown;
-            ProgressCokies.progressGame.showCollectCar = collectShown;
-            saloon.accept.onClick.Invoke();
-            PlayerLoop.RunFrames(200);
+        ProgressCokies.progressGame.showFirstGarage = upgradeShown;
+        ProgressCokies.progressGame.showCollectCar = collectShown;
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
 
-            Assert.Equal(carBlueprints, ProgressCokies.shop.cars[1].BluePrint);
-            Assert.Equal(tutorial, GUIGarageModel.ShowTutorial);
-            Assert.True(ProgressCokies.progressGame.showFirstGarage);
-            Assert.Equal(collectShown || carBlueprints == 1, ProgressCokies.progressGame.showCollectCar);
-            Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        }
-        finally
-        {
-            reward.Suma = sum;
-        }
+        Assert.Equal(held + 1, ProgressCokies.shop.cars[1].BluePrint);
+        Assert.Equal(tutorial, GUIGarageModel.ShowTutorial);
+        Assert.True(ProgressCokies.progressGame.showFirstGarage);
+        Assert.Equal(collectShown || held == 0, ProgressCokies.progressGame.showCollectCar);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     // The map opened over the first missions' briefing is the map tutorial: taps on its points are ignored.
