@@ -410,15 +410,11 @@ public class RaceTests : Scene
     [Fact]
     public void RescuedCompanionJoinsAtItsTriggerFollowsThePlayerAndItsDeathLoses()
     {
-        var level = Level(1);
-        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.RescueFriend;
-        var trigger = new GameObject("friend", typeof(BoxCollider)).AddComponent<ELLETECCompanionActivator>();
-        trigger.transform.position = new Vector3(20, 1, 0);
-        trigger.position = new Vector3(0, 0, 3);
-        trigger.activationPoint = 5;
+        var level = Level(8);
         LogicHUDController.Instance.HUD.CountRocketFb.transform.SetParent(new GameObject("ally rockets").transform);
         var player = Run(level);
         var ends = Ends();
+        var trigger = UnityEngine.Object.FindObjectOfType<ELLETECCompanionActivator>();
         var companion = ((MANRaceManager)MANBaseManager.Instance)._playerManager.companionControlls;
         Assert.False(companion.gameObject.activeSelf);
         Assert.Equal(new Vector3(20, 1, 3), companion.transform.position);
@@ -473,31 +469,27 @@ public class RaceTests : Scene
     public void MissionRulesForBossTimeAndKills()
     {
         GlobalGame.Init();
-        var task = ConfigLoader.TaskRelations.Task(1);
         var ends = new List<string>();
         MANTaskManager.OnEvent log = (won, over) => ends.Add(won + " " + over);
 
-        task.task = MANTaskManager.eTypeTask.KillBoss;
         var boss = new MANTaskManager();
         boss.SetState += log;
-        boss.Init(1);
+        boss.Init(3);
         boss.OnPlayerFinish();
-        ProgressCokies.levels.GetLevelByID(1).rewardBluePrint = 1;
+        ProgressCokies.levels.GetLevelByID(3).rewardBluePrint = 1;
         var replay = new MANTaskManager();
-        replay.Init(1);
+        replay.Init(3);
         Assert.Equal(MANTaskManager.eTypeTask.ToFinish, replay.currentTask);
 
-        task.task = MANTaskManager.eTypeTask.KillEnemiesByTime;
-        task.needValue = 2;
-        task.addValue = 30;
+        // Mission 6: two kills within 90 seconds.
         var kills = new MANTaskManager();
         kills.SetState += log;
-        kills.Init(1);
-        kills.TimeSet = 29;
+        kills.Init(6);
+        kills.TimeSet = 89;
         kills.OnKillEnemy();
         kills.OnKillEnemy();
         kills.OnPlayerFinish();
-        kills.TimeSet = 31;
+        kills.TimeSet = 91;
         kills.OnSupportDead();
         Assert.Equal(new[] { "False CompletedTask", "True Finish", "False InNeedTime" }, ends);
     }
@@ -554,9 +546,7 @@ public class RaceTests : Scene
     [Fact]
     public void BossKillWinsTheBossMissionAndSavesTheBossFlags()
     {
-        var level = Level(1);
-        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.KillBoss;
-        ConfigLoader.TaskRelations.Task(1).bossOrder = 2;
+        var level = Level(3);
         Shooter();
         FinishBox();
         var bar = LogicHUDController.Instance.bossHpBar;
@@ -566,21 +556,22 @@ public class RaceTests : Scene
         var ends = Ends();
 
         var activator = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>();
-        activator.isBoss = true;
+        Assert.True(activator.isBoss);
         activator.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
         PlayerLoop.RunFrames(2);
         var boss = UnityEngine.Object.FindObjectOfType<CONEnemyVehicleShoot>();
         Assert.True(bar.gameObject.activeSelf);
-        Assert.Equal(new[] { false, true, false }, bar.bossesPortraits.Select(p => p.activeSelf));
+        Assert.Equal(new[] { true, false, false }, bar.bossesPortraits.Select(p => p.activeSelf));
         Assert.Equal(0, Time.timeScale);
-        Time.timeScale = 1; // the "boss 2" dialogue is closed
+        Assert.Equal("So you beat my boys. Now you face me!", ((Text)Get(LogicHUDController.Instance.HUD.dialogue, "dialogue")).text);
+        Time.timeScale = 1; // the "boss 1" dialogue is closed
         boss.SetDamage(30, ACTDamageObject.eTypeDamage.Rocket);
         PlayerLoop.RunFrames(1);
-        Assert.Equal(0.7f, bar.pbr.fillAmount, 3);
-        boss.SetDamage(150, ACTDamageObject.eTypeDamage.Rocket);
+        Assert.Equal(0.85f, bar.pbr.fillAmount, 3);
+        boss.SetDamage(170, ACTDamageObject.eTypeDamage.Rocket);
         PlayerLoop.RunFrames(1);
         Assert.False(bar.gameObject.activeSelf);
-        Assert.Equal(new[] { false, true, false }, bar.KillBoss.PortretBoss.Select(p => p.activeSelf));
+        Assert.Equal(new[] { true, false, false }, bar.KillBoss.PortretBoss.Select(p => p.activeSelf));
         Assert.False(bar.KillBoss.gameObject.activeSelf); // the death animation (of no length here) has played
         PlayerLoop.RunFrames(59);
         player.transform.position = new Vector3(301, 1, 0);
@@ -588,10 +579,11 @@ public class RaceTests : Scene
         Assert.Equal(new[] { "True Finish" }, ends);
         Assert.Equal(1, ProgressCokies.progressGame.countKillBoss);
         Assert.True(ProgressCokies.progressGame.ShowRateUs);
-        Assert.Equal(1, ProgressCokies.achivs.Boss2.currentCount);
-        Assert.Equal(0, ProgressCokies.achivs.Boss1.currentCount);
-        Assert.True(ProgressCokies.levels.GetLevelByID(1).won);
-        Assert.Equal(1, ProgressCokies.levels.GetLevelByID(1).rewardBluePrint);
+        Assert.Equal(1, ProgressCokies.achivs.Boss1.currentCount);
+        Assert.Equal(0, ProgressCokies.achivs.Boss2.currentCount);
+        Assert.True(ProgressCokies.levels.GetLevelByID(3).won);
+        Assert.Equal(1, ProgressCokies.levels.GetLevelByID(3).rewardBluePrint);
+        Assert.True(ProgressCokies.levels.GetLevelByID(4).activatedLevel);
         Assert.Equal("", string.Join("\n", errors));
     }
 
