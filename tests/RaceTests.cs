@@ -635,16 +635,11 @@ public class RaceTests : Scene
         Assert.Equal("", string.Join("\n", errors));
     }
 
-    // A theft-auto level: the start car, the stolen car at x 50 and the route the first car takes to its end.
-    UnityStandardAssets.Utility.WaypointCircuit TheftAuto(int seconds)
+    // The theft-auto mission 7 (its start car is car 0's, the stolen one the chosen car), with the scene's stolen car
+    // mark at x 50 and the route the first car takes to its end.
+    UnityStandardAssets.Utility.WaypointCircuit TheftAuto()
     {
-        var level = Level(1, true);
-        var task = ConfigLoader.TaskRelations.Task(1);
-        task.task = MANTaskManager.eTypeTask.TheftAuto;
-        task.needValue = seconds;
-        var car = Resources.Load("Cars/Car_0") as GameObject;
-        task.TheftAutoStartCar = new[] { car };
-        task.TheftAutoNextCar = new GameObject[] { null };
+        var level = Level(7, true);
         new GameObject("stolen") { tag = "StartStolen" }.transform.position = new Vector3(50, 1, 0);
         var waypoints = new GameObject("waypoints") { tag = "WaypointXML" }.AddComponent<UnityStandardAssets.Utility.WaypointCircuit>();
         foreach (float x in new[] { 60f, 90f }) new GameObject("point").transform.SetParent(waypoints.transform);
@@ -688,7 +683,7 @@ public class RaceTests : Scene
     [Fact]
     public void TheftAutoSwitchesToTheStolenCarAndTheFirstExplodesAtItsRouteEnd()
     {
-        var waypoints = TheftAuto(60);
+        var waypoints = TheftAuto();
         var first = MANBaseManager.Instance.playerControlls;
         var second = UnityEngine.Object.FindObjectsOfType<CONPlayerControlls>().First(c => c != first);
         Assert.Equal(50, second.transform.position.x);
@@ -713,13 +708,14 @@ public class RaceTests : Scene
     [Fact]
     public void TheftAutoIsLostAndTheStartCarBlownUpWhenTimeRunsOut()
     {
-        TheftAuto(2);
+        TheftAuto();
         var first = MANBaseManager.Instance.playerControlls;
         var ends = Ends();
-        PlayerLoop.RunFrames(30);
+        int frames = (int)(30 * ConfigLoader.TaskRelations.Task(7).needValue / MANBaseManager.MAXTIMESCALE); // 30 frames a second, game time at 1.13
+        PlayerLoop.RunFrames(frames - 60);
         Assert.Empty(ends);
         Assert.True(first.gameObject.activeSelf);
-        PlayerLoop.RunFrames(40);
+        PlayerLoop.RunFrames(100);
         Assert.Single(ends, "False InNeedTime"); // once, not again each frame until the finish screen
 
         Assert.False(first.gameObject.activeSelf);
@@ -829,14 +825,12 @@ public class RaceTests : Scene
     [Fact]
     public void EscortKeepsItsLaneAndPaceAndItsMissionIsLostWhenItIsWrecked()
     {
-        var level = Level(1);
-        var prefab = Resources.Load("Cars/Support") as GameObject;
+        var level = Level(4);
+        var prefab = Resources.Load("Cars/Support") as GameObject; // mission 4's escort
         var support = prefab.AddComponent<CONSupportController>();
         support.vehicle = Vehicle(prefab);
         support.weapons = new[] { Child<ACTWeapon>(prefab) };
         foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
-        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.Support;
-        ConfigLoader.TaskRelations.Task(1).carSupp = prefab;
         Run(level);
         var ends = Ends();
         var escort = UnityEngine.Object.FindObjectOfType<CONSupportController>();
