@@ -495,6 +495,20 @@ public class RaceTests : Scene
     }
 
     [Fact]
+    public void TimedMissionShowsItsTaskAndIsLostWhenTheMinuteRunsOut()
+    {
+        Run(Level(5));
+        var ends = Ends();
+        Assert.True(LogicHUDController.Instance.HUD.TaskParent.transform.GetChild(4).gameObject.activeSelf);
+        int frames = (int)(30 * ConfigLoader.TaskRelations.Task(5).needValue / MANBaseManager.MAXTIMESCALE);
+        PlayerLoop.RunFrames(frames - 30);
+        Assert.Empty(ends);
+        PlayerLoop.RunFrames(60);
+        Assert.Equal(new[] { "False InNeedTime" }, ends);
+        Assert.Equal("", string.Join("\n", errors));
+    }
+
+    [Fact]
     public void AnActivatorSpawnsTheEnemyWhoseKillWinsTheKillMission()
     {
         var level = Level(2);
