@@ -151,7 +151,7 @@ public class AdsTests : Scene
         Assert.True(AdvertWrapper.instance.RequestInterstitialAd());
         Assert.Null(UnityEngine.Object.FindObjectOfType<GUIAdvertWindow>());
 
-        ProgressCokies.levels.levelTasks.RemoveAll(level => level.id >= 100);
+        foreach (ProgressCokies.Levels.LevelsItem level in ProgressCokies.levels.levelTasks) level.won = false;
         ProgressCokies.progressGame.countBuys = 1;
         ProgressCokies.Save();
         Restart();
@@ -180,10 +180,18 @@ public class AdsTests : Scene
         Launch();
     }
 
+    // Wins the next shipped missions not won yet, in the map's order (the tutorial aside).
     static void WinLevels(int count)
     {
-        for (int i = 0; i < count; i++)
-            ProgressCokies.levels.levelTasks.Add(new ProgressCokies.Levels.LevelsItem { id = 100 + ProgressCokies.levels.levelTasks.Count, won = true });
+        foreach (SCRTasksRelations.TaskItem task in ConfigLoader.TaskRelations.tasks)
+        {
+            ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(task.id);
+            if (count > 0 && task.id > 0 && !level.won)
+            {
+                level.isOpen = level.won = true;
+                count--;
+            }
+        }
     }
 
     // The clock is the machine's: the last ad is moved back instead of waiting.

@@ -473,11 +473,25 @@ public class GarageTests : Scene, IDisposable
     {
         GlobalGame.Init();
         ProgressCokies.shop.SetMoney(100, "test", "");
-        ProgressCokies.levels.GetLevelByID(1).isOpen = true;
+        foreach (int id in new[] { 1, 2, 3, 4 })
+        {
+            ProgressCokies.Levels.LevelsItem won = ProgressCokies.levels.GetLevelByID(id);
+            won.isOpen = won.won = true;
+        }
         Open();
-        Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
-        PlayerLoop.RunFrames(1);
-        Get<Button>(Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew"), "_findBluePrint").onClick.Invoke();
+        Button find = Get<Button>(Get<GUIGarageBuyPanelNew>(view, "_buyPanelNew"), "_findBluePrint");
+        Action armor = () =>
+        {
+            Get<Button>(Get<object>(view, "_armorUpgrade"), "button").onClick.Invoke();
+            PlayerLoop.RunFrames(1);
+        };
+        armor();
+        Assert.False(find.gameObject.activeSelf);
+        // The button shows from the fifth mission won.
+        ProgressCokies.levels.GetLevelByID(5).won = true;
+        armor();
+        Assert.True(find.gameObject.activeSelf);
+        find.onClick.Invoke();
         PlayerLoop.RunFrames(300);
         Assert.Equal("Armor", LogicCrossMenu.MapLoadBlFind);
         Assert.Equal(MANGameManager.eStates.Map, MANGameManager.CurrentState);

@@ -291,13 +291,12 @@ public class ShopTests : Scene, IDisposable
         Assert.Equal("Lvl_01_01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.InRange(GlobalGame.Instance.TimeLeft, 299, 300);
 
-        ConfigLoader.TaskRelations.Task(2).task = MANTaskManager.eTypeTask.TheftAuto;
-        Assert.True(MANLevelBuilder.LoadLevel(2));
+        // The theft-auto mission 7 costs its fixed price; restarting the escort mission 4 costs nothing.
+        Assert.True(MANLevelBuilder.LoadLevel(7));
         Frames(60);
         Assert.Equal(10, ProgressCokies.progressGame.CountFuel);
 
-        ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.Support;
-        Assert.True(MANLevelBuilder.Restart(1));
+        Assert.True(MANLevelBuilder.Restart(4));
         Frames(60);
         Assert.Equal(10, ProgressCokies.progressGame.CountFuel);
         ProgressCokies.progressGame.InfinityFuel = true;
