@@ -453,7 +453,8 @@ public class OnboardingTests : Scene
         Assert.Equal(new[] { garage, saloon, map }, new[] { arrows.garageArrow.go.activeSelf, arrows.saloonArrow.go.activeSelf, arrows.mapArrow.go.activeSelf });
     }
 
-    // The garage opened with a context tutorial pending.
+    // The garage opened with a context tutorial pending: the upgrade one walks through an armour upgrade (the saloon
+    // has just given 2 armour blueprints), each step of it moving the dialogue on.
     [Theory]
     [InlineData(GUIDataTutorial.eTypeTurorial.upgradeCar)]
     [InlineData(GUIDataTutorial.eTypeTurorial.collectCar)]
@@ -461,9 +462,23 @@ public class OnboardingTests : Scene
     {
         GlobalGame.Init();
         ProgressCokies.progressGame.TutorialPassed = true;
+        ProgressCokies.shop.SetMoney(100, "test", "");
+        ProgressCokies.shop.bluePrintArmor = 2;
         GUIGarageModel.ShowTutorial = pending;
         GUIGarageModel garage = Garage();
-        garage.view.tutorialData.tutorialGarage.Add(new GUIDataTutorial.Tutorials { type = GUIDataTutorial.eTypeTurorial.upgradeCar, NameDialog = "TutMechanicEnd" });
+        garage.view.tutorialData.tutorialGarage.Add(new GUIDataTutorial.Tutorials { type = GUIDataTutorial.eTypeTurorial.upgradeCar, NameDialog = "TutUpgradeCar" });
+        // Car 0's armour skins and the upgrade bars' bricks, as the prefab and the scene hold them.
+        var skins = new CONSkinnerController.SkinItem[5];
+        for (int i = 0; i < skins.Length; i++) skins[i].changeSkin = skins[i].addSkin = new[] { new GameObject("Skin") };
+        typeof(CONSkinnerController).GetField("_healthUp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Resources.Load<GameObject>("Cars/Car_0").GetComponent<CONSkinnerController>(), skins);
+        foreach (GUIGarageBricks bricks in garage.GetComponentsInChildren<GUIGarageBricks>(true))
+        {
+            bricks.gameObject.AddComponent<RectTransform>();
+            typeof(GUIGarageBricks).GetField("_countUpgrades", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bricks, 4);
+            var animators = (List<Animator>)typeof(GUIGarageBricks).GetField("_animators", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bricks);
+            for (int i = 0; i < 5; i++)
+                animators.Add(new GameObject("Brick", typeof(Image), typeof(Animator)) { transform = { parent = bricks.transform } }.GetComponent<Animator>());
+        }
         garage.view.TutorialArrow.SetActive(false);
         garage.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
@@ -474,9 +489,39 @@ public class OnboardingTests : Scene
         Assert.Equal(!upgrade, GUIUpperPanel.Instance.ButtonsInteractable);
         if (upgrade)
         {
-            Assert.Equal("She runs again. Go and find them!", dialogue.GetComponentInChildren<Text>().text);
+            Text line = dialogue.GetComponentInChildren<Text>();
+            Button next = dialogue.GetComponentInChildren<Button>();
+            Animator animator = dialogue.GetComponentInChildren<Animator>();
+            Func<string, object> field = name => typeof(GUIGarageView).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(garage.view);
+            Action<Button> step = button =>
+            {
+                button.onClick.Invoke();
+                foreach (string state in new[] { "hudDialogueOn", "spawndialog2" })
+                {
+                    animator.CrossFade(state, 0.2f);
+                    PlayerLoop.RunFrames(2);
+                }
+                animator.Play("spawndialog2");
+                PlayerLoop.RunFrames(2);
+            };
+            Assert.Equal("You brought armour blueprints. Let's make your car tougher.", line.text);
             Assert.False(garage.view.previewButton.gameObject.activeSelf);
-            dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+            step(next);
+            Assert.Equal("Tap the armour upgrade.", line.text);
+            Assert.False(next.interactable);
+            step(((GUIGarageView.GarageUpgradeItem)field("_armorUpgrade")).buttonTutorial);
+            Assert.Equal("Now buy it.", line.text);
+            step((Button)typeof(GUIGarageBuyPanelNew).GetField("_buyUpgrade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field("_buyPanelTutorialNew")));
+            Assert.Equal("When the parts are ready, set them on the car.", line.text);
+            Assert.Equal(1, ProgressCokies.shop.bluePrintArmor);
+            ProgressCokies.shop.upgrades[0].timerStart = ProgressCokies.shop.upgrades[0].timerStart.AddSeconds(-61);
+            PlayerLoop.RunFrames(2);
+            GUIGarageBuyInfo info = Array.Find((GUIGarageBuyInfo[])field("infosTutorial"), i => i.upKey == "Armor" && i.Activated);
+            step((Button)typeof(GUIGarageBuyInfo).GetField("_setButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(info));
+            Assert.Equal("Well done! Your car takes more hits now.", line.text);
+            Assert.Equal(1, ProgressCokies.shop.cars[0].armorProgress);
+            Assert.True(next.interactable);
+            next.onClick.Invoke();
             Assert.True(garage.view.TutorialArrow.activeSelf);
             Assert.True(garage.view.previewButton.gameObject.activeSelf);
             Assert.True(GUIUpperPanel.Instance.ButtonsInteractable);
