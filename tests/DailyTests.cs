@@ -470,11 +470,8 @@ public class DailyTests : Scene
         Assert.Equal(money, ProgressCokies.shop.Money);
         MissionLoadMultiTasks.findBl = string.Empty;
 
-        // Fuel blueprints from level 2's boxes go to the quest, the one past its need to the player; armour ones to the player.
-        SCRTasksRelations.TaskItem task = ConfigLoader.TaskRelations.Task(2);
-        DPRewards.Reward[] rewards = task.rewards;
-        task.rewards = new[] { new DPRewards.Reward { TypeReward = "BluePrintArmor", Suma = 2 }, new DPRewards.Reward { TypeReward = "BluePrintFuel", Suma = 2 } };
-        MANBaseManager.taskId = 2;
+        // Fuel blueprints from mission 6's boxes go to the quest, the one past its need to the player; armour ones to the player.
+        MANBaseManager.taskId = 6;
         try
         {
             GameObject finish = Go("FinishWindow");
@@ -487,7 +484,7 @@ public class DailyTests : Scene
             Assert.Equal(1, exactor.MyValues);
             Assert.Equal(1, ProgressCokies.shop.bluePrintFuel);
         }
-        finally { task.rewards = rewards; MANBaseManager.taskId = -1; }
+        finally { MANBaseManager.taskId = -1; }
 
         // Back in the saloon the Exactor waits with the reward mark and pays.
         saloon.gameObject.SetActive(true);
