@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -33,5 +35,129 @@ public abstract class Scene : IDisposable
     {
         PlayerLoop.Reset();
         try { Directory.Delete(saveDir, true); } catch (IOException) { }
+    }
+
+    const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    // A field of o, declared by its class or one it derives from.
+    static FieldInfo Field(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(name, Declared) != null)
+                return t.GetField(name, Declared);
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    protected static void Set(object o, string field, object value) { Field(o, field).SetValue(o, value); }
+
+    protected static T Get<T>(object o, string field) { return (T)Field(o, field).GetValue(o); }
+
+    // A new object under parent (none: at the scene's root), then the components given.
+    protected static GameObject Child(Transform parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        foreach (Type t in components)
+            go.AddComponent(t);
+        return go;
+    }
+
+    protected static T Child<T>(Transform parent, string name = null) where T : Component
+    {
+        return Child(parent, name ?? typeof(T).Name, typeof(T)).GetComponent<T>();
+    }
+
+    // A scene object as Unity loads it: T on an inactive object (named after T unless a name is given) under parent,
+    // its serialized references filled (see Fill); the test, or its parent, activates it.
+    protected static T Make<T>(Transform parent = null, string name = null, int depth = 1, int items = 0) where T : Component
+    {
+        GameObject go = Child(parent, name ?? typeof(T).Name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        Fill(c, go.transform, depth, items);
+        return c;
+    }
+
+    // What Unity's loader gives the serialized fields (public or [SerializeField]; not [NonSerialized] or [HideInInspector])
+    // that the scene links and the test left empty: "" for a string, an empty list, and for a GameObject or a component
+    // an object of its own, named after the field, under parent in a frame of its own (the code hides and sizes widgets
+    // through transform.parent). The engine's and the plug-ins' components are active; the game's own are made while depth
+    // lasts, inactive as windows are (unless not hide), and filled in turn with one less depth. An array or a list of
+    // objects gets `items` of them. [Serializable] classes and structs of the game are filled in turn, three deep.
+    // A type in shared is made once and linked wherever the scene links it.
+    protected static void Fill(object o, Transform parent, int depth = 1, int items = 0, bool hide = true, Dictionary<Type, Component> shared = null, int nest = 0)
+    {
+        for (Type t = o.GetType(); t != typeof(object) && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(Declared))
+            {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsNotSerialized || f.IsInitOnly || f.IsDefined(typeof(HideInInspector), false))
+                    continue;
+                Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                object v = f.GetValue(o);
+                if (v is UnityEngine.Object && (UnityEngine.Object)v)
+                    continue;
+                if (ft == typeof(string))
+                {
+                    if (v == null)
+                        f.SetValue(o, "");
+                }
+                else if (e != null)
+                {
+                    IList list = (IList)v;
+                    if (list != null && list.Count > 0)
+                        continue;
+                    var made = new List<object>();
+                    for (int i = 0; i < items; i++)
+                        made.Add(Part(e, f.Name + i, parent, depth, items, hide, shared));
+                    made.RemoveAll(x => x == null);
+                    if (ft.IsArray)
+                    {
+                        Array a = Array.CreateInstance(e, made.Count);
+                        for (int i = 0; i < made.Count; i++)
+                            a.SetValue(made[i], i);
+                        f.SetValue(o, a);
+                    }
+                    else
+                    {
+                        list = list ?? (IList)Activator.CreateInstance(ft);
+                        foreach (object x in made)
+                            list.Add(x);
+                        f.SetValue(o, list);
+                    }
+                }
+                else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
+                {
+                    object n = Part(ft, f.Name, parent, depth, items, hide, shared);
+                    if (n != null)
+                        f.SetValue(o, n);
+                }
+                else if (nest < 3 && ft.Assembly == typeof(GlobalGame).Assembly && ft.IsSerializable && !ft.IsEnum && !ft.IsAbstract
+                    && (ft.IsValueType || ft.GetConstructor(Type.EmptyTypes) != null))
+                {
+                    v = v ?? Activator.CreateInstance(ft);
+                    Fill(v, parent, depth, items, hide, shared, nest + 1);
+                    f.SetValue(o, v);
+                }
+            }
+    }
+
+    static object Part(Type t, string name, Transform parent, int depth, int items, bool hide, Dictionary<Type, Component> shared)
+    {
+        bool own = t.Assembly == typeof(GlobalGame).Assembly;
+        Component c;
+        if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || own && depth <= 0))
+            return null;
+        if (shared != null && shared.TryGetValue(t, out c) && c)
+            return c;
+        GameObject go = Child(Child(parent, name + "Frame", typeof(RectTransform)).transform, name, typeof(RectTransform));
+        if (t == typeof(GameObject))
+            return go;
+        go.SetActive(!own || !hide);
+        c = go.AddComponent(t);
+        if (shared != null && shared.ContainsKey(t))
+            shared[t] = c;
+        if (own)
+            Fill(c, go.transform, depth - 1, items, hide, shared);
+        return c;
     }
 }

@@ -12,32 +12,19 @@ using Xunit;
 // J52 Facebook, J53 Google Play Games, J54 cloud save, J55 local notifications, J56 analytics.
 public class SocialTests : Scene
 {
-    // Builds a scene object with T on it; every empty object or component field the scene would link gets one of its own.
+    // A scene object with T on it, set up and activated.
     static T Build<T>(Action<T> setup = null) where T : Component
     {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.GetValue(c) != null)
-                continue;
-            GameObject child = new GameObject(f.Name);
-            child.transform.SetParent(go.transform);
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, child.AddComponent<CanvasGroup>().gameObject);
-            else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-                f.SetValue(c, child.AddComponent(f.FieldType));
-        }
+        T c = Make<T>();
         if (setup != null)
             setup(c);
-        go.SetActive(true);
+        c.gameObject.SetActive(true);
         return c;
     }
 
     static GameObject Linked(Component c, string field)
     {
-        object v = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c);
+        object v = Get<object>(c, field);
         return v is GameObject ? (GameObject)v : ((Component)v).gameObject;
     }
 
@@ -52,7 +39,12 @@ public class SocialTests : Scene
     {
         GlobalGame.Init();
         SignedOutOfFacebook();
-        SettingCrossMenu settings = Build<SettingCrossMenu>();
+        // The settings panels hold the canvas groups that the menu fades.
+        SettingCrossMenu settings = Build<SettingCrossMenu>(s =>
+        {
+            foreach (GameObject panel in new[] { s.LanguagePanel, s.ControlsPanel, s.CreditsPanel, s.AudioPanel, s.TutorialPanel, s.ProgressResetPanel })
+                panel.AddComponent<CanvasGroup>();
+        });
         PlayerLoop.RunFrames(1);
         Assert.True(Linked(settings, "SingIn").activeSelf);
 
