@@ -82,11 +82,11 @@ public class AdsTests : Scene
     public void MenuVideoGivesGoldOrCoinsAndLowersTheCapUntilNoVideoIsLeft()
     {
         Launch();
-        Build<GUIUpperPanel>().gameObject.SetActive(true);
-        LogicCrossMenu menu = Build<LogicCrossMenu>();
+        Make<GUIUpperPanel>(items: 3).gameObject.SetActive(true);
+        LogicCrossMenu menu = Make<LogicCrossMenu>(items: 3);
         menu.enabled = false;
         menu.gameObject.SetActive(true);
-        GUIRewardVideoWindow window = Build<GUIRewardVideoWindow>();
+        GUIRewardVideoWindow window = Make<GUIRewardVideoWindow>(items: 3);
         int gold = ProgressCokies.shop.premMoney, coins = ProgressCokies.shop.money, fuel = ProgressCokies.progressGame.CountFuel;
 
         window.Show(null);
@@ -169,7 +169,7 @@ public class AdsTests : Scene
     static void Launch()
     {
         GameObject prefab = Resources.Load<GameObject>("Logic/LoadSorryGuys");
-        Fill(prefab.AddComponent<GUIAdvertWindow>(), prefab.transform);
+        Fill(prefab.AddComponent<GUIAdvertWindow>(), prefab.transform, items: 3);
         GlobalGame.Init();
     }
 
@@ -195,11 +195,11 @@ public class AdsTests : Scene
 
     static LogicHUDController RaceHud()
     {
-        LogicHUDController hud = Build<LogicHUDController>();
+        LogicHUDController hud = Make<LogicHUDController>(items: 3);
         hud.enabled = false;
         hud.gameObject.SetActive(true);
-        hud.HUD.ExitFinich = Part(Part(hud.transform, "FinishButtons").transform, "Exit").AddComponent<Button>();
-        hud.HUD.ResetFinich = Part(hud.transform, "Reset").AddComponent<Button>();
+        hud.HUD.ExitFinich = Child(Child(hud.transform, "FinishButtons").transform, "Exit").AddComponent<Button>();
+        hud.HUD.ResetFinich = Child(hud.transform, "Reset").AddComponent<Button>();
         hud.HUD.ExitFinich.transform.parent.gameObject.SetActive(false);
         return hud;
     }
@@ -208,53 +208,7 @@ public class AdsTests : Scene
     static void Finish<T>(LogicHUDController hud) where T : Component
     {
         var deactivate = typeof(T).GetMethod("Deactivate", BindingFlags.NonPublic | BindingFlags.Instance);
-        hud.StartCoroutine((IEnumerator)deactivate.Invoke(Build<T>(), null));
+        hud.StartCoroutine((IEnumerator)deactivate.Invoke(Make<T>(items: 3), null));
         PlayerLoop.RunFrames(1);
-    }
-
-    // A component on an inactive object with the scene's references: engine parts as children, the game's own
-    // components on inactive children.
-    static T Build<T>() where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        Fill(c, go.transform);
-        return c;
-    }
-
-    static void Fill(object target, Transform parent)
-    {
-        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-        {
-            if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
-                continue;
-            Type t = f.FieldType;
-            object v = null;
-            if (t == typeof(GameObject))
-                v = Part(parent, f.Name);
-            else if (t == typeof(GameObject[]))
-                v = new[] { Part(parent, f.Name), Part(parent, f.Name), Part(parent, f.Name) };
-            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
-            {
-                GameObject g = Part(parent, f.Name);
-                g.SetActive(t.Assembly == typeof(GameObject).Assembly);
-                v = g.AddComponent(t);
-            }
-            else if (t.IsValueType && t.Assembly == typeof(AdvertWrapper).Assembly && t.IsDefined(typeof(SerializableAttribute), false))
-            {
-                v = Activator.CreateInstance(t);
-                Fill(v, parent);
-            }
-            if (v != null && (t.IsValueType || f.GetValue(target) == null))
-                f.SetValue(target, v);
-        }
-    }
-
-    static GameObject Part(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return go;
     }
 }
