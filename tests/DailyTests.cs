@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,53 +6,30 @@ using Xunit;
 // J23 daily chest, J24 daily tasks, J25 week missions, J26 the exactor quest.
 public class DailyTests : Scene
 {
-    static T Add<T>(string name, Transform parent = null) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent);
-        return go.AddComponent<T>();
-    }
-
-    static GameObject Go(string name, Transform parent = null)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent);
-        return go;
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-    }
-
     static Button[] Buttons(int n)
     {
         Button[] b = new Button[n];
-        for (int i = 0; i < n; i++) b[i] = Add<Button>("Button" + i);
+        for (int i = 0; i < n; i++) b[i] = Child<Button>(null, "Button" + i);
         return b;
     }
 
     // The CrossMenu scene's menu logic and upper bar (the bar's shop panel is not in these scenes).
     static void Menu()
     {
-        GameObject go = Go("LogicCrossMenu");
+        GameObject go = Child(null, "LogicCrossMenu");
         go.SetActive(false);
         LogicCrossMenu menu = go.AddComponent<LogicCrossMenu>();
         menu.enabled = false;
         go.SetActive(true);
-        menu.PointObjectAdvertising = Go("Video");
-        menu.PointObjectWeek = Go("Week");
-        menu.PointObjectBox = Go("Box");
-        menu.boxRenderer = Add<MeshRenderer>("Chest");
-        GameObject bar = Go("UpperPanel");
+        menu.PointObjectAdvertising = Child(null, "Video");
+        menu.PointObjectWeek = Child(null, "Week");
+        menu.PointObjectBox = Child(null, "Box");
+        menu.boxRenderer = Child<MeshRenderer>(null, "Chest");
+        GameObject bar = Child(null, "UpperPanel");
         bar.SetActive(false);
-        GUIUpperPanel upper = Wire(bar.AddComponent<GUIUpperPanel>());
-        GameObject shop = Go("Shop", bar.transform);
+        GUIUpperPanel upper = bar.AddComponent<GUIUpperPanel>();
+        Fill(upper, bar.transform, 0);
+        GameObject shop = Child(bar.transform, "Shop");
         shop.SetActive(false);
         upper._newShopPanel = shop.AddComponent<GUIShopMagazine>();
         bar.SetActive(true);
@@ -63,48 +39,48 @@ public class DailyTests : Scene
     static GUITimerOpenNextBox Chest()
     {
         Menu();
-        GUIDailyRewards rewards = Add<GUIDailyRewards>("DailyRewards");
+        GUIDailyRewards rewards = Child<GUIDailyRewards>(null, "DailyRewards");
         rewards.materialsBox = new SkinnedMeshRenderer[0];
-        rewards.takeAward = Add<Button>("Take");
-        rewards.takeAwardTint = Add<Button>("TakeTint");
+        rewards.takeAward = Child<Button>(null, "Take");
+        rewards.takeAwardTint = Child<Button>(null, "TakeTint");
         rewards.boxReward = Buttons(3);
-        rewards.AninChest = Add<Animator>("Chest");
-        rewards.AnimCardMix = Add<Animator>("Mix");
-        rewards.AnimTakereward = Add<Animator>("TakeReward");
-        rewards.CardObj = Go("Card");
-        rewards.ItemObj = Go("Item");
-        for (int i = 0; i < 3; i++) Add<Text>("Item" + i, rewards.ItemObj.transform);
+        rewards.AninChest = Child<Animator>(null, "Chest");
+        rewards.AnimCardMix = Child<Animator>(null, "Mix");
+        rewards.AnimTakereward = Child<Animator>(null, "TakeReward");
+        rewards.CardObj = Child(null, "Card");
+        rewards.ItemObj = Child(null, "Item");
+        for (int i = 0; i < 3; i++) Child<Text>(rewards.ItemObj.transform, "Item" + i);
         rewards.Rewards = new GameObject[7];
-        for (int i = 0; i < 7; i++) rewards.Rewards[i] = Go("Reward" + i);
+        for (int i = 0; i < 7; i++) rewards.Rewards[i] = Child(null, "Reward" + i);
         rewards.contents = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            rewards.contents[i] = Go("Content" + i);
-            for (int j = 0; j < 11; j++) Add<Text>("C" + j, rewards.contents[i].transform);
+            rewards.contents[i] = Child(null, "Content" + i);
+            for (int j = 0; j < 11; j++) Child<Text>(rewards.contents[i].transform, "C" + j);
         }
         rewards.gameObject.SetActive(false);
 
-        GUITimerOpenNextBox box = Add<GUITimerOpenNextBox>("BoxWindow");
-        box.timer = Add<Text>("Timer");
-        Set(box, "PriceOpenBox", Add<Text>("Price"));
+        GUITimerOpenNextBox box = Child<GUITimerOpenNextBox>(null, "BoxWindow");
+        box.timer = Child<Text>(null, "Timer");
+        Set(box, "PriceOpenBox", Child<Text>(null, "Price"));
         Set(box, "timeSkip", 30f);
-        Set(box, "btnClose", Add<Button>("Close"));
-        Button skip = Add<Button>("Skip");
-        Add<Text>("SkipText", skip.transform);
+        Set(box, "btnClose", Child<Button>(null, "Close"));
+        Button skip = Child<Button>(null, "Skip");
+        Child<Text>(skip.transform, "SkipText");
         Set(box, "skipReward", skip);
-        Set(box, "openBox", Add<Button>("Open"));
-        Set(box, "buyBoxBtn", Add<Button>("Buy"));
-        Set(box, "localizedSkip", Add<SmartLocalization.Editor.LocalizedText>("SkipKey"));
+        Set(box, "openBox", Child<Button>(null, "Open"));
+        Set(box, "buyBoxBtn", Child<Button>(null, "Buy"));
+        Set(box, "localizedSkip", Child<SmartLocalization.Editor.LocalizedText>(null, "SkipKey"));
         Set(box, "rewards", rewards);
-        Set(box, "openChest", Add<Animator>("OpenChest"));
-        GameObject panel = Go("Panel", box.transform);
+        Set(box, "openChest", Child<Animator>(null, "OpenChest"));
+        GameObject panel = Child(box.transform, "Panel");
         panel.SetActive(false);
         Set(box, "_gameObject", panel);
-        Set(box, "connectFail", Go("ConnectFail"));
+        Set(box, "connectFail", Child(null, "ConnectFail"));
         GameObject[] marks = new GameObject[3];
-        for (int i = 0; i < 3; i++) marks[i] = Go("Mark", Add<CanvasGroup>("Slot" + i).transform);
+        for (int i = 0; i < 3; i++) marks[i] = Child(Child<CanvasGroup>(null, "Slot" + i).transform, "Mark");
         Set(box, "animationOpenBox", marks);
-        Set(box, "animatorSkipTime", Add<Animator>("SkipTime"));
+        Set(box, "animatorSkipTime", Child<Animator>(null, "SkipTime"));
         PlayerLoop.RunFrames(1);
         return box;
     }
@@ -175,22 +151,22 @@ public class DailyTests : Scene
 
     static GUIDailyTaskWindow TaskWindow()
     {
-        GameObject root = Go("DailyTasks");
+        GameObject root = Child(null, "DailyTasks");
         root.SetActive(false);
         GUIDailyTaskWindow w = root.AddComponent<GUIDailyTaskWindow>();
-        w.closeBtn = Add<Button>("Close");
-        w.closeBtnTab = Add<Button>("CloseTab");
-        w.timeText = Add<Text>("Time");
-        GUIDailyTaskItem p = Add<GUIDailyTaskItem>("Item", Go("List", root.transform).transform);
-        p.Description = Add<Text>("Description", p.transform);
-        p.Claim = Add<Button>("Claim", p.transform);
-        p.ProgressBar = Add<Image>("Bar", Go("BarBack", p.transform).transform);
-        p.ProgressText = Add<Text>("Progress", p.transform);
-        p.RewardText = Add<Text>("Reward", p.transform);
-        p.CompletedText = Go("Completed", p.transform);
-        p.coinIco = Go("Coin", p.transform);
-        p.goldIco = Go("Gold", p.transform);
-        p.fuelIco = Go("Fuel", p.transform);
+        w.closeBtn = Child<Button>(null, "Close");
+        w.closeBtnTab = Child<Button>(null, "CloseTab");
+        w.timeText = Child<Text>(null, "Time");
+        GUIDailyTaskItem p = Child<GUIDailyTaskItem>(Child(root.transform, "List").transform, "Item");
+        p.Description = Child<Text>(p.transform, "Description");
+        p.Claim = Child<Button>(p.transform, "Claim");
+        p.ProgressBar = Child<Image>(Child(p.transform, "BarBack").transform, "Bar");
+        p.ProgressText = Child<Text>(p.transform, "Progress");
+        p.RewardText = Child<Text>(p.transform, "Reward");
+        p.CompletedText = Child(p.transform, "Completed");
+        p.coinIco = Child(p.transform, "Coin");
+        p.goldIco = Child(p.transform, "Gold");
+        p.fuelIco = Child(p.transform, "Fuel");
         w.prototype = p;
         root.SetActive(true);
         PlayerLoop.RunFrames(2);
@@ -247,32 +223,32 @@ public class DailyTests : Scene
     static GUIWeekGameTasks WeekWindow()
     {
         Menu();
-        GameObject root = Go("WeekTasks");
+        GameObject root = Child(null, "WeekTasks");
         root.SetActive(false);
         GUIWeekGameTasks w = root.AddComponent<GUIWeekGameTasks>();
-        w.timeText = Add<Text>("Time");
-        w.containerObject = Add<RectTransform>("List", root.transform);
-        GUIGameMissionItem p = Add<GUIGameMissionItem>("Item", w.containerObject);
-        p.CompletedText = Go("Completed", p.transform);
-        p.Description = Add<Text>("Description", p.transform);
-        p.Claim = Add<Button>("Claim", p.transform);
-        p.ProgressBar = Add<Image>("Bar", Go("BarBack", p.transform).transform);
-        p.ProgressText = Add<Text>("Progress", p.transform);
-        p.RewardText = Add<Text>("Reward", p.transform);
-        p.coinIco = p.goldIco = p.fuelIco = p.bparIco = p.bpdmIco = p.bpenIco = p.bpflIco = p.bpc4Ico = Go("Ico", p.transform);
+        w.timeText = Child<Text>(null, "Time");
+        w.containerObject = Child<RectTransform>(root.transform, "List");
+        GUIGameMissionItem p = Child<GUIGameMissionItem>(w.containerObject, "Item");
+        p.CompletedText = Child(p.transform, "Completed");
+        p.Description = Child<Text>(p.transform, "Description");
+        p.Claim = Child<Button>(p.transform, "Claim");
+        p.ProgressBar = Child<Image>(Child(p.transform, "BarBack").transform, "Bar");
+        p.ProgressText = Child<Text>(p.transform, "Progress");
+        p.RewardText = Child<Text>(p.transform, "Reward");
+        p.coinIco = p.goldIco = p.fuelIco = p.bparIco = p.bpdmIco = p.bpenIco = p.bpflIco = p.bpc4Ico = Child(p.transform, "Ico");
         w.prototype = p;
-        w.valueTxt = Add<Text>("Value");
-        w.pbrComplete = Add<Image>("CompleteBar");
-        w.ClaimeBtn = Add<Button>("ClaimAll");
-        w.TextIsComplete = Go("Done");
-        w.pbrParent = Go("BarParent");
-        Set(w, "objGlow", Go("Glow"));
-        w.canvasAlpha = Add<CanvasGroup>("Alpha");
-        w.CarIsComplete = Go("CarDone");
-        w.ParentCar = Go("Car");
-        GUIWeekGameReward reward = Add<GUIWeekGameReward>("Reward");
-        Set(reward, "_animationReward", Add<Animator>("RewardAnim"));
-        Set(reward, "value", Add<Text>("RewardValue"));
+        w.valueTxt = Child<Text>(null, "Value");
+        w.pbrComplete = Child<Image>(null, "CompleteBar");
+        w.ClaimeBtn = Child<Button>(null, "ClaimAll");
+        w.TextIsComplete = Child(null, "Done");
+        w.pbrParent = Child(null, "BarParent");
+        Set(w, "objGlow", Child(null, "Glow"));
+        w.canvasAlpha = Child<CanvasGroup>(null, "Alpha");
+        w.CarIsComplete = Child(null, "CarDone");
+        w.ParentCar = Child(null, "Car");
+        GUIWeekGameReward reward = Child<GUIWeekGameReward>(null, "Reward");
+        Set(reward, "_animationReward", Child<Animator>(null, "RewardAnim"));
+        Set(reward, "value", Child<Text>(null, "RewardValue"));
         reward.gameObject.SetActive(false);
         w.rewardWindows = reward;
         root.SetActive(true);
@@ -296,7 +272,7 @@ public class DailyTests : Scene
         // Two kamikadze rammed in a race; one that blows itself up counts nothing.
         foreach (ACTDamageObject.eTypeDamage death in new[] { ACTDamageObject.eTypeDamage.Ram, ACTDamageObject.eTypeDamage.DestroyByHimself, ACTDamageObject.eTypeDamage.Ram })
         {
-            GameObject car = Go("Kamikadze");
+            GameObject car = Child(null, "Kamikadze");
             car.SetActive(false);
             CONEnemyVehicleKamikadze enemy = car.AddComponent<CONEnemyVehicleKamikadze>();
             enemy.deathGenerators = new GenerationEventInPool[0];
@@ -368,60 +344,35 @@ public class DailyTests : Scene
         Assert.Equal(0, m.daydailyreward);
     }
 
-    // Each empty serialized engine reference (also inside the component's structs) gets an object of its own, as the scene holds one.
-    static T Wire<T>(T c) where T : Component
-    {
-        Fill(c, c.transform);
-        return c;
-    }
-
-    static void Fill(object target, Transform parent)
-    {
-        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            Type t = f.FieldType;
-            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
-                continue;
-            if (t.IsValueType && t.Assembly == typeof(SaloonMan).Assembly && !t.IsEnum)
-            {
-                object v = f.GetValue(target);
-                Fill(v, parent);
-                f.SetValue(target, v);
-            }
-            else if (f.GetValue(target) == null && (t == typeof(GameObject) || t.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(t)))
-            {
-                GameObject go = Go(f.Name, parent);
-                f.SetValue(target, t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t));
-            }
-        }
-    }
-
     // A task giver with its new-task mark, reward mark and tutorial hand.
     static void Giver(Transform row, GameObject go)
     {
         go.transform.SetParent(row);
         foreach (Type t in new[] { typeof(RectTransform), typeof(Button), typeof(Image), typeof(CanvasGroup) }) go.AddComponent(t);
-        for (int i = 0; i < 3; i++) Go("Mark" + i, go.transform);
+        for (int i = 0; i < 3; i++) Child(go.transform, "Mark" + i);
     }
 
     // The CrossMenu scene on the saloon, under the upper bar: two mission givers and the Exactor, last in their row.
     static SaloonMan Saloon()
     {
         Menu();
-        GameObject go = Go("Saloon");
+        GameObject go = Child(null, "Saloon");
         go.SetActive(false);
-        SaloonMan s = Wire(go.AddComponent<SaloonMan>());
-        Set(s, "fbcomplete", Wire(Add<FBSaloonComplete>("Prints", go.transform)));
+        SaloonMan s = go.AddComponent<SaloonMan>();
+        Fill(s, go.transform, 0);
+        FBSaloonComplete prints = Child<FBSaloonComplete>(go.transform, "Prints");
+        Fill(prints, prints.transform, 0);
+        Set(s, "fbcomplete", prints);
         s.transformLayout = s.parentGO.gameObject.AddComponent<GUITransformLayout>();
-        for (int i = 0; i < 2; i++) Giver(s.parentGO, Go("Giver" + i));
+        for (int i = 0; i < 2; i++) Giver(s.parentGO, Child(null, "Giver" + i));
         Giver(s.parentGO, s.TaskGiver);
         for (int i = 0; i < 2; i++)
         {
-            Add<Text>("Line" + i, s.dialogPack);
-            Add<RawImage>("Icon", Go("Prize" + i, Get<GameObject>(s, "PrizeZone").transform).transform);
-            Add<Text>("Count" + i, Get<GameObject>(s, "TextReward").transform);
+            Child<Text>(s.dialogPack, "Line" + i);
+            Child<RawImage>(Child(Get<GameObject>(s, "PrizeZone").transform, "Prize" + i).transform, "Icon");
+            Child<Text>(Get<GameObject>(s, "TextReward").transform, "Count" + i);
         }
-        Set(s, "_missionText", Add<SmartLocalization.Editor.LocalizedText>("MissionText", go.transform));
+        Set(s, "_missionText", Child<SmartLocalization.Editor.LocalizedText>(go.transform, "MissionText"));
         s.accept.gameObject.AddComponent<CanvasGroup>();
         s.dialogWindow.SetActive(false);
         go.SetActive(true);
@@ -477,7 +428,7 @@ public class DailyTests : Scene
         MANBaseManager.taskId = 2;
         try
         {
-            GameObject finish = Go("FinishWindow");
+            GameObject finish = Child(null, "FinishWindow");
             finish.SetActive(false);
             RewardWinBox box = finish.AddComponent<RewardWinBox>();
             box.GetRewardFromBox();
