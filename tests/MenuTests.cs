@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,82 +8,18 @@ using Xunit;
 // J51 rate us, J57 audio, J58 back button.
 public class MenuTests : Scene
 {
-    // An inactive object holding T, whose engine-typed fields (objects, texts, buttons ...) get children of their own,
-    // as the scene would hold them; activate it to run Awake/OnEnable.
-    static T Make<T>(string name, Transform parent = null) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        if (parent != null)
-            go.transform.SetParent(parent);
-        T c = go.AddComponent<T>();
-        Fill(c, go.transform);
-        return c;
-    }
-
-    static void Fill(object o, Transform parent)
-    {
-        for (Type t = o.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type ft = f.FieldType;
-                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
-                    continue;
-                object v = f.GetValue(o);
-                if (ft.IsValueType && ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly != typeof(GameObject).Assembly && !ft.IsEnum && !ft.IsPrimitive)
-                {
-                    Fill(v, parent);
-                    f.SetValue(o, v);
-                }
-                else if (v == null && Engine(ft))
-                    f.SetValue(o, Child(ft, f.Name, parent));
-                else if (v == null && ft.IsArray && Engine(ft.GetElementType()))
-                {
-                    Array a = Array.CreateInstance(ft.GetElementType(), 5);
-                    for (int i = 0; i < 5; i++)
-                        a.SetValue(Child(ft.GetElementType(), f.Name + i, parent), i);
-                    f.SetValue(o, a);
-                }
-                else if (v is List<GameObject> && ((List<GameObject>)v).Count == 0)
-                    for (int i = 0; i < 3; i++)
-                        ((List<GameObject>)v).Add((GameObject)Child(typeof(GameObject), f.Name + i, parent));
-            }
-    }
-
-    static bool Engine(Type t)
-    {
-        return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(GameObject).Assembly && !t.IsAbstract;
-    }
-
-    static object Child(Type t, string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return t == typeof(GameObject) ? (object)go : go.AddComponent(t);
-    }
-
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-    }
-
-    static T Get<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-    }
-
     // The shop panel, one tab button per SCRShopMagazine.eTypePurchases.
     static GUIShopMagazine Shop(Transform parent)
     {
-        GUIShopMagazine shop = Make<GUIShopMagazine>("Shop", parent);
-        Set(shop, "prototype", Make<GUISlotMagazine>("Slot", shop.transform));
-        shop.BestOfferWindow = Make<GUISlotMagazine>("BestOffer", shop.transform);
-        shop.MegaPack = Make<GUIShopMegapack>("MegaPack", shop.transform);
+        GUIShopMagazine shop = Make<GUIShopMagazine>(parent, "Shop", depth: 0, items: 5);
+        Set(shop, "prototype", Make<GUISlotMagazine>(shop.transform, "Slot", depth: 0, items: 5));
+        shop.BestOfferWindow = Make<GUISlotMagazine>(shop.transform, "BestOffer", depth: 0, items: 5);
+        shop.MegaPack = Make<GUIShopMegapack>(shop.transform, "MegaPack", depth: 0, items: 5);
         shop.MegaPack.megapacks = new List<GUISlotMegapack>();
         foreach (SCRShopMagazine.eTypePurchases tab in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
         {
             var button = new GUIShopMagazine.ShopTypeButton { typePanel = tab };
-            Fill(button, shop.transform);
+            Fill(button, shop.transform, depth: 0, items: 5);
             shop.typeButton.Add(button);
         }
         return shop;
@@ -94,19 +29,19 @@ public class MenuTests : Scene
     static LogicCrossMenu CrossMenu()
     {
         LogicCrossMenu.Enters.Clear();
-        GUIUpperPanel bar = Make<GUIUpperPanel>("UpperPanel");
+        GUIUpperPanel bar = Make<GUIUpperPanel>(null, "UpperPanel", depth: 0, items: 5);
         bar._newShopPanel = Shop(bar.transform);
-        bar.specialOffer = Make<GUISpecialOfferWindow>("SpecialOffer", bar.transform);
-        VisibleCrossMenu view = Make<VisibleCrossMenu>("View");
-        view.briefWindow = Make<GUIBriefingWindow>("Briefing", view.transform);
-        view.cloudSave = Make<GUICloudSave>("CloudSave", view.transform);
-        view.rewardVideo = Make<GUIRewardVideoWindow>("RewardVideo", view.transform);
-        view.weekMission = Make<GUIWeekGameTasks>("WeekTasks", view.transform);
+        bar.specialOffer = Make<GUISpecialOfferWindow>(bar.transform, "SpecialOffer", depth: 0, items: 5);
+        VisibleCrossMenu view = Make<VisibleCrossMenu>(null, "View", depth: 0, items: 5);
+        view.briefWindow = Make<GUIBriefingWindow>(view.transform, "Briefing", depth: 0, items: 5);
+        view.cloudSave = Make<GUICloudSave>(view.transform, "CloudSave", depth: 0, items: 5);
+        view.rewardVideo = Make<GUIRewardVideoWindow>(view.transform, "RewardVideo", depth: 0, items: 5);
+        view.weekMission = Make<GUIWeekGameTasks>(view.transform, "WeekTasks", depth: 0, items: 5);
         view.AreYouSure.SetActive(false);
         view.SettingPanel = Settings().gameObject;
-        LogicCrossMenu menu = Make<LogicCrossMenu>("LogicCrossMenu");
+        LogicCrossMenu menu = Make<LogicCrossMenu>(null, "LogicCrossMenu", depth: 0, items: 5);
         menu.ViewObjectCrossmenu = view;
-        menu.boxWindow = Make<GUITimerOpenNextBox>("BoxWindow", menu.transform);
+        menu.boxWindow = Make<GUITimerOpenNextBox>(menu.transform, "BoxWindow", depth: 0, items: 5);
         foreach (GameObject touched in new[] { menu.mapObject, menu.saloonObject, menu.settingsObject })
             touched.AddComponent<ClickObjectCrossmenu>();
         bar.gameObject.SetActive(true);
@@ -201,7 +136,7 @@ public class MenuTests : Scene
         ProgressCokies.progressGame.musicVolume = 0.5f;
         MusicManager.SetInterfaceMusic();
         AudioSource music = Source("InterfaceMusic");
-        SoundSetting setting = Make<SoundSetting>("Audio");
+        SoundSetting setting = Make<SoundSetting>(null, "Audio", depth: 0, items: 5);
         setting.gameObject.SetActive(true);
         Assert.Equal(0.5f, setting.musicSlider.value);
 
@@ -279,10 +214,10 @@ public class MenuTests : Scene
 
     static SettingCrossMenu Settings()
     {
-        SettingCrossMenu settings = Make<SettingCrossMenu>("Settings");
+        SettingCrossMenu settings = Make<SettingCrossMenu>(null, "Settings", depth: 0, items: 5);
         foreach (GameObject panel in new[] { settings.LanguagePanel, settings.ControlsPanel, settings.CreditsPanel, settings.AudioPanel, settings.TutorialPanel, settings.ProgressResetPanel })
             panel.AddComponent<CanvasGroup>();
-        settings.ResetProgress = Make<GUIResetProgress>("Reset", settings.ProgressResetPanel.transform);
+        settings.ResetProgress = Make<GUIResetProgress>(settings.ProgressResetPanel.transform, "Reset", depth: 0, items: 5);
         settings.ResetProgress.gameObject.SetActive(true);
         settings.gameObject.AddComponent<Animator>();
         return settings;
@@ -315,7 +250,7 @@ public class MenuTests : Scene
         settings.gameObject.SetActive(false);
         Assert.Equal(shown, ProgressCokies.progressGame.showTutorial);
 
-        var controls = Make<ContolsCrossMenu>("Controls");
+        var controls = Make<ContolsCrossMenu>(null, "Controls", depth: 0, items: 5);
         ProgressCokies.progressGame.controls = 1;
         controls.gameObject.SetActive(true);
         Assert.True(controls.ListControls[1].activeSelf && !controls.ListControls[0].activeSelf);
@@ -358,7 +293,7 @@ public class MenuTests : Scene
     public void RateUsOpensTheStoreForFourStarsOrMoreElseTheMail()
     {
         GlobalGame.Init();
-        GUIRateUs rate = Make<GUIRateUs>("RateUs");
+        GUIRateUs rate = Make<GUIRateUs>(null, "RateUs", depth: 0, items: 5);
         rate.gameObject.SetActive(true);
         PlayerLoop.RunFrames(1);
         Assert.False(rate.rateBtn.gameObject.activeSelf);
@@ -491,7 +426,7 @@ public class MenuTests : Scene
         GlobalGame.Init();
         CrossMenu();
         GUIUpperPanel bar = GUIUpperPanel.Instance;
-        GUINotCoinsWindow window = Make<GUINotCoinsWindow>("NotCoins");
+        GUINotCoinsWindow window = Make<GUINotCoinsWindow>(null, "NotCoins", depth: 0, items: 5);
         window.gameObject.AddComponent<Animator>();
         bar.CoinsWindow = window;
         window.gameObject.SetActive(true);
