@@ -68,13 +68,14 @@ public abstract class Scene : IDisposable
     }
 
     // A scene object as Unity loads it: T on an inactive object (named after T unless a name is given) under parent,
-    // its serialized references filled (see Fill); the test, or its parent, activates it.
-    protected static T Make<T>(Transform parent = null, string name = null, int depth = 1, int items = 0) where T : Component
+    // its serialized references filled (see Fill), then active if asked; else the test, or its parent, activates it.
+    protected static T Make<T>(Transform parent = null, string name = null, int depth = 1, int items = 0, bool active = false) where T : Component
     {
         GameObject go = Child(parent, name ?? typeof(T).Name);
         go.SetActive(false);
         T c = go.AddComponent<T>();
         Fill(c, go.transform, depth, items);
+        go.SetActive(active);
         return c;
     }
 

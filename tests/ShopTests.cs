@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -43,74 +42,28 @@ public class ShopTests : Scene, IDisposable
         GameObject canvas = new GameObject("Canvas");
         canvas.SetActive(false);
         upper = canvas.AddComponent<GUIUpperPanel>();
-        Wire(upper, canvas.transform);
-        upper.specialOffer = Wired<GUISpecialOfferWindow>("SpecialOffer", canvas.transform);
+        Fill(upper, canvas.transform, depth: 0, items: 4);
+        upper.specialOffer = Make<GUISpecialOfferWindow>(canvas.transform, "SpecialOffer", depth: 0, items: 4, active: true);
 
-        shop = upper._newShopPanel = Wired<GUIShopMagazine>("Shop", canvas.transform);
+        shop = upper._newShopPanel = Make<GUIShopMagazine>(canvas.transform, "Shop", depth: 0, items: 4, active: true);
         shop.gameObject.SetActive(false);
         foreach (SCRShopMagazine.eTypePurchases type in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
             if (type != SCRShopMagazine.eTypePurchases.BestOffer)
             {
                 var button = new GUIShopMagazine.ShopTypeButton { typePanel = type };
-                Wire(button, shop.transform);
+                Fill(button, shop.transform, depth: 0, items: 4);
                 shop.typeButton.Add(button);
             }
         Transform layout = shop.ShopLayout.transform;
-        typeof(GUIShopMagazine).GetField("prototype", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(shop, Wired<GUISlotMagazine>("Card", layout));
-        shop.BestOfferWindow = Wired<GUISlotMagazine>("BestOffer", shop.transform);
-        shop.MegaPack = Wired<GUIShopMegapack>("MegaPacks", shop.transform);
-        shop.MegaPack.megapacks = Enumerable.Range(0, 3).Select(i => Wired<GUISlotMegapack>("MegaPack", shop.MegaPack.transform)).ToList();
+        Set(shop, "prototype", Make<GUISlotMagazine>(layout, "Card", depth: 0, items: 4, active: true));
+        shop.BestOfferWindow = Make<GUISlotMagazine>(shop.transform, "BestOffer", depth: 0, items: 4, active: true);
+        shop.MegaPack = Make<GUIShopMegapack>(shop.transform, "MegaPacks", depth: 0, items: 4, active: true);
+        shop.MegaPack.megapacks = Enumerable.Range(0, 3).Select(i => Make<GUISlotMegapack>(shop.MegaPack.transform, "MegaPack", depth: 0, items: 4, active: true)).ToList();
 
         canvas.SetActive(true);
         shop.gameObject.SetActive(true);
         shop.typeButton[(int)tab].btnType.onClick.Invoke();
         slots = layout.GetComponentsInChildren<GUISlotMagazine>(true).Skip(1).ToList();
-    }
-
-    static GameObject Child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    static T Wired<T>(string name, Transform parent) where T : Component
-    {
-        T component = Child(name, parent).AddComponent<T>();
-        Wire(component, component.transform);
-        return component;
-    }
-
-    // Unity's loader gives each serialized reference its object; here every engine or plug-in one gets a child.
-    static void Wire(object target, Transform parent)
-    {
-        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            Type t = f.FieldType;
-            if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
-                continue;
-            if (t == typeof(GameObject) && f.GetValue(target) == null)
-                f.SetValue(target, Child(f.Name, parent));
-            else if (typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(GUIShopMagazine).Assembly && f.GetValue(target) == null)
-                f.SetValue(target, Child(f.Name, parent).AddComponent(t));
-            else if (t.IsArray && (t.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(t.GetElementType())) && f.GetValue(target) == null)
-            {
-                Array items = Array.CreateInstance(t.GetElementType(), 4);
-                for (int i = 0; i < 4; i++)
-                {
-                    GameObject go = Child(f.Name, parent);
-                    items.SetValue(t.GetElementType() == typeof(GameObject) ? (object)go : go.AddComponent(t.GetElementType()), i);
-                }
-                f.SetValue(target, items);
-            }
-            else if (t.IsValueType && t.Assembly == typeof(GUIShopMagazine).Assembly && !t.IsEnum)
-            {
-                object value = f.GetValue(target);
-                Wire(value, parent);
-                f.SetValue(target, value);
-            }
-        }
     }
 
     void Frames(int n) { PlayerLoop.RunFrames(n); }
@@ -246,7 +199,7 @@ public class ShopTests : Scene, IDisposable
         upper.ChangeTypePanel(GUIUpperPanel.eTypePanel.Crossmenu);
         Assert.True(upper.specialOffer.gameObject.activeSelf);
         Frames(1);
-        upper.specialOffer.transform.Find("shop").GetComponent<Button>().onClick.Invoke();
+        Get<Button>(upper.specialOffer, "shop").onClick.Invoke();
         Frames(60);
         Assert.True(shop.MegaPack.Active);
         Assert.True(shop.MegaPack.megapacks[1].SelectedmegaPack.activeSelf);
@@ -322,12 +275,12 @@ public class ShopTests : Scene, IDisposable
         root.SetActive(false);
         root.AddComponent<Animator>();
         var panel = root.AddComponent<GUIShopPanel>();
-        Wire(panel, root.transform);
+        Fill(panel, root.transform, depth: 0, items: 4);
         panel.decs = Enumerable.Range(0, 4).Select(i => new GUIShopPanel.ButtonsIncDec()).ToArray();
         foreach (GUIShopPanel.ButtonsIncDec dec in panel.decs)
-            Wire(dec, root.transform);
-        panel.succesfullWindow = Wired<GUIPurchaseSuccesful>("Success", root.transform);
-        panel.cancelWindow = Wired<GUINotificationWindow>("Cancel", root.transform);
+            Fill(dec, root.transform, depth: 0, items: 4);
+        panel.succesfullWindow = Make<GUIPurchaseSuccesful>(root.transform, "Success", depth: 0, items: 4, active: true);
+        panel.cancelWindow = Make<GUINotificationWindow>(root.transform, "Cancel", depth: 0, items: 4, active: true);
         panel.succesfullWindow.gameObject.SetActive(false);
         panel.cancelWindow.gameObject.SetActive(false);
         bool noMoney = false;
