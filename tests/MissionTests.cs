@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -334,21 +333,21 @@ public class MissionTests : Scene
         Activate(cam);
         new GameObject("pool").AddComponent<CarPoolEnemy>();
         LogicHUDController hud = Make<LogicHUDController>();
-        GUIBriefingGame brief = hud.brifWindows = Make<GUIBriefingGame>(hud.gameObject, false);
+        GUIBriefingGame brief = hud.brifWindows = Make<GUIBriefingGame>(hud.transform);
         hud.gameObject.AddComponent<RectTransform>();
         hud.HUD.gameObject.AddComponent<RectTransform>();
-        Fill(hud.HUD, hud.HUD.gameObject, 0);
+        Fill(hud.HUD, hud.HUD.transform);
         hud.HUD.Boosters = new[] { "Health", "Fuel", "Rocket" }.Select(n => Child(hud.HUD.transform, n).gameObject).ToArray();
         Array.ForEach(hud.HUD.Boosters, slot => slot.SetActive(false));
-        Fill(brief.startBriefing, brief.startBriefing.gameObject, 0);
-        Fill(brief.upperBarGame, brief.upperBarGame.gameObject, 0);
+        Fill(brief.startBriefing, brief.startBriefing.transform);
+        Fill(brief.upperBarGame, brief.upperBarGame.transform);
         Shop(brief.upperBarGame.shop);
-        Fill(brief.dialogues, brief.dialogues.gameObject, 0);
-        Fill(brief.noVideoAvailable, brief.noVideoAvailable.gameObject, 0);
+        Fill(brief.dialogues, brief.dialogues.transform);
+        Fill(brief.noVideoAvailable, brief.noVideoAvailable.transform);
         for (int i = 0; i < 3; i++)
         {
             var item = new GUIBriefingGame.BriefBoostersItem();
-            Fill(item, brief.gameObject, 1);
+            Fill(item, brief.transform);
             brief.listBoosters.Add(item);
         }
         foreach (MANTaskManager.eTypeTask task in new[] { MANTaskManager.eTypeTask.ToFinish, MANTaskManager.eTypeTask.KillEnemies })
@@ -359,7 +358,7 @@ public class MissionTests : Scene
         for (int i = 0; i < 4; i++)
             Child((i < 2 ? hud.HUD.TaskParent : hud.HUD.TaskParentPause).transform, "Task", typeof(Text));
         foreach (Image bar in new[] { hud.HUD.HpBarImage, hud.HUD.SupportHpBar })
-            bar.transform.SetParent(Child(hud.transform, "Frame", typeof(RectTransform), typeof(Image)), false);
+            bar.transform.SetParent(Child(hud.transform, "Frame", typeof(RectTransform), typeof(Image)).transform, false);
         hud.HUD.StatPlayer.AddComponent<RectTransform>();
         hud.HUD.PauseObject.AddComponent<Animator>();
         Activate(hud.HUD);
@@ -369,10 +368,10 @@ public class MissionTests : Scene
         var vehicle = prefab.AddComponent<CONVehicleController>();
         vehicle.wheels = new WheelCollider[0];
         vehicle.EngineModule = engine;
-        Fill(vehicle, prefab, 0);
+        Fill(vehicle, prefab.transform);
         CONPlayerControlls player = prefab.AddComponent<CONPlayerControlls>();
-        Fill(player, prefab, 0);
-        Fill(player.skinner, prefab, 0);
+        Fill(player, prefab.transform);
+        Fill(player.skinner, prefab.transform);
         Set(player, "_controlls", vehicle);
         var level = new GameObject("level");
         level.SetActive(false);
@@ -387,14 +386,14 @@ public class MissionTests : Scene
     // A shop panel as the scene holds it: its slot prototype, best offer, megapacks and a tab for each kind of purchase.
     static GUIShopMagazine Shop(GUIShopMagazine shop)
     {
-        Fill(shop, shop.gameObject, 0);
+        Fill(shop, shop.transform);
         foreach (Component part in new Component[] { Get<GUISlotMagazine>(shop, "prototype"), shop.BestOfferWindow, shop.MegaPack })
-            Fill(part, part.gameObject, 0);
+            Fill(part, part.transform);
         shop.MegaPack.megapacks = new List<GUISlotMegapack>();
         foreach (SCRShopMagazine.eTypePurchases tab in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
         {
             var button = new GUIShopMagazine.ShopTypeButton { typePanel = tab };
-            Fill(button, shop.gameObject, 1);
+            Fill(button, shop.transform);
             shop.typeButton.Add(button);
         }
         return shop;
@@ -419,21 +418,21 @@ public class MissionTests : Scene
         LogicCrossMenu.Enters.Clear();
         LogicCrossMenu.StartState = state;
         LogicCrossMenu cross = Make<LogicCrossMenu>();
-        cross.ViewObjectCrossmenu = Menu(cross.gameObject);
+        cross.ViewObjectCrossmenu = Menu(cross.transform);
         cross.boxRenderer = cross.gameObject.AddComponent<MeshRenderer>();
         cross.tutorial = null;
-        SaloonMan saloon = Make<SaloonMan>(cross.gameObject, false);
+        SaloonMan saloon = Make<SaloonMan>(cross.transform);
         cross.Saloon = saloon.gameObject;
-        Fill(Get<FBSaloonComplete>(saloon, "fbcomplete"), saloon.gameObject, 0);
+        Fill(Get<FBSaloonComplete>(saloon, "fbcomplete"), saloon.transform);
         saloon.transformLayout = saloon.parentGO.gameObject.AddComponent<GUITransformLayout>();
         for (int i = 0; i < 2; i++)
         {
-            Transform giver = Child(saloon.parentGO, "Giver" + i, typeof(RectTransform), typeof(Button), typeof(Image), typeof(CanvasGroup));
+            Transform giver = Child(saloon.parentGO, "Giver" + i, typeof(RectTransform), typeof(Button), typeof(Image), typeof(CanvasGroup)).transform;
             for (int j = 0; j < 3; j++)
                 Child(giver, "Mark" + j);
             Child(saloon.TaskGiver.transform, "Mark" + i);
             Child(saloon.dialogPack, "Line" + i, typeof(Text));
-            Child(Child(Get<GameObject>(saloon, "PrizeZone").transform, "Prize" + i), "Icon", typeof(RawImage));
+            Child(Child(Get<GameObject>(saloon, "PrizeZone").transform, "Prize" + i).transform, "Icon", typeof(RawImage));
             Child(Get<GameObject>(saloon, "TextReward").transform, "Count" + i, typeof(Text));
             Get<List<GameObject>>(saloon, "ListDialog").Add(Child(saloon.dialogWindow.transform, "Reward" + i, typeof(Text)).gameObject);
         }
@@ -441,7 +440,7 @@ public class MissionTests : Scene
         saloon.dialogWindow.SetActive(false);
 
         cross.ViewObjectCrossmenu.RealMap.SetActive(false);
-        MissionLoadMultiTasks map = cross.ViewObjectCrossmenu.Map = Make<MissionLoadMultiTasks>(cross.ViewObjectCrossmenu.RealMap);
+        MissionLoadMultiTasks map = cross.ViewObjectCrossmenu.Map = Make<MissionLoadMultiTasks>(cross.ViewObjectCrossmenu.RealMap.transform, active: true);
         Set(map, "_saloon", saloon);
         map.Saloon = saloon.gameObject;
         var scroll = Child(map.transform, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
@@ -450,14 +449,14 @@ public class MissionTests : Scene
         map.PointMap.ListNameScene = new List<SpamPosition>();
         foreach (SCRTasksRelations.TaskItem task in ConfigLoader.TaskRelations.tasks)
         {
-            SpamPosition point = Make<SpamPosition>(scroll.content.gameObject);
+            SpamPosition point = Make<SpamPosition>(scroll.content.transform, active: true);
             point.gameObject.AddComponent<RectTransform>();
             point.ListMission.Add(task.name);
             map.PointMap.ListNameScene.Add(point);
         }
         var holder = new GameObject("Prefabs");
         holder.SetActive(false);
-        PrototypeScript card = Make<PrototypeScript>(holder);
+        PrototypeScript card = Make<PrototypeScript>(holder.transform, active: true);
         card.AvatarsGanters.AddComponent<RawImage>();
         card._rewardText = new Text[3];
         card.chestClose = new GameObject[3];
@@ -473,76 +472,16 @@ public class MissionTests : Scene
         return cross;
     }
 
-    static VisibleCrossMenu Menu(GameObject parent = null)
+    static VisibleCrossMenu Menu(Transform parent = null)
     {
-        VisibleCrossMenu menu = Make<VisibleCrossMenu>(parent);
-        menu.briefWindow = Make<GUIBriefingWindow>(menu.gameObject, false);
+        VisibleCrossMenu menu = Make<VisibleCrossMenu>(parent, active: parent != null);
+        menu.briefWindow = Make<GUIBriefingWindow>(menu.transform);
         Activate(menu);
         return menu;
-    }
-
-    static Transform Child(Transform parent, string name, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(parent, false);
-        return go.transform;
     }
 
     static void Activate(Component c)
     {
         c.gameObject.SetActive(true);
-    }
-
-    // A scene object as Unity loads it: created asleep, its serialized references filled with objects of their types
-    // (the project's own components stay on inactive objects, so they do not wake), then activated by the test.
-    static T Make<T>(GameObject parent = null, bool active = true) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-            go.SetActive(active);
-        }
-        T c = go.AddComponent<T>();
-        Fill(c, go, 0);
-        return c;
-    }
-
-    static void Fill(object target, GameObject owner, int depth)
-    {
-        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type ft = f.FieldType;
-                if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || !ft.IsValueType && f.GetValue(target) != null)
-                    continue;
-                bool engine = ft.Assembly == typeof(GameObject).Assembly;
-                if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
-                {
-                    var child = new GameObject(f.Name);
-                    child.transform.SetParent(owner.transform, false);
-                    child.SetActive(engine || ft == typeof(GameObject));
-                    f.SetValue(target, ft == typeof(GameObject) ? (object)child : child.AddComponent(ft));
-                }
-                else if (ft.IsArray)
-                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (depth < 2 && !engine && ft.Assembly != typeof(object).Assembly && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsEnum)
-                {
-                    object value = f.GetValue(target) ?? Activator.CreateInstance(ft);
-                    Fill(value, owner, depth + 1);
-                    f.SetValue(target, value);
-                }
-            }
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 }
