@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -8,73 +7,6 @@ using Xunit;
 // J2 intro tutorial and cinematic, J3 garage onboarding, J4 context tutorials, J44 dialogues.
 public class OnboardingTests : Scene
 {
-    // The scene object with every empty serialized object field given a child object, as the scene asset would.
-    static T Build<T>(string name, int depth = 2) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        Fill(c, depth);
-        return c;
-    }
-
-    // Null serialized fields get what Unity's loader gives: "", empty lists and arrays, new [Serializable] objects,
-    // and a child object for object references (project components, hidden as windows are, while depth lasts).
-    static void Fill(Component c, int depth) { Fill(c, c, depth, 0); }
-
-    static void Fill(object o, Component c, int depth, int nest)
-    {
-        for (Type t = o.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(HideInInspector), false)) continue;
-                Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft;
-                object v = f.GetValue(o);
-                bool make = (e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e) && !e.IsAbstract)
-                    && (depth > 0 || e.Assembly == typeof(GameObject).Assembly);
-                if (ft == typeof(string) && v == null) f.SetValue(o, "");
-                else if (v == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
-                else if (ft.IsArray && v == null)
-                {
-                    Array arr = Array.CreateInstance(e, make ? 1 : 0);
-                    if (make) arr.SetValue(Make(e, c, f.Name, depth), 0);
-                    f.SetValue(o, arr);
-                }
-                else if (!ft.IsArray && typeof(Component).IsAssignableFrom(ft) && !(v as UnityEngine.Object) && Above(c, ft))
-                    f.SetValue(o, Above(c, ft));
-                else if (make && !ft.IsArray && !(v as UnityEngine.Object)) f.SetValue(o, Make(e, c, f.Name, depth));
-                else if (ft.IsSerializable && !ft.IsAbstract && !ft.IsPrimitive && !ft.IsEnum && nest < 3 && ft.Assembly == typeof(GUIUpperPanel).Assembly
-                    && (ft.IsValueType || ft.GetConstructor(Type.EmptyTypes) != null))
-                {
-                    if (v == null) v = Activator.CreateInstance(ft);
-                    Fill(v, c, depth, nest + 1);
-                    f.SetValue(o, v);
-                }
-            }
-    }
-
-    // A reference to a component of the object or of one above it, as scenes link a window to its owner.
-    static Component Above(Component c, Type t)
-    {
-        for (Transform p = c.transform; p != null; p = p.parent)
-            if (p.GetComponent(t)) return p.GetComponent(t);
-        return null;
-    }
-
-    static object Make(Type t, Component owner, string name, int depth)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(owner.transform);
-        if (t == typeof(GameObject)) return go;
-        Component c = go.GetComponent(t) ?? go.AddComponent(t);
-        if (c is MonoBehaviour && t.Assembly != typeof(GameObject).Assembly)
-        {
-            go.SetActive(false);
-            Fill(c, depth - 1);
-        }
-        return c;
-    }
-
     // A car prefab as the game's car prefabs hold it: body, wheel, engine, controller, player controls and skins.
     static void Car(string path)
     {
@@ -84,12 +16,12 @@ public class OnboardingTests : Scene
         wheel.transform.SetParent(car.transform);
         car.AddComponent<BoxCollider>();
         car.AddComponent<Rigidbody>();
-        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), 0);
-        Fill(car.AddComponent<CONVehicleController>(), 0);
+        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), car.transform, depth: 0);
+        Fill(car.AddComponent<CONVehicleController>(), car.transform, depth: 0);
         car.GetComponent<CONVehicleController>().wheels = new[] { wheel };
-        Fill(car.AddComponent<CONSkinnerController>(), 0);
-        Fill(car.AddComponent<ACTRocketLauncher>(), 0);
-        Fill(car.AddComponent<CONPlayerControlls>(), 0);
+        Fill(car.AddComponent<CONSkinnerController>(), car.transform, depth: 0);
+        Fill(car.AddComponent<ACTRocketLauncher>(), car.transform, depth: 0);
+        Fill(car.AddComponent<CONPlayerControlls>(), car.transform, depth: 0);
     }
 
     static Collider Body(string name, string tag)
@@ -104,7 +36,7 @@ public class OnboardingTests : Scene
     public void LevelTriggerShowsItsDialogueOnceToThePlayerAndHidesIt()
     {
         GlobalGame.Init();
-        LogicHUDController hud = Build<LogicHUDController>("HUD");
+        LogicHUDController hud = Make<LogicHUDController>(null, "HUD", depth: 2);
         hud.HUD.gameObject.SetActive(true);
         hud.gameObject.SetActive(true);
         new GameObject("Level").AddComponent<MANTutorialManager>();
@@ -138,10 +70,10 @@ public class OnboardingTests : Scene
         new GameObject("Start") { tag = "Start" };
         new GameObject("Finish") { tag = "Finish" }.transform.position = new Vector3(500f, 0f, 0f);
         new GameObject("CarPoolEnemy").AddComponent<CarPoolEnemy>();
-        hud = Build<LogicHUDController>("HUD");
+        hud = Make<LogicHUDController>(null, "HUD", depth: 2);
         hud.HUD.gameObject.SetActive(true);
         hud.gameObject.SetActive(true);
-        MANLevelBuilder level = Build<MANLevelBuilder>("Level");
+        MANLevelBuilder level = Make<MANLevelBuilder>(null, "Level", depth: 2);
         level.NameParallax = "";
         var manager = level.gameObject.AddComponent<T>();
         level.gameObject.SetActive(true);
@@ -253,8 +185,8 @@ public class OnboardingTests : Scene
     static GUIGarageModel Garage()
     {
         foreach (CarUpgreding c in ConfigLoader.CarUpgrade.Cars) Car(c.CarPath);
-        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
-        GUIGarageModel garage = Build<GUIGarageModel>("Garage", 3);
+        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2).gameObject.SetActive(true);
+        GUIGarageModel garage = Make<GUIGarageModel>(null, "Garage", depth: 3);
         foreach (Camera cam in garage.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
         foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
             garage.view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
@@ -315,7 +247,7 @@ public class OnboardingTests : Scene
 
     static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
     {
-        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
+        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2).gameObject.SetActive(true);
         var cross = MissionTests.CrossMenu(state);
         PlayerLoop.RunFrames(10);
         return cross;
@@ -323,7 +255,7 @@ public class OnboardingTests : Scene
 
     static GameObject Hint(SaloonMan saloon, string name)
     {
-        return (GameObject)typeof(SaloonMan).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(saloon);
+        return Get<GameObject>(saloon, name);
     }
 
     // While fewer than 20 missions are won, the saloon points at its task givers 2 s after their dialogue closes; the
@@ -448,8 +380,8 @@ public class OnboardingTests : Scene
         ProgressCokies.progressGame.TapTutorial = tap;
         ProgressCokies.progressGame.showTutorial = toggle;
         if (won > 0) ProgressCokies.levels.GetLevelByID(1).won = true;
-        Build<GUIUpperPanel>("UpperPanel").gameObject.SetActive(true);
-        LogicCrossMenu menu = Build<LogicCrossMenu>("CrossMenu");
+        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2).gameObject.SetActive(true);
+        LogicCrossMenu menu = Make<LogicCrossMenu>(null, "CrossMenu", depth: 2);
         GUITutorialCrossmenu arrows = menu.tutorial;
         arrows.saloonArrow.from = arrows.saloonArrow.to = arrows.mapArrow.from = 1;
         arrows.mapArrow.to = 2;
@@ -495,9 +427,9 @@ public class OnboardingTests : Scene
     public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
     {
         GlobalGame.Init();
-        var hint = Build<GUIDialogDelayTapToContinue>("TapToContinue", 1);
-        typeof(GUIDialogDelayTapToContinue).GetField("DelaySec", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, 1f);
-        typeof(GUIDialogDelayTapToContinue).GetField("TriggerActivator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hint, "Show");
+        var hint = Make<GUIDialogDelayTapToContinue>(null, "TapToContinue", depth: 1);
+        Set(hint, "DelaySec", 1f);
+        Set(hint, "TriggerActivator", "Show");
         Animator hintAnimator = hint.GetComponentInChildren<Animator>(true);
         GUIDialogueController dialogue = hint.GetComponentInChildren<GUIDialogueController>(true);
         hint.gameObject.SetActive(true);

@@ -146,10 +146,13 @@ public abstract class Scene : IDisposable
     {
         bool own = t.Assembly == typeof(GlobalGame).Assembly;
         Component c;
-        if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || own && depth <= 0))
-            return null;
         if (shared != null && shared.TryGetValue(t, out c) && c)
             return c;
+        for (Transform p = parent; own && p != null; p = p.parent)
+            if (p.GetComponent(t))
+                return p.GetComponent(t);
+        if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || own && depth <= 0))
+            return null;
         GameObject go = Child(Child(parent, name + "Frame", typeof(RectTransform)).transform, name, typeof(RectTransform));
         if (t == typeof(GameObject))
             return go;
@@ -157,7 +160,7 @@ public abstract class Scene : IDisposable
         c = go.AddComponent(t);
         if (shared != null && shared.ContainsKey(t))
             shared[t] = c;
-        if (own)
+        if (t.Assembly != typeof(GameObject).Assembly)
             Fill(c, go.transform, depth - 1, items, hide, shared);
         return c;
     }
