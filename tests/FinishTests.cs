@@ -18,61 +18,20 @@ public class FinishTests : Scene, IDisposable
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     LogicHUDController hud;
 
-    // The HUD scene as Unity's loader would give it: every serialized reference of the HUD scripts set to an object.
-    static void Fill(Component c, int depth)
-    {
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(HideInInspector), false)) continue;
-                Type ft = f.FieldType;
-                if (ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
-                {
-                    Array a = (Array)f.GetValue(c);
-                    if (a != null && a.Length > 0) continue;
-                    a = Array.CreateInstance(ft.GetElementType(), 4);
-                    for (int i = 0; i < 4; i++) a.SetValue(Make(ft.GetElementType(), f.Name + i, c.transform, depth), i);
-                    f.SetValue(c, a);
-                }
-                else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && f.GetValue(c) as UnityEngine.Object == null)
-                    f.SetValue(c, Make(ft, f.Name, c.transform, depth));
-            }
-    }
-
-    static object Make(Type type, string name, Transform parent, int depth)
-    {
-        if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)) return null;
-        // Each in a frame of its own, as the HUD code hides and sizes widgets through transform.parent.
-        GameObject frame = new GameObject(name + "Frame", typeof(RectTransform));
-        frame.transform.SetParent(parent);
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(frame.transform);
-        if (type == typeof(GameObject)) return go;
-        Component c = go.AddComponent(type);
-        if (depth > 0 && c is MonoBehaviour && type.Assembly == typeof(LogicHUDController).Assembly) Fill(c, depth - 1);
-        return c;
-    }
-
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, Fields).SetValue(o, value);
-    }
-
     LogicHUDController BuildHud()
     {
         GameObject box = Resources.Load("CanvasFinishRewardUPD") as GameObject;
         if (box.GetComponent<RewardWinBox>() == null)
         {
             box.AddComponent<Canvas>();
-            Fill(box.AddComponent<RewardWinBox>(), 1);
+            Fill(box.AddComponent<RewardWinBox>(), box.transform, depth: 2, items: 4, hide: false);
         }
         GameObject root = new GameObject("HUD", typeof(RectTransform));
         root.SetActive(false);
         hud = root.AddComponent<LogicHUDController>();
-        VisibleHUDManager v = (VisibleHUDManager)Make(typeof(VisibleHUDManager), "HUD", root.transform, 0);
-        hud.HUD = v;
-        Fill(v, 1);
-        Fill(hud, 2);
+        // The HUD scene as Unity's loader would give it: every serialized reference of the HUD scripts set to an object.
+        Fill(hud, root.transform, depth: 3, items: 4, hide: false);
+        VisibleHUDManager v = hud.HUD;
         v.HpEnemyBar = v.SupportHpBar = null;
         GameObject frame = new GameObject("HpFrame", typeof(RectTransform), typeof(Image));
         frame.transform.SetParent(root.transform);
@@ -83,22 +42,12 @@ public class FinishTests : Scene, IDisposable
         v.PauseObject.AddComponent<Animator>();
         v.AreYouSure.SetActive(false);
         v.EnemyPosition.gameObject.SetActive(false);
-        ReviveHUDWindow revive = (ReviveHUDWindow)typeof(LogicHUDController).GetField("revive", Fields).GetValue(hud);
+        ReviveHUDWindow revive = Get<ReviveHUDWindow>(hud, "revive");
         foreach (GUIShopMagazine shop in root.GetComponentsInChildren<GUIShopMagazine>(true)) shop.gameObject.SetActive(false);
         foreach (GUIShopMegapack pack in root.GetComponentsInChildren<GUIShopMegapack>(true)) pack.gameObject.SetActive(false);
         revive.gameObject.SetActive(false);
         root.SetActive(true);
         return hud;
-    }
-
-    static object Get(object o, string field)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(o);
-        }
-        return null;
     }
 
     static void Call(object o, string method, params object[] args)
@@ -138,10 +87,10 @@ public class FinishTests : Scene, IDisposable
         prefab.GetComponent<CONVehicleController>().wheels = new[] { wheel };
         prefab.GetComponent<CONVehicleController>().graphWheels = new GameObject[0];
         Set(pc, "_controlls", prefab.GetComponent<CONVehicleController>());
-        Set(pc, "_launcher", Make(typeof(ACTRocketLauncher), "Rocket", prefab.transform, 0));
+        Set(pc, "_launcher", Child<ACTRocketLauncher>(prefab.transform, "Rocket"));
         GameObject turret = new GameObject("Turret");
         turret.transform.SetParent(prefab.transform);
-        ACTWeapon gun = (ACTWeapon)Make(typeof(ACTWeapon), "Gun", prefab.transform, 0);
+        ACTWeapon gun = Child<ACTWeapon>(prefab.transform, "Gun");
         Set(gun, "_turret", turret.transform);
         Set(pc, "_weapons", new[] { gun });
         gun.gameObject.SetActive(false);
@@ -163,7 +112,7 @@ public class FinishTests : Scene, IDisposable
         PlayerLoop.RunFrames(2);
     }
 
-    ReviveHUDWindow Revive { get { return (ReviveHUDWindow)Get(hud, "revive"); } }
+    ReviveHUDWindow Revive { get { return Get<ReviveHUDWindow>(hud, "revive"); } }
 
     void Finish()
     {
