@@ -56,25 +56,35 @@ public class GarageTests : Scene, IDisposable
                 skins[k].changeSkin[0].transform.SetParent(part.transform, false);
             }
             foreach (string f in new[] { "_damageUp", "_speedUp", "_healthUp", "_fuelUp" }) Set(skinner, f, skins);
-            Fill(skinner, car.transform, 1);
-            Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), car.transform, 3);
-            Fill(car.AddComponent<CONVehicleController>(), car.transform, 3);
-            Fill(car.AddComponent<CONPlayerControlls>(), car.transform, 3);
+            Fill(skinner, car.transform, depth: 6, hide: false);
+            Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), car.transform, depth: 4, hide: false);
+            Fill(car.AddComponent<CONVehicleController>(), car.transform, depth: 4, hide: false);
+            Fill(car.AddComponent<CONPlayerControlls>(), car.transform, depth: 4, hide: false);
         }
         foreach (Type t in new[] { typeof(GUIGarageModel), typeof(GUIGarageView), typeof(GUIUpperPanel), typeof(GUIShopMagazine), typeof(HorizontalScrollSnap) })
             shared[t] = null;
-        foreach (Type t in new List<Type>(shared.Keys)) Make(t, root, 0);
+        // One of each is in the scene, and every reference to its type links to it.
+        foreach (Type t in new List<Type>(shared.Keys))
+            if (!shared[t])
+            {
+                Component c = shared[t] = Child(root, t.Name, t).GetComponent(t);
+                Fill(c, c.transform, depth: 6, hide: false, shared: shared);
+            }
         model = (GUIGarageModel)shared[typeof(GUIGarageModel)];
         view = (GUIGarageView)shared[typeof(GUIGarageView)];
         var shop = (GUIShopMagazine)shared[typeof(GUIShopMagazine)];
         foreach (SCRShopMagazine.eTypePurchases type in Enum.GetValues(typeof(SCRShopMagazine.eTypePurchases)))
         {
             var tab = new GUIShopMagazine.ShopTypeButton { typePanel = type };
-            Fill(tab, shop.transform, 1);
+            Fill(tab, shop.transform, depth: 6, hide: false, shared: shared);
             shop.typeButton.Add(tab);
         }
         var infos = new GUIGarageBuyInfo[4];
-        for (int i = 0; i < infos.Length; i++) infos[i] = (GUIGarageBuyInfo)Make(typeof(GUIGarageBuyInfo), root, 1, false);
+        for (int i = 0; i < infos.Length; i++)
+        {
+            infos[i] = Child<GUIGarageBuyInfo>(root);
+            Fill(infos[i], infos[i].transform, depth: 5, hide: false, shared: shared);
+        }
         Set(view, "infos", infos);
         foreach (GUIGarageBricks bricks in root.GetComponentsInChildren<GUIGarageBricks>(true))
         {
@@ -90,57 +100,9 @@ public class GarageTests : Scene, IDisposable
         foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
             view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
         view.rateusWindow.gameObject.SetActive(false);
+        foreach (Camera cam in root.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
         root.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
-    }
-
-    Component Make(Type t, Transform parent, int depth, bool share = true)
-    {
-        Component c;
-        if (share && shared.TryGetValue(t, out c) && c) return c;
-        var go = new GameObject(t.Name);
-        go.transform.SetParent(parent, false);
-        c = go.AddComponent(t);
-        if (c is Camera) go.AddComponent<PositionComponent>();
-        if (share && shared.ContainsKey(t)) shared[t] = c;
-        Fill(c, go.transform, depth + 1);
-        return c;
-    }
-
-    void Fill(object o, Transform parent, int depth)
-    {
-        for (Type t = o.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly) continue;
-                object v = f.GetValue(o);
-                if (v is UnityEngine.Object ? (UnityEngine.Object)v : v != null && !f.FieldType.IsValueType) continue;
-                object n = New(f.FieldType, f.Name, parent, depth);
-                if (n != null) f.SetValue(o, n);
-            }
-    }
-
-    object New(Type t, string name, Transform parent, int depth)
-    {
-        if (typeof(Component).IsAssignableFrom(t))
-            return t.IsAbstract || depth > 6 && !shared.ContainsKey(t) ? null : Make(t, parent, depth);
-        if (t == typeof(GameObject))
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-        if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-        if (t.Assembly != typeof(GUIGarageModel).Assembly || !t.IsSerializable || t.IsEnum || depth > 6) return null;
-        object o = Activator.CreateInstance(t);
-        Fill(o, parent, depth + 1);
-        return o;
-    }
-
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
     }
 
     void Swipe(int car)
@@ -164,11 +126,6 @@ public class GarageTests : Scene, IDisposable
         Assert.Equal("CrossMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal(2, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(2, ProgressCokies.progressGame.choosenNoBossCar);
-    }
-
-    static T Get<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
     }
 
     [Fact]
