@@ -189,8 +189,7 @@ public class AdsTests : Scene
     // The clock is the machine's: the last ad is moved back instead of waiting.
     static void SixMinutesPass()
     {
-        typeof(AdvertWrapper).GetField("loadedAdvertisement", BindingFlags.NonPublic | BindingFlags.Instance)
-            .SetValue(AdvertWrapper.instance, DateTime.UtcNow.AddMinutes(-6));
+        Set(AdvertWrapper.instance, "loadedAdvertisement", DateTime.UtcNow.AddMinutes(-6));
     }
 
     static LogicHUDController RaceHud()

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Collections.Generic;
 using Lorvizo.Car2D.Modules;
 using Lorvizo.DebugModule;
@@ -16,17 +15,15 @@ using Xunit;
 // Issue 16: the cheat menu, the debug scripts and the Car2D module settings file.
 public class DebugToolsTests : Scene
 {
-    const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
     // The buttons of the window that ModalWindow shows, as OnGUI would draw them.
     static ButtonInfo[] Shown()
     {
         ModalWindow modal = ModalWindow.instance;
-        int shown = (int)typeof(ModalWindow).GetField("_shown", Private).GetValue(modal);
+        int shown = Get<int>(modal, "_shown");
         if (shown < 0)
             return null;
-        object window = ((IList)typeof(ModalWindow).GetField("_windows", Private).GetValue(modal))[shown];
-        return (ButtonInfo[])window.GetType().GetField("buttons").GetValue(window);
+        object window = Get<IList>(modal, "_windows")[shown];
+        return Get<ButtonInfo[]>(window, "buttons");
     }
 
     static void Press(string name)
@@ -37,7 +34,7 @@ public class DebugToolsTests : Scene
     [Fact]
     public void SixteenthTapOpensTheCheatMenuWhoseButtonsChangeProgress()
     {
-        RaceTests.Link(Resources.Load<GameObject>("Logic/LoadSorryGuys").AddComponent<GUIAdvertWindow>(), 1);
+        Fill(Resources.Load<GameObject>("Logic/LoadSorryGuys").AddComponent<GUIAdvertWindow>(), null, depth: 1);
         GlobalGame.Init();
         Button tap = new GameObject("Cheat", typeof(Button), typeof(CheatActivator)).GetComponent<Button>();
         PlayerLoop.RunFrames(1);
@@ -198,12 +195,7 @@ public class DebugToolsTests : Scene
         tasks[1].name = "Mission 2";
         tasks[1].realNameMission = tasks[1].rewardDialog = "Open your chest, before it disappears!";
         tasks[1].dialog = "Car upgrade is done. Time to battle";
-        GameObject go = new GameObject("Dialogues");
-        go.SetActive(false);
-        TestLocalizationDialogues dialogues = go.AddComponent<TestLocalizationDialogues>();
-        foreach (FieldInfo f in typeof(TestLocalizationDialogues).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
-            f.SetValue(dialogues, new GameObject(f.Name, f.FieldType).GetComponent(f.FieldType));
-        go.SetActive(true);
+        TestLocalizationDialogues dialogues = Make<TestLocalizationDialogues>(null, "Dialogues", active: true);
         PlayerLoop.RunFrames(1);
         Assert.Equal("Mission 1", dialogues.MissionName.text);
         Assert.Equal("Fuel refilled. Let`s go!", dialogues.dialogue.text);
@@ -228,12 +220,7 @@ public class DebugToolsTests : Scene
         Camera cam = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
         cam.tag = "MainCamera";
         cam.cullingMask = -1;
-        GameObject panel = new GameObject("Panel");
-        panel.SetActive(false);
-        TestCulling culling = panel.AddComponent<TestCulling>();
-        foreach (FieldInfo f in typeof(TestCulling).GetFields().Where(f => f.FieldType == typeof(Button)))
-            f.SetValue(culling, new GameObject(f.Name, typeof(Button)).GetComponent<Button>());
-        panel.SetActive(true);
+        TestCulling culling = Make<TestCulling>(null, "Panel", active: true);
         PlayerLoop.RunFrames(1);
 
         culling.enemy.onClick.Invoke();
@@ -348,7 +335,7 @@ public class DebugToolsTests : Scene
         Assert.Empty(errors);
         Assert.InRange(Enumerable.Range(0, 10).Count(i => explosions.transform.GetChild(i).gameObject.activeSelf), 2, 5);
         UnityEngine.Object.Destroy(explosions);
-        Assert.True((bool)typeof(LogicCrossMenu).GetField("_blocked", Private).GetValue(menu.GetComponent<LogicCrossMenu>()));
+        Assert.True(Get<bool>(menu.GetComponent<LogicCrossMenu>(), "_blocked"));
         Assert.Equal(0.5f, holo.GetFloat("_Glossiness"));
         Assert.NotNull(GenerationEventInPool.GenerateDelegate);
         GenerationEventInPool.GenerateDelegate = null;
@@ -396,8 +383,8 @@ public class DebugToolsTests : Scene
         turn.SetActive(false);
         CONVehicleController vehicle = RaceTests.Vehicle(turn);
         vehicle.EngineModule.MaxSpeed = 30;
-        RaceTests.Set(turn.AddComponent<CONTestTurnObject>(), "_vehicle", vehicle);
-        foreach (MonoBehaviour c in turn.GetComponentsInChildren<MonoBehaviour>(true)) RaceTests.Link(c, 1);
+        Set(turn.AddComponent<CONTestTurnObject>(), "_vehicle", vehicle);
+        foreach (MonoBehaviour c in turn.GetComponentsInChildren<MonoBehaviour>(true)) Fill(c, null, depth: 1);
         turn.SetActive(true);
         CONPlayerControlls player = RaceTests.Run(level);
         Assert.True(vehicle.rigid.velocity.x > 0);

@@ -1,68 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class RaceTests : Scene
 {
-    // Fills the serialized fields a scene would have linked with blank objects, as Unity's loader would.
-    internal static void Link(object o, int depth)
-    {
-        for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-                object v = f.GetValue(o);
-                if ((v is UnityEngine.Object && (UnityEngine.Object)v != null) || f.FieldType == typeof(GenerationEventInPool)) continue;
-                if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                else if (v == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(f.FieldType));
-                else if (f.FieldType == typeof(GameObject)) f.SetValue(o, new GameObject(f.Name, typeof(RectTransform)));
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
-                {
-                    var g = new GameObject(f.Name, typeof(RectTransform));
-                    g.SetActive(false);
-                    Component c = g.AddComponent(f.FieldType);
-                    f.SetValue(o, c);
-                    Link(c, depth - 1);
-                }
-                else if (v == null && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0
-                    && f.FieldType.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
-                {
-                    object n = Activator.CreateInstance(f.FieldType);
-                    f.SetValue(o, n);
-                    Link(n, depth - 1);
-                }
-                else if (v != null && !(v is UnityEngine.Object) && f.FieldType.IsClass && f.FieldType.GetCustomAttribute<SerializableAttribute>() != null && f.FieldType.Namespace == null && depth > 0)
-                    Link(v, depth - 1);
-            }
-    }
-
-    internal static void Set(object o, string name, object value)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-        throw new MissingFieldException(name);
-    }
-
-    internal static T Child<T>(GameObject parent) where T : Component
-    {
-        var g = new GameObject(typeof(T).Name);
-        g.transform.SetParent(parent.transform);
-        return g.AddComponent<T>();
-    }
-
     internal static CONVehicleController Vehicle(GameObject car)
     {
         var engine = car.AddComponent<Lorvizo.Car2D.Modules.Engine>();
         engine.Torque = 100;
         var vehicle = car.AddComponent<CONVehicleController>();
-        vehicle.wheels = new[] { Child<WheelCollider>(car) };
+        vehicle.wheels = new[] { Child<WheelCollider>(car.transform) };
         vehicle.graphWheels = new GameObject[0];
         vehicle.useForce = true;
         vehicle.rigid = car.AddComponent<Rigidbody>();
@@ -79,8 +29,8 @@ public class RaceTests : Scene
         var enemy = prefab.AddComponent<T>();
         if (vehicle != null) Set(enemy, "_vehicle", vehicle);
         var shooter = enemy as CONEnemyShootable;
-        if (shooter != null) shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab) };
-        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        if (shooter != null) shooter.weapons = new[] { shooter.weapon = Child<ACTWeapon>(prefab.transform) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Fill(c, null, depth: 1);
         return enemy;
     }
 
@@ -95,16 +45,6 @@ public class RaceTests : Scene
         var items = ConfigLoader.EnemyDifficulty.Items;
         items.Add(new UnitDifficultItem { name = prefab.name, go = prefab.gameObject, reward = 7, Units = items[0].Units });
         return items.Count - 1;
-    }
-
-    static object Get(object o, string name)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(o);
-        }
-        throw new MissingFieldException(name);
     }
 
     readonly List<string> errors = new List<string>();
@@ -122,7 +62,7 @@ public class RaceTests : Scene
 
     static List<string> Ends()
     {
-        var tasks = (MANTaskManager)typeof(MANBaseManager).GetField("_taskManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MANBaseManager.Instance);
+        var tasks = Get<MANTaskManager>(MANBaseManager.Instance, "_taskManager");
         var ends = new List<string>();
         tasks.SetState += (won, over) => ends.Add(won + " " + over);
         return ends;
@@ -149,12 +89,12 @@ public class RaceTests : Scene
         new GameObject("finish") { tag = "Finish" }.transform.position = new Vector3(200, 0, 0);
         var cam = new GameObject("cam") { tag = "MainCamera" };
         cam.AddComponent<Camera>();
-        Link(cam.AddComponent<CONCameraController>(), 1);
+        Fill(cam.AddComponent<CONCameraController>(), null, depth: 1);
         new GameObject("pool").AddComponent<CarPoolEnemy>();
         var hud = new GameObject("hud", typeof(RectTransform));
         hud.SetActive(false);
         var hudc = hud.AddComponent<LogicHUDController>();
-        Link(hudc, 3);
+        Fill(hudc, null, depth: 3);
         foreach (Image bar in new[] { hudc.HUD.HpBarImage, hudc.HUD.HpEnemyBar, hudc.HUD.SupportHpBar })
         {
             var frame = new GameObject("bar", typeof(RectTransform)).AddComponent<Image>();
@@ -177,10 +117,10 @@ public class RaceTests : Scene
         var player = car.AddComponent<CONPlayerControlls>();
         Set(player, "_controlls", vehicle);
         player.skinner = car.AddComponent<CONSkinnerController>();
-        Set(player, "_launcher", Child<ACTRocketLauncher>(car));
-        Set(player, "_weapons", new[] { Child<ACTWeapon>(car) });
-        player.ram = Child<ACTRam>(car);
-        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        Set(player, "_launcher", Child<ACTRocketLauncher>(car.transform));
+        Set(player, "_weapons", new[] { Child<ACTWeapon>(car.transform) });
+        player.ram = Child<ACTRam>(car.transform);
+        foreach (MonoBehaviour c in car.GetComponentsInChildren<MonoBehaviour>(true)) Fill(c, null, depth: 1);
         var level = new GameObject("level");
         level.SetActive(false);
         if (stealth) level.AddComponent<MANStealthMissionManager>();
@@ -244,7 +184,7 @@ public class RaceTests : Scene
         var level = Level(1);
         var pool = new GameObject("pool").AddComponent<Pool>();
         var missilePrefab = Resources.Load("Pool/Missile_1") as GameObject;
-        Link(missilePrefab.AddComponent<ACTMissileRocket>(), 1);
+        Fill(missilePrefab.AddComponent<ACTMissileRocket>(), null, depth: 1);
         Set(pool, "serializedList", new List<PoolBase.PoolItem> { new PoolBase.PoolItem { name = "Missile_1", prefab = missilePrefab } });
         var player = Run(level);
         player.GetComponentInChildren<ACTRocketLauncher>().damage = 30;
@@ -253,7 +193,7 @@ public class RaceTests : Scene
         var boosterObject = new GameObject("booster");
         boosterObject.SetActive(false);
         var booster = boosterObject.AddComponent<ACTBooster>();
-        Link(booster, 1);
+        Fill(booster, null, depth: 1);
         boosterObject.SetActive(true);
         booster.value = 2.9f;
         booster.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
@@ -263,7 +203,7 @@ public class RaceTests : Scene
         var wallObject = new GameObject("wall");
         wallObject.SetActive(false);
         var wall = wallObject.AddComponent<ACTDamageObject>();
-        Link(wall, 1);
+        Fill(wall, null, depth: 1);
         wallObject.SetActive(true);
         wall.Health = 100;
         wall.gameObject.AddComponent<BoxCollider>();
@@ -305,7 +245,7 @@ public class RaceTests : Scene
         var boosterPrefab = Resources.Load("Pool/Health_Booster_Reward") as GameObject;
         var healthBox = boosterPrefab.AddComponent<ACTBooster>();
         healthBox.type = ACTBooster.eTypeBooster.Health;
-        Link(healthBox, 1);
+        Fill(healthBox, null, depth: 1);
         Set(new GameObject("pool").AddComponent<Pool>(), "serializedList", new List<PoolBase.PoolItem> { new PoolBase.PoolItem { name = "Health_Booster_Reward", prefab = boosterPrefab } });
         int kamikazeItem = Item(kamikazePrefab), spawnerItem = Item(spawnerPrefab), wreckItem = Item(wreckPrefab);
         var player = Run(level);
@@ -322,9 +262,9 @@ public class RaceTests : Scene
         Assert.Equal(0, kamikaze.Health);
         Assert.Equal(player.MaxHealth - 30, player.Health);
         Assert.Equal(1, ProgressCokies.Daily.kamikadzeKilled.count);
-        Assert.Equal(1, (int)Get(race, "kills"));
-        Assert.Equal(14f, (float)Get(race, "moneyEarned"));
-        Assert.Equal(0, (int)Get(race, "comboKills"));
+        Assert.Equal(1, Get<int>(race, "kills"));
+        Assert.Equal(14f, Get<float>(race, "moneyEarned"));
+        Assert.Equal(0, Get<int>(race, "comboKills"));
         var drop = UnityEngine.Object.FindObjectOfType<ACTBooster>();
         Assert.True(drop.gameObject.activeInHierarchy);
         Assert.Equal("Health_Booster_Reward", drop.name.Substring(0, 21));
@@ -337,16 +277,16 @@ public class RaceTests : Scene
         spawner.SetDamage(spawner.Health, ACTDamageObject.eTypeDamage.Rocket);
         shooters[0].SetDamage(500, ACTDamageObject.eTypeDamage.Ram);
         PlayerLoop.RunFrames(60);
-        Assert.Equal(3, (int)Get(race, "kills"));
-        Assert.Equal(1, (int)Get(race, "comboKills"));
-        Assert.Equal(10, (int)Get(race, "moneyComboKill"));
+        Assert.Equal(3, Get<int>(race, "kills"));
+        Assert.Equal(1, Get<int>(race, "comboKills"));
+        Assert.Equal(10, Get<int>(race, "moneyComboKill"));
         Assert.Equal(1, ProgressCokies.achivs.RoadRoller.currentCount);
         // The combo opened the nitro: the camera swings ahead and shakes while it burns.
         var camera = Camera.main.GetComponent<CONCameraController>();
         race.OnEventValue("Nitro");
         PlayerLoop.RunFrames(5);
-        Assert.Equal(0, (int)Get(race, "comboKillsCounter"));
-        Assert.True((bool)Get(camera, "_isShaking"));
+        Assert.Equal(0, Get<int>(race, "comboKillsCounter"));
+        Assert.True(Get<bool>(camera, "_isShaking"));
         Assert.Equal("", string.Join("\n", errors));
     }
 
@@ -356,7 +296,7 @@ public class RaceTests : Scene
         var level = Level(1);
         Shooter();
         var missilePrefab = Resources.Load("Pool/Missile_1") as GameObject;
-        Link(missilePrefab.AddComponent<ACTMissileRocket>(), 1);
+        Fill(missilePrefab.AddComponent<ACTMissileRocket>(), null, depth: 1);
         var grenadePrefab = Resources.Load("Pool/Granade") as GameObject;
         Set(new GameObject("pool").AddComponent<Pool>(), "serializedList", new List<PoolBase.PoolItem>
         {
@@ -364,7 +304,7 @@ public class RaceTests : Scene
             new PoolBase.PoolItem { name = "Granade", prefab = grenadePrefab }
         });
         var rocketPrefab = Enemy<CONEnemyVehicleRocket>("RocketCar");
-        rocketPrefab.rocketLauncher = Child<ACTRocketLauncher>(rocketPrefab.gameObject);
+        rocketPrefab.rocketLauncher = Child<ACTRocketLauncher>(rocketPrefab.transform);
         rocketPrefab.rocketLauncher.damage = 20;
         rocketPrefab.rocketCooldown = 1;
         var throwerPrefab = Enemy<CONEnemyThrowGranade>("Thrower");
@@ -455,17 +395,17 @@ public class RaceTests : Scene
         var right = MANSpawnerManager.SpawnEnemyVehicle(sideItem, 1, new Vector3(-20, 1, 1));
         PlayerLoop.RunFrames(5);
         Assert.Equal(player.Direction, ram.Direction);
-        Assert.Equal(1, (int)Get(ram.Vehicle, "_nitro"));
-        Assert.Equal(1, (float)Get(ram.Vehicle, "_acceleration"));
+        Assert.Equal(1, Get<int>(ram.Vehicle, "_nitro"));
+        Assert.Equal(1, Get<float>(ram.Vehicle, "_acceleration"));
         Assert.Equal(new[] { player.Direction + 2, player.Direction - 2 }, new[] { left.Direction, right.Direction });
 
         ram.SendMessage("OnCollisionEnter", new Collision { collider = UnityEngine.Object.FindObjectOfType<ELLETECEnemyActivator>().GetComponent<Collider>() });
         PlayerLoop.RunFrames(2);
-        Assert.Equal(1, (int)Get(ram.Vehicle, "_nitro"));
+        Assert.Equal(1, Get<int>(ram.Vehicle, "_nitro"));
         ram.SendMessage("OnCollisionEnter", new Collision { collider = player.GetComponent<Collider>() });
         PlayerLoop.RunFrames(2);
-        Assert.Equal(0, (int)Get(ram.Vehicle, "_nitro"));
-        Assert.True((float)Get(ram.Vehicle, "_acceleration") <= 0);
+        Assert.Equal(0, Get<int>(ram.Vehicle, "_nitro"));
+        Assert.True(Get<float>(ram.Vehicle, "_acceleration") <= 0);
         Assert.Equal("", string.Join("\n", errors));
     }
 
@@ -539,10 +479,10 @@ public class RaceTests : Scene
         box.contextReward = new CardRewardInfo[4];
         for (int i = 0; i < 4; i++)
         {
-            box.AnimatorBox[i] = Child<Animator>(prefab);
-            box.contextReward[i] = Child<CardRewardInfo>(prefab);
+            box.AnimatorBox[i] = Child<Animator>(prefab.transform);
+            box.contextReward[i] = Child<CardRewardInfo>(prefab.transform);
         }
-        Link(box, 1);
+        Fill(box, null, depth: 1);
         var hud = LogicHUDController.Instance.HUD;
         hud.FinishResult.rewardGo = Objects(7);
         hud.ParentBox.transform.SetParent(hud.FinishResult.transform);
@@ -670,7 +610,7 @@ public class RaceTests : Scene
     public void DamageTriggersHurtACarOnceWhileItIsInsideThem()
     {
         var player = Run(Level(1));
-        var receiver = Child<ACTTriggerReceiver>(player.gameObject);
+        var receiver = Child<ACTTriggerReceiver>(player.transform);
         receiver.damageObj = player;
         Func<float, Collider> trigger = damage =>
         {
@@ -797,9 +737,9 @@ public class RaceTests : Scene
 
         trigger(ELLETECCameraControlls.eTypeTrigger.Shake, 0.3f, false).SendMessage("OnTriggerEnter", player);
         PlayerLoop.RunFrames(5);
-        Assert.True((bool)Get(camera, "_isShaking"));
+        Assert.True(Get<bool>(camera, "_isShaking"));
         PlayerLoop.RunFrames(20);
-        Assert.False((bool)Get(camera, "_isShaking"));
+        Assert.False(Get<bool>(camera, "_isShaking"));
 
         var gate = new GameObject("gate").AddComponent<Animator>();
         var animation = new GameObject("animation trigger", typeof(BoxCollider)).AddComponent<ELLETECAnimationActivator>();
@@ -841,8 +781,8 @@ public class RaceTests : Scene
         var prefab = Resources.Load("Cars/Support") as GameObject;
         var support = prefab.AddComponent<CONSupportController>();
         support.vehicle = Vehicle(prefab);
-        support.weapons = new[] { Child<ACTWeapon>(prefab) };
-        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Link(c, 1);
+        support.weapons = new[] { Child<ACTWeapon>(prefab.transform) };
+        foreach (MonoBehaviour c in prefab.GetComponentsInChildren<MonoBehaviour>(true)) Fill(c, null, depth: 1);
         ConfigLoader.TaskRelations.Task(1).task = MANTaskManager.eTypeTask.Support;
         ConfigLoader.TaskRelations.Task(1).carSupp = prefab;
         Run(level);
@@ -855,10 +795,10 @@ public class RaceTests : Scene
         escort.transform.position = player.transform.position + new Vector3(8, 0, lane);
         PlayerLoop.RunFrames(2);
         Assert.Equal(lane, escort.Direction);
-        Assert.Equal(0, (float)Get(escort.vehicle, "_acceleration"));
+        Assert.Equal(0, Get<float>(escort.vehicle, "_acceleration"));
         escort.transform.position = player.transform.position + new Vector3(6, 0, lane);
         PlayerLoop.RunFrames(2);
-        Assert.Equal(1, (float)Get(escort.vehicle, "_acceleration"));
+        Assert.Equal(1, Get<float>(escort.vehicle, "_acceleration"));
 
         // Overturned and still against the road for over a second, the escort is lost.
         escort.transform.rotation = Quaternion.Euler(180, 0, 0);

@@ -151,7 +151,7 @@ public abstract class Scene : IDisposable
         for (Transform p = parent; own && p != null; p = p.parent)
             if (p.GetComponent(t))
                 return p.GetComponent(t);
-        if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || own && depth <= 0))
+        if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || own && depth <= 0) || t == typeof(GenerationEventInPool))
             return null;
         GameObject go = Child(Child(parent, name + "Frame", typeof(RectTransform)).transform, name, typeof(RectTransform));
         if (t == typeof(GameObject))
