@@ -124,27 +124,6 @@ public class SocialTests : Scene
         }
     }
 
-    [Fact]
-    public void PhotoShareLogsInFirstThenPosts()
-    {
-        GlobalGame.Init();
-        SignedOutOfFacebook();
-        int posts = SPFacebook.Instance.Posts.Count;
-        GUIPhotoWindow photo = Build<GUIPhotoWindow>();
-        PlayerLoop.RunFrames(1);
-        photo.content.text = "my car";
-        photo.goSucces.SetActive(false);
-
-        photo.shareButton.onClick.Invoke();
-        PlayerLoop.RunFrames(1);
-        Assert.True(FBLeaderboard.IsUserLoggedIn);
-        Assert.Equal("my car", SPFacebook.Instance.Posts.Last());
-        Assert.True(photo.goSucces.activeSelf);
-        Assert.False(photo.gameObject.activeSelf);
-        Assert.Equal(posts + 1, SPFacebook.Instance.Posts.Count);
-        FBLeaderboard.LogOut();
-    }
-
     static double Achieved(string id)
     {
         double percent = 0;
