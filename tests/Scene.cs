@@ -80,13 +80,19 @@ public abstract class Scene : IDisposable
     }
 
     // What Unity's loader gives the serialized fields (public or [SerializeField]; not [NonSerialized] or [HideInInspector])
-    // that the scene links and the test left empty: "" for a string, an empty list, and for a GameObject or a component
-    // an object of its own, named after the field, under parent in a frame of its own (the code hides and sizes widgets
-    // through transform.parent). The engine's and the plug-ins' components are active; the game's own are made while depth
-    // lasts, inactive as windows are (unless not hide), and filled in turn with one less depth. An array or a list of
-    // objects gets `items` of them. [Serializable] classes and structs of the game are filled in turn, three deep.
-    // A type in shared is made once and linked wherever the scene links it.
-    protected static void Fill(object o, Transform parent, int depth = 1, int items = 0, bool hide = true, Dictionary<Type, Component> shared = null, int nest = 0)
+    // that the scene links and the test left empty: "" for a string; for a GameObject or a component an object of its own,
+    // named after the field, under parent in a frame of its own (the code hides and sizes widgets through transform.parent);
+    // an array or a list gets `items` of them. The engine's and the plug-ins' components are active; the game's own are
+    // made while depth lasts, inactive as windows are (unless not hide), or linked to the one that the object or one above
+    // it holds, as a window links its owner; a type in shared is made once and linked wherever the scene links it. The
+    // game's and the plug-ins' components are filled in turn with one less depth, the game's [Serializable] classes and
+    // structs three deep. Pool generators (GenerationEventInPool) are linked only where a level drops something: none.
+    protected static void Fill(object o, Transform parent, int depth = 1, int items = 0, bool hide = true, Dictionary<Type, Component> shared = null)
+    {
+        Fill(o, parent, depth, items, hide, shared, 0);
+    }
+
+    static void Fill(object o, Transform parent, int depth, int items, bool hide, Dictionary<Type, Component> shared, int nest)
     {
         for (Type t = o.GetType(); t != typeof(object) && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(Declared))
