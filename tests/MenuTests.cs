@@ -221,7 +221,15 @@ public class MenuTests : Scene
         settings.ResetProgress = Make<GUIResetProgress>(settings.ProgressResetPanel.transform, "Reset", depth: 0, items: 5);
         settings.ResetProgress.gameObject.SetActive(true);
         settings.gameObject.AddComponent<Animator>();
+        Pages(settings.ListControls, settings.transform);
         return settings;
+    }
+
+    // The three control schemes' pages.
+    static void Pages(List<GameObject> pages, Transform parent)
+    {
+        for (int i = 0; i < 3; i++)
+            pages.Add(Child(parent, "ListControls" + i));
     }
 
     [Fact]
@@ -252,6 +260,7 @@ public class MenuTests : Scene
         Assert.Equal(shown, ProgressCokies.progressGame.showTutorial);
 
         var controls = Make<ContolsCrossMenu>(null, "Controls", depth: 0, items: 5);
+        Pages(controls.ListControls, controls.transform);
         ProgressCokies.progressGame.controls = 1;
         controls.gameObject.SetActive(true);
         Assert.True(controls.ListControls[1].activeSelf && !controls.ListControls[0].activeSelf);

@@ -16,12 +16,12 @@ public class OnboardingTests : Scene
         wheel.transform.SetParent(car.transform);
         car.AddComponent<BoxCollider>();
         car.AddComponent<Rigidbody>();
-        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), car.transform, depth: 0);
-        Fill(car.AddComponent<CONVehicleController>(), car.transform, depth: 0);
+        Fill(car.AddComponent<Lorvizo.Car2D.Modules.Engine>(), car.transform, depth: 0, items: 1);
+        Fill(car.AddComponent<CONVehicleController>(), car.transform, depth: 0, items: 1);
         car.GetComponent<CONVehicleController>().wheels = new[] { wheel };
-        Fill(car.AddComponent<CONSkinnerController>(), car.transform, depth: 0);
-        Fill(car.AddComponent<ACTRocketLauncher>(), car.transform, depth: 0);
-        Fill(car.AddComponent<CONPlayerControlls>(), car.transform, depth: 0);
+        Fill(car.AddComponent<CONSkinnerController>(), car.transform, depth: 0, items: 1);
+        Fill(car.AddComponent<ACTRocketLauncher>(), car.transform, depth: 0, items: 1);
+        Fill(car.AddComponent<CONPlayerControlls>(), car.transform, depth: 0, items: 1);
     }
 
     static Collider Body(string name, string tag)
@@ -36,7 +36,7 @@ public class OnboardingTests : Scene
     public void LevelTriggerShowsItsDialogueOnceToThePlayerAndHidesIt()
     {
         GlobalGame.Init();
-        LogicHUDController hud = Make<LogicHUDController>(null, "HUD", depth: 2);
+        LogicHUDController hud = Make<LogicHUDController>(null, "HUD", depth: 2, items: 1);
         hud.HUD.gameObject.SetActive(true);
         hud.gameObject.SetActive(true);
         new GameObject("Level").AddComponent<MANTutorialManager>();
@@ -70,10 +70,10 @@ public class OnboardingTests : Scene
         new GameObject("Start") { tag = "Start" };
         new GameObject("Finish") { tag = "Finish" }.transform.position = new Vector3(500f, 0f, 0f);
         new GameObject("CarPoolEnemy").AddComponent<CarPoolEnemy>();
-        hud = Make<LogicHUDController>(null, "HUD", depth: 2);
+        hud = Make<LogicHUDController>(null, "HUD", depth: 2, items: 1);
         hud.HUD.gameObject.SetActive(true);
         hud.gameObject.SetActive(true);
-        MANLevelBuilder level = Make<MANLevelBuilder>(null, "Level", depth: 2);
+        MANLevelBuilder level = Make<MANLevelBuilder>(null, "Level", depth: 2, items: 1);
         level.NameParallax = "";
         var manager = level.gameObject.AddComponent<T>();
         level.gameObject.SetActive(true);
@@ -185,8 +185,8 @@ public class OnboardingTests : Scene
     static GUIGarageModel Garage()
     {
         foreach (CarUpgreding c in ConfigLoader.CarUpgrade.Cars) Car(c.CarPath);
-        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2).gameObject.SetActive(true);
-        GUIGarageModel garage = Make<GUIGarageModel>(null, "Garage", depth: 3);
+        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2, items: 1).gameObject.SetActive(true);
+        GUIGarageModel garage = Make<GUIGarageModel>(null, "Garage", depth: 3, items: 1);
         foreach (Camera cam in garage.GetComponentsInChildren<Camera>(true)) cam.gameObject.AddComponent<PositionComponent>();
         foreach (ETypeStarEffect type in Enum.GetValues(typeof(ETypeStarEffect)))
             garage.view.Stars.StarItems.Add(new GUIGarageStar.StarGarageItem { type = type, ActiveGo = new GameObject(type.ToString()), Value = new GameObject("Value").AddComponent<Text>(), _particles = new ParticleSystem[0] });
@@ -247,7 +247,7 @@ public class OnboardingTests : Scene
 
     static LogicCrossMenu CrossMenu(MANGameManager.eStates state)
     {
-        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2).gameObject.SetActive(true);
+        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2, items: 1).gameObject.SetActive(true);
         var cross = MissionTests.CrossMenu(state);
         PlayerLoop.RunFrames(10);
         return cross;
@@ -373,8 +373,8 @@ public class OnboardingTests : Scene
         ProgressCokies.progressGame.TapTutorial = tap;
         ProgressCokies.progressGame.showTutorial = toggle;
         if (won > 0) ProgressCokies.levels.GetLevelByID(1).won = true;
-        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2).gameObject.SetActive(true);
-        LogicCrossMenu menu = Make<LogicCrossMenu>(null, "CrossMenu", depth: 2);
+        Make<GUIUpperPanel>(null, "UpperPanel", depth: 2, items: 1).gameObject.SetActive(true);
+        LogicCrossMenu menu = Make<LogicCrossMenu>(null, "CrossMenu", depth: 2, items: 1);
         GUITutorialCrossmenu arrows = menu.tutorial;
         arrows.saloonArrow.from = arrows.saloonArrow.to = arrows.mapArrow.from = 1;
         arrows.mapArrow.to = 2;
@@ -411,13 +411,6 @@ public class OnboardingTests : Scene
             for (int i = 0; i < 5; i++)
                 animators.Add(new GameObject("Brick", typeof(Image), typeof(Animator)) { transform = { parent = bricks.transform } }.GetComponent<Animator>());
         }
-        // The view's timer cards, as the scene holds four of each.
-        foreach (string infos in new[] { "infos", "infosTutorial" })
-        {
-            var cards = new GUIGarageBuyInfo[4];
-            for (int i = 0; i < cards.Length; i++) cards[i] = Make<GUIGarageBuyInfo>(garage.view.transform, depth: 2);
-            Set(garage.view, infos, cards);
-        }
         garage.view.TutorialArrow.SetActive(false);
         garage.gameObject.SetActive(true);
         PlayerLoop.RunFrames(2);
@@ -430,8 +423,7 @@ public class OnboardingTests : Scene
         {
             Text line = dialogue.GetComponentInChildren<Text>();
             Button next = dialogue.GetComponentInChildren<Button>();
-            Animator animator = Get<Animator>(dialogue, "animator");
-            Func<string, object> field = name => Get<object>(garage.view, name);
+            Animator animator = dialogue.GetComponentInChildren<Animator>();
             Action<Button> step = button =>
             {
                 button.onClick.Invoke();
@@ -448,14 +440,14 @@ public class OnboardingTests : Scene
             step(next);
             Assert.Equal("Tap the armour upgrade.", line.text);
             Assert.False(next.interactable);
-            step(((GUIGarageView.GarageUpgradeItem)field("_armorUpgrade")).buttonTutorial);
+            step(Get<GUIGarageView.GarageUpgradeItem>(garage.view, "_armorUpgrade").buttonTutorial);
             Assert.Equal("Now buy it.", line.text);
-            step(Get<Button>(field("_buyPanelTutorialNew"), "_buyUpgrade"));
+            step(Get<Button>(Get<GUIGarageBuyPanelNew>(garage.view, "_buyPanelTutorialNew"), "_buyUpgrade"));
             Assert.Equal("When the parts are ready, set them on the car.", line.text);
             Assert.Equal(1, ProgressCokies.shop.bluePrintArmor);
             ProgressCokies.shop.upgrades[0].timerStart = ProgressCokies.shop.upgrades[0].timerStart.AddSeconds(-61);
             PlayerLoop.RunFrames(2);
-            GUIGarageBuyInfo info = Array.Find((GUIGarageBuyInfo[])field("infosTutorial"), i => i.upKey == "Armor" && i.Activated);
+            GUIGarageBuyInfo info = Array.Find(Get<GUIGarageBuyInfo[]>(garage.view, "infosTutorial"), i => i.upKey == "Armor" && i.Activated);
             step(Get<Button>(info, "_setButton"));
             Assert.Equal("Well done! Your car takes more hits now.", line.text);
             Assert.Equal(1, ProgressCokies.shop.cars[0].armorProgress);
@@ -472,7 +464,7 @@ public class OnboardingTests : Scene
     public void TapToContinueHintShowsAfterItsDelayAndWaitsAgainAfterATap()
     {
         GlobalGame.Init();
-        var hint = Make<GUIDialogDelayTapToContinue>(null, "TapToContinue", depth: 1);
+        var hint = Make<GUIDialogDelayTapToContinue>(null, "TapToContinue", depth: 1, items: 1);
         Set(hint, "DelaySec", 1f);
         Set(hint, "TriggerActivator", "Show");
         Animator hintAnimator = hint.GetComponentInChildren<Animator>(true);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -82,7 +81,7 @@ public abstract class Scene : IDisposable
     // What Unity's loader gives the serialized fields (public or [SerializeField]; not [NonSerialized] or [HideInInspector])
     // that the scene links and the test left empty: "" for a string; for a GameObject or a component an object of its own,
     // named after the field, under parent in a frame of its own (the code hides and sizes widgets through transform.parent);
-    // an array or a list gets `items` of them. The engine's and the plug-ins' components are active; the game's own are
+    // `items` of them for an array; an empty list (what a list holds, the test adds). The engine's and the plug-ins' components are active; the game's own are
     // made while depth lasts, inactive as windows are (unless not hide), or linked to the one that the object or one above
     // it holds, as a window links its owner; a type in shared is made once and linked wherever the scene links it. The
     // game's and the plug-ins' components are filled in turn with one less depth, the game's [Serializable] classes and
@@ -99,7 +98,7 @@ public abstract class Scene : IDisposable
             {
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsNotSerialized || f.IsInitOnly || f.IsDefined(typeof(HideInInspector), false))
                     continue;
-                Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                Type ft = f.FieldType;
                 object v = f.GetValue(o);
                 if (v is UnityEngine.Object && (UnityEngine.Object)v)
                     continue;
@@ -108,29 +107,21 @@ public abstract class Scene : IDisposable
                     if (v == null)
                         f.SetValue(o, "");
                 }
-                else if (e != null)
+                else if (ft.IsArray && v == null)
                 {
-                    IList list = (IList)v;
-                    if (list != null && list.Count > 0)
-                        continue;
                     var made = new List<object>();
                     for (int i = 0; i < items; i++)
-                        made.Add(Part(e, f.Name + i, parent, depth, items, hide, shared));
+                        made.Add(Part(ft.GetElementType(), f.Name + i, parent, depth, items, hide, shared));
                     made.RemoveAll(x => x == null);
-                    if (ft.IsArray)
-                    {
-                        Array a = Array.CreateInstance(e, made.Count);
-                        for (int i = 0; i < made.Count; i++)
-                            a.SetValue(made[i], i);
-                        f.SetValue(o, a);
-                    }
-                    else
-                    {
-                        list = list ?? (IList)Activator.CreateInstance(ft);
-                        foreach (object x in made)
-                            list.Add(x);
-                        f.SetValue(o, list);
-                    }
+                    Array a = Array.CreateInstance(ft.GetElementType(), made.Count);
+                    for (int i = 0; i < made.Count; i++)
+                        a.SetValue(made[i], i);
+                    f.SetValue(o, a);
+                }
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    if (v == null)
+                        f.SetValue(o, Activator.CreateInstance(ft));
                 }
                 else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
                 {
