@@ -96,18 +96,18 @@ public class MissionTests : Scene
     public void SaloonPaysACompletedMissionsReward()
     {
         Won(1);
-        int money = ProgressCokies.shop.money, gold = ProgressCokies.shop.premMoney;
+        int money = ProgressCokies.shop.money, armor = ProgressCokies.shop.bluePrintArmor;
         SaloonMan saloon = Saloon();
         PlayerLoop.RunFrames(10);
 
         Assert.True(saloon.dialogWindow.activeSelf);
         Assert.Equal("+300", Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
-        Assert.Equal("+5", Get<GameObject>(saloon, "TextReward").transform.GetChild(1).GetComponent<Text>().text);
+        Assert.Equal("+2", Get<GameObject>(saloon, "TextReward").transform.GetChild(1).GetComponent<Text>().text);
         saloon.accept.onClick.Invoke();
         PlayerLoop.RunFrames(10);
 
         Assert.Equal(money + 300, ProgressCokies.shop.money);
-        Assert.Equal(gold + 5, ProgressCokies.shop.premMoney);
+        Assert.Equal(armor + 2, ProgressCokies.shop.bluePrintArmor);
         Assert.True(ProgressCokies.levels.GetLevelByID(1).tookThePrize);
     }
 
@@ -131,11 +131,11 @@ public class MissionTests : Scene
     [Theory]
     [InlineData(0, 1, 0)]
     [InlineData(20, 0, 500)]
-    public void CarBlueprintRewardIsSubstitutedOnceTheCarIsCompleteAndLeadsToTheGarage(int held, int gained, int coins)
+    public void CarBlueprintRewardLeadsToTheGarageAndIsSubstitutedOnceTheCarIsComplete(int held, int gained, int coins)
     {
         Won(2);
         ProgressCokies.shop.cars[1].BluePrint = held;
-        int money = ProgressCokies.shop.money, armor = ProgressCokies.shop.bluePrintArmor;
+        int money = ProgressCokies.shop.money;
         SaloonMan saloon = Saloon();
         PlayerLoop.RunFrames(10);
         Assert.Equal("+" + (gained + coins), Get<GameObject>(saloon, "TextReward").transform.GetChild(0).GetComponent<Text>().text);
@@ -145,8 +145,7 @@ public class MissionTests : Scene
 
         Assert.Equal(held + gained, ProgressCokies.shop.cars[1].BluePrint);
         Assert.Equal(money + coins, ProgressCokies.shop.money);
-        Assert.Equal(armor + 2, ProgressCokies.shop.bluePrintArmor);
-        Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
+        Assert.Equal(gained > 0 ? "Empty GarageScene" : "", string.Join(" ", loaded));
     }
 
     [Fact]

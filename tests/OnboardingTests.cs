@@ -237,9 +237,9 @@ public class OnboardingTests : Scene
 
     // The CrossMenu scene opened on the saloon (or on another panel) as MissionTests builds it, the top bar in front; with
     // a reward, mission 2 is won and its reward (car 1 blueprints and 2 armour blueprints) waits.
-    static SaloonMan Saloon(bool reward)
+    static SaloonMan Saloon(bool reward, int id = 2)
     {
-        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(2);
+        ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(id);
         level.isOpen = level.won = level.winRewardSalon = reward;
         level.countWon = reward ? 1 : 0;
         return CrossMenu(MANGameManager.eStates.Saloon).Saloon.GetComponent<SaloonMan>();
@@ -296,45 +296,51 @@ public class OnboardingTests : Scene
         Assert.False(ProgressCokies.progressGame.TapTutorial);
     }
 
-    // Mission 2's reward brings the second armour blueprint and car 1's first: the upgrade tutorial takes the garage
-    // visit, and the collect-car one is counted as asked for.
+    // A new player's first saloon rewards: mission 1's brings the second armour blueprint and the upgrade tutorial;
+    // mission 2's brings car 1's first blueprint and the collect-car tutorial, the upgrade one being shown once.
     [Fact]
-    public void SaloonRewardOfTheSecondArmourBlueprintSendsThePlayerToTheUpgradeTutorial()
+    public void FirstTwoSaloonRewardsAskForTheUpgradeThenTheCollectCarTutorial()
     {
         GlobalGame.Init();
-        SaloonMan saloon = Saloon(true);
+        SaloonMan saloon = Saloon(true, 1);
         saloon.accept.onClick.Invoke();
         PlayerLoop.RunFrames(200);
 
         Assert.Equal(2, ProgressCokies.shop.bluePrintArmor);
-        Assert.Equal(1, ProgressCokies.shop.cars[1].BluePrint);
         Assert.Equal(GUIDataTutorial.eTypeTurorial.upgradeCar, GUIGarageModel.ShowTutorial);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         ProgressCokies.Load();
         Assert.True(ProgressCokies.progressGame.showFirstGarage);
+        Assert.False(ProgressCokies.progressGame.showCollectCar);
+
+        GUIGarageModel.ShowTutorial = GUIDataTutorial.eTypeTurorial.none;
+        saloon = Saloon(true);
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+
+        Assert.Equal(1, ProgressCokies.shop.cars[1].BluePrint);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.collectCar, GUIGarageModel.ShowTutorial);
+        Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        ProgressCokies.Load();
         Assert.True(ProgressCokies.progressGame.showCollectCar);
     }
 
-    // The upgrade tutorial is shown once; mission 2's reward, car 1's first blueprint, asks for the collect-car
-    // tutorial once; a car that held blueprints before does not.
+    // Mission 2's reward asks for no collect-car tutorial for a car that held blueprints before, nor a second time.
     [Theory]
-    [InlineData(2, true, false, GUIDataTutorial.eTypeTurorial.none)]
-    [InlineData(0, true, false, GUIDataTutorial.eTypeTurorial.collectCar)]
-    [InlineData(0, true, true, GUIDataTutorial.eTypeTurorial.none)]
-    public void SaloonRewardAsksForEachContextTutorialOnce(int held, bool upgradeShown, bool collectShown, GUIDataTutorial.eTypeTurorial tutorial)
+    [InlineData(2, false)]
+    [InlineData(0, true)]
+    public void SaloonRewardAsksForTheCollectCarTutorialOnce(int held, bool collectShown)
     {
         GlobalGame.Init();
         ProgressCokies.shop.cars[1].BluePrint = held;
         SaloonMan saloon = Saloon(true);
-        ProgressCokies.progressGame.showFirstGarage = upgradeShown;
         ProgressCokies.progressGame.showCollectCar = collectShown;
         saloon.accept.onClick.Invoke();
         PlayerLoop.RunFrames(200);
 
         Assert.Equal(held + 1, ProgressCokies.shop.cars[1].BluePrint);
-        Assert.Equal(tutorial, GUIGarageModel.ShowTutorial);
-        Assert.True(ProgressCokies.progressGame.showFirstGarage);
-        Assert.Equal(collectShown || held == 0, ProgressCokies.progressGame.showCollectCar);
+        Assert.Equal(GUIDataTutorial.eTypeTurorial.none, GUIGarageModel.ShowTutorial);
+        Assert.Equal(collectShown, ProgressCokies.progressGame.showCollectCar);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
