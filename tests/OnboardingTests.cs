@@ -236,7 +236,7 @@ public class OnboardingTests : Scene
     }
 
     // The CrossMenu scene opened on the saloon (or on another panel) as MissionTests builds it, the top bar in front; with
-    // a reward, mission 2 is won and its reward (car 1 blueprints and 2 armour blueprints) waits.
+    // a reward, mission id (2 unless told) is won and its saloon reward waits.
     static SaloonMan Saloon(bool reward, int id = 2)
     {
         ProgressCokies.Levels.LevelsItem level = ProgressCokies.levels.GetLevelByID(id);
