@@ -112,7 +112,8 @@ public class DailyTests : Scene
         Assert.Equal(money + 100, ProgressCokies.shop.Money);
         Assert.InRange((m.openNextBox - DateTime.UtcNow).TotalMinutes, 119, 120);
 
-        // The silver box early for gold: 2 h left at 1 gold per 7.5 minutes.
+        // The silver box early for gold: 2 h left at 1 gold per 7.5 minutes. The window opens again though the game hid
+        // its skip button, and the skip text under it, when the first box's timer had run out.
         ProgressCokies.shop.AddPremMoney(20, "test");
         m.openNextBox = m.openNextBox.AddSeconds(-1);
         box.Init(() => { });
