@@ -21,36 +21,61 @@ public class MissionTests : Scene
     [Fact]
     public void BriefingStartSpendsFuelAndLoadsTheMissionThroughEmpty()
     {
+        Won(1);
         VisibleCrossMenu menu = Menu();
-        menu.SetBriefing(true, 1);
+        menu.SetBriefing(true, 2);
         Assert.Equal("-5", Get<Text>(menu.briefWindow, "countFuel").text);
 
         Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
         PlayerLoop.RunFrames(200);
 
-        Assert.Equal("Empty Lvl_01_01", string.Join(" ", loaded));
+        Assert.Equal("Empty Lvl_01_02", string.Join(" ", loaded));
+        Assert.Equal(0, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(20, ProgressCokies.progressGame.CountFuel);
         Assert.Equal(5, ProgressCokies.Daily.fuelUsed.count);
         Assert.Equal(5, ProgressCokies.gamesMission.GetMission(SCRDailyMission.eTypeTask.FuelUsed).MyValues);
-        Assert.Equal(1, ProgressCokies.progressGame.IndexAlly);
+        Assert.Equal(2, ProgressCokies.progressGame.IndexAlly);
         Assert.True(ProgressCokies.progressGame.TutorialMapStart);
     }
 
-    [Theory]
-    [InlineData(false, "Empty GarageScene", 0, 25)]
-    [InlineData(true, "Empty Lvl_01_02", 1, 20)]
-    public void AMissionForOneCarStartsOnlyWithThatCarElseTheGarageOpens(bool owned, string scenes, int car, int fuel)
+    // The path to the last mission, the one raced in car 1 alone: mission 7's saloon prize completes car 1 and opens the
+    // garage on it, and mission 8 starts only once car 1 is built.
+    [Fact]
+    public void TheLastMissionStartsOnlyInCarOneWhichMissionSevensPrizeCompletes()
     {
-        ProgressCokies.shop.cars[1].bought = owned;
-        VisibleCrossMenu menu = Menu();
-        menu.SetBriefing(true, 2);
+        for (int id = 1; id <= 7; id++)
+        {
+            Won(id);
+            ProgressCokies.levels.GetLevelByID(id).tookThePrize = id < 7;
+        }
+        ProgressCokies.shop.cars[1].BluePrint = 1;
+        SaloonMan saloon = Saloon();
+        PlayerLoop.RunFrames(10);
+        Assert.Equal("+19", Get<GameObject>(saloon, "TextReward").transform.GetChild(1).GetComponent<Text>().text);
+        saloon.accept.onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+        Assert.Equal(20, ProgressCokies.shop.cars[1].BluePrint);
+        Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
+        Assert.Equal(1, GUIGarageModel.LoadToCar);
 
+        loaded.Clear();
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, 8);
         Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
         PlayerLoop.RunFrames(200);
+        Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
+        Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
 
-        Assert.Equal(scenes, string.Join(" ", loaded));
-        Assert.Equal(car, ProgressCokies.progressGame.choosenCar);
-        Assert.Equal(fuel, ProgressCokies.progressGame.CountFuel);
+        ProgressCokies.shop.cars[1].bought = true;
+        loaded.Clear();
+        Activate(Make<GUIUpperPanel>());
+        menu = Menu();
+        menu.SetBriefing(true, 8);
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
+        Assert.Equal("Empty Lvl_02_06", string.Join(" ", loaded));
+        Assert.Equal(1, ProgressCokies.progressGame.choosenCar);
+        Assert.Equal(25 - DPGameConfig.GetNeedFuel(1), ProgressCokies.progressGame.CountFuel);
     }
 
     [Fact]
@@ -315,11 +340,9 @@ public class MissionTests : Scene
     // The race scene of mission 2 as MANLevelBuilder starts it: its Start and Finish markers, the camera, the enemy pool,
     // the HUD with its upper panel and pre-race briefing (three booster slots) and the player car's prefab; activating
     // the level runs the HUD load and MANRaceManager.SetAllElements, which opens the briefing once a mission is won.
-    // Mission 2 is driven in its own car, which the briefing window chooses before the start.
+    // Mission 2 is driven in the player's own car 0.
     GUIBriefingGame Briefing(out CONPlayerControlls car)
     {
-        ProgressCokies.shop.cars[1].bought = true;
-        ProgressCokies.progressGame.choosenCar = ConfigLoader.TaskRelations.Task(2).needCar;
         Assert.True(MANLevelBuilder.LoadLevel(2, false));
         PlayerLoop.RunFrames(200);
         Assert.Equal("Empty Lvl_01_02", string.Join(" ", loaded));
@@ -362,7 +385,7 @@ public class MissionTests : Scene
         hud.HUD.PauseObject.AddComponent<Animator>();
         Activate(hud.HUD);
         Activate(hud);
-        var prefab = Resources.Load(ConfigLoader.CarUpgrade.Cars[1].CarPath) as GameObject;
+        var prefab = Resources.Load(ConfigLoader.CarUpgrade.Cars[0].CarPath) as GameObject;
         var engine = prefab.AddComponent<Lorvizo.Car2D.Modules.Engine>();
         var vehicle = prefab.AddComponent<CONVehicleController>();
         vehicle.wheels = new WheelCollider[0];
