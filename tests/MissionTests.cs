@@ -58,24 +58,26 @@ public class MissionTests : Scene
         Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
         Assert.Equal(1, GUIGarageModel.LoadToCar);
 
-        loaded.Clear();
-        VisibleCrossMenu menu = Menu();
-        menu.SetBriefing(true, 8);
-        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
-        PlayerLoop.RunFrames(200);
+        StartFromTheMap(8);
         Assert.Equal("Empty GarageScene", string.Join(" ", loaded));
         Assert.Equal(25, ProgressCokies.progressGame.CountFuel);
 
         ProgressCokies.shop.cars[1].bought = true;
-        loaded.Clear();
-        Activate(Make<GUIUpperPanel>());
-        menu = Menu();
-        menu.SetBriefing(true, 8);
-        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
-        PlayerLoop.RunFrames(200);
+        StartFromTheMap(8);
         Assert.Equal("Empty Lvl_02_06", string.Join(" ", loaded));
         Assert.Equal(1, ProgressCokies.progressGame.choosenCar);
         Assert.Equal(25 - DPGameConfig.GetNeedFuel(1), ProgressCokies.progressGame.CountFuel);
+    }
+
+    // Back from the garage in the CrossMenu scene, with its upper panel: the briefing of mission id started.
+    void StartFromTheMap(int id)
+    {
+        loaded.Clear();
+        Activate(Make<GUIUpperPanel>());
+        VisibleCrossMenu menu = Menu();
+        menu.SetBriefing(true, id);
+        Get<Button>(menu.briefWindow, "startBtn").onClick.Invoke();
+        PlayerLoop.RunFrames(200);
     }
 
     [Fact]
