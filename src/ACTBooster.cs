@@ -22,7 +22,7 @@ public class ACTBooster : CONActor
 			{
 				return;
 			}
-			MANBaseManager.Instance.Booster(type, value, col.attachedRigidbody.GetComponent<CONDamageActor>());
+			MANBaseManager.Instance.Booster(type, value, (col.attachedRigidbody != null) ? col.attachedRigidbody.GetComponent<CONDamageActor>() : col.transform.GetComponentInParent<CONDamageActor>());
 		}
 		else
 		{
@@ -30,7 +30,7 @@ public class ACTBooster : CONActor
 			{
 				return;
 			}
-			MANBaseManager.Instance.Booster(type, value, col.attachedRigidbody.GetComponent<CONDamageActor>());
+			MANBaseManager.Instance.Booster(type, value, (col.attachedRigidbody != null) ? col.attachedRigidbody.GetComponent<CONDamageActor>() : col.transform.GetComponentInParent<CONDamageActor>());
 		}
 		ACTBoosterManager actboosterManager = null;
 		if (col.attachedRigidbody == null)
