@@ -198,6 +198,7 @@ public class ACTMissileRocket : CONActor
         set
         {
             startHoming = value;
+            homing = value;
         }
     }
 
