@@ -198,8 +198,8 @@ public class ACTWeapon : MonoBehaviour {
         _turret.transform.rotation = Quaternion.RotateTowards(_turret.rotation, needTurretRotation, 400 * Time.deltaTime);
 
         var localAngle = _turret.localEulerAngles;
-        Helpers.ClampAngle(localAngle.y, -angleForTurret / 2 + _initLocalEulerTurret.y, angleForTurret / 2 + _initLocalEulerTurret.y);
-        Quaternion ret = Quaternion.Euler(0, _turret.localRotation.eulerAngles.y, 0);
+        localAngle.y = _initLocalEulerTurret.y + Helpers.ClampAngle(localAngle.y - _initLocalEulerTurret.y, -angleForTurret / 2, angleForTurret / 2);
+        Quaternion ret = Quaternion.Euler(0, localAngle.y, 0);
         _turret.localRotation = ret;
     }
 
