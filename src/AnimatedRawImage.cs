@@ -21,6 +21,8 @@ public class AnimatedRawImage : MonoBehaviour
             script = go.AddComponent<AnimatedRawImage>();
         }
         Color32[] pixels = texture.GetPixels32();
+        if (script.texture != null)
+            Destroy(script.texture);
         script.texture = new Texture2D(texture.width, texture.height, TextureFormat.RGB24, false);
         script.texture.SetPixels32(pixels);
         script.texture.Apply();
@@ -47,6 +49,7 @@ public class AnimatedRawImage : MonoBehaviour
         AnimatedRawImage script = SetTexture(go, textures[0]);
         script.textures = textures;
         script.gameObject.SetActive(true);
+        script.StopAllCoroutines();
         if(textures.Length > 1)
             script.StartCoroutine(script.Animating());
     }
@@ -75,9 +78,9 @@ public class AnimatedRawImage : MonoBehaviour
 
     IEnumerator Diagonalic(AnimType type)
     {
-        for (int x = 0; x < texture.width; x++)
+        for (int x = 0; x < Mathf.Max(texture.width, texture.height); x++)
         {
-            for(int i = x, j = 0; i >= 0 && j <= texture.height; i--, j++)
+            for(int i = Mathf.Min(x, texture.width), j = x - i; i >= 0 && j <= texture.height; i--, j++)
             {
                 texture.SetPixel(GetXPos(i, type, 0), GetYPos(j, type, 0), 
                                  textures[currentImage].GetPixel(GetXPos(i, type, 0), GetYPos(j, type, 0)));
@@ -110,9 +113,9 @@ public class AnimatedRawImage : MonoBehaviour
             case AnimType.BottomRight:
                 return num == 0 ? texture.width - i : i;
             case AnimType.TopLeft:
-                return GetYPos(i, type - 2, num);
+                return GetXPos(i, type - 2, num);
             case AnimType.TopRight:
-                return GetYPos(i, type - 2, num);
+                return GetXPos(i, type - 2, num);
         }
         return 0;
     }
@@ -126,10 +129,16 @@ public class AnimatedRawImage : MonoBehaviour
             case AnimType.BottomRight:
                 return num == 0 ? j : texture.height - j;
             case AnimType.TopLeft:
-                return GetXPos(j, type - 2, num);
+                return GetYPos(j, type - 2, 1 - num);
             case AnimType.TopRight:
-                return GetXPos(j, type - 2, num);
+                return GetYPos(j, type - 2, 1 - num);
         }
         return 0;
+    }
+
+    void OnDestroy()
+    {
+        if (texture != null)
+            Destroy(texture);
     }
 }
