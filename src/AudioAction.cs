@@ -40,13 +40,13 @@ public class AudioAction
             case PlayType.AllInOnce:
                 clips.ForEach((AudioActionClip aac) =>
                 {
-                    sources.Add(Audio.PlayClip(aac.clip, aac.volume, aac.loop));
+                    sources.Add(Audio.PlayClip(aac.clip, aac.volume, aac.loop || _loopSound));
                 });
                 break;
 
             case PlayType.Random:
                 AudioActionClip _clip = clips[UnityEngine.Random.Range(0, clips.Count)];
-                sources.Add(Audio.PlayClip(_clip.clip, _clip.volume, _clip.loop));
+                sources.Add(Audio.PlayClip(_clip.clip, _clip.volume, _clip.loop || _loopSound));
                 break;
         }
         return this;
@@ -70,13 +70,13 @@ public class AudioAction
             case PlayType.AllInOnce:
                 clips.ForEach((AudioActionClip aac) =>
                 {
-                    sources.Add(Audio.PlayClip(aac.clip, aac.volume, aac.loop, position, minRadius, radius));
+                    sources.Add(Audio.PlayClip(aac.clip, aac.volume, aac.loop || _loopSound, position, minRadius, radius));
                 });
                 break;
 
             case PlayType.Random:
                 AudioActionClip _clip = clips[UnityEngine.Random.Range(0, clips.Count)];
-                sources.Add(Audio.PlayClip(_clip.clip, _clip.volume, _clip.loop, position, minRadius, radius));
+                sources.Add(Audio.PlayClip(_clip.clip, _clip.volume, _clip.loop || _loopSound, position, minRadius, radius));
                 break;
         }
         return this;
@@ -168,7 +168,7 @@ public class AudioAction
                 }
 
                 sources.Add(source);
-                while (source.isPlaying)
+                while (source.isPlaying || Audio.paused)
                 {
                     yield return null;
                 }
