@@ -32,7 +32,7 @@ public class BetterOutline : Shadow
         int neededCapacity = output.Count;
 
         int start = 0;
-        int end = output.Count;
+        int end = 0;
 
         // Only the four corners (x and y both nonzero) are kept here. The 0.707 factor, about
         // 1/√2, makes the diagonal offsets roughly as long as the axis offsets; effectDistance
