@@ -45,7 +45,7 @@ public class ButtonEvents : MonoBehaviour
             case "btn_brake":
                 if (NewUp != null)
                 {
-                    NewUp("brake", false);
+                    NewUp("Brake", false);
                 }
                 break;
         }
