@@ -216,7 +216,7 @@ public class CONCameraController : MonoBehaviour
     {
         if (!_distancing)
         {
-            StartCoroutine(ShakeDist(distPosition, 0.11f));
+            StartCoroutine(ShakeDist(distPosition, maxTime));
         }
     }
 
