@@ -31,10 +31,20 @@ public class CONCameraPreloadRender : MonoBehaviour
         activeCamera.transform.position = tPos;
         activeCamera.transform.LookAt(obj.transform.position);
 
+        activeCamera.targetTexture = _rt;
         activeCamera.Render();
 
         RenderTexture.active = _rt;
         activeCamera.targetTexture = null;
         RenderTexture.active = null;
+    }
+
+    void OnDestroy()
+    {
+        if (_rt != null)
+        {
+            _rt.Release();
+            Destroy(_rt);
+        }
     }
 }
