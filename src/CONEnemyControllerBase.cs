@@ -101,6 +101,10 @@ public abstract class CONEnemyControllerBase : CONDamageActor, IDamageItem
         // The loop ends when the object is deactivated, because Unity stops coroutines then, and
         // starts again on the next enable.
         StartCoroutine(SetCheckTargets());
+        if (_aimTarget)
+        {
+            StartCoroutine(BlinkingAim());
+        }
     }
 
     IEnumerator SetCheckTargets()
@@ -110,6 +114,7 @@ public abstract class CONEnemyControllerBase : CONDamageActor, IDamageItem
             if (!inited)
             {     
                 yield return null;
+                continue;
             }
             Execute();
             yield return new WaitForSeconds(0.05f);
@@ -228,7 +233,12 @@ public abstract class CONEnemyControllerBase : CONDamageActor, IDamageItem
 
         set
         {
+            bool wasAiming = _aimTarget;
             _aimTarget = value;
+            if (value && !wasAiming && gameObject.activeInHierarchy)
+            {
+                StartCoroutine(BlinkingAim());
+            }
         }
     }
     #region IControllsVehicle
