@@ -35,8 +35,8 @@ public class CONEnemyShootable : CONEnemyControllerBase
         {
 
             weapons[i].damage = addDamage;
-            // Appends "Player" to the existing tag string on every Init call.
-            weapons[i].highPriorityTag += "Player";
+            // Sets the tag string to "Player" on every Init call.
+            weapons[i].highPriorityTag = "Player";
         }
     }
 
