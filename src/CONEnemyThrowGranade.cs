@@ -15,6 +15,8 @@ public class CONEnemyThrowGranade : CONEnemyVehicle
         base.OnEnable();
         // Resets the 5 s countdown used after the grenade drop.
         _time = 0;
+        setGranade = false;
+        throwing = false;
     }
 
 
