@@ -59,6 +59,7 @@ public class CONEnemyVehicleKamikadze : CONEnemyVehicle
 		{
 			var friction = Vehicle.wheels[i].sidewaysFriction;
 			friction.stiffness = 20.0F;
+			Vehicle.wheels[i].sidewaysFriction = friction;
 		}
 		Vehicle.rigid.angularDrag /= 4f;
 		Vehicle.lineHold *= 4f;
@@ -69,6 +70,7 @@ public class CONEnemyVehicleKamikadze : CONEnemyVehicle
 		{
 			var friction = Vehicle.wheels[i].sidewaysFriction;
 			friction.stiffness = 1.0F;
+			Vehicle.wheels[i].sidewaysFriction = friction;
 		}
 		Vehicle.rigid.angularDrag *= 4f;
 		Vehicle.lineHold /= 4f;
