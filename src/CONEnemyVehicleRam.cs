@@ -72,7 +72,7 @@ public class CONEnemyVehicleRam : CONEnemyVehicle
 				 
 					continue;
 
-				if (ramCar.Direction - Direction < 1.5f && dis < 3)
+				if (Mathf.Abs(ramCar.Direction - Direction) < 1.5f && dis < 3)
 				
 					_offsetDirection = Mathf.Sign(transform.position.z - ramCar.Vehicle.transform.position.z);
 			}
@@ -121,6 +121,7 @@ public class CONEnemyVehicleRam : CONEnemyVehicle
 		{
 			var friction = Vehicle.wheels[i].sidewaysFriction;
 			friction.stiffness = 50.0F;
+			Vehicle.wheels[i].sidewaysFriction = friction;
 		}
 		Vehicle.rigid.angularDrag /= 10f;
 		Vehicle.lineHold *= 10f;
@@ -131,6 +132,7 @@ public class CONEnemyVehicleRam : CONEnemyVehicle
 		{
 			var friction = Vehicle.wheels[i].sidewaysFriction;
 			friction.stiffness = 1.0F;
+			Vehicle.wheels[i].sidewaysFriction = friction;
 		}
 		Vehicle.rigid.angularDrag *= 10f;
 		Vehicle.lineHold /= 10f;
