@@ -342,7 +342,7 @@ public class CONPlayerControlls : CONDamageActor, IControllsVehicle
             {
                 _weapons[i].enabled = value;
             }
-            enabled = false;
+            enabled = value;
        }
     }
     #endregion
