@@ -165,6 +165,8 @@ public class CONSkinnerController : MonoBehaviour
         hologramMeshes.Clear();
         foreach (var mesh in allMeshes)
         {
+            if (mesh.tag == "NoGameShader") continue;
+
             mesh.material.shader = _skinSettings.normalShader;
             mesh.material.color = Color.white;
             var curScale = mesh.transform.localScale;
