@@ -52,6 +52,8 @@ public class CustomInputField : InputField
         yield return new WaitForEndOfFrame();
         base.selectionColor = color;
         base.MoveTextStart(false);
+        base.caretPosition = _needPosition;
+        _needPosition = 0;
 
         shouldHideMobileInput =  _hideMobileToThisSelect =  false;
     }
