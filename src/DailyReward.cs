@@ -45,6 +45,7 @@ public class DailyReward : MonoBehaviour
         gameObject.SetActive(true);
         this.onClose = onClose;
         clickedChest = false;
+        canClick = false;
         LoadMixCards();
         StartCoroutine(Spawn());
         for (int i = 0; i < chestsButtons.Length; i++)
