@@ -55,7 +55,7 @@ public class ExplosionCenter : MonoBehaviour, IInit {
 		began = false;
 		if (power == 0 && damage == 0)
 			return;
-		Vector3 explosionPos = transform.position;
+		Vector3 explosionPos = transformation;
 		
 		Collider[] colliders = Physics.OverlapSphere (transformation, radius, LayerMask.GetMask ("Obs", "Player", "Enemy", "Support"));
 
@@ -70,7 +70,7 @@ public class ExplosionCenter : MonoBehaviour, IInit {
 			Rigidbody closestRigidbody = colliders [i].attachedRigidbody;
 
 			//	Не эффективно получать одинаковые rb
-			if (uniqueItems.IndexOf (closestRigidbody) != -1)
+			if (closestRigidbody != null && uniqueItems.IndexOf (closestRigidbody) != -1)
 				continue;
 
 			uniqueItems.Add (closestRigidbody);
