@@ -30,6 +30,7 @@ public class GUIAdvertWindow : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         anim.gameObject.SetActive(false);
+        MANInputBackManager.Instance.DestroyLast(CloseWindow);
         Active = false;
     }
 
