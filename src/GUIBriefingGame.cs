@@ -257,7 +257,7 @@ public class GUIBriefingGame : MonoBehaviour
             if (listBoosters[i].isBuy)
                 continue;
 
-            bool result = AdvertWrapper.instance.CheckRewardVideo(AdvertWrapper.eRewardVideoType.Booster) && !isNotAdvert && indexRandomWatch == i;
+            bool result = boosters.boosters[ProgressCokies.progressGame.choosenCar].boosters[i].prices[indexBuy] != 0 && AdvertWrapper.instance.CheckRewardVideo(AdvertWrapper.eRewardVideoType.Booster) && !isNotAdvert && indexRandomWatch == i;
 
             listBoosters[i].btnWatchVideo.gameObject.SetActive(result);
             listBoosters[i].btn.gameObject.SetActive(!result);
@@ -309,6 +309,7 @@ public class GUIBriefingGame : MonoBehaviour
         if (obj)
         {
             noVideoAvailable.ActiveWindow = false;
+            MANInputBackManager.Instance.DestroyLast(NoVideo);
             AdvertWrapper.instance.AddBoosterMinutes();
             BuyBoosters(indexAdvert, false);
             UpdateButtons();
