@@ -50,6 +50,7 @@ public class GUIBriefingWindow : MonoBehaviour
     private bool PlayAnimation = false;
     private Level currentLevel;
     private int _countMaxLevel = 20;
+    private Dictionary<Text, string> _taskTextTemplates = new Dictionary<Text, string>();
 
     [System.ObsoleteAttribute("Use ID")]
     public void SetLevelMision(int pack, int level)
@@ -216,7 +217,7 @@ public class GUIBriefingWindow : MonoBehaviour
 
             if (typeTask.task == MANTaskManager.eTypeTask.KillEnemies && tasks[i].typeTask == typeTask.task)
             {
-                tasks[i].textTask.text = tasks[i].textTask.text.Replace("*", typeTask._value.ToString());
+                tasks[i].textTask.text = TaskTemplate(tasks[i].textTask).Replace("*", typeTask._value.ToString());
             }
         }
     }
@@ -229,9 +230,18 @@ public class GUIBriefingWindow : MonoBehaviour
 
             if (typeTask.task == MANTaskManager.eTypeTask.KillEnemies && tasks[i].typeTask == typeTask.task)
             {
-                tasks[i].textTask.text = tasks[i].textTask.text.Replace("*", typeTask.needValue.ToString());
+                tasks[i].textTask.text = TaskTemplate(tasks[i].textTask).Replace("*", typeTask.needValue.ToString());
             }
         }
+    }
+
+    // The text with its "*" placeholder, as it was before the first count was put in.
+    private string TaskTemplate(Text textTask)
+    {
+        string template;
+        if (!_taskTextTemplates.TryGetValue(textTask, out template))
+            _taskTextTemplates[textTask] = template = textTask.text;
+        return template;
     }
 
     public void SetLevelMision(int id)
