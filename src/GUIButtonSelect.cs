@@ -36,6 +36,8 @@ public class GUIButtonSelect : Button
 
     void Update()
     {
+        if (press && !Input.GetMouseButton(0))
+            press = false;
         if (press)
             if (onPress != null)
                 onPress();
