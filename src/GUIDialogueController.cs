@@ -51,7 +51,7 @@ public class GUIDialogueController : MonoBehaviour
 	public Action<int> SetNextAction
 	{
 		get { return OnDialogueNext; }
-		set { OnDialogueNext += (value); }
+		set { OnDialogueNext = (value); }
 	}
 
 	public bool ActiveNextutton

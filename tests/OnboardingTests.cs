@@ -475,8 +475,9 @@ public class OnboardingTests : Scene
         Set(hint, "TriggerActivator", "Show");
         Animator hintAnimator = hint.GetComponentInChildren<Animator>(true);
         GUIDialogueController dialogue = hint.GetComponentInChildren<GUIDialogueController>(true);
+        var steps = new List<int>();
+        dialogue.ShowDialogPack(ConfigLoader.Dialogue("TutMechanic"), callbackNext: steps.Add);
         hint.gameObject.SetActive(true);
-        dialogue.ShowDialogPack(ConfigLoader.Dialogue("TutMechanic"));
 
         PlayerLoop.RunFrames(20);
         Assert.False(hintAnimator.GetBool("Show"));
@@ -485,6 +486,8 @@ public class OnboardingTests : Scene
 
         hintAnimator.ResetTrigger("Show");
         dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+        // The hint's listener joins the dialogue's own, which still hears each step once.
+        Assert.Equal(new[] { 1 }, steps);
         PlayerLoop.RunFrames(20);
         Assert.False(hintAnimator.GetBool("Show"));
         PlayerLoop.RunFrames(15);
