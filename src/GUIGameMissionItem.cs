@@ -99,7 +99,7 @@ public class GUIGameMissionItem : MonoBehaviour
         }
 
         if (parentPbr != null)
-            parentPbr.SetActive(!save.isComplete && save.MyValues < mission.needValue[0]);
+            parentPbr.SetActive(!save.isComplete && save.MyValues < mission.needValue[save.CountComplited]);
 
     }
 
@@ -183,7 +183,7 @@ public class GUIGameMissionItem : MonoBehaviour
             CompletedText.gameObject.SetActive(true);
         }
         if (parentPbr != null)
-            parentPbr.SetActive(!missionSave.isComplete && missionSave.MyValues < mymission.needValue[0]);
+            parentPbr.SetActive(!missionSave.isComplete && missionSave.MyValues < mymission.needValue[missionSave.CountComplited]);
 
     }
 
