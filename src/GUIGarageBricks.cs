@@ -26,6 +26,7 @@ public class GUIGarageBricks : MonoBehaviour
 	private void Start()
 	{
 		this.mainRect = base.GetComponent<RectTransform>();
+		this._animators.Clear();
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
 			this._animators.Add(base.transform.GetChild(i).GetComponent<Animator>());
@@ -70,7 +71,7 @@ public class GUIGarageBricks : MonoBehaviour
 			for (int i = 0; i < this._countUpgrades; i++)
 			{
 				Image component = base.GetComponent<RectTransform>().GetChild(i).GetComponent<Image>();
-				this._animators[i].enabled = false;
+				component.GetComponent<Animator>().enabled = false;
 				component.color = this._defaultColor;
 				Color color = component.color;
 				color.a = ((i < this._currentUpgrade) ? 1 : 0);
