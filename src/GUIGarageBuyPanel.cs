@@ -246,7 +246,7 @@ public class GUIGarageBuyPanel : MonoBehaviour
 		string word = MANLocalizationManager.Instance.GetWord(name);
 		this._nameText.text = word + " " + (num + 1);
 		this._countBlueprints.text = string.Format("{0}/{1}", countBlueprints, bundles[1].prices[0].value);
-		int num2 = (int)needTime / 3600 % 60;
+		int num2 = (int)needTime / 3600;
 		int num3 = (int)needTime / 60 % 60;
 		int num4 = (int)needTime % 60;
 		string text = string.Empty;
