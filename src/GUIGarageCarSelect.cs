@@ -82,7 +82,7 @@ public class GUIGarageCarSelect : MonoBehaviour
 
             float mul = 1f;
 
-        	if (customScales.Length > i)
+        	if (customScales.Length > _model.CarsLoad[i].idConfig)
         	{
         		mul = customScales[_model.CarsLoad[i].idConfig];
         	}
@@ -91,7 +91,7 @@ public class GUIGarageCarSelect : MonoBehaviour
 
             Helpers.SetOnGround (go.transform, go.transform.position);
 
-            if (camZoom.Count <= i)
+            while (camZoom.Count <= _model.CarsLoad[i].idConfig)
             {
                 camZoom.Add(1f);
             }
@@ -119,7 +119,7 @@ public class GUIGarageCarSelect : MonoBehaviour
 		{
 			currentPosition = Mathf.SmoothDamp(currentPosition, currentZoom, ref velOfCam, timeDampingZoom);
 		}
-		else
+		else if (cam != null)
 		{
 			currentPosition = cam.transform.position.z;
 		}
