@@ -351,7 +351,7 @@ public class GUIGarageModel : MonoBehaviour
             bool show = (ProgressCokies.shop.cars[i].BluePrint >= ConfigLoader.CarUpgrade.Cars[i].CountBluePrint) && showP != 0;
             if (showP == 2)
             {
-                currentCar = i;
+                currentCar = _loadCars.FindIndex(w => w.idConfig == i);
             }
         }
     }
@@ -1153,13 +1153,13 @@ public class GUIGarageModel : MonoBehaviour
 
     void SetCurrentSkinner(int car)
     {
-        if (carSkinners[car] == null) return;
-
         int savedCar = car;
 
         ProgressCokies.Shop.Car savedInfo = ProgressCokies.shop.cars[car];
 
         car = _loadCars.FindIndex(w => w.idConfig == car);
+
+        if (car < 0 || carSkinners[car] == null) return;
 
         carSkinners[car].SetFuelUpgrade(savedInfo.fuelProgress + (_choosenUp == "Fuel" || HasTimersKey("Fuel") ? 1 : 0), HasTimersKey("Fuel"), ProgressCokies.shop.cars[savedCar].bought);
         carSkinners[car].SetDamageUpgrade(savedInfo.damageProgress + (_choosenUp == "Damage" || HasTimersKey("Damage") ? 1 : 0), HasTimersKey("Damage"), ProgressCokies.shop.cars[savedCar].bought);
