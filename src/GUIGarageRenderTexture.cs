@@ -6,6 +6,9 @@ public class GUIGarageRenderTexture : MonoBehaviour
 
     private void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
-        texture = source;
+        if (texture == null)
+            texture = new RenderTexture(source.width, source.height, source.depth, source.format);
+        Graphics.Blit(source, texture);
+        Graphics.Blit(source, destination);
     }
 }

@@ -186,17 +186,26 @@ namespace UnityEngine
         }
     }
 
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
 
         RenderTexture() { }
 
-        public RenderTexture(int width, int height, int depth)
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             m_Width = width;
             m_Height = height;
+            this.depth = depth;
+            this.format = format;
         }
+
+        public int depth { get; private set; }
+        public RenderTextureFormat format { get; private set; }
 
         public bool Create() { return true; }
         public void Release() { }

@@ -96,6 +96,12 @@ namespace UnityEngine
         }
     }
 
+    // Copies nothing: rendering is not simulated.
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+    }
+
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
