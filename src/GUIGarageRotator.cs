@@ -23,6 +23,7 @@ public class GUIGarageRotator : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     private float _distance;
     private bool _stabilizing;
     private IEnumerator stabilizeRoutine;
+    private IEnumerator carRoutine;
 
     private Vector3 velCamRotation;
     [SerializeField] private Camera cam;
@@ -87,7 +88,7 @@ public class GUIGarageRotator : MonoBehaviour, IBeginDragHandler, IEndDragHandle
 
     private void DragObjects()
     {
-        if (!drags && velocity.x > 0.05f)
+        if (!drags && Mathf.Abs(velocity.x) > 0.05f)
         {
             snap.ScreenContainer.transform.position += Vector3.right * velocity.x;
             velocity *= 0.5f;
@@ -207,14 +208,22 @@ public class GUIGarageRotator : MonoBehaviour, IBeginDragHandler, IEndDragHandle
                 stabilizeRoutine = SetToDefault();
                 StartCoroutine(stabilizeRoutine);
 
-                StartCoroutine(SetToDefaultCar(snap.CurrentScreen()));
+                carRoutine = SetToDefaultCar(snap.CurrentScreen());
+                StartCoroutine(carRoutine);
             }
             else
-
-            if (_stabilizing)
             {
-                StopCoroutine(stabilizeRoutine);
-                _stabilizing = false;
+                if (carRoutine != null)
+                {
+                    StopCoroutine(carRoutine);
+                    carRoutine = null;
+                }
+
+                if (_stabilizing)
+                {
+                    StopCoroutine(stabilizeRoutine);
+                    _stabilizing = false;
+                }
             }
         }
     }
