@@ -453,7 +453,7 @@ public class GUIGarageView : MonoBehaviour
         constructBtn.gameObject.SetActive(showBuyBtn && !payAndBuild);
         ParentPayAndConstruct.SetActive(payAndBuild);
         payAndConstruct.gameObject.SetActive(payAndBuild);
-        PriceConstruct.gameObject.SetActive(payAndConstruct);
+        PriceConstruct.gameObject.SetActive(payAndBuild);
 
         Bar.gameObject.SetActive(true);
         ParentBar.SetActive(true);
@@ -486,7 +486,7 @@ public class GUIGarageView : MonoBehaviour
             TimerConstruct.SetActive(ProgressCokies.shop.cars[carIndex].building);
             BarText.text = string.Format("{0}/{1}", blueprints, needBl);
             PriceConstruct.text = string.Format("{0}", ConfigLoader.CarUpgrade.Cars[carIndex].PriceConstuct);
-            PlusObject.SetActive(blueprints <= needBl && !ProgressCokies.shop.cars[carIndex].isSpecialCar && !ProgressCokies.shop.cars[carIndex].building);
+            PlusObject.SetActive(blueprints < needBl && !ProgressCokies.shop.cars[carIndex].isSpecialCar && !ProgressCokies.shop.cars[carIndex].building);
             Bar.fillAmount = (float)blueprints / (float)needBl;
             bool isSpecialCar = ConfigLoader.CarUpgrade.Cars[carIndex].CarIsBoss && !ProgressCokies.shop.cars[carIndex].building;
             
