@@ -56,8 +56,8 @@ public class GUINotCoinsWindow : MonoBehaviour
         Animator an = GetComponent<Animator>();
         an.SetTrigger("Close");
         DateTime TimeS = DateTime.Now;
-        TimeSpan Time = TimeS.TimeOfDay.Add(new TimeSpan(0, 0, 0, 0, an.GetCurrentAnimatorClipInfo(0).Length * 500));
-        while (DateTime.Now.TimeOfDay < Time)
+        DateTime Time = TimeS.Add(new TimeSpan(0, 0, 0, 0, an.GetCurrentAnimatorClipInfo(0).Length * 500));
+        while (DateTime.Now < Time)
         {
             yield return new WaitForEndOfFrame();
         }
