@@ -12,6 +12,7 @@ public class GUIPhotoWindow : MonoBehaviour
 	public Button CloseSuccesBtn;
 	public Button OkSuccesBtn;
 	public GameObject goSucces;
+	private Texture2D capturedTexture;
 
 
 
@@ -106,6 +107,11 @@ public class GUIPhotoWindow : MonoBehaviour
 		CombineTextures(newTexture, renderTexture.texture as RenderTexture, icoTexture.sprite.texture, new Vector2(pos.x / renderrect.rect.width, 
 		                           pos.y / renderrect.rect.height));
 		renderTexture.texture = newTexture;
+		if (capturedTexture != null)
+		{
+			Destroy(capturedTexture);
+		}
+		capturedTexture = newTexture;
 	}
 
 
