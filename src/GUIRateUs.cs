@@ -75,12 +75,14 @@ public class GUIRateUs : MonoBehaviour
         else
             Rate();
 
+        MANInputBackManager.Instance.DestroyLast(Later);
         gameObject.SetActive(false);
     }
 
     void NeverAsk()
     {
         ProgressCokies.progressGame.rated = true;
+        MANInputBackManager.Instance.DestroyLast(Later);
         gameObject.SetActive(false);
     }
 
