@@ -41,7 +41,11 @@ public class GUIRewardVideoWindow : MonoBehaviour
 
     void Start()
     {
-        closeButton.onClick.AddListener(() => gameObject.SetActive(false));
+        closeButton.onClick.AddListener(() =>
+        {
+            MANInputBackManager.Instance.DestroyLast(VideoDisable);
+            gameObject.SetActive(false);
+        });
         closeNoVideoBtn.onClick.AddListener(() => CloseWindowsNoVideo());
         selectButtonGold.onClick.AddListener(() => WatchVideo("Gold"));
         selectButtonCoins.onClick.AddListener(() => WatchVideo("Coins"));
@@ -49,6 +53,7 @@ public class GUIRewardVideoWindow : MonoBehaviour
         takeButton.onClick.AddListener(() => TakeReward());
         noVideoButton.onClick.AddListener(() =>
         {
+            MANInputBackManager.Instance.DestroyLast(CloseWindowsNoVideo);
             closeButton.gameObject.SetActive(true);
             gameObject.SetActive(false);
         }); 
@@ -198,6 +203,7 @@ public class GUIRewardVideoWindow : MonoBehaviour
         closeButtonTab.onClick.RemoveAllListeners();
         closeButtonTab.onClick.AddListener(() =>
         {
+            MANInputBackManager.Instance.DestroyLast(VideoDisable);
             gameObject.SetActive(false);
         });
         MANInputBackManager.Instance.RegisterAction(VideoDisable);
