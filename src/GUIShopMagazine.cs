@@ -216,7 +216,8 @@ public class GUIShopMagazine : MonoBehaviour
             LogicCrossMenu.Instance.Block();
 
         //back key
-        MANInputBackManager.Instance.RegisterAction(GUIUpperPanel.Instance.ClickBackShop);
+        if (GUIUpperPanel.Instance != null)
+            MANInputBackManager.Instance.RegisterAction(GUIUpperPanel.Instance.ClickBackShop);
 
         MusicManager.SetShopMusic();
 
@@ -474,7 +475,8 @@ public class GUIShopMagazine : MonoBehaviour
     void OnDisable()
     {
         //back key
-        MANInputBackManager.Instance.DestroyLast(GUIUpperPanel.Instance.ClickBackShop);
+        if (GUIUpperPanel.Instance != null)
+            MANInputBackManager.Instance.DestroyLast(GUIUpperPanel.Instance.ClickBackShop);
 
         if (OnClose != null)
             OnClose();
