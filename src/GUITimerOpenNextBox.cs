@@ -65,6 +65,10 @@ public class GUITimerOpenNextBox : MonoBehaviour
       btnCloseTab.onClick.AddListener(() => this.OnClose());
     }
 
+  }
+
+  private void OnEnable()
+  {
     AdvertWrapper.instance.SetAdvert += NoAdvert;
   }
 
@@ -154,6 +158,10 @@ public class GUITimerOpenNextBox : MonoBehaviour
         LogicCrossMenu.Instance.SetBoxActived();
       });
 
+    }
+    else
+    {
+      isOpen = false;
     }
   }
 
