@@ -158,6 +158,10 @@ public class GUITransformLayout : MonoBehaviour
     public void SetToAllInstantly()
     {
         if (!setting) return;
+
+        StopAllCoroutines();
+        animating = false;
+        BlockPublicTransform = false;
 		
         setting = false;
         isScale = false;
