@@ -42,7 +42,10 @@ public class GUIWeekGameReward : MonoBehaviour
   private IEnumerator WaitEndAnimation()
   {
     float currentTime = 0.0f;
-    float maxTime = _animationReward.GetCurrentAnimatorStateInfo(0).length;
+    yield return null;
+    float maxTime = _animationReward.IsInTransition(0)
+      ? _animationReward.GetNextAnimatorStateInfo(0).length
+      : _animationReward.GetCurrentAnimatorStateInfo(0).length;
 
     while (currentTime < maxTime)
     {
