@@ -348,6 +348,8 @@ public class GameWrapper : MonoBehaviour {
     {
         
         Debug.Log("$@$$!%!%!%!% GAME DATA LOADED");
+        if (result != SavedGameRequestStatus.Success || data == null || data.Length == 0)
+            return;
         string xml = System.Text.Encoding.UTF8.GetString(data);
         Debug.Log("XML: " + xml);
         loadedCloudProgress = XMLSerialization.Deserialize<CloudProgress>(xml);
@@ -438,6 +440,9 @@ public class GameWrapper : MonoBehaviour {
         if (!isLoggedIn)
             return;
 
+        if (temp == null)
+            return;
+
         TimeSpan ts = new TimeSpan(20000);
         CloudProgress cloudProgress = new CloudProgress(true);
         string xmlData = XMLSerialization.Serialize(cloudProgress, typeof(CloudProgress));
@@ -478,6 +483,7 @@ public class GameWrapper : MonoBehaviour {
         {
             
             byte[] pngData = savedImage.EncodeToPNG();
+            Destroy(savedImage);
             builder = builder.WithUpdatedPngCoverImage(pngData);
         }
         SavedGameMetadataUpdate updatedMetadata = builder.Build();
@@ -506,7 +512,7 @@ public class GameWrapper : MonoBehaviour {
     public static Texture2D getScreenshot()
     {
         Texture2D screenShot = new Texture2D(1024, 700);
-        screenShot.ReadPixels(new Rect(0f, 0f, (float)Screen.width, ((float)(Screen.width / 1024 * 700))), 0, 0);
+        screenShot.ReadPixels(new Rect(0f, 0f, (float)Mathf.Min(Screen.width, 1024), (float)Mathf.Min(Screen.height, 700)), 0, 0);
         return screenShot;
     }
 
@@ -529,7 +535,7 @@ public class GameWrapper : MonoBehaviour {
 
         if (currentValue < achievement.Value)
         {
-            PlayGamesPlatform.Instance.IncrementAchievement(achievement.Id, achievement.Value, ok => { });
+            PlayGamesPlatform.Instance.IncrementAchievement(achievement.Id, currentValue, ok => { });
         }
         else
         {
@@ -563,14 +569,14 @@ public class GameWrapper : MonoBehaviour {
 
     public static void LeaderboardHighscoresShow()
     {
-        if (isLoggedIn)
+        if (!isLoggedIn)
             Init();
         PlayGamesPlatform.Instance.ShowLeaderboardUI(LEADERBOARD_HIGHSCORE);
     }
 
     public static void LeaderboardKillsShow()
     {
-        if (isLoggedIn)
+        if (!isLoggedIn)
             Init();
         PlayGamesPlatform.Instance.ShowLeaderboardUI(LEADERBOARD_KILLS);
     }
