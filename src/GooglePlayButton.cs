@@ -18,6 +18,10 @@ public class GooglePlayButton : MonoBehaviour {
 	{
 		SetState();
 	}
+	private void OnDestroy()
+	{
+		GameWrapper.onPlayerStateChanged -= onPlayerStateChanged;
+	}
 	
 	// Use this for initialization
 	void Start () {
@@ -29,6 +33,7 @@ public class GooglePlayButton : MonoBehaviour {
 	
 	private void SetLoadOrDisconnect()
 	{
+		GameWrapper.onPlayerStateChanged -= onPlayerStateChanged;
 		GameWrapper.onPlayerStateChanged += onPlayerStateChanged;
 		if(GameWrapper.isLoggedIn)
 		{
