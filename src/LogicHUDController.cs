@@ -254,6 +254,14 @@ public class LogicHUDController : MonoBehaviour
 
     }
 
+    private void OnDestroy()
+    {
+        if (LanguageManager.HasInstance)
+        {
+            LanguageManager.Instance.OnChangeLanguage -= ChangeLocalization;
+        }
+    }
+
     private void AddRocket()
     {
         HUD.AnimatorRocketAdd.SetTrigger("AddRocket");
@@ -1141,7 +1149,7 @@ public class LogicHUDController : MonoBehaviour
         MusicManager.Pause();
         MusicManager.SetButtonMusic();
         isPause = true;
-        if (MANGameManager.CurrentState != MANGameManager.eStates.BriefGame)
+        if (!pauseActive && MANGameManager.CurrentState != MANGameManager.eStates.BriefGame)
         {
             MANInputBackManager.Instance.RegisterAction(ClickHandlerResume);
         }
@@ -1694,6 +1702,7 @@ public class LogicHUDController : MonoBehaviour
         {
             bar = Instantiate(HUD.EnemyPosition, HUD.EnemyPosition.transform.parent);
             bar.transform.localScale = HUD.EnemyPosition.transform.localScale;
+            enemiesScrolls.Add(bar);
         }
 
         bar.gameObject.SetActive(true);

@@ -45,6 +45,8 @@ namespace SmartLocalization
             }
         }
 
+        public static bool HasInstance { get { return instance != null; } }
+
         public static void SetDontDestroyOnLoad()
         {
             DontDestroyOnLoad(Instance.gameObject);
