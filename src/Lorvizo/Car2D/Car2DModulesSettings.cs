@@ -248,12 +248,21 @@ namespace Lorvizo.Car2D
             return text;
         }
 
+        private static readonly Dictionary<string, Type> generatedTypes = new Dictionary<string, Type>();
+
         //create dynamic object able for Serialize
         public Type GetType(FieldInfo[] fields, object module)
         {
-            // Each call defines a new dynamic assembly and a new type, so the returned Type is a
-            // fresh one every time. This overload sits beside the inherited parameterless GetType,
-            // and calls with no arguments still reach the built-in one.
+            // The first call for a module type and field set defines a new dynamic assembly and a
+            // new type; later calls return that same Type. This overload sits beside the inherited
+            // parameterless GetType, and calls with no arguments still reach the built-in one.
+            string key = module.GetType().AssemblyQualifiedName + "|" + string.Join(",", fields.Select(f => f.Name + ":" + f.FieldType).ToArray());
+            Type cached;
+            if (generatedTypes.TryGetValue(key, out cached))
+            {
+                return cached;
+            }
+
             var aName = new AssemblyName("DynamicAssembly");
 
             AssemblyBuilder ab = AppDomain.CurrentDomain.DefineDynamicAssembly(aName, AssemblyBuilderAccess.RunAndSave);
@@ -273,6 +282,7 @@ namespace Lorvizo.Car2D
             }
 
             var t = tb.CreateType();
+            generatedTypes[key] = t;
             return t;
         }
 
