@@ -81,10 +81,9 @@ namespace Lorvizo.Car2D.Modules
 
         public void Init(List<WheelCollider> wheels)
         {
-            // This overload stores the wheels and marks the module inited without setting up the
-            // barrel or the current cap and torque.
+            // This overload stores the wheels and then runs the parameterless Init.
             Wheels = wheels;
-            moduleInited = true;
+            Init();
         }
 
         public void UpdateModuleValue(float maxSpeed)
