@@ -2,7 +2,7 @@
  * Keeps car health in a Barrel and copies it into HealthValue after every change through
  * OnHealthChange. Init sets the barrel maximum from MaxHealth and fills HealthValue.
  * Init(Action<float>) attaches a listener to the barrel's OnValueChange first, which avoids the
- * warning in Init. HealthProgress divides by MaxHealth, while UpdateModuleValue changes only the
+ * warning in Init. HealthProgress divides by MaxHealth, which UpdateModuleValue keeps equal to the
  * barrel maximum.
  */
 using UnityEngine;
@@ -70,6 +70,7 @@ namespace Lorvizo.Car2D.Modules
                 return;
             }
             barrel.MaxValue = hpsetings;
+            MaxHealth = hpsetings;
             OnHealthChange();
         }
 
