@@ -126,6 +126,10 @@ namespace Lorvizo.Car2D.Modules
 
         public virtual void FixedUpdate()
         {
+            if (isUsed && Math.Abs(barrel.Value) < barrel.UsageValue * Time.deltaTime)
+            {
+                isUsed = false;
+            }
             if (isUsed)
             {
                 UsePowerImmediately();
