@@ -657,8 +657,11 @@ public abstract class MANBaseManager : MonoBehaviour
                 }
             case ACTBooster.eTypeBooster.Rocket:
                 {
-                    player.Rockets += (int)value;
-                    PlayerBoosterRocket();
+                    if (player != null)
+                    {
+                        player.Rockets += (int)value;
+                        PlayerBoosterRocket();
+                    }
                     break;
                 }
         }
