@@ -61,6 +61,7 @@ public class MANDeathMatchManager
                 }
 
                 _cars.RemoveAt(i);
+                i--;
             }
         }
 
