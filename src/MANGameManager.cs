@@ -166,6 +166,8 @@ public class MANGameManager : GameBase
     static void StopPrevTransition()
     {
         Debug.Log("Stopped all transitions");
+        if (transiting)
+            MANInputBackManager.Instance.blockBacks = _backsBlockedBefore;
         instance.StopAllCoroutines();
     }
 
@@ -188,6 +190,7 @@ public class MANGameManager : GameBase
         string empty = "Empty";
 
         var wasBlock = MANInputBackManager.Instance.blockBacks;
+        _backsBlockedBefore = wasBlock;
         MANInputBackManager.Instance.blockBacks = true;
         
         yield return instance.StartCoroutine(PreloaderGUI.Instance.Activating(true, ico));
@@ -316,11 +319,14 @@ public class MANGameManager : GameBase
 
     static bool transiting = false;
 
+    static bool _backsBlockedBefore;
+
     IEnumerator SetTransition(System.Action action)
     {
         transiting = true;
 
         var wasBlock = MANInputBackManager.Instance.blockBacks;
+        _backsBlockedBefore = wasBlock;
         MANInputBackManager.Instance.blockBacks = true;
         
         yield return StartCoroutine(PreloaderGUI.Instance.Activating(true));
