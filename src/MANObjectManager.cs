@@ -59,6 +59,7 @@ public partial class MANObjectManager : MonoBehaviour
     void OnDestroy()
     {
         _instance = null;
+        if (!inited) return;
         rigidbodies.Dispose();
         triggers.Dispose();
         animators.Dispose();
