@@ -81,6 +81,7 @@ public class MANPlayerManager : MonoBehaviour
         playerControlls.onActorDamage -= PlayerDamageReceive;
         playerControlls.onRocketLaunch -= OnRocketLaunch;
         playerControlls.onRamShot -= onRamShot;
+        playerControlls.Vehicle.OnNitroUse -= PlayerUseNitro;
         _sound.enabled = false;
 
         playerControlls = player;
@@ -401,7 +402,7 @@ public class MANPlayerManager : MonoBehaviour
         {
             weapons[i].targets.Add(enemy);
         }
-        _targets.Add(enemy);
+        if (!_targets.Contains(enemy)) _targets.Add(enemy);
     }
     void RemoveTargets(ACTWeapon[] weapons, Transform enemy)
     {
