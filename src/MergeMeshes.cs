@@ -69,6 +69,8 @@ public class MergeMeshes : MonoBehaviour
         // returns normalized rectangles in input order.
         Rect[] uvs = textureAtlas.PackTextures(texturesCopy, 0, 2048);
         textureAtlas.Apply();
+        foreach (var copy in texturesCopy)
+            Destroy(copy);
         // mats needs at least one entry; every property except the main texture comes from the
         // first material.
         var newMaterial = new Material(mats[0]);
@@ -100,9 +102,9 @@ public class MergeMeshes : MonoBehaviour
                     newuv[i] = finalUVOffSet;
                 }
 
-                mesh.uv = newuv;
                 if (mesh.uv2.Length == 0)
                     mesh.uv2 = meshFilter.mesh.uv;
+                mesh.uv = newuv;
                 meshFilter.mesh = mesh;
                 m.material = newMaterial;
             }
