@@ -89,7 +89,8 @@ public class MissionLoadMultiTasks : MonoBehaviour
         ConfigTask = ConfigLoader.TaskRelations;
         cnfMarker = ConfigLoader.MarkerMission;
 
-        MapButton.onClick.AddListener(() => { ClickMapClearMission(); });
+        MapButton.onClick.RemoveListener(ClickMapClearMission);
+        MapButton.onClick.AddListener(ClickMapClearMission);
 
         if (PointMap.ListNameScene.Count == 0)
         {
@@ -130,10 +131,7 @@ public class MissionLoadMultiTasks : MonoBehaviour
 
         SortPrototypesRevers();
 
-        if (_activatedLevel && ProgressCokies.levels.CountWonLevels < 3)
-        {
-            _isTutorial = true;
-        }
+        _isTutorial = _activatedLevel && ProgressCokies.levels.CountWonLevels < 3;
 
         if (ProgressCokies.levels.CountWonLevels < 5)
         {
@@ -421,7 +419,7 @@ public class MissionLoadMultiTasks : MonoBehaviour
 
                     if (heHasPerformanceMission)
                     {
-                        TransformMapToPoint(PointMap.FindSpam(config.name).gameObject);
+                        TransformMapToPoint(PointMap.FindSpam(ConfigLoader.TaskRelations.Task(idMission).name).gameObject);
                     }
                     else
                     {
@@ -862,7 +860,7 @@ public class MissionLoadMultiTasks : MonoBehaviour
         SCRTasksRelations.TaskItem sctask = null;
         for (int i = 0; i < spawns.Count; i++)
         {
-            if (!gameObject.activeSelf)
+            if (spawns[i].gameObject.activeSelf)
             {
                 StartCoroutine(SetAnimation(spawns[i], false));
             }
@@ -1093,6 +1091,9 @@ public class MissionLoadMultiTasks : MonoBehaviour
 
             for (int i = 0; i < proto.Length; i++)
             {
+                if (proto[i] == null)
+                    continue;
+
                 for (int j = 0; j < proto[i].typeReward.Length; j++)
                 {
                     if (proto[i].typeReward[j] == isFindBl)
@@ -1104,6 +1105,9 @@ public class MissionLoadMultiTasks : MonoBehaviour
             {
                 for (int i = 0; i < proto.Length; i++)
                 {
+                    if (proto[i] == null)
+                        continue;
+
                     proto[i].gameObject.SetActive(false);
 
                     for (int j = 0; j < proto[i].typeReward.Length; j++)
@@ -1302,6 +1306,17 @@ public class MissionLoadMultiTasks : MonoBehaviour
 
         for (int i = 0; i < PointMap.ListNameScene.Count; i++)
         {
+            if (PointMap.ListNameScene[i].MorduChuvaki.Count > 1 && PointMap.ListNameScene[i].gameObject.activeSelf)
+            {
+                PointMap.ListNameScene[i].imageGiver.transform.SetSiblingIndex(0);
+
+                PointMap.ListNameScene[i].imageGiver.color = Color.white;
+                PointMap.ListNameScene[i].imageGiverOne.color = Color.white;
+            }
+        }
+
+        for (int i = 0; i < PointMap.ListNameScene.Count; i++)
+        {
             PointMap.ListNameScene[i].MorduChuvaki.Clear();
         }
 
@@ -1312,17 +1327,6 @@ public class MissionLoadMultiTasks : MonoBehaviour
             item.listFaceBookAvatars.Clear();
             item.ShowFaceBookAvatars = 0;
         });
-
-        for (int i = 0; i < PointMap.ListNameScene.Count; i++)
-        {
-            if (PointMap.ListNameScene[i].MorduChuvaki.Count > 1 && PointMap.ListNameScene[i].gameObject.activeSelf)
-            {
-                PointMap.ListNameScene[i].imageGiver.transform.SetSiblingIndex(0);
-
-                PointMap.ListNameScene[i].imageGiver.color = Color.white;
-                PointMap.ListNameScene[i].imageGiverOne.color = Color.white;
-            }
-        }
 
         initMission.Clear();
 
