@@ -645,6 +645,8 @@ public class MusicManager:MonoBehaviour
 
         AudioManager.instance.Stop();
         AudioManager.instance.StopAllCoroutines();
+        initSoundBikePlay = false;
+        initSoundKamikadzePlay = false;
     }
 
     public static void StopAllMusic()
@@ -654,6 +656,8 @@ public class MusicManager:MonoBehaviour
         fuel = false;
 
         AudioManager.instance.StopAllCoroutines();
+        initSoundBikePlay = false;
+        initSoundKamikadzePlay = false;
         AudioManager.instance.Stop();
         AudioManager.instance.StopBackgroundMusic();
 
