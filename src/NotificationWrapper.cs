@@ -244,7 +244,7 @@ public class NotificationWrapper : MonoBehaviour {
 
     public void FuelNotification()
     {
-        if (ProgressCokies.progressGame.countFuel > IDIDPEOPLESPECIALOFFEROTHER)
+        if (ProgressCokies.progressGame.countFuel >= (int)GlobalGame.Instance.maxCapacity)
             return;
         int maxFuel = (int)GlobalGame.Instance.maxCapacity - ProgressCokies.progressGame.countFuel;
         int second = (int)(GlobalGame.Instance.TimeLeft + ((maxFuel - 1) * GlobalGame.Instance.Cooldown));

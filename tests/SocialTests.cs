@@ -261,10 +261,10 @@ public class SocialTests : Scene
     }
 
     [Fact]
-    public void NotificationsSkipAFullishTankAndFinishedTimers()
+    public void NotificationsSkipAFullTankAndFinishedTimers()
     {
         GlobalGame.Init();
-        ProgressCokies.progressGame.countFuel = 11;
+        ProgressCokies.progressGame.countFuel = (int)GlobalGame.Instance.maxCapacity;
         ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow.AddHours(-3), totalTime = 3600 });
         ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 900 });
         ProgressCokies.shop.upgrades.Add(new ProgressCokies.Shop.TimersUpgrade { timerStart = DateTime.UtcNow, totalTime = 1800 });
@@ -274,6 +274,12 @@ public class SocialTests : Scene
         Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 890, 900);
         DateTime tenOClock = DateTime.Today.AddDays(DateTime.Now.Hour < 10 ? 0 : 1).AddHours(10);
         Assert.InRange(Delay(NotificationWrapper.IDOPENFIRSTCHEST), (tenOClock - DateTime.Now).TotalSeconds - 2, (tenOClock - DateTime.Now).TotalSeconds);
+        LocalNotification.CancelAllNotification();
+
+        // A tank short of full, with more than ten units in it, still gets its refill notice.
+        ProgressCokies.progressGame.countFuel = 11;
+        NotificationWrapper.Init().SendMessage("OnApplicationFocus", false);
+        Assert.Contains(LocalNotification.Scheduled, n => n.id == NotificationWrapper.IDFUELTANK);
         LocalNotification.CancelAllNotification();
     }
 
