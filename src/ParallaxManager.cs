@@ -99,7 +99,7 @@ public class ParallaxManager : MonoBehaviour
     #region [Initiation Functions]
     public static GameObject Init(Camera cam, GameObject deco)
     {
-        MainCam = Camera.main;
+        MainCam = cam != null ? cam : Camera.main;
         GameObject parallaxObj = new GameObject("Parallax");
 
         farCam = MainCam.farClipPlane - 5f;
@@ -244,6 +244,7 @@ public class ParallaxManager : MonoBehaviour
             ParallaxItem item = Decors[j];
 
             int nextDecors = item.decors.Count;
+            float? dragY = null;
             for (int i = 0; i < nextDecors; i++)
             {
                 ParallaxPart part = item.decors[i];
@@ -254,7 +255,9 @@ public class ParallaxManager : MonoBehaviour
                 Vector3 localS = decorTransform.lossyScale;
                 Vector3 pos = decorTransform.localPosition;
                 pos.x += CamVelocity.x * item.dragCoof.x / beginScale.x / localS.x - (item.runFixedObject ? item.speedFixedRun * Time.deltaTime : 0) * beginScale.x / localS.x;
-                pos.y = item.ClampedY(pos.y, CamVelocity.y / localS.y, item.dragCoof.y, camPosY);
+                if (dragY == null)
+                    dragY = item.ClampedY(pos.y, CamVelocity.y / localS.y, item.dragCoof.y, camPosY);
+                pos.y = dragY.Value;
                 decorTransform.localPosition = pos;
             }
         }
