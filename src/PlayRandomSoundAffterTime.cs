@@ -29,7 +29,7 @@ public class PlayRandomSoundAffterTime : MonoBehaviour
         }
     }
 
-    public void OnEnable()
+    public void OnDisable()
     {
         if (_action != null)
         {
