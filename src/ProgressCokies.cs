@@ -547,7 +547,7 @@ public class ProgressCokies : ProgressBase<ProgressCokies>
         }
         public void CheckDate()
         {
-            if ((DateTime.UtcNow - beginDate).Days >= 1)
+            if ((DateTime.Now - beginDate).Days >= 1)
             {
                 Refresh();
             }
