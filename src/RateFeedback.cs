@@ -5,7 +5,7 @@ public class RateFeedback : MonoBehaviour {
 	{
 		string email = "support@feedback.example";
 		subject = MyEscapeURL(subject);
-		body = MyEscapeURL("Please Enter your message here\n\n\n\n________\n\nPlease Do Not Modify This\n\nModel: " + SystemInfo.deviceModel + "\n\nOS: " + SystemInfo.operatingSystem + "\n\n________");
+		body = MyEscapeURL((string.IsNullOrEmpty(body) ? "Please Enter your message here" : body) + "\n\n\n\n________\n\nPlease Do Not Modify This\n\nModel: " + SystemInfo.deviceModel + "\n\nOS: " + SystemInfo.operatingSystem + "\n\n________");
 		Application.OpenURL ("mailto:" + email + "?subject=" + subject + "&body=" + body);
 	}
 
