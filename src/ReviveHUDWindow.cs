@@ -93,6 +93,10 @@ public class ReviveHUDWindow : MonoBehaviour {
             goldCount.color = disabledColorText;
             moneyText.color = disabledColorPrem;
         }
+        else
+        {
+            goldCount.color = moneyText.color = Color.yellow;
+        }
         time = needTime;
     }
     public void BoosterHpEndRevive()
