@@ -108,19 +108,19 @@ public class RewardOnFinish : MonoBehaviour
 		case 0:
 			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxOne)
 			{
-				return 2 + Mathf.Clamp(imovirnist, 1, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length);
+				return 3 + Mathf.Clamp(imovirnist, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
 			}
 			break;
 		case 1:
 			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxTwo)
 			{
-				return 2 + Mathf.Clamp(imovirnist, 1, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length);
+				return 3 + Mathf.Clamp(imovirnist, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
 			}
 			break;
 		case 2:
 			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxThree)
 			{
-				return 2 + Mathf.Clamp(imovirnist, 1, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length);
+				return 3 + Mathf.Clamp(imovirnist, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
 			}
 			break;
 		}
@@ -368,11 +368,11 @@ public class RewardOnFinish : MonoBehaviour
 			break;
 		}
 
-		TimeSpan timeSpan = DateTime.Now.TimeOfDay;
+		DateTime timeSpan = DateTime.Now;
 
 		AnimatorStateInfo animatorStateInfo = an.GetCurrentAnimatorStateInfo(0);
-		TimeSpan span = timeSpan.Add(new TimeSpan(0, 0, 0, 0, (int)((float)animatorStateInfo.length * 1000f)));
-		while (DateTime.Now.TimeOfDay < span)
+		DateTime span = timeSpan.Add(new TimeSpan(0, 0, 0, 0, (int)((float)animatorStateInfo.length * 1000f)));
+		while (DateTime.Now < span)
 		{
 			yield return new WaitForEndOfFrame();
 		}
@@ -381,9 +381,9 @@ public class RewardOnFinish : MonoBehaviour
 		Animator anim = this.ResultWindow.GetComponent<Animator>();
 
 
-		span = DateTime.Now.TimeOfDay.Add(new TimeSpan(0, 0, 0, 0, (int)((float)anim.GetCurrentAnimatorStateInfo(0).length * 1000f)));
+		span = DateTime.Now.Add(new TimeSpan(0, 0, 0, 0, (int)((float)anim.GetCurrentAnimatorStateInfo(0).length * 1000f)));
 		MusicManager.SoundRewardInBox();
-		while (DateTime.Now.TimeOfDay < span)
+		while (DateTime.Now < span)
 		{
 			yield return new WaitForEndOfFrame();
 		}
@@ -466,12 +466,12 @@ public class RewardOnFinish : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 		AdvertWrapper.instance.RequestInterstitialAd(null, null);
+		LogicHUDController.Instance.HUD.ResetFinich.gameObject.SetActive(false);
 		if (ProgressCokies.levels.CountWonLevels != 0)
 		{
 			LogicHUDController.Instance.HUD.ResetFinich.gameObject.SetActive(true);
 		}
 		LogicHUDController.Instance.HUD.ExitFinich.gameObject.SetActive(true);
-		LogicHUDController.Instance.HUD.ResetFinich.gameObject.SetActive(false);
 		LogicHUDController.Instance.HUD.ExitFinich.transform.parent.gameObject.SetActive(true);
 		LogicHUDController.Instance.HUD.ResetFinich.onClick.AddListener(delegate()
 		{
