@@ -58,7 +58,7 @@ public class SCRDailyMissionSevenDay : ScriptableObject
 
         for (int i = 0; i < convertTask.needValue.Length; i++)
         {
-            convertTask.needValue[i] *= (int)changeTask.coofValue;
+            convertTask.needValue[i] = Mathf.RoundToInt(convertTask.needValue[i] * changeTask.coofValue);
         }
 
         return convertTask;
