@@ -542,6 +542,14 @@ public class SaloonMan : MonoBehaviour
         }
 
         ProgressCokies.Levels.LevelsItem item = null;
+        for (int i = 0; i < parentGO.childCount; i++)
+        {
+            Button giverButton = parentGO.GetChild(i).GetComponent<Button>();
+            if (giverButton == null)
+                continue;
+            for (int j = 0; j < listAction.Count; j++)
+                giverButton.onClick.RemoveListener(listAction[j]);
+        }
         listAction.Clear();
         bool curentStatus = true;
         for (int i = 0; i < allTask.Length; i++)
