@@ -452,11 +452,11 @@ public class SettingCrossMenu : MonoBehaviour
 		MusicManager.OnFireCrossmenu();
 		AnimationPlay.SetTrigger("OptionsBackOrSubwindow");
 
-		var MaxTime = an.GetCurrentAnimatorStateInfo(0).length;
+		yield return new WaitForEndOfFrame();
+
+		var MaxTime = an.IsInTransition(0) ? an.GetNextAnimatorStateInfo(0).length : an.GetCurrentAnimatorStateInfo(0).length;
 
 		float currentTime = 0;
-
-		yield return new WaitForEndOfFrame();
 
 		while (currentTime < MaxTime)
 		{
