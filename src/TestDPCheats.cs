@@ -195,8 +195,11 @@ public class TestDPCheats : MonoBehaviour
 						new ButtonInfo ("Set immortals",
 						() =>{
 							
+							if(MANBaseManager.Instance != null)
+							{
 							MANBaseManager.Instance._playerManager.Immortal = !MANBaseManager.Instance._playerManager.Immortal;
 							MANBaseManager.Instance._playerManager.playerControlls.infiniteFuel = !MANBaseManager.Instance._playerManager.playerControlls.infiniteFuel;
+							}
 							
 						}),
 					new ButtonInfo ("Set Facebook scores",
