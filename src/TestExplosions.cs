@@ -16,6 +16,7 @@ public class TestExplosions : MonoBehaviour {
 		while(true)
 		{
 		GameObject go = FreeExp;
+		if(go == null) { yield return new WaitForSeconds(0.03f); continue; }
 		go.SetActive(true);
 		go.transform.position = Camera.main.transform.position + new Vector3(Random.Range(-3, 3), Random.Range(-3, 3), Random.Range(2, 6));
 		yield return new WaitForSeconds(0.03f);
