@@ -48,7 +48,7 @@ public class TestLocalizationDialogues : MonoBehaviour
             try
             {
                 retNewText = LanguageManager.Instance.GetAllKeys().Find((w) => w.Contains(needText.Substring(0, needText.Length / 2)));
-                if(string.IsNullOrEmpty(retNewText))
+                if(string.IsNullOrEmpty(retNewText) && needText.Length >= 8)
                     retNewText = LanguageManager.Instance.GetAllKeys().Find((w) => w.Contains(needText.Substring(needText.Length / 2, (needText.Length / 2) - 4)));
                 if (string.IsNullOrEmpty(retNewText))
                     retNewText = LanguageManager.Instance.GetAllKeys().Find((w) => w.Contains(needText.Substring(0, needText.Length / 4)));
@@ -56,9 +56,9 @@ public class TestLocalizationDialogues : MonoBehaviour
                     retNewText = LanguageManager.Instance.GetAllKeys().Find((w) => w.Contains(needText.Substring(needText.Length / 2, needText.Length / 4)));
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                Debug.Log("WTF");
+                Debug.LogException(e);
             }
 
             Debug.Log(retNewText);
