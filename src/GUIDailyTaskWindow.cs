@@ -39,7 +39,7 @@ public class GUIDailyTaskWindow : MonoBehaviour
 
     private void Refresh()
     {
-        var timehaf = System.DateTime.UtcNow - ProgressCokies.Daily.beginDate;
+        var timehaf = System.DateTime.Now - ProgressCokies.Daily.beginDate;
         time = 60 * 60 * 24 - (float) timehaf.TotalSeconds;
         for (var i = 0; i < items.Count; i++)
         {
@@ -50,7 +50,7 @@ public class GUIDailyTaskWindow : MonoBehaviour
     private void Init()
     {
         inited = true;
-        var timehaf = System.DateTime.UtcNow - ProgressCokies.Daily.beginDate;
+        var timehaf = System.DateTime.Now - ProgressCokies.Daily.beginDate;
         time = 60 * 60 * 24 - (float) timehaf.TotalSeconds;
         prototype.gameObject.SetActive(true);
         foreach (var item in ConfigLoader.DailyTasks.tasks)
