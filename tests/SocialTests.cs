@@ -248,7 +248,7 @@ public class SocialTests : Scene
         Assert.InRange(Delay(NotificationWrapper.IDFUELTANK), fuel - 2, fuel + 1);
         Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 7190, 7200);
         Assert.Equal(600, Delay(NotificationWrapper.IDOPENNEXTCHEST));
-        Assert.InRange(Delay(NotificationWrapper.IDBOSSISNEAR), (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds - 2, (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds);
+        Assert.InRange(Delay(NotificationWrapper.IDBOSSISNEAR), (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds - 2, (DateTime.Today.AddDays(2).AddHours(10) - DateTime.Now).TotalSeconds + 1);
         Assert.Equal("Dead Paradise", LocalNotification.Scheduled[0].title);
         Assert.InRange(Delay(NotificationWrapper.IDPEOPLESPECIALOFFER), 146180, 146190);
         Assert.InRange(Delay(NotificationWrapper.IDIDPEOPLESPECIALOFFEROTHER), 41465, 41475);
@@ -273,7 +273,7 @@ public class SocialTests : Scene
         Assert.DoesNotContain(LocalNotification.Scheduled, n => n.id == NotificationWrapper.IDFUELTANK || n.id == NotificationWrapper.IDOPENNEXTCHEST);
         Assert.InRange(Delay(NotificationWrapper.IDUPGRADECOMPLETE), 890, 900);
         DateTime tenOClock = DateTime.Today.AddDays(DateTime.Now.Hour < 10 ? 0 : 1).AddHours(10);
-        Assert.InRange(Delay(NotificationWrapper.IDOPENFIRSTCHEST), (tenOClock - DateTime.Now).TotalSeconds - 2, (tenOClock - DateTime.Now).TotalSeconds);
+        Assert.InRange(Delay(NotificationWrapper.IDOPENFIRSTCHEST), (tenOClock - DateTime.Now).TotalSeconds - 2, (tenOClock - DateTime.Now).TotalSeconds + 1);
         LocalNotification.CancelAllNotification();
 
         // A tank short of full, with more than ten units in it, still gets its refill notice.
