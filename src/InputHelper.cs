@@ -5,10 +5,8 @@
  */
 using UnityEngine;
 
-// Token: 0x02000574 RID: 1396
 public class InputHelper : MonoBehaviour
 {
-	// Token: 0x060025BF RID: 9663 RVA: 0x000D63F4 File Offset: 0x000D47F4
     private void Update()
 	{
 		// A zero time scale is treated as paused, so no state updates or events happen then.
@@ -20,7 +18,6 @@ public class InputHelper : MonoBehaviour
 		this.SetTouches();
 	}
 
-	// Token: 0x060025C0 RID: 9664 RVA: 0x00076BE0 File Offset: 0x00074FE0
     private void SetTouches()
 	{
 		bool flag = Input.touchCount > 0;
@@ -31,7 +28,6 @@ public class InputHelper : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060025C1 RID: 9665 RVA: 0x000D6420 File Offset: 0x000D4820
     private void TouchHandle(TouchPhase phase, Vector3 deltaP, Vector3 touchPosition, int id)
 	{
 		// When the tracked finger changes, its first delta is dropped so motion is not credited
@@ -87,8 +83,6 @@ public class InputHelper : MonoBehaviour
 		this.prevTouch = id;
 	}
 
-	// Token: 0x1700037E RID: 894
-	// (get) Token: 0x060025C2 RID: 9666 RVA: 0x000D6538 File Offset: 0x000D4938
     private Touch LastTouch
 	{
 		get
@@ -114,31 +108,21 @@ public class InputHelper : MonoBehaviour
 		}
 	}
 
-	// Token: 0x02000575 RID: 1397
-	// (Invoke) Token: 0x060025C4 RID: 9668
     public delegate void TouchEvent(int dir);
 
-	// Token: 0x04001E5D RID: 7773
 	private int prevTouch;
 
-	// Token: 0x04001E5F RID: 7775
 	private bool swipeConfirmed;
 
-	// Token: 0x04001E60 RID: 7776
 	private Vector3 currentPosition;
 
-	// Token: 0x04001E61 RID: 7777
 	public Vector2 swipeDistance = Vector2.zero;
 
-	// Token: 0x04001E62 RID: 7778
 	public int swipeId = -1;
 
-	// Token: 0x04001E63 RID: 7779
 	private int lastTouch;
 
-	// Token: 0x04001E65 RID: 7781
 	public event InputHelper.TouchEvent OnTouch;
 
-	// Token: 0x04001E66 RID: 7782
 	public event InputHelper.TouchEvent OnSwipe;
 }

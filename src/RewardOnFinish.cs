@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Token: 0x02000480 RID: 1152
 public class RewardOnFinish : MonoBehaviour
 {
-	// Token: 0x06002489 RID: 9353 RVA: 0x00066FBB File Offset: 0x000653BB
 	private void OnEnable()
 	{
 		if (this.NewAnimationMix != null)
@@ -28,7 +26,6 @@ public class RewardOnFinish : MonoBehaviour
 		base.StartCoroutine(this.Spawn());
 	}
 
-	// Token: 0x0600248A RID: 9354 RVA: 0x00067004 File Offset: 0x00065404
 	private void StartImageRewardMix()
 	{
 		for (int i = 0; i < this.ListItemMission.Count; i++)
@@ -127,7 +124,6 @@ public class RewardOnFinish : MonoBehaviour
 		return imovirnist;
 	}
 
-	// Token: 0x0600248B RID: 9355 RVA: 0x00067628 File Offset: 0x00065A28
 	private IEnumerator Spawn()
 	{
 		this.ClickEnable = false;
@@ -159,7 +155,6 @@ public class RewardOnFinish : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x0600248C RID: 9356 RVA: 0x00067644 File Offset: 0x00065A44
 	private void Start()
 	{
 		this.rew = (Resources.Load("CNFRewardType") as DPRewards.RewardType);
@@ -182,7 +177,6 @@ public class RewardOnFinish : MonoBehaviour
 		}
 	}
 
-	// Token: 0x0600248D RID: 9357 RVA: 0x000676DC File Offset: 0x00065ADC
 	private bool isNull()
 	{
 		int num = 0;
@@ -193,7 +187,6 @@ public class RewardOnFinish : MonoBehaviour
 		return num == 0;
 	}
 
-	// Token: 0x0600248E RID: 9358 RVA: 0x00067720 File Offset: 0x00065B20
 	private int GetRandsWins(int _clickIndex)
 	{
 		int rewardBluePrint = this.save.rewardBluePrint;
@@ -231,7 +224,6 @@ public class RewardOnFinish : MonoBehaviour
 		return 0;
 	}
 
-	// Token: 0x0600248F RID: 9359 RVA: 0x00067810 File Offset: 0x00065C10
 	private void ClickHandlerReward(int index)
 	{
 		if (RewardOnFinish.IsClick || !this.ClickEnable)
@@ -248,7 +240,6 @@ public class RewardOnFinish : MonoBehaviour
 		base.StartCoroutine(this.AnimationPlay(this.animations));
 	}
 
-	// Token: 0x06002490 RID: 9360 RVA: 0x00067894 File Offset: 0x00065C94
 	private IEnumerator AnimationPlay(Animator an)
 	{
 		this.takeAward.gameObject.SetActive(false);
@@ -402,7 +393,6 @@ public class RewardOnFinish : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x06002491 RID: 9361 RVA: 0x000678B0 File Offset: 0x00065CB0
 	private IEnumerator ClickHandlerAward()
 	{
 		if (this.isOneReward)
@@ -484,121 +474,83 @@ public class RewardOnFinish : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x04001F9F RID: 8095
 	public Animator animations;
 
-	// Token: 0x04001FA0 RID: 8096
 	private DPRewards.RewardType rew;
 
-	// Token: 0x04001FA1 RID: 8097
 	public GameObject ObjectParent;
 
-	// Token: 0x04001FA3 RID: 8099
 	public List<Button> ListButton = new List<Button>();
 
-	// Token: 0x04001FA4 RID: 8100
 	private bool ClickEnable;
 
-	// Token: 0x04001FA5 RID: 8101
 	private int res;
 
-	// Token: 0x04001FA6 RID: 8102
 	public Button takeAward;
 
-	// Token: 0x04001FA7 RID: 8103
 	public Button takeAwardTab;
 
-	// Token: 0x04001FA8 RID: 8104
 	public GameObject ResultWindow;
 
-	// Token: 0x04001FA9 RID: 8105
 	private int suma;
 
-	// Token: 0x04001FAA RID: 8106
 	private int randomImovirnist;
 
-	// Token: 0x04001FAB RID: 8107
 	public GameObject ImageWin;
 
-	// Token: 0x04001FAC RID: 8108
 	public GameObject BackReward;
 
-	// Token: 0x04001FAD RID: 8109
 	public static RewardOnFinish.LocationAndLevel EnterLocation = new RewardOnFinish.LocationAndLevel();
 
-	// Token: 0x04001FAE RID: 8110
 	public Text CountWins;
 
-	// Token: 0x04001FAF RID: 8111
 	private static bool IsClick = false;
 
-	// Token: 0x04001FB0 RID: 8112
 	public Animator NewAnimationMix;
 
-	// Token: 0x04001FB1 RID: 8113
 	public GameObject[] Rewards;
 
-	// Token: 0x04001FB2 RID: 8114
 	public List<GameObject> ListItemMission;
 
-	// Token: 0x04001FB3 RID: 8115
 	private GameObject NewAnimationGo;
 
-	// Token: 0x04001FB5 RID: 8117
 	public int CountNoOff = 2;
 
-	// Token: 0x04001FB6 RID: 8118
 	private ProgressCokies.Levels.LevelsItem save;
 
-	// Token: 0x04001FB7 RID: 8119
 	private SCRTasksRelations.TaskItem mission;
 
-	// Token: 0x04001FB8 RID: 8120
 	private bool blockRaycast;
 
-	// Token: 0x04001FB9 RID: 8121
 	private Vector3 inputClick;
 
-	// Token: 0x04001FBA RID: 8122
 	private Ray ray;
 
-	// Token: 0x04001FBB RID: 8123
 	private bool sub;
 
-	// Token: 0x04001FBC RID: 8124
 	[SerializeField]
 	private Animator TakeReward;
 
-	// Token: 0x04001FBD RID: 8125
 	private int OpenBox;
 
-	// Token: 0x04001FBE RID: 8126
 	public float SpeedFirstWin = 0.75f;
 
-	// Token: 0x04001FBF RID: 8127
 	private bool isOneReward;
 
-	// Token: 0x02000481 RID: 1153
 	public class LocationAndLevel
 	{
-		// Token: 0x04001FC0 RID: 8128
 		public int Location;
 
-		// Token: 0x04001FC1 RID: 8129
 		public int Level;
 	}
 
-	// Token: 0x02000482 RID: 1154
 	[Serializable]
 	public class OpenBoxBluePrint
 	{
-		// Token: 0x04001FC2 RID: 8130
 		public bool BoxOne;
 
-		// Token: 0x04001FC3 RID: 8131
 		public bool BoxTwo;
 
-		// Token: 0x04001FC4 RID: 8132
 		public bool BoxThree;
 	}
 
