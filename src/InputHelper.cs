@@ -10,8 +10,7 @@ public class InputHelper : MonoBehaviour
     private void Update()
 	{
 		// A zero time scale is treated as paused, so no state updates or events happen then.
-		bool flag = Time.timeScale == 0f;
-		if (flag)
+		if (Time.timeScale == 0f)
 		{
 			return;
 		}
@@ -20,8 +19,7 @@ public class InputHelper : MonoBehaviour
 
     private void SetTouches()
 	{
-		bool flag = Input.touchCount > 0;
-		if (flag)
+		if (Input.touchCount > 0)
 		{
 			Touch lastTouch = this.LastTouch;
 			this.TouchHandle(lastTouch.phase, lastTouch.deltaPosition, lastTouch.position, lastTouch.fingerId);
@@ -32,8 +30,7 @@ public class InputHelper : MonoBehaviour
 	{
 		// When the tracked finger changes, its first delta is dropped so motion is not credited
 		// across fingers.
-		bool flag = this.prevTouch != id;
-		if (flag)
+		if (this.prevTouch != id)
 		{
 			deltaP = Vector3.zero;
 		}
@@ -46,12 +43,10 @@ public class InputHelper : MonoBehaviour
 			this.currentPosition += deltaP;
 			// Example: deltas of (40,0) then (30,0) sum to 70, which is over 62.5, so the second
 			// frame fires a swipe and restarts accumulation.
-			bool flag2 = this.currentPosition.magnitude > 62.5f;
-			if (flag2)
+			if (this.currentPosition.magnitude > 62.5f)
 			{
 				this.currentPosition = Vector3.zero;
-				bool flag3 = this.OnSwipe != null && !this.swipeConfirmed;
-				if (flag3)
+				if (this.OnSwipe != null && !this.swipeConfirmed)
 				{
 					// Screen.width / 2 is integer division, so with width 1081 the centre is 540.
 					this.OnSwipe((touchPosition.x < (float)(Screen.width / 2)) ? -1 : 1);
@@ -63,8 +58,7 @@ public class InputHelper : MonoBehaviour
 			break;
 		case TouchPhase.Stationary:
 		{
-			bool flag4 = this.OnTouch != null;
-			if (flag4)
+			if (this.OnTouch != null)
 			{
 				this.OnTouch((touchPosition.x < (float)(Screen.width / 2)) ? -1 : 1);
 			}
@@ -73,8 +67,7 @@ public class InputHelper : MonoBehaviour
 		case TouchPhase.Ended:
 			this.swipeConfirmed = false;
 			this.currentPosition = Vector3.zero;
-			bool flag5 = this.OnTouch != null;
-			if (flag5)
+			if (this.OnTouch != null)
 			{
 				this.OnTouch(0);
 			}
@@ -93,13 +86,11 @@ public class InputHelper : MonoBehaviour
 			for (int i = 0; i < Input.touchCount; i++)
 			{
 				Touch touch = Input.GetTouch(i);
-				bool flag = touch.phase == TouchPhase.Began;
-				if (flag)
+				if (touch.phase == TouchPhase.Began)
 				{
 					this.lastTouch = touch.fingerId;
 				}
-				bool flag2 = this.lastTouch == touch.fingerId;
-				if (flag2)
+				if (this.lastTouch == touch.fingerId)
 				{
 					result = touch;
 				}
