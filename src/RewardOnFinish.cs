@@ -38,21 +38,21 @@ public class RewardOnFinish : MonoBehaviour
 		for (int k = 0; k < this.mission.rewards.Length; k++)
 		{
 			string text = this.mission.rewards[k].TypeReward;
-			int num = 0;
+			int sum = 0;
 			if (k == 0)
 			{
 				text = ((!this.save.BoxBluePrint.BoxOne) ? this.mission.rewards[k].TypeReward : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].TypeReward);
-				num = ((!this.save.BoxBluePrint.BoxOne) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
+				sum = ((!this.save.BoxBluePrint.BoxOne) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
 			}
 			if (k == 1)
 			{
 				text = ((!this.save.BoxBluePrint.BoxTwo) ? this.mission.rewards[k].TypeReward : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].TypeReward);
-				num = ((!this.save.BoxBluePrint.BoxTwo) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
+				sum = ((!this.save.BoxBluePrint.BoxTwo) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
 			}
 			if (k == 2)
 			{
 				text = ((!this.save.BoxBluePrint.BoxThree) ? this.mission.rewards[k].TypeReward : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].TypeReward);
-				num = ((!this.save.BoxBluePrint.BoxThree) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
+				sum = ((!this.save.BoxBluePrint.BoxThree) ? this.mission.rewards[k].Suma : this.mission.rewardSubstitute[Mathf.Clamp(k, 0, this.mission.rewardSubstitute.Length - 1)].Suma);
 			}
 			if (text != null)
 			{
@@ -61,67 +61,67 @@ public class RewardOnFinish : MonoBehaviour
 				case "Money":
 					this.ListItemMission[k].transform.GetChild(3).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				case "Prem":
 					this.ListItemMission[k].transform.GetChild(4).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				case "Fuel":
 					this.ListItemMission[k].transform.GetChild(5).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				case "BluePrintFuel":
 					this.ListItemMission[k].transform.GetChild(7).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				case "BluePrintEngine":
 					this.ListItemMission[k].transform.GetChild(8).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				case "BluePrintArmor":
 					this.ListItemMission[k].transform.GetChild(9).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				case "BluePrintDamage":
 					this.ListItemMission[k].transform.GetChild(10).gameObject.SetActive(true);
 					this.ListItemMission[k].transform.GetChild(1).gameObject.SetActive(true);
-					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + num.ToString();
+					this.ListItemMission[k].transform.GetChild(1).GetComponent<Text>().text = "+" + sum.ToString();
 					break;
 				}
 			}
 		}
 	}
 	
-	private int GetIndexBox(int imovirnist)
+	private int GetIndexBox(int rewardIndex)
 	{
-		switch (imovirnist)
+		switch (rewardIndex)
 		{
 		case 0:
 			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxOne)
 			{
-				return 3 + Mathf.Clamp(imovirnist, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
+				return 3 + Mathf.Clamp(rewardIndex, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
 			}
 			break;
 		case 1:
 			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxTwo)
 			{
-				return 3 + Mathf.Clamp(imovirnist, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
+				return 3 + Mathf.Clamp(rewardIndex, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
 			}
 			break;
 		case 2:
 			if (ProgressCokies.levels.GetLevelByID(MANBaseManager.taskId).BoxBluePrint.BoxThree)
 			{
-				return 3 + Mathf.Clamp(imovirnist, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
+				return 3 + Mathf.Clamp(rewardIndex, 0, ConfigLoader.TaskRelations.Task(MANBaseManager.taskId).rewardSubstitute.Length - 1);
 			}
 			break;
 		}
-		return imovirnist;
+		return rewardIndex;
 	}
 
 	private IEnumerator Spawn()
@@ -179,12 +179,12 @@ public class RewardOnFinish : MonoBehaviour
 
 	private bool isNull()
 	{
-		int num = 0;
+		int startValues = 0;
 		for (int i = 0; i < this.mission.rewards.Length; i++)
 		{
-			num += this.mission.rewards[i].StartValues;
+			startValues += this.mission.rewards[i].StartValues;
 		}
-		return num == 0;
+		return startValues == 0;
 	}
 
 	private int GetRandsWins(int _clickIndex)
@@ -194,12 +194,12 @@ public class RewardOnFinish : MonoBehaviour
 		bool flag = false;
 		if (this.isNull())
 		{
-			int num2 = UnityEngine.Random.Range(0, this.mission.rewards.Length);
-			while (num2 == _clickIndex)
+			int rewardIndex = UnityEngine.Random.Range(0, this.mission.rewards.Length);
+			while (rewardIndex == _clickIndex)
 			{
-				num2 = UnityEngine.Random.Range(0, this.mission.rewards.Length);
+				rewardIndex = UnityEngine.Random.Range(0, this.mission.rewards.Length);
 			}
-			return num2;
+			return rewardIndex;
 		}
 		List<int> list = new List<int>();
 		for (int i = 0; i < this.mission.rewards.Length; i++)
