@@ -208,7 +208,7 @@ public class GUIGarageBuyPanel : MonoBehaviour
 
 	public void SetBuyWindow(string name, int countBlueprints, JSONBundle[] bundles, float needTime, int curMoney, Texture texture)
 	{
-		int num = 0;
+		int progress = 0;
 		this.BuyCoins.gameObject.SetActive(false);
 		this.BuyPrem.gameObject.SetActive(false);
 		this.BuyBluePrint.gameObject.SetActive(false);
@@ -222,20 +222,20 @@ public class GUIGarageBuyPanel : MonoBehaviour
 			{
 				if (name == "Armor")
 				{
-					num = ProgressCokies.shop.cars[GUIGarageModel.currentCar].armorProgress;
+					progress = ProgressCokies.shop.cars[GUIGarageModel.currentCar].armorProgress;
 				}
 				else if (name == "Speed")
 				{
-					num = ProgressCokies.shop.cars[GUIGarageModel.currentCar].speedProgress;
+					progress = ProgressCokies.shop.cars[GUIGarageModel.currentCar].speedProgress;
 				}
 				else if (name == "Fuel")
 				{
-					num = ProgressCokies.shop.cars[GUIGarageModel.currentCar].fuelProgress;
+					progress = ProgressCokies.shop.cars[GUIGarageModel.currentCar].fuelProgress;
 				}
 			}
 			else
 			{
-				num = ProgressCokies.shop.cars[GUIGarageModel.currentCar].damageProgress;
+				progress = ProgressCokies.shop.cars[GUIGarageModel.currentCar].damageProgress;
 			}
 		}
 		GUIGarageBuyPanel.BluePrintIco bluePrintIco = this.bluePrintButtonIcons.Find((GUIGarageBuyPanel.BluePrintIco w) => w.key == name);
@@ -244,31 +244,31 @@ public class GUIGarageBuyPanel : MonoBehaviour
 			bluePrintIco.go.SetActive(true);
 		}
 		string word = MANLocalizationManager.Instance.GetWord(name);
-		this._nameText.text = word + " " + (num + 1);
+		this._nameText.text = word + " " + (progress + 1);
 		this._countBlueprints.text = string.Format("{0}/{1}", countBlueprints, bundles[1].prices[0].value);
-		int num2 = (int)needTime / 3600;
-		int num3 = (int)needTime / 60 % 60;
-		int num4 = (int)needTime % 60;
-		string text = string.Empty;
-		string text2 = string.Empty;
-		if (num2 != 0)
+		int hours = (int)needTime / 3600;
+		int minutes = (int)needTime / 60 % 60;
+		int seconds = (int)needTime % 60;
+		string time = string.Empty;
+		string unit = string.Empty;
+		if (hours != 0)
 		{
-			text2 = MANLocalizationManager.Instance.GetWord("* Hours");
-			text = text2.Replace("*", num2.ToString());
+			unit = MANLocalizationManager.Instance.GetWord("* Hours");
+			time = unit.Replace("*", hours.ToString());
 		}
-		if (num3 != 0)
+		if (minutes != 0)
 		{
-			text2 = MANLocalizationManager.Instance.GetWord("* Minutes");
-			text += ((!(text != string.Empty)) ? text2.Replace("*", num3.ToString()) : (" " + text2.Replace("*", num3.ToString())));
+			unit = MANLocalizationManager.Instance.GetWord("* Minutes");
+			time += ((!(time != string.Empty)) ? unit.Replace("*", minutes.ToString()) : (" " + unit.Replace("*", minutes.ToString())));
 		}
-		if (num4 != 0)
+		if (seconds != 0)
 		{
-			text2 = MANLocalizationManager.Instance.GetWord("* Seconds");
-			text += ((!(text != string.Empty)) ? text2.Replace("*", num4.ToString()) : (" " + text2.Replace("*", num4.ToString())));
+			unit = MANLocalizationManager.Instance.GetWord("* Seconds");
+			time += ((!(time != string.Empty)) ? unit.Replace("*", seconds.ToString()) : (" " + unit.Replace("*", seconds.ToString())));
 		}
-		this._timeText.text = text;
+		this._timeText.text = time;
 		this._price.text = bundles[0].prices[0].value.ToString();
-		bool flag = false;
+		bool shortOfMoney = false;
 		this._buy = DPPrices.CurrencyId2Name(bundles[0].prices[0].currencyId);
 		if (this._buy == "Coins")
 		{
@@ -286,7 +286,7 @@ public class GUIGarageBuyPanel : MonoBehaviour
 		}
 		if (curMoney < bundles[0].prices[0].value)
 		{
-			flag = true;
+			shortOfMoney = true;
 			this._price.color = this.cantBuyBluePrint;
 			this._price.gameObject.SetActive(false);
 			if (this._buy == "Coins")
@@ -306,7 +306,7 @@ public class GUIGarageBuyPanel : MonoBehaviour
 			this.BuyPrem.gameObject.SetActive(false);
 		}
 		this._texture.texture = texture;
-		bool flag2 = false;
+		bool shortOfBlueprints = false;
 		if (countBlueprints >= bundles[1].prices[0].value)
 		{
 			this.btnFindBl.gameObject.SetActive(false);
@@ -315,17 +315,16 @@ public class GUIGarageBuyPanel : MonoBehaviour
 		else
 		{
 			this.btnFindBl.gameObject.SetActive((ProgressCokies.levels.CountWonLevels > 5) ? true : false);
-			if (!flag)
+			if (!shortOfMoney)
 			{
-				flag2 = true;
+				shortOfBlueprints = true;
 				this._price.gameObject.SetActive(false);
 				this.BuyBluePrint.gameObject.SetActive(true);
 			}
 		}
-		Text countBlueprints2 = this._countBlueprints;
 		Color color = (countBlueprints < bundles[1].prices[0].value) ? this.cantBuyBluePrint : this.canBuyBluePrint;
 		this._blueprints.color = color;
-		countBlueprints2.color = color;
+		this._countBlueprints.color = color;
 		this._needBlue = bundles[1].prices[0].value;
 		this._currentBlue = countBlueprints;
 		this.__key = name;
@@ -333,9 +332,9 @@ public class GUIGarageBuyPanel : MonoBehaviour
 		this.coinObj.SetActive(this._buy == "Coins");
 		this.goldObj.SetActive(this._buy != "Coins");
 		base.gameObject.SetActive(true);
-		if (flag || flag2)
+		if (shortOfMoney || shortOfBlueprints)
 		{
-			if (flag)
+			if (shortOfMoney)
 			{
 				int ico;
 				if (this._buy == "Coins")
