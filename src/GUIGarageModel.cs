@@ -694,14 +694,14 @@ public class GUIGarageModel : MonoBehaviour
 
     public void PayAndOpenCarMotherFucker()
     {
-        int priceCarOldNationalFlag = ConfigLoader.CarUpgrade.Cars[currentCar].PriceConstuct;
+        int priceConstruct = ConfigLoader.CarUpgrade.Cars[currentCar].PriceConstuct;
 
-        if (ProgressCokies.shop.premMoney < priceCarOldNationalFlag)
+        if (ProgressCokies.shop.premMoney < priceConstruct)
         {
-            GUIUpperPanel.Instance.OpenWindowShop(GUIShopPanel.eTypePanel.Premium, priceCarOldNationalFlag, SCRShopMagazine.eTypeShopBuy.Prem);
+            GUIUpperPanel.Instance.OpenWindowShop(GUIShopPanel.eTypePanel.Premium, priceConstruct, SCRShopMagazine.eTypeShopBuy.Prem);
             return;
         }
-        ProgressCokies.shop.AddPremMoney(-priceCarOldNationalFlag, "buy boss car", string.Empty);
+        ProgressCokies.shop.AddPremMoney(-priceConstruct, "buy boss car", string.Empty);
 
         SetCarBought();
     }
@@ -719,14 +719,14 @@ public class GUIGarageModel : MonoBehaviour
         ProgressCokies.shop.cars[currentCar].building = false;
         if (ConfigLoader.CarUpgrade.Cars[currentCar].CarIsFullUpgrade)
         {
-            ProgressCokies.Shop.Car carToSeven = ProgressCokies.shop.cars[currentCar];
-            carToSeven.armorProgress = carToSeven.damageProgress = carToSeven.fuelProgress = carToSeven.speedProgress = 4;
+            ProgressCokies.Shop.Car car = ProgressCokies.shop.cars[currentCar];
+            car.armorProgress = car.damageProgress = car.fuelProgress = car.speedProgress = DPGameConfig.COUNTUPS;
         }
 
         if (ConfigLoader.CarUpgrade.Cars[currentCar].CarIsBoss)
         {
-            ProgressCokies.Shop.Car carToSeven = ProgressCokies.shop.cars[currentCar];
-            carToSeven.armorProgress = carToSeven.damageProgress = carToSeven.fuelProgress = carToSeven.speedProgress = COUNTUPGRADEBOSSCAR;
+            ProgressCokies.Shop.Car car = ProgressCokies.shop.cars[currentCar];
+            car.armorProgress = car.damageProgress = car.fuelProgress = car.speedProgress = COUNTUPGRADEBOSSCAR;
         }
 
         AnalyticsManager.Log_Event("garage", "Open car_" + (currentCar + 1), "level_" + ConfigLoader.TaskRelations.Task(ProgressCokies.progressGame.lastid).indexMission, -1);
