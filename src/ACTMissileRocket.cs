@@ -73,7 +73,7 @@ public class ACTMissileRocket : CONActor
         }
         // LookRotation of position minus target points forward away from the target, and motion is
         // along minus forward, so the rocket flies toward it; with no target it keeps its heading.
-        Quaternion a = (!(this.target != null)) ? base.transform.rotation : Quaternion.LookRotation(base.transform.position - this.target.position);
+        Quaternion a = (this.target == null) ? base.transform.rotation : Quaternion.LookRotation(base.transform.position - this.target.position);
         base.transform.rotation = Quaternion.Slerp(base.transform.rotation, a, Time.deltaTime * homing);
         this.rigid.position += -base.transform.forward * speed * Time.deltaTime;
         // Turn rate grows by speedCorrection per second: from 2 with 50, after 0.1 s it is 7, so
@@ -180,7 +180,7 @@ public class ACTMissileRocket : CONActor
                 result = gos[i];
             }
         }
-        if (!(result != null) && dir != 0)
+        if (result == null && dir != 0)
         {
             // With no match in the wanted direction it retries with dir 0, which drops the side
             // filter and cannot recurse again.

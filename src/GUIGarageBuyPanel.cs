@@ -259,12 +259,12 @@ public class GUIGarageBuyPanel : MonoBehaviour
 		if (minutes != 0)
 		{
 			unit = MANLocalizationManager.Instance.GetWord("* Minutes");
-			time += ((!(time != string.Empty)) ? unit.Replace("*", minutes.ToString()) : (" " + unit.Replace("*", minutes.ToString())));
+			time += ((time == string.Empty) ? unit.Replace("*", minutes.ToString()) : (" " + unit.Replace("*", minutes.ToString())));
 		}
 		if (seconds != 0)
 		{
 			unit = MANLocalizationManager.Instance.GetWord("* Seconds");
-			time += ((!(time != string.Empty)) ? unit.Replace("*", seconds.ToString()) : (" " + unit.Replace("*", seconds.ToString())));
+			time += ((time == string.Empty) ? unit.Replace("*", seconds.ToString()) : (" " + unit.Replace("*", seconds.ToString())));
 		}
 		this._timeText.text = time;
 		this._price.text = bundles[0].prices[0].value.ToString();
