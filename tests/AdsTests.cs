@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Video = AdvertWrapper.eRewardVideoType;
 
-// J20 rewarded videos, J21 free coins, gold or fuel for a video, J22 interstitials after a race.
+// Rewarded videos, free coins, gold or fuel for a video, interstitials after a race.
 public class AdsTests : Scene
 {
     [Fact]

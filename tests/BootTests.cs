@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J1 boot and splash tap, J59 save migration at the start, J60 version label.
+// Boot and splash tap, save migration at the start, version label.
 public class BootTests : Scene
 {
     [Fact]

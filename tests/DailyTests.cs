@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J23 daily chest, J24 daily tasks, J25 week missions, J26 the exactor quest.
+// Daily chest, daily tasks, week missions, the exactor quest.
 public class DailyTests : Scene
 {
     static Button[] Buttons(int n)

@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 16: the cheat menu, the debug scripts and the Car2D module settings file.
+// The cheat menu, the debug scripts and the Car2D module settings file.
 public class DebugToolsTests : Scene
 {
     // The buttons of the window that ModalWindow shows, as OnGUI would draw them.

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J39 revive, J40 pause/restart/exit, J41 finish and rewards, J42 chest reward, J43 race HUD.
+// Revive, pause/restart/exit, finish and rewards, chest reward, race HUD.
 public class FinishTests : Scene, IDisposable
 {
     // A screen transition that a race left running when its scene was dropped would block the next test's loads.

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Lorvizo.Social;
 using Xunit;
 
-// J7-J13, the garage: its scene is built as Unity's loader would, every serialized reference given an object.
+// The garage: its scene is built as Unity's loader would, every serialized reference given an object.
 public class GarageTests : Scene, IDisposable
 {
     Transform root;

@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J5 main menu, J6 top bar, J19 not-enough-currency, J47 sound, J48 language, J49 settings, J50 reset,
-// J51 rate us, J57 audio, J58 back button.
+// Main menu, top bar, not-enough-currency, sound, language, settings, reset,
+// rate us, audio, back button.
 public class MenuTests : Scene
 {
     // The shop panel, one tab button per SCRShopMagazine.eTypePurchases.
@@ -378,7 +378,7 @@ public class MenuTests : Scene
         Assert.True(menu.ViewObjectCrossmenu.RealMap.activeSelf);
     }
 
-    // J54 after a reinstall: the saved game read while the game starts, before any menu, is offered when the menu starts.
+    // After a reinstall: the saved game read while the game starts, before any menu, is offered when the menu starts.
     [Fact]
     public void CloudCopyFoundAtTheStartIsOfferedWhenTheMenuOpens()
     {

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J27 saloon task givers, J28 saloon rewards, J29 world map, J30 briefing and mission start, J31 pre-race boosters.
+// Saloon task givers, saloon rewards, world map, briefing and mission start, pre-race boosters.
 public class MissionTests : Scene
 {
     readonly List<string> loaded = new List<string>();

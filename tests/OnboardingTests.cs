@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J2 intro tutorial and cinematic, J3 garage onboarding, J4 context tutorials, J44 dialogues.
+// Intro tutorial and cinematic, garage onboarding, context tutorials, dialogues.
 public class OnboardingTests : Scene
 {
     // A car prefab as the game's car prefabs hold it: body, wheel, engine, controller, player controls and skins.

@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// J14 gold for real money, J15 spending gold, J16 best offer, J17 megapacks, J18 fuel.
+// Gold for real money, spending gold, best offer, megapacks, fuel.
 public class ShopTests : Scene, IDisposable
 {
     // A store that pays: only tests put it in Store.Instance.

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J52 Facebook, J53 Google Play Games, J54 cloud save, J55 local notifications, J56 analytics.
+// Facebook, Google Play Games, cloud save, local notifications, analytics.
 public class SocialTests : Scene
 {
     // A scene object with T on it, set up and activated.
