@@ -49,6 +49,7 @@ public class GUINotCoinsWindow : MonoBehaviour
     }
     private void ClickHandlerOKAccept()
     {
+        MANInputBackManager.Instance.DestroyLast(CloseWindow);
         StartCoroutine(this.CloseWindow(true));
     }
     System.Collections.IEnumerator CloseWindow(bool shop)
