@@ -75,14 +75,12 @@ public class GUIRateUs : MonoBehaviour
         else
             Rate();
 
-        MANInputBackManager.Instance.DestroyLast(Later);
         gameObject.SetActive(false);
     }
 
     void NeverAsk()
     {
         ProgressCokies.progressGame.rated = true;
-        MANInputBackManager.Instance.DestroyLast(Later);
         gameObject.SetActive(false);
     }
 
@@ -109,6 +107,7 @@ public class GUIRateUs : MonoBehaviour
 
     void OnDisable()
     {
+        MANInputBackManager.Instance.DestroyLast(Later);
         if (LogicCrossMenu.Instance != null)
             LogicCrossMenu.Instance.UnBlock();
 

@@ -41,11 +41,7 @@ public class GUIRewardVideoWindow : MonoBehaviour
 
     void Start()
     {
-        closeButton.onClick.AddListener(() =>
-        {
-            MANInputBackManager.Instance.DestroyLast(VideoDisable);
-            gameObject.SetActive(false);
-        });
+        closeButton.onClick.AddListener(() => gameObject.SetActive(false));
         closeNoVideoBtn.onClick.AddListener(() => CloseWindowsNoVideo());
         selectButtonGold.onClick.AddListener(() => WatchVideo("Gold"));
         selectButtonCoins.onClick.AddListener(() => WatchVideo("Coins"));
@@ -53,7 +49,6 @@ public class GUIRewardVideoWindow : MonoBehaviour
         takeButton.onClick.AddListener(() => TakeReward());
         noVideoButton.onClick.AddListener(() =>
         {
-            MANInputBackManager.Instance.DestroyLast(CloseWindowsNoVideo);
             closeButton.gameObject.SetActive(true);
             gameObject.SetActive(false);
         }); 
@@ -203,7 +198,6 @@ public class GUIRewardVideoWindow : MonoBehaviour
         closeButtonTab.onClick.RemoveAllListeners();
         closeButtonTab.onClick.AddListener(() =>
         {
-            MANInputBackManager.Instance.DestroyLast(VideoDisable);
             gameObject.SetActive(false);
         });
         MANInputBackManager.Instance.RegisterAction(VideoDisable);
@@ -211,6 +205,9 @@ public class GUIRewardVideoWindow : MonoBehaviour
 
     void OnDisable()
     {
+        // Whichever button closed the window, its back actions leave with it.
+        MANInputBackManager.Instance.DestroyLast(VideoDisable);
+        MANInputBackManager.Instance.DestroyLast(CloseWindowsNoVideo);
         _uplist.Clear();
         isAnimationPlay = false;
         closeButton.gameObject.SetActive(true);
