@@ -1313,10 +1313,6 @@ public class MissionLoadMultiTasks : MonoBehaviour
                 PointMap.ListNameScene[i].imageGiver.color = Color.white;
                 PointMap.ListNameScene[i].imageGiverOne.color = Color.white;
             }
-        }
-
-        for (int i = 0; i < PointMap.ListNameScene.Count; i++)
-        {
             PointMap.ListNameScene[i].MorduChuvaki.Clear();
         }
 
