@@ -139,7 +139,6 @@ public class ParallaxManager : MonoBehaviour
         }
         //локальная позиция фонового объекта - далеко от камеры
         transform.localPosition = Vector3.forward * farCam;
-        MainCam.orthographicSize *= beginScale.x;
 
         //вычисление геометрических характеристик
         frustumHeight = 2.0f * farCam * Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
@@ -149,6 +148,7 @@ public class ParallaxManager : MonoBehaviour
         transform.localScale = Vector3.one * scale;
 
         beginScale = transform.lossyScale;
+        MainCam.orthographicSize *= beginScale.x;
         //Задаем ограничивающую коробку
         SetEdges();
 
