@@ -22,6 +22,9 @@ public class CONEnemyVehicleRocket : CONEnemyVehicleShoot {
 		_possibleTargets.Add(player.Vehicle.transform);
 	}
 	protected override void Update () {
+		if (!activated || !inited)
+			return;
+
 		base.Update ();
 
 		_currentCooldown += Time.deltaTime;

@@ -325,6 +325,8 @@ public class RaceTests : Scene
         Assert.Equal(1, ProgressCokies.Daily.motorcyclesKilled.count);
 
         var rocketCar = MANSpawnerManager.SpawnEnemyVehicle(rocketItem, 1, new Vector3(30, 1, 0));
+        // One that waits for the player to pass x 1000 fires nothing, even within reach.
+        MANSpawnerManager.SpawnEnemyVehicle(rocketItem, 1, new Vector3(8, 1, 0), 1000);
         PlayerLoop.RunFrames(60);
         Assert.Null(UnityEngine.Object.FindObjectOfType<ACTMissileRocket>());
         rocketCar.transform.position = new Vector3(8, 1, 0);
