@@ -12,6 +12,8 @@ public class GUIDialogueController : MonoBehaviour
 	private Action OnDialogueClose;
 	private Action OnDialogueFullClose;
 	private Action<int> OnDialogueNext;
+	// The shown pack's next-step callback; the next pack's replaces it.
+	private Action<int> packNext;
 	[SerializeField] private Image portrait;
 	[SerializeField] private Text dialogue;
 	[SerializeField] private Animator animator;
@@ -135,6 +137,8 @@ public class GUIDialogueController : MonoBehaviour
 		dlgBase = dialogue;
 		portrait.sprite = dialogue.MainTexture;
 		OnDialogueClose = callback;
+		OnDialogueNext -= packNext;
+		packNext = callbackNext;
 		OnDialogueNext += callbackNext;
 		OnDialogueFullClose = fullClose;
 		if (!emptyEscape)

@@ -492,5 +492,20 @@ public class OnboardingTests : Scene
         Assert.False(hintAnimator.GetBool("Show"));
         PlayerLoop.RunFrames(15);
         Assert.True(hintAnimator.GetBool("Show"));
+
+        // A later pack's steps reach its own callback and the hint's, not the earlier pack's.
+        var later = new List<int>();
+        dialogue.ShowDialogPack(ConfigLoader.Dialogue("TutUpgradeCar"), callbackNext: later.Add);
+        Animator animator = Get<Animator>(dialogue, "animator");
+        animator.CrossFade("hudDialogueOn", 0.2f);
+        PlayerLoop.RunFrames(2);
+        animator.Play("hudDialogueOn");
+        PlayerLoop.RunFrames(2);
+        hintAnimator.ResetTrigger("Show");
+        dialogue.GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.Equal(new[] { 1 }, steps);
+        Assert.Equal(new[] { 1 }, later);
+        PlayerLoop.RunFrames(20);
+        Assert.False(hintAnimator.GetBool("Show"));
     }
 }
