@@ -147,4 +147,13 @@ public class CONEnemyShootable : CONEnemyControllerBase
             weapons[i].targets.Add(t);
         }
     }
+
+    public override void ClearEnemies()
+    {
+        base.ClearEnemies();
+        for (int i = 0; i < weapons.Length; i++)
+        {
+            weapons[i].targets.Clear();
+        }
+    }
 }

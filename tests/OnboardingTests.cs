@@ -145,11 +145,20 @@ public class OnboardingTests : Scene
         Assert.Equal(car.MaxHealth / 2, car.Health);
         Assert.Equal(500, car.MinHp);
 
+        RaceTests.Shooter();
+        // The enemy health bar's template, as the HUD scene holds it.
+        hud.HUD.HpEnemyBar = null;
+        new GameObject("Fill", typeof(RectTransform), typeof(Image)).transform.SetParent(hud.HUD.HpBarImage.transform);
+        CONEnemyShootable shooter = MANSpawnerManager.SpawnEnemyVehicle(0, 1, new Vector3(40f, 0f, 0f), 1000f);
+        Assert.Contains(car.transform, shooter.weapons[0].targets);
         car.SetDamage(car.Health - 510);
         PlayerLoop.RunFrames(200);
         Assert.Equal("Lvl_01_00", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         car.SetDamage(20);
         Assert.Equal(500, car.Health);
+        // The enemies let go of the player: their weapons' targets too.
+        PlayerLoop.RunFrames(2);
+        Assert.Empty(shooter.weapons[0].targets);
         PlayerLoop.RunFrames(200);
         Assert.Equal("GarageScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }

@@ -34,7 +34,7 @@ public class RaceTests : Scene
         return enemy;
     }
 
-    static void Shooter()
+    internal static void Shooter()
     {
         ConfigLoader.EnemyDifficulty.Items[0].go = Enemy<CONEnemyVehicleShoot>("Shooter").gameObject;
     }
