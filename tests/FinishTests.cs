@@ -26,6 +26,8 @@ public class FinishTests : Scene, IDisposable
             box.AddComponent<Canvas>();
             Fill(box.AddComponent<RewardWinBox>(), box.transform, depth: 2, items: 4, hide: false);
         }
+        // Kept hidden, as the prefab is saved, until the finish window shows the chest after a win.
+        box.SetActive(false);
         GameObject root = new GameObject("HUD", typeof(RectTransform));
         root.SetActive(false);
         hud = root.AddComponent<LogicHUDController>();

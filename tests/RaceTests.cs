@@ -475,13 +475,14 @@ public class RaceTests : Scene
         return Enumerable.Range(0, n).Select(i => new GameObject("o" + i)).ToArray();
     }
 
-    // The CanvasFinishRewardUPD prefab (a canvas with its chest boxes), placed as the HUD scene holds it: under the
+    // The CanvasFinishRewardUPD prefab (a canvas with its chest boxes, saved hidden), placed as the HUD scene holds it: under the
     // hidden finish window.
     internal static void FinishBox()
     {
         var prefab = Resources.Load("CanvasFinishRewardUPD") as GameObject;
+        prefab.SetActive(false);
         prefab.AddComponent<Canvas>();
-        var box = prefab.AddComponent<RewardWinBox>();
+        var box = prefab.GetComponent<RewardWinBox>() ?? prefab.AddComponent<RewardWinBox>();
         box.parents = Objects(4);
         box.AnimatorBox = new Animator[4];
         box.contextReward = new CardRewardInfo[4];
