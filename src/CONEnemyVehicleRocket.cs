@@ -21,6 +21,10 @@ public class CONEnemyVehicleRocket : CONEnemyVehicleShoot {
 		base.SetTarget (player);
 		_possibleTargets.Add(player.Vehicle.transform);
 	}
+	public override void ClearEnemies() {
+		base.ClearEnemies ();
+		_possibleTargets.Clear();
+	}
 	protected override void Update () {
 		if (!activated || !inited)
 			return;
